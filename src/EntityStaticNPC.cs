@@ -1,0 +1,50 @@
+using System.Collections;
+using Mimenia.SDK.Entities;
+using UnityEngine;
+
+/// <summary>
+/// Citizen that never walks or greets and is not temporary; it pauses in BROKEN.
+/// </summary>
+public class EntityStaticNPC : EntityCitizen
+{
+  public override void PlayHello(string _animName = "Hello")
+  {
+  }
+
+  protected override void Init()
+  {
+    base.Init();
+    // Set after base.Init so this value takes precedence.
+    this.IsTemporary = false;
+  }
+
+  public override void Start()
+  {
+    this.DisapplyOnStop();
+    this.MoveStop();
+    if ((UnityEngine.Object) this.ViewObject == (UnityEngine.Object) null)
+      this.ViewObjectCreate();
+  }
+
+  protected override void OnAfterStateChanged(EntityState _newState)
+  {
+    if (_newState != EntityState.BROKEN)
+      return;
+    this.DisapplyOnStop();
+    this.MoveStop();
+  }
+
+  /// <summary>
+  /// Plays the pause animation, then returns to a random idle state after five seconds.
+  /// </summary>
+  protected override IEnumerator Joy()
+  {
+    this.acl.appearance.TriggerState(this.acl.appearance.OnPauseAnimation.Hash);
+    yield return (object) new WaitForSeconds(5f);
+    this.acl.appearance.TriggerState(this.acl.appearance.IdleAnimationStates.GetRandom<StringHashed>((StringHashed) null).Hash);
+  }
+
+  protected override void StartMoving(EntityBase _target = null)
+  {
+  }
+}

@@ -1,0 +1,27 @@
+using Mimenia.SDK.Entities;
+using UnityEngine;
+
+/// <summary>
+/// Entity that is never clickable and is removed once its owner area is unlocked.
+/// </summary>
+[HideEntities]
+public class EntityZoneHider : EntityBase
+{
+  private Area Owner;
+
+  protected override void Init()
+  {
+    this.GetData<ComponentMapObjectData>().IsClickableSet((object) this, false, 5);
+    if (!ComponentMapObject.GetBounds((EntityBase) this).HasValue)
+      return;
+  }
+
+  private void Suicide(bool _b)
+  {
+    // Only an unlock with a true flag removes it; the handler is detached first.
+    if (!_b)
+      return;
+    this.Owner.OnUnlocked -= new System.Action<bool>(this.Suicide);
+    this.Destroy(false, true);
+  }
+}

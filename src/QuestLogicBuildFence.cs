@@ -1,0 +1,27 @@
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Fences;
+
+public class QuestLogicBuildFence : QuestLogicBuild
+{
+	public new const string Name = "Quests/BuildFence";
+
+	public new const string Description = "Построить указанное количество заборов.";
+
+	/// <summary>
+	/// Counts buildings that carry a fence of kind Data, not fence entities themselves; Data must
+	/// be set.
+	/// </summary>
+	public override int GetProgress()
+	{
+		int num = 0;
+		foreach (var entity in Player.Current.Entities.GetEntities(EntityCategory.BUILDING))
+		{
+			if (HouseFenceBuilder.Instance.FenceExists(entity.ID, Data.id))
+			{
+				num++;
+			}
+		}
+		return num;
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TextBubble : Bubble
+{
+    [SerializeField]
+    private Text textMesh;
+
+    public void Set( float bonus )
+    {
+        // 0.25 becomes "+25%"; the value is rounded to the nearest whole percent.
+        int _i = Mathf.RoundToInt(bonus * 100);
+        textMesh.text = "+" + _i + "%";
+    }
+
+    public void Set(string text)
+    {
+        textMesh.text = text;
+    }
+}
