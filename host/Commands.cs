@@ -1,0 +1,146 @@
+// The typed commands, one a line, as a player's touches: click, drag, tap, wait, show, quit.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+public static class Commands
+{
+    // Plays one command; false once the game has quit.
+    public static bool Execute(string line, TextWriter output)
+    {
+        var args = Split(line);
+        if (args.Count == 0) return true;
+        try
+        {
+            switch (args[0])
+            {
+                case "click" when args.Count == 2: Click(Find(args[1])); break;
+                case "drag" when args.Count == 3: Drag(Find(args[1]), FindTarget(args[2])); break;
+                case "tap" when args.Count == 2: Tap(FindMapObject(args[1])); break;
+                case "wait" when args.Count == 2 && float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var s) && s >= 0:
+                    Runtime.Run(s, Math.Max(Scene.FrameTime, s / 600f)); return true;
+                case "show" when args.Count <= 2: Show(args.Count == 2 ? Find(args[1]) : null, output); return true;
+                case "quit" when args.Count == 1: Runtime.Quit(); return false;
+                default: output.WriteLine("error: unknown command: " + line.Trim()); return true;
+            }
+            Runtime.Step(Scene.FrameTime);
+        }
+        catch (CommandException ex) { output.WriteLine("error: " + ex.Message); }
+        return true;
+    }
+
+    class CommandException : Exception { public CommandException(string message) : base(message) { } }
+
+    static List<string> Split(string line)
+    {
+        var args = new List<string>();
+        var current = new StringBuilder();
+        bool quoted = false, any = false;
+        foreach (var ch in line)
+        {
+            if (ch == '"') { quoted = !quoted; any = true; }
+            else if (char.IsWhiteSpace(ch) && !quoted) { if (any) args.Add(current.ToString()); current.Clear(); any = false; }
+            else { current.Append(ch); any = true; }
+        }
+        if (any) args.Add(current.ToString());
+        return args;
+    }
+
+    // A path of names from a root object, as shown by `show`.
+    public static GameObject Find(string path)
+    {
+        var parts = path.Trim('/').Split('/', 2);
+        foreach (var root in Runtime.Roots())
+        {
+            if (root.name != parts[0] || !root.activeInHierarchy) continue;
+            var t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+            if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+        }
+        throw new CommandException("no such object: " + path);
+    }
+
+    static GameObject FindMapObject(string name) =>
+        GameObject.Find(name) ?? throw new CommandException("no such map object: " + name);
+
+    static GameObject FindTarget(string pathOrName)
+    {
+        try { return Find(pathOrName); }
+        catch (CommandException) { return FindMapObject(pathOrName); }
+    }
+
+    static Vector2 ScreenPoint(GameObject go)
+    {
+        if (go.GetComponentInParent<Canvas>() != null || Camera.main == null) return go.transform.position;
+        return Camera.main.WorldToScreenPoint(go.transform.position);
+    }
+
+    static PointerEventData Pointer(GameObject go)
+    {
+        var position = ScreenPoint(go);
+        Input.mousePosition = position;
+        return new PointerEventData(EventSystem.current) { position = position, pressPosition = position };
+    }
+
+    static void Click(GameObject go)
+    {
+        var data = Pointer(go);
+        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+    }
+
+    static void Tap(GameObject go) => Click(go);
+
+    static void Drag(GameObject source, GameObject target)
+    {
+        var data = Pointer(source);
+        ExecuteEvents.ExecuteHierarchy(source, data, ExecuteEvents.pointerDownHandler);
+        var dragged = ExecuteEvents.GetEventHandler<IBeginDragHandler>(source) ?? source;
+        data.pointerDrag = dragged;
+        ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
+        Vector2 from = data.position, to = ScreenPoint(target);
+        for (int i = 1; i <= 3; i++)
+        {
+            var p = Vector2.Lerp(from, to, i / 3f);
+            data.delta = p - data.position;
+            data.position = p;
+            Input.mousePosition = p;
+            ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+            Runtime.Step(Scene.FrameTime);
+        }
+        ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
+        ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
+        ExecuteEvents.ExecuteHierarchy(source, data, ExecuteEvents.pointerUpHandler);
+    }
+
+    // Prints the active objects under the path (all roots without one), with their texts and states: the screen.
+    static void Show(GameObject root, TextWriter output)
+    {
+        foreach (var go in root != null ? new[] { root } : Runtime.Roots().Where(r => r.activeInHierarchy))
+            Print(go, 0, output);
+    }
+
+    static void Print(GameObject go, int depth, TextWriter output)
+    {
+        var line = new StringBuilder(new string(' ', depth * 2)).Append(go.name);
+        foreach (var c in go.GetComponents<Component>())
+            switch (c)
+            {
+                case InputField f: line.Append(" [input \"").Append(f.text).Append("\"]"); break;
+                case Text t: line.Append(" \"").Append(t.text?.Replace("\n", "\\n")).Append('"'); break;
+                case Button b: line.Append(b.interactable ? " [button]" : " [button, disabled]"); break;
+                case Toggle t: line.Append(t.isOn ? " [on]" : " [off]"); break;
+                case Slider s: line.Append(" [").Append(s.value.ToString("0.##", CultureInfo.InvariantCulture)).Append(']'); break;
+            }
+        output.WriteLine(line);
+        foreach (Transform child in go.transform)
+            if (child.gameObject.activeInHierarchy) Print(child.gameObject, depth + 1, output);
+    }
+}

@@ -1,0 +1,26 @@
+// Stand-in for the Unity engine (UnityEngine.EventSystems): the base of the UI components, with Unity's overridable messages.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected UIBehaviour() { }
+
+        protected virtual void Awake() { }
+        protected virtual void OnEnable() { }
+        protected virtual void Start() { }
+        protected virtual void OnDisable() { }
+        protected virtual void OnDestroy() { }
+
+        public virtual bool IsActive() => isActiveAndEnabled;
+        public bool IsDestroyed() => this == null;
+
+        protected virtual void OnValidate() { }
+        protected virtual void Reset() { }
+        protected virtual void OnRectTransformDimensionsChange() { }
+        protected virtual void OnBeforeTransformParentChanged() { }
+        protected virtual void OnTransformParentChanged() { }
+        protected virtual void OnDidApplyAnimationProperties() { }
+        protected virtual void OnCanvasGroupChanged() { }
+        protected virtual void OnCanvasHierarchyChanged() { }
+    }
+}
