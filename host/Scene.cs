@@ -16,9 +16,9 @@ public static class Scene
         {
             foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
                 for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-                    if (Directory.Exists(Path.Combine(dir.FullName, "data")) && Directory.Exists(Path.Combine(dir.FullName, "host")))
+                    if (Directory.Exists(Path.Combine(dir.FullName, "src")) && Directory.Exists(Path.Combine(dir.FullName, "host")))
                         return Path.Combine(dir.FullName, "data");
-            throw new DirectoryNotFoundException("data/ not found");
+            throw new DirectoryNotFoundException("the game's folder (src/, host/, data/) not found");
         }
     }
 
