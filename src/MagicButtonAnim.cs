@@ -11,7 +11,7 @@ using Mimenia.SDK.Fences;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Localization;
-using Mimenia.SDK.Player;
+using static Mimenia.SDK.Player;
 using Mimenia.SDK.SocialPlatforms;
 using Mimenia.SDK.Tools;
 using Mimenia.SDK.UnityPurchasing;

@@ -1,6 +1,6 @@
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
-using Mimenia.SDK.Player;
+using static Mimenia.SDK.Player;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

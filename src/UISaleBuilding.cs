@@ -2,7 +2,7 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.Fences;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
-using Mimenia.SDK.Player;
+using static Mimenia.SDK.Player;
 using Mimenia.SDK.Road;
 using UnityEngine;
 using UnityEngine.Events;
