@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): bounds, rects and animation curves. Plain maths, no engine.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -37,7 +36,6 @@ namespace UnityEngine
             Encapsulate(bounds.center + bounds.extents);
         }
 
-        public void Expand(float amount) => m_Extents += new Vector3(amount, amount, amount) * 0.5f;
         public void Expand(Vector3 amount) => m_Extents += amount * 0.5f;
 
         public bool Contains(Vector3 point)
@@ -46,29 +44,11 @@ namespace UnityEngine
             return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
         }
 
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 lo = min, hi = max, olo = bounds.min, ohi = bounds.max;
-            return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
-        }
-
-        public Vector3 ClosestPoint(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-
-        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
-
-        public static bool operator ==(Bounds a, Bounds b) => a.center == b.center && a.extents == b.extents;
-        public static bool operator !=(Bounds a, Bounds b) => !(a == b);
-
         public bool Equals(Bounds other) => m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents);
         public override bool Equals(object other) => other is Bounds b && Equals(b);
         public override int GetHashCode() => m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2);
 
         public override string ToString() => "Center: " + m_Center + ", Extents: " + m_Extents;
-        public string ToString(string format) => "Center: " + m_Center.ToString(format) + ", Extents: " + m_Extents.ToString(format);
     }
 
     [Serializable]
@@ -84,11 +64,6 @@ namespace UnityEngine
             m_XMin = x; m_YMin = y; m_Width = width; m_Height = height;
         }
 
-        public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
-        public Rect(Rect source) : this(source.m_XMin, source.m_YMin, source.m_Width, source.m_Height) { }
-
-        public static Rect zero => new Rect(0f, 0f, 0f, 0f);
-
         public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax) => new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
 
         public float x { get => m_XMin; set => m_XMin = value; }
@@ -99,33 +74,13 @@ namespace UnityEngine
         public Vector2 position { get => new Vector2(m_XMin, m_YMin); set { m_XMin = value.x; m_YMin = value.y; } }
         public Vector2 size { get => new Vector2(m_Width, m_Height); set { m_Width = value.x; m_Height = value.y; } }
 
-        public Vector2 center
-        {
-            get => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
-            set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; }
-        }
-
-        public Vector2 min { get => new Vector2(xMin, yMin); set { xMin = value.x; yMin = value.y; } }
-        public Vector2 max { get => new Vector2(xMax, yMax); set { xMax = value.x; yMax = value.y; } }
-
         public float xMin { get => m_XMin; set { float old = xMax; m_XMin = value; m_Width = old - m_XMin; } }
         public float yMin { get => m_YMin; set { float old = yMax; m_YMin = value; m_Height = old - m_YMin; } }
         public float xMax { get => m_Width + m_XMin; set => m_Width = value - m_XMin; }
         public float yMax { get => m_Height + m_YMin; set => m_Height = value - m_YMin; }
 
-        public void Set(float x, float y, float width, float height)
-        {
-            m_XMin = x; m_YMin = y; m_Width = width; m_Height = height;
-        }
-
         public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         public bool Contains(Vector3 point) => Contains(new Vector2(point.x, point.y));
-
-        public bool Overlaps(Rect other) =>
-            other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-
-        public static bool operator ==(Rect a, Rect b) => a.m_XMin == b.m_XMin && a.m_YMin == b.m_YMin && a.m_Width == b.m_Width && a.m_Height == b.m_Height;
-        public static bool operator !=(Rect a, Rect b) => !(a == b);
 
         public bool Equals(Rect other) => m_XMin.Equals(other.m_XMin) && m_YMin.Equals(other.m_YMin) && m_Width.Equals(other.m_Width) && m_Height.Equals(other.m_Height);
         public override bool Equals(object other) => other is Rect r && Equals(r);
@@ -144,16 +99,6 @@ namespace UnityEngine
         public float value;
         public float inTangent;
         public float outTangent;
-
-        public Keyframe(float time, float value)
-        {
-            this.time = time; this.value = value; inTangent = 0f; outTangent = 0f;
-        }
-
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
     }
 
     // Evaluate clamps outside the keys (no wrap modes) and uses cubic Hermite segments from the keys' tangents;
@@ -164,48 +109,6 @@ namespace UnityEngine
         [SerializeField] private Keyframe[] m_Curve;
 
         public AnimationCurve() { m_Curve = new Keyframe[0]; }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])m_Curve.Clone();
-            set
-            {
-                Keyframe[] k = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-                Array.Sort(k, (p, q) => p.time.CompareTo(q.time));
-                m_Curve = k;
-            }
-        }
-
-        public int length => m_Curve.Length;
-        public Keyframe this[int index] => m_Curve[index];
-
-        public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-
-        public int AddKey(Keyframe key)
-        {
-            for (int i = 0; i < m_Curve.Length; i++)
-                if (m_Curve[i].time == key.time) return -1;
-            var list = new List<Keyframe>(m_Curve);
-            int index = 0;
-            while (index < list.Count && list[index].time < key.time) index++;
-            list.Insert(index, key);
-            m_Curve = list.ToArray();
-            return index;
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            RemoveKey(index);
-            return AddKey(key);
-        }
-
-        public void RemoveKey(int index)
-        {
-            var list = new List<Keyframe>(m_Curve);
-            list.RemoveAt(index);
-            m_Curve = list.ToArray();
-        }
 
         public float Evaluate(float time)
         {
@@ -228,22 +131,6 @@ namespace UnityEngine
             float h11 = s3 - s2;
             return h00 * a.value + h10 * dt * a.outTangent + h01 * b.value + h11 * dt * b.inTangent;
         }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float tangent = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, tangent), new Keyframe(timeEnd, valueEnd, tangent, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) =>
-            Linear(timeStart, value, timeEnd, value);
 
         public bool Equals(AnimationCurve other)
         {
@@ -315,14 +202,6 @@ namespace UnityEngine
             return m;
         }
 
-        public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
-            m00 * p.x + m01 * p.y + m02 * p.z + m03, m10 * p.x + m11 * p.y + m12 * p.z + m13, m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            var v = MultiplyPoint3x4(p);
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return w == 0 || w == 1 ? v : v / w;
-        }
         public Vector3 MultiplyVector(Vector3 v) => new Vector3(
             m00 * v.x + m01 * v.y + m02 * v.z, m10 * v.x + m11 * v.y + m12 * v.z, m20 * v.x + m21 * v.y + m22 * v.z);
     }

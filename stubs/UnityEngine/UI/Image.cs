@@ -3,42 +3,13 @@ namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public enum OriginHorizontal { Left, Right }
-        public enum OriginVertical { Bottom, Top }
-        public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
-        public enum Origin180 { Bottom, Left, Top, Right }
-        public enum Origin360 { Bottom, Right, Top, Left }
-
         Sprite m_Sprite;
-        Sprite m_OverrideSprite;
-        Type m_Type = Type.Simple;
-        bool m_PreserveAspect;
-        bool m_FillCenter = true;
-        FillMethod m_FillMethod = FillMethod.Radial360;
         float m_FillAmount = 1f;
-        bool m_FillClockwise = true;
-        int m_FillOrigin;
-        float m_AlphaHitTestMinimumThreshold;
-        bool m_UseSpriteMesh;
-        float m_PixelsPerUnitMultiplier = 1f;
 
         public Sprite sprite { get => m_Sprite; set { if (m_Sprite != value) { m_Sprite = value; SetAllDirty(); } } }
-        public Sprite overrideSprite { get => activeSprite; set { m_OverrideSprite = value; SetAllDirty(); } }
-        Sprite activeSprite => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite;
+        Sprite activeSprite => m_Sprite;
 
-        public Type type { get => m_Type; set => m_Type = value; }
-        public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
-        public bool fillCenter { get => m_FillCenter; set => m_FillCenter = value; }
-        public FillMethod fillMethod { get => m_FillMethod; set { m_FillMethod = value; m_FillOrigin = 0; } }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool fillClockwise { get => m_FillClockwise; set => m_FillClockwise = value; }
-        public int fillOrigin { get => m_FillOrigin; set => m_FillOrigin = value; }
-        public float alphaHitTestMinimumThreshold { get => m_AlphaHitTestMinimumThreshold; set => m_AlphaHitTestMinimumThreshold = value; }
-        public bool useSpriteMesh { get => m_UseSpriteMesh; set => m_UseSpriteMesh = value; }
-        public float pixelsPerUnitMultiplier { get => m_PixelsPerUnitMultiplier; set => m_PixelsPerUnitMultiplier = Mathf.Max(0.01f, value); }
-        public bool hasBorder => false;
 
         public float pixelsPerUnit
         {
@@ -61,16 +32,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public virtual float minWidth => 0f;
-        public virtual float minHeight => 0f;
-        public virtual float preferredWidth => activeSprite == null ? 0f : activeSprite.rect.width / pixelsPerUnit;
-        public virtual float preferredHeight => activeSprite == null ? 0f : activeSprite.rect.height / pixelsPerUnit;
-        public virtual float flexibleWidth => -1f;
-        public virtual float flexibleHeight => -1f;
-        public virtual int layoutPriority => 0;
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
-
         // Sizes the rectangle to the sprite's pixels (scaled by the canvas's pixels per unit).
         public override void SetNativeSize()
         {
@@ -80,8 +41,6 @@ namespace UnityEngine.UI
             rt.sizeDelta = new Vector2(activeSprite.rect.width / pixelsPerUnit, activeSprite.rect.height / pixelsPerUnit);
             SetAllDirty();
         }
-
-        public virtual bool IsRaycastLocationValid(Vector2 screenPoint, Camera eventCamera) => true;
     }
 
     public class RawImage : MaskableGraphic

@@ -8,10 +8,8 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class ScrollRect : UIBehaviour, IInitializePotentialDragHandler, IBeginDragHandler, IEndDragHandler, IDragHandler, IScrollHandler
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IEndDragHandler, IDragHandler
     {
-        public enum MovementType { Unrestricted, Elastic, Clamped }
-        public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         RectTransform m_Content;
@@ -19,11 +17,8 @@ namespace UnityEngine.UI
         RectTransform m_Viewport;
         bool m_Horizontal = true;
         bool m_Vertical = true;
-        MovementType m_MovementType = MovementType.Elastic;
-        float m_Elasticity = 0.1f;
         bool m_Inertia = true;
         float m_DecelerationRate = 0.135f;
-        float m_ScrollSensitivity = 1f;
         ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         Vector2 m_Velocity;
         Vector2 m_StoredNormalized = new Vector2(0f, 1f);
@@ -56,17 +51,8 @@ namespace UnityEngine.UI
         protected RectTransform viewRect => m_Viewport != null ? m_Viewport : transform as RectTransform;
         public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
         public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public MovementType movementType { get => m_MovementType; set => m_MovementType = value; }
-        public float elasticity { get => m_Elasticity; set => m_Elasticity = value; }
         public bool inertia { get => m_Inertia; set => m_Inertia = value; }
-        public float decelerationRate { get => m_DecelerationRate; set => m_DecelerationRate = value; }
-        public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
-        public ScrollbarVisibility horizontalScrollbarVisibility { get; set; }
-        public ScrollbarVisibility verticalScrollbarVisibility { get; set; }
-        public float horizontalScrollbarSpacing { get; set; }
-        public float verticalScrollbarSpacing { get; set; }
 
         Vector2 HiddenSize()
         {
@@ -121,14 +107,6 @@ namespace UnityEngine.UI
             if (position != old) c.anchoredPosition = position;
         }
 
-        public virtual void StopMovement() => m_Velocity = Vector2.zero;
-
-        public virtual void OnInitializePotentialDrag(PointerEventData eventData)
-        {
-            if (eventData.button != PointerEventData.InputButton.Left) return;
-            m_Velocity = Vector2.zero;
-        }
-
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || content == null) return;
@@ -140,28 +118,14 @@ namespace UnityEngine.UI
         public virtual void OnDrag(PointerEventData eventData)
         {
             if (!m_Dragging || eventData.button != PointerEventData.InputButton.Left || !IsActive() || content == null) return;
-            var pos = m_ContentStart + (eventData.position - m_PointerStart);
-            if (m_MovementType == MovementType.Clamped) pos = Clamp(pos);
-            SetContentAnchoredPosition(pos);
+            SetContentAnchoredPosition(m_ContentStart + (eventData.position - m_PointerStart));
         }
 
         public virtual void OnEndDrag(PointerEventData eventData)
         {
             if (eventData.button != PointerEventData.InputButton.Left) return;
             m_Dragging = false;
-            if (m_MovementType != MovementType.Unrestricted && content != null) SetContentAnchoredPosition(Clamp(content.anchoredPosition));
-        }
-
-        public virtual void OnScroll(PointerEventData data)
-        {
-            if (!IsActive() || content == null) return;
-            var delta = data.scrollDelta;
-            delta.y *= -1f;
-            if (m_Vertical && !m_Horizontal) { if (Mathf.Abs(delta.x) > Mathf.Abs(delta.y)) delta.y = delta.x; delta.x = 0f; }
-            if (m_Horizontal && !m_Vertical) { if (Mathf.Abs(delta.y) > Mathf.Abs(delta.x)) delta.x = delta.y; delta.y = 0f; }
-            var pos = content.anchoredPosition + delta * m_ScrollSensitivity;
-            if (m_MovementType != MovementType.Unrestricted) pos = Clamp(pos);
-            SetContentAnchoredPosition(pos);
+            if (content != null) SetContentAnchoredPosition(Clamp(content.anchoredPosition));
         }
 
         protected override void OnEnable()
@@ -197,9 +161,7 @@ namespace UnityEngine.UI
                 {
                     m_Velocity *= Mathf.Pow(m_DecelerationRate, dt);
                     if (m_Velocity.magnitude < 1f) m_Velocity = Vector2.zero;
-                    var pos = c.anchoredPosition + m_Velocity * dt;
-                    if (m_MovementType != MovementType.Unrestricted) pos = Clamp(pos);
-                    SetContentAnchoredPosition(pos);
+                    SetContentAnchoredPosition(Clamp(c.anchoredPosition + m_Velocity * dt));
                 }
                 else m_Velocity = Vector2.zero;
             }
@@ -215,13 +177,5 @@ namespace UnityEngine.UI
                 m_OnValueChanged.Invoke(normalizedPosition);
             }
         }
-
-        public virtual void Rebuild(CanvasUpdate executing) { }
-        public virtual void LayoutComplete() { }
-        public virtual void GraphicUpdateComplete() { }
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
-        public virtual void SetLayoutHorizontal() { }
-        public virtual void SetLayoutVertical() { }
     }
 }
