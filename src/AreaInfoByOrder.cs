@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Mimenia.SDK;
+using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;
 using UnityEngine;

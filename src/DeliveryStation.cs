@@ -1,5 +1,6 @@
 using UnityEngine.UI;
 using Mimenia.SDK;
+using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;

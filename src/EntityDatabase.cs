@@ -38,7 +38,7 @@ public class EntityDatabase : Database
 	public static NewsReport GetNews(int _level)
 	{
 		var result = new NewsReport();
-		foreach (var data in instance.entries)
+		foreach (EntityData data in instance.entries)
 		{
 			EntityBuildData current = data.GetPackLast(_level);
 			if (current == null)

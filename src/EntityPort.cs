@@ -84,7 +84,7 @@ public class EntityPort : EntityRepairable
                 Mob.Destroy();
             }
 
-            Mob = (EntityCitizen)Create(mobData, Vector3.zero, controller: Controller);
+            Mob = (EntityCitizen)Create(mobData, Vector3.zero, _controller: Controller);
         }
 
         if (Mob != null)
@@ -125,7 +125,7 @@ public class EntityPort : EntityRepairable
             var entity = Controller.GetEntity(mobData) as EntityCitizen;
             if (entity == null)
             {
-                entity = (EntityCitizen)Create(mobData, Vector3.zero, controller: Controller);
+                entity = (EntityCitizen)Create(mobData, Vector3.zero, _controller: Controller);
             }
             Mob = entity;
 

@@ -13,7 +13,7 @@ using UnityEngine;
 /// Building that is restored by paying components and, when the recipe has a time, waiting for a
 /// job to finish.
 /// </summary>
-[RequireComponent(typeof (ComponentJobQueueData))]
+[RequireComponent(typeof (ComponentJobQueue))]
 public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGenerator.ITent
 {
   public event System.Action<bool> OnConfirm;
@@ -176,7 +176,7 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
         return false;
       // Shows the needed components; confirming repairs with _forced because that window handles
       // payment.
-      WindowBase.Open<UIDefaultNeedItem>().Set(this.RepairInfo.Components, (Payment.EventHandler) (() => this.TryRepair(true)), (System.Action) null, "build_title", "build_text", StatisticTag.REPAIR, this.ViewGameObject);
+      WindowBase.Open<UIDefaultNeedItem>().Set(this.RepairInfo.Components, (Payment.EventHandler) (() => this.TryRepair(true)), (Payment.EventHandler) null, "build_title", "build_text", StatisticTag.REPAIR, this.ViewGameObject);
       return true;
     });
   }
@@ -253,7 +253,7 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     if (this.UseTent)
     {
       // The view reference is cleared rather than destroyed before a new view is created.
-      this.ViewObject = (GameObject) null;
+      this.ViewObject = (EntityView) null;
       this.ViewObjectCreate();
     }
     else

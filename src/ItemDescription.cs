@@ -50,5 +50,6 @@ public class ItemDescription
 	{
 		info,
 		info_use,
+		product,
 	}
 }

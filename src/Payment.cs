@@ -48,14 +48,14 @@ public static class Payment
     /// Gem prices are charged directly; anything else goes through the list overload and its
     /// shortage handling.
     /// </summary>
-    public static void Pay(Item item, StatisticTag pStatisticTag, EventHandler payAcceptedFunc, EventHandler payDeclinedFunc, GameObject obj)
+    public static void Pay(Item item, StatisticTag pStatisticTag, EventHandler payAcceptedFunc, EventHandler payDeclinedFunc = null, GameObject targetObject = null)
     {
         if (item.id == Player.Current.Items.Gems.id)
         {
             var items = new List<Item>() { item };
             if (Player.Current.Items.CanRemoveItems(items, 1))
             {
-                Player.Current.Items.RemoveItems(items, obj, pStatisticTag);
+                Player.Current.Items.RemoveItems(items, targetObject, pStatisticTag);
                 DoPay();
                 payAcceptedFunc?.Invoke();
             }
@@ -69,11 +69,11 @@ public static class Payment
         else
         {
             var price = new List<Item>() { item };
-            Pay(price, pStatisticTag, payAcceptedFunc, payDeclinedFunc, obj);
+            Pay(price, pStatisticTag, payAcceptedFunc, payDeclinedFunc, targetObject);
         }
     }
 
-    public static void Pay(IList<Item> price, StatisticTag pStatisticTag, EventHandler payAcceptedFunc, EventHandler payDeclinedFunc, GameObject obj)
+    public static void Pay(IList<Item> price, StatisticTag pStatisticTag, EventHandler payAcceptedFunc, EventHandler payDeclinedFunc = null, GameObject targetObject = null)
     {
         // A price of gems alone has no shortage fallback, because the shortage would itself be
         // paid in gems.
@@ -83,7 +83,7 @@ public static class Payment
 
             if (Player.Current.Items.CanRemoveItems(new List<Item>() { item }, 1))
             {
-                Player.Current.Items.RemoveItems(new List<Item>() { item }, obj, pStatisticTag);
+                Player.Current.Items.RemoveItems(new List<Item>() { item }, targetObject, pStatisticTag);
                 DoPay();
                 payAcceptedFunc?.Invoke();
             }
@@ -100,7 +100,7 @@ public static class Payment
         {
             // Nothing is missing, so the whole price is taken at once and DidPaid is left
             // unchanged.
-            Player.Current.Items.RemoveItems(price, obj, pStatisticTag);
+            Player.Current.Items.RemoveItems(price, targetObject, pStatisticTag);
             payAcceptedFunc?.Invoke();
         }
         else
@@ -126,10 +126,10 @@ public static class Payment
                 if (Player.Current.Items.CanRemoveItems(gemConsumption, 1))
                 {
                     DoPay();
-                    Player.Current.Items.RemoveItems(gemConsumption, obj, pStatisticTag);
+                    Player.Current.Items.RemoveItems(gemConsumption, targetObject, pStatisticTag);
                     // Takes only what the player still holds of each item, since the gems cover
                     // the missing part.
-                    RemoveItems(price, obj, pStatisticTag);
+                    RemoveItems(price, targetObject, pStatisticTag);
                     needResources.Close();
                     payAcceptedFunc?.Invoke();
                 }
@@ -138,7 +138,7 @@ public static class Payment
                     UIBank.ShowGem(pStatisticTag);
                     payDeclinedFunc?.Invoke();
                 }
-            }, payDeclinedFunc, pStatisticTag, obj);
+            }, payDeclinedFunc, pStatisticTag, targetObject);
             needResources.Open();
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
+using Mimenia.SDK.GUI;
 
 /// <summary>
 /// One row of the objective list: icon, progress text, and a done mark or a button that takes the

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Tutorial;
 

@@ -1,3 +1,4 @@
+using Mimenia.SDK;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.SocialPlatforms;
 using Mimenia.SDK.Tools;
@@ -122,7 +123,7 @@ public class UISettingsInterface : WindowBase
             Close();
         });
         infoButton.onClick.AddListener(() =>
-            Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UISystemInfo>().Show(Config.CurrentBundle.fullInfo));
+            Mimenia.SDK.GUI.GUIManager.Instance.GetWindow<UISystemInfo>().Show(Mimenia.SDK.Config.CurrentBundle.fullInfo));
         
         facebookButton.onClick.AddListener(() =>
         {
@@ -254,7 +255,7 @@ public class UISettingsInterface : WindowBase
         string subject   = StringUtils.EscapeURL("help to " + Player.Current.UserId);
         string savedData = PlayerPrefs.GetString("data_0");
         // Uses CRLF line breaks, which the mailto body keeps once escaped.
-        string debugInfo = Language.Get("report_write") + "\r\n\r\n\r\n" + Language.Get("report_not_erase") + "\r\n\r\n" + Config.CurrentBundle.fullInfo + "\r\n\r\n";
+        string debugInfo = Language.Get("report_write") + "\r\n\r\n\r\n" + Language.Get("report_not_erase") + "\r\n\r\n" + Mimenia.SDK.Config.CurrentBundle.fullInfo + "\r\n\r\n";
 
         if(_additionalInfo != null)
         {

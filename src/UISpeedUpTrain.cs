@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Mimenia.SDK;
+using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Bonuses;
 using Mimenia.SDK.GUI;
 using Mimenia.SDK.Items;

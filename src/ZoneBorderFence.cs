@@ -9,8 +9,8 @@ public class ZoneBorderFence : ZoneBorderElement
 
 	public override float Init(Side _side)
 	{
-		// Side values below BotRight use the back sprite.
-		Renderer.sprite = _side < Side.BotRight ? FenceBack : FenceFront;
+		// Side values below FrontRight use the back sprite.
+		Renderer.sprite = _side < Side.FrontRight ? FenceBack : FenceFront;
 		Renderer.sortingOrder = -1;
 		// Even sides turn 180 degrees and shift along X; odd sides turn 90 and shift along Z, by
 		// half the gap.

@@ -31,7 +31,7 @@ public class EntityGarbage : EntityCollectable
     if (this.Lives == this.LivesMax)
       return (JsonObject) null;
     JsonObject jsonObject = new JsonObject();
-    jsonObject.Add("eID", (object) this.ID);
+    jsonObject.Add("eId", (object) this.ID);
     jsonObject.Add("lv", (object) this.Lives);
     return jsonObject;
   }

@@ -1,0 +1,13 @@
+namespace Mimenia.SDK.Analytic
+{
+    /// <summary>
+    /// The groups of analytics events.
+    /// </summary>
+    public enum AnalyticEventType
+    {
+        Purchase,
+        LevelUp,
+        Tutorial,
+        Spend
+    }
+}

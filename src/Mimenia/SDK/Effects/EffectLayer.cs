@@ -1,0 +1,11 @@
+namespace Mimenia.SDK.Effects
+{
+    /// <summary>
+    /// Where a visual effect is shown.
+    /// </summary>
+    public enum EffectLayer
+    {
+        World,
+        Interface
+    }
+}

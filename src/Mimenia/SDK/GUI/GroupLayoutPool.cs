@@ -1,0 +1,69 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Mimenia.SDK.GUI
+{
+    /// <summary>
+    /// The elements of a layout group, reused: the first ones are in use since the last Clear, the
+    /// rest wait switched off. New elements are copies of the first child.
+    /// </summary>
+    [RequireComponent(typeof(GridLayoutGroup))]
+    public class GroupLayoutPool : MonoBehaviour
+    {
+        private readonly List<Transform> elements = new List<Transform>();
+        private int used;
+        private bool collected;
+
+        /// <summary>
+        /// The element at that place. A missing one is made when _create is set (and the ones
+        /// before it with it), otherwise the result is null.
+        /// </summary>
+        public Transform getElement(int _index, bool _create = true, bool _activate = true)
+        {
+            Collect();
+            if (_index < 0) return null;
+            if (_index >= used)
+            {
+                if (!_create) return null;
+                while (elements.Count <= _index) elements.Add(MakeElement());
+                for (int i = used; i < _index; i++) elements[i].gameObject.SetActive(true);
+                used = _index + 1;
+            }
+            Transform element = elements[_index];
+            if (_activate) element.gameObject.SetActive(true);
+            return element;
+        }
+
+        public void Clear()
+        {
+            Collect();
+            foreach (Transform element in elements) element.gameObject.SetActive(false);
+            used = 0;
+        }
+
+        // The children the group came with are its first elements; the active ones at the start
+        // are in use.
+        private void Collect()
+        {
+            if (collected) return;
+            collected = true;
+            foreach (Transform child in transform) elements.Add(child);
+            used = 0;
+            while (used < elements.Count && elements[used].gameObject.activeSelf) used++;
+        }
+
+        private Transform MakeElement()
+        {
+            if (elements.Count == 0)
+            {
+                var go = new GameObject("Element");
+                go.transform.SetParent(transform, false);
+                return go.transform;
+            }
+            GameObject copy = Instantiate(elements[0].gameObject, transform, false);
+            copy.name = elements[0].name;
+            return copy.transform;
+        }
+    }
+}

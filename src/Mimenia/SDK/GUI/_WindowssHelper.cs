@@ -1,0 +1,10 @@
+namespace Mimenia.SDK.GUI
+{
+    public static class _WindowssHelper
+    {
+        public static bool IsNoCloseallOnOpen(WindowSettings _settings)
+        {
+            return (_settings & WindowSettings.NoCloseallOnOpen) != 0;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Mimenia.SDK.Hosting
+{
+    /// <summary>
+    /// The game server a build talks to.
+    /// </summary>
+    public enum HostEnvironment
+    {
+        Production,
+        Staging,
+        Local
+    }
+}

@@ -1,0 +1,8 @@
+namespace Mimenia.SDK
+{
+	// A map object that reacts to a tap.
+	public interface IClickable
+	{
+		void OnTap();
+	}
+}

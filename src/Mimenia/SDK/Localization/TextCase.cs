@@ -1,0 +1,12 @@
+namespace Mimenia.SDK.Localization
+{
+    /// <summary>
+    /// How a localized text is cased.
+    /// </summary>
+    public enum TextCase
+    {
+        AsIs,
+        Capital,
+        Upper
+    }
+}

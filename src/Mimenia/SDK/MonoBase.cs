@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Mimenia.SDK
+{
+	// A plain behaviour to host coroutines on a temporary object.
+	public class MonoBase : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace Mimenia.SDK.Quests
+{
+	public enum QuestComplexity
+	{
+		Generated,
+		Premade,
+		Challenge
+	}
+}

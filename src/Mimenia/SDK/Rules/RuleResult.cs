@@ -1,0 +1,11 @@
+namespace Mimenia.SDK.Rules
+{
+    /// <summary>
+    /// The answer of a game rule check.
+    /// </summary>
+    public enum RuleResult
+    {
+        Allowed,
+        Denied
+    }
+}

@@ -1,0 +1,12 @@
+namespace Mimenia.SDK.UnityPurchasing
+{
+    /// <summary>
+    /// The kinds of store products.
+    /// </summary>
+    public enum ProductType
+    {
+        Consumable,
+        NonConsumable,
+        Subscription
+    }
+}

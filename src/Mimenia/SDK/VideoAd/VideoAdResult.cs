@@ -1,0 +1,12 @@
+namespace Mimenia.SDK.VideoAd
+{
+    /// <summary>
+    /// How a video ad ended.
+    /// </summary>
+    public enum VideoAdResult
+    {
+        Finished,
+        Skipped,
+        Failed
+    }
+}

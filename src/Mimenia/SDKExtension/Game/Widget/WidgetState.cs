@@ -1,0 +1,11 @@
+namespace Mimenia.SDKExtension.Game.Widget
+{
+    /// <summary>
+    /// Whether a widget is on the screen.
+    /// </summary>
+    public enum WidgetState
+    {
+        Hidden,
+        Shown
+    }
+}

@@ -1,0 +1,29 @@
+using Mimenia.SDK;
+
+// A quest objective whose generated numbers live in an Objective of type T.
+public abstract class QuestLogic<T> : QuestLogic where T : Objective, new()
+{
+	public T Obj = new T();
+
+	protected override void OnGenerate()
+	{
+		if (Obj != null)
+			Obj.OnGenerate();
+	}
+
+	public override JsonObject Serialize()
+	{
+		JsonObject json = base.Serialize();
+		if (Obj != null)
+			json["obj"] = Obj.Serialize();
+		return json;
+	}
+
+	public override void Deserialize(JsonObject _data)
+	{
+		base.Deserialize(_data);
+		if (Obj == null)
+			Obj = new T();
+		Obj.Deserialize(JSONHelper.Get<JsonObject>(_data, "obj"));
+	}
+}

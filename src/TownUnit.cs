@@ -1,0 +1,171 @@
+using System.Collections.Generic;
+using Mimenia.SDK.Entities;
+using UnityEngine;
+using Random = UnityEngine.Random;
+
+// A unit walking the town in straight lines between waypoints at Speed units a second. Move
+// raises OnStop at the last waypoint; MoveAround keeps wandering until another order or Stop.
+public class TownUnit : Unit
+{
+	public float Speed = 2f;
+	public bool MoveAroundWithNavigator;
+
+	private readonly Queue<Vector3> waypoints = new Queue<Vector3>();
+	private bool moving;
+	private bool wandering;
+	private Vector3 wanderCenter;
+	private Vector2 wanderSize;
+	private UnitPath wanderPath;
+	private UnitPath.Point wanderPoint;
+	private Transform trans;
+
+	public Transform Trans
+	{
+		get { return trans != null ? trans : (trans = transform); }
+	}
+
+	public override bool IsMoving
+	{
+		get { return moving; }
+	}
+
+	public void InitManual()
+	{
+		trans = transform;
+		if (appearance == null)
+			appearance = GetComponentInChildren<UnitAppearance>(true);
+		waypoints.Clear();
+		moving = false;
+		wandering = false;
+		enabled = true;
+	}
+
+	public bool Move(Vector3 _target)
+	{
+		return Move(new[] { _target });
+	}
+
+	public bool Move(Vector3 _via, Vector3 _target)
+	{
+		return Move(new[] { _via, _target });
+	}
+
+	// False when there is nowhere to go.
+	public bool Move(Vector3[] _points)
+	{
+		wandering = false;
+		wanderPath = null;
+		return Go(_points);
+	}
+
+	public void MoveAround(Vector3 _center, Vector2 _size)
+	{
+		wandering = true;
+		wanderPath = null;
+		wanderCenter = _center;
+		wanderSize = _size;
+		Go(new[] { NextWanderPoint() });
+	}
+
+	// Walks the path from point to linked point, starting at a random point of the path.
+	public void MoveAround(UnitPath _path)
+	{
+		MoveAround(_path, _path != null ? _path.GetRandom().Point : null);
+	}
+
+	public void MoveAround(UnitPath _path, UnitPath.Point _start)
+	{
+		if (_path == null || _path.Nodes.Count == 0)
+		{
+			Stop();
+			return;
+		}
+		wandering = true;
+		wanderPath = _path;
+		wanderPoint = _start ?? _path.GetFirst();
+		Go(new[] { wanderPoint != null ? wanderPoint.GetRandomPoint() : Trans.position });
+	}
+
+	public void Stop()
+	{
+		bool was = moving;
+		waypoints.Clear();
+		moving = false;
+		wandering = false;
+		wanderPath = null;
+		if (was && appearance != null)
+			appearance.OnStop();
+	}
+
+	protected virtual float GetHalfSize()
+	{
+		return 0.5f;
+	}
+
+	private bool Go(Vector3[] _points)
+	{
+		waypoints.Clear();
+		Vector3 from = Trans.position;
+		foreach (Vector3 point in _points)
+		{
+			if ((point - from).sqrMagnitude > 0.0001f)
+				waypoints.Enqueue(point);
+			from = point;
+		}
+		if (waypoints.Count == 0)
+		{
+			moving = false;
+			return false;
+		}
+		moving = true;
+		if (appearance != null)
+		{
+			appearance.TurnToward(waypoints.Peek());
+			appearance.OnMove(waypoints.Peek(), Speed);
+		}
+		return true;
+	}
+
+	private Vector3 NextWanderPoint()
+	{
+		if (wanderPath != null)
+		{
+			wanderPoint = wanderPath.GetNext(wanderPoint);
+			return wanderPoint != null ? wanderPoint.GetRandomPoint() : Trans.position;
+		}
+		return wanderCenter + new Vector3(Random.Range(-wanderSize.x, wanderSize.x) * 0.5f, 0f, Random.Range(-wanderSize.y, wanderSize.y) * 0.5f);
+	}
+
+	private void Update()
+	{
+		if (!moving)
+			return;
+
+		Vector3 target = waypoints.Peek();
+		Vector3 position = Vector3.MoveTowards(Trans.position, target, Mathf.Max(0f, Speed) * Time.deltaTime);
+		Trans.position = position;
+		if ((position - target).sqrMagnitude > 0.0001f)
+			return;
+
+		waypoints.Dequeue();
+		if (waypoints.Count > 0)
+		{
+			if (appearance != null)
+				appearance.TurnToward(waypoints.Peek());
+			return;
+		}
+
+		if (wandering)
+		{
+			Go(new[] { NextWanderPoint() });
+			if (moving)
+				return;
+		}
+
+		moving = false;
+		wandering = false;
+		if (appearance != null)
+			appearance.OnStop();
+		RaiseStop();
+	}
+}
