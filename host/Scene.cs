@@ -2,6 +2,16 @@
 // their serialized fields filled from data/. Program and the tests both start the game through Setup.
 using System;
 using System.IO;
+using System.Reflection;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Fences;
+using Mimenia.SDK.GUI;
+using Mimenia.SDK.IAP;
+using Mimenia.SDK.Config;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using Mimenia.SDK.Quests;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
@@ -16,8 +26,8 @@ public static class Scene
         {
             foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
                 for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-                    if (Directory.Exists(Path.Combine(dir.FullName, "src")) && Directory.Exists(Path.Combine(dir.FullName, "host")))
-                        return Path.Combine(dir.FullName, "data");
+                    if (Directory.Exists(System.IO.Path.Combine(dir.FullName, "src")) && Directory.Exists(System.IO.Path.Combine(dir.FullName, "host")))
+                        return System.IO.Path.Combine(dir.FullName, "data");
             throw new DirectoryNotFoundException("the game's folder (src/, host/, data/) not found");
         }
     }
@@ -25,7 +35,7 @@ public static class Scene
     // Fills a scene object's serialized fields from data/<file>.json, where the file exists.
     public static T Load<T>(T target, string file) where T : class
     {
-        var path = Path.Combine(DataDir, file + ".json");
+        var path = System.IO.Path.Combine(DataDir, file + ".json");
         if (File.Exists(path)) JsonUtility.FromJsonOverwrite(File.ReadAllText(path), target);
         return target;
     }
@@ -43,9 +53,54 @@ public static class Scene
     public static void Setup()
     {
         Runtime.Reset();
-        Root("Main Camera", typeof(Camera)).tag = "MainCamera";
+        FreshStatics();
+        // Data first: the databases every other object looks its entries up in.
+        Root("Databases", typeof(ItemDatabase), typeof(EntityDatabase), typeof(TaskDatabase), typeof(QuestDatabase), typeof(BankBundles));
+        Root("Main Camera", typeof(Camera), typeof(GameCamera)).tag = "MainCamera";
         Root("EventSystem", typeof(EventSystem));
-        Root("GUI", typeof(Canvas));
+        Root("Map", typeof(AstarPath), typeof(Map), typeof(AreaManager), typeof(AreaInfoController), typeof(Mimenia.SDK.Road.TheRoad), typeof(Mimenia.SDK.Road.Path),
+            typeof(HouseFenceBuilder), typeof(ClickerManager), typeof(CitizenSpawner), typeof(CarSpawner));
+        Root("DeliveryStation", typeof(DeliveryStation));
+        Root("FlyingShip", typeof(FlyingShip));
+        Root("Boat", typeof(Boat));
+        Root("Train", typeof(Train));
+        Root("Festival", typeof(FestivalManager), typeof(FestivalFireworks));
+        Root("Boiler", typeof(Boiler));
+        Root("Services", typeof(SpecialOffers), typeof(PushNotifications), typeof(BundleManager), typeof(CityBillboard), typeof(CharacterPrefabs));
+        // The GUI root: the manager, the main interface and the windows the code finds rather than opens.
+        Root("GUI", typeof(Canvas), typeof(GUIManager), typeof(HUD), typeof(Bubbles), typeof(SoaringText), typeof(WindowBackground), typeof(GUIVignette), typeof(FontSizeSettings));
+        var gui = GameObject.Find("GUI").transform;
+        Child(gui, "MainInterface", typeof(UIMainInterface), typeof(UIActiveQuest), typeof(UIQuestNotification), typeof(ShopButton));
+        foreach (var window in new[] { typeof(ShopWindow), typeof(UIBank), typeof(UIOrdersInterface), typeof(ItemDropInterface), typeof(UITraningAnim),
+            typeof(UIHintInterface), typeof(UINewFestivalInterface), typeof(NeedPeopleMessages), typeof(UITutorialInterface), typeof(UISuperFriendly),
+            typeof(UIProgressFestival), typeof(UICarQuests), typeof(UISaleItem), typeof(UIAchievementInterface) })
+            Child(gui, window.Name, window);
+        // The player last: its parts wake with the scene in place, and it loads its save or starts a new game.
+        Root("Player", typeof(Player), typeof(PlayerItems), typeof(EntitiesController), typeof(CBQuestManager), typeof(QuestManagerCitizen),
+            typeof(QuestManagerBoard), typeof(QuestManagerCamelcade), typeof(Population), typeof(AreaSavedata), typeof(FriendReward), typeof(AchievementManager));
         Runtime.Step(FrameTime);
+    }
+
+    static GameObject Child(Transform parent, string name, params Type[] components)
+    {
+        var go = Root(name, components);
+        go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    // A new play starts with the game's statics as the player's fresh domain has them: no handlers of a former
+    // scene's objects, no references to them.
+    static void FreshStatics()
+    {
+        foreach (var type in typeof(Player).Assembly.GetTypes())
+        {
+            if (type.ContainsGenericParameters) continue;
+            foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (field.IsLiteral || field.IsInitOnly) continue;
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType) || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))
+                    field.SetValue(null, null);
+            }
+        }
     }
 }
