@@ -30,6 +30,6 @@ public class StartTests : GameTest
         Assert.StartsWith("error: no such object", Type("click GUI/Nothing"));
         Assert.StartsWith("error: no such map object", Type("tap Nowhere"));
         Assert.StartsWith("error: unknown command", Type("wait soon"));
-        Assert.Single(Type("show GUI").Split('\n', StringSplitOptions.RemoveEmptyEntries));
+        Assert.StartsWith("GUI", Type("show GUI"));
     }
 }
