@@ -1,6 +1,9 @@
 // The game's first scene, as the Unity player loads it: the root objects with the game's own classes,
 // their serialized fields filled from data/. Program and the tests both start the game through Setup.
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using Mimenia.SDK;
@@ -45,14 +48,65 @@ public static class Scene
     {
         var go = new GameObject(name);
         go.SetActive(false);
-        foreach (var type in components) Load(go.AddComponent(type), type.Name);
+        var added = new List<Component>();
+        foreach (var type in components) added.Add(Load(go.AddComponent(type), type.Name));
+        foreach (var c in added)
+        {
+            if (c is Database db) entries.AddRange(db.entries.Where(e => e != null));
+            if (c is QuestDatabase qdb) quests.AddRange(qdb.Quests.Where(q => q != null));
+        }
+        foreach (var c in added) Link(c, new HashSet<object>());
         go.SetActive(true);
         return go;
+    }
+
+    // Data names a database entry ({"$type": "ItemData", "id": 3}) where the scene holds a reference to it:
+    // such copies are replaced by the database's own entry, as a scene's asset reference would be.
+    static readonly List<DatabaseEntry> entries = new List<DatabaseEntry>();
+    static readonly List<QuestData> quests = new List<QuestData>();
+
+    static object Linked(object value)
+    {
+        switch (value)
+        {
+            case DatabaseEntry e when !entries.Contains(e):
+                return entries.Find(x => x.id == e.id && x.GetType() == e.GetType()) ?? e;
+            case QuestData q when !quests.Contains(q):
+                return quests.Find(x => x.id == q.id) ?? q;
+        }
+        return value;
+    }
+
+    static void Link(object target, HashSet<object> seen)
+    {
+        if (target == null || !seen.Add(target)) return;
+        for (var type = target.GetType(); type != null && type.Assembly != typeof(GameObject).Assembly; type = type.BaseType)
+            foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if (field.IsInitOnly || !(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.IsNotSerialized) continue;
+                var value = field.GetValue(target);
+                if (value is IList list && !(value is string))
+                    for (int i = 0; i < list.Count; i++) { list[i] = Linked(list[i]); Walk(list[i], seen); }
+                else if (value != null && !value.GetType().IsValueType && !(value is string))
+                {
+                    var linked = Linked(value);
+                    if (!ReferenceEquals(linked, value)) field.SetValue(target, linked);
+                    else Walk(value, seen);
+                }
+            }
+    }
+
+    static void Walk(object value, HashSet<object> seen)
+    {
+        if (value is ScriptableObject || (value != null && !(value is UnityEngine.Object) && value.GetType().IsDefined(typeof(SerializableAttribute), false)))
+            Link(value, seen);
     }
 
     public static void Setup()
     {
         Runtime.Reset();
+        entries.Clear();
+        quests.Clear();
         FreshStatics();
         // Data first: the databases every other object looks its entries up in.
         Root("Databases", typeof(ItemDatabase), typeof(EntityDatabase), typeof(TaskDatabase), typeof(QuestDatabase), typeof(BankBundles));
