@@ -112,7 +112,7 @@ public static class Scene
         Root("Databases", typeof(ItemDatabase), typeof(EntityDatabase), typeof(TaskDatabase), typeof(QuestDatabase), typeof(BankBundles));
         Root("Main Camera", typeof(Camera), typeof(GameCamera)).tag = "MainCamera";
         Root("EventSystem", typeof(EventSystem));
-        Root("Map", typeof(AstarPath), typeof(Map), typeof(AreaManager), typeof(AreaInfoController), typeof(Mimenia.SDK.Road.TheRoad), typeof(Mimenia.SDK.Road.Path),
+        Root("Map", typeof(AstarPath), typeof(Map), typeof(AreaManager), typeof(AreaInfoByOrder), typeof(Mimenia.SDK.Road.TheRoad), typeof(Mimenia.SDK.Road.Path),
             typeof(HouseFenceBuilder), typeof(ClickerManager), typeof(CitizenSpawner), typeof(CarSpawner));
         Root("DeliveryStation", typeof(DeliveryStation));
         Root("FlyingShip", typeof(FlyingShip));
@@ -121,18 +121,29 @@ public static class Scene
         Root("Festival", typeof(FestivalManager), typeof(FestivalFireworks));
         Root("Boiler", typeof(Boiler));
         Root("Services", typeof(SpecialOffers), typeof(PushNotifications), typeof(BundleManager), typeof(CityBillboard), typeof(CharacterPrefabs));
+        // The player before the GUI, whose main interface reads its items when it wakes; it loads its save or starts
+        // a new game one frame after Start.
+        Root("Player", typeof(Player), typeof(PlayerItems), typeof(EntitiesController), typeof(CBQuestManager), typeof(QuestManagerCitizen),
+            typeof(QuestManagerBoard), typeof(QuestManagerCamelcade), typeof(Population), typeof(AreaSavedata), typeof(FriendReward), typeof(AchievementManager));
         // The GUI root: the manager, the main interface and the windows the code finds rather than opens.
         Root("GUI", typeof(Canvas), typeof(GUIManager), typeof(HUD), typeof(Bubbles), typeof(SoaringText), typeof(WindowBackground), typeof(GUIVignette), typeof(FontSizeSettings));
         var gui = GameObject.Find("GUI").transform;
-        Child(gui, "MainInterface", typeof(UIMainInterface), typeof(UIActiveQuest), typeof(UIQuestNotification), typeof(ShopButton));
+        var main = Child(gui, "MainInterface", typeof(UIMainInterface), typeof(UIActiveQuest), typeof(UIQuestNotification), typeof(ShopButton));
+        Nest(main.GetComponent<UIMainInterface>(), "newItemsInShopCountText");
         foreach (var window in new[] { typeof(ShopWindow), typeof(UIBank), typeof(UIOrdersInterface), typeof(ItemDropInterface), typeof(UITraningAnim),
             typeof(UIHintInterface), typeof(UINewFestivalInterface), typeof(NeedPeopleMessages), typeof(UITutorialInterface), typeof(UISuperFriendly),
             typeof(UIProgressFestival), typeof(UICarQuests), typeof(UISaleItem), typeof(UIAchievementInterface) })
             Child(gui, window.Name, window);
-        // The player last: its parts wake with the scene in place, and it loads its save or starts a new game.
-        Root("Player", typeof(Player), typeof(PlayerItems), typeof(EntitiesController), typeof(CBQuestManager), typeof(QuestManagerCitizen),
-            typeof(QuestManagerBoard), typeof(QuestManagerCamelcade), typeof(Population), typeof(AreaSavedata), typeof(FriendReward), typeof(AchievementManager));
         Runtime.Step(FrameTime);
+    }
+
+    // Puts a field's object into a holder of its own, where the code shows and hides the field through its parent.
+    static void Nest(Component owner, string field)
+    {
+        var part = (Component)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+        var holder = new GameObject(field + "Holder");
+        holder.transform.SetParent(part.transform.parent, false);
+        part.transform.SetParent(holder.transform, false);
     }
 
     static GameObject Child(Transform parent, string name, params Type[] components)

@@ -103,6 +103,8 @@ namespace UnityEngine
         static bool IsEngineNamespace(string ns) => ns != null && (ns == "UnityEngine" || ns.StartsWith("UnityEngine.", StringComparison.Ordinal));
         static bool IsSystemNamespace(string ns) => ns != null && (ns == "System" || ns.StartsWith("System.", StringComparison.Ordinal));
         static bool IsUnityObject(Type t) => t != null && typeof(UnityEngine.Object).IsAssignableFrom(t);
+        static bool IsBlankAsset(Type t) => IsUnityObject(t) && !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject)
+            && !typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null;
         static bool IsEngineBase(Type t) => t == typeof(UnityEngine.Object) || (IsUnityObject(t) && IsEngineNamespace(t.Namespace));
         static bool MayHoldScriptable(Type t) => typeof(ScriptableObject).IsAssignableFrom(t) || t.IsAssignableFrom(typeof(ScriptableObject));
         static bool IsPlainValue(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal);
@@ -248,6 +250,14 @@ namespace UnityEngine
                 if (found != null && t.IsAssignableFrom(found) && !found.IsAbstract && !found.IsInterface) rt = found;
             }
             else if (current != null && !(current is UnityEngine.Object)) rt = current.GetType();
+            if (IsBlankAsset(rt))
+            {
+                // Missing art: a JSON object stands for a blank asset (sprite, texture...), named by its "name".
+                var asset = (UnityEngine.Object)Activator.CreateInstance(rt);
+                if (v.TryGetProperty("name", out var n) && n.ValueKind == JsonValueKind.String) asset.name = n.GetString();
+                result = asset;
+                return true;
+            }
             if (IsUnityObject(rt))
             {
                 if (!typeof(ScriptableObject).IsAssignableFrom(rt) || rt.IsAbstract) return false;
@@ -265,7 +275,7 @@ namespace UnityEngine
         {
             result = null;
             if (v.ValueKind != JsonValueKind.Array) return false;
-            if (IsUnityObject(et) && !MayHoldScriptable(et)) return false;
+            if (IsUnityObject(et) && !MayHoldScriptable(et) && !IsBlankAsset(et)) return false;
             var items = new List<object>();
             foreach (var e in v.EnumerateArray())
                 items.Add(ReadValue(et, e, null, depth + 1, out var item) ? item : (et.IsValueType ? Activator.CreateInstance(et) : null));
