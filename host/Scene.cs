@@ -114,44 +114,59 @@ public static class Scene
         Root("EventSystem", typeof(EventSystem));
         Root("Map", typeof(AstarPath), typeof(Map), typeof(AreaManager), typeof(AreaInfoByOrder), typeof(Mimenia.SDK.Road.TheRoad), typeof(Mimenia.SDK.Road.Path),
             typeof(HouseFenceBuilder), typeof(ClickerManager), typeof(CitizenSpawner), typeof(CarSpawner));
-        Root("DeliveryStation", typeof(DeliveryStation));
-        Root("FlyingShip", typeof(FlyingShip));
-        Root("Boat", typeof(Boat));
-        Root("Train", typeof(Train));
-        Root("Festival", typeof(FestivalManager), typeof(FestivalFireworks));
+        Root("FlyingShip", typeof(VehicleRoutes), typeof(FlyingShip));
+        Root("Boat", typeof(VehicleRoutes), typeof(Boat));
+        Root("Train", typeof(VehicleRoutes), typeof(Train));
+        Root("Festival", typeof(FestivalManager));
         Root("Boiler", typeof(Boiler));
         Root("Services", typeof(SpecialOffers), typeof(PushNotifications), typeof(BundleManager), typeof(CityBillboard), typeof(CharacterPrefabs));
         // The player before the GUI, whose main interface reads its items when it wakes; it loads its save or starts
         // a new game one frame after Start.
         Root("Player", typeof(Player), typeof(PlayerItems), typeof(EntitiesController), typeof(CBQuestManager), typeof(QuestManagerCitizen),
-            typeof(QuestManagerBoard), typeof(QuestManagerCamelcade), typeof(Population), typeof(AreaSavedata), typeof(FriendReward), typeof(AchievementManager));
+            typeof(QuestManagerBoard), typeof(QuestManagerCamelcade), typeof(QuestManagerBoat), typeof(Population), typeof(AreaSavedata), typeof(FriendReward), typeof(AchievementManager));
+        Root("DeliveryStation", typeof(DeliveryStation));
         // The GUI root: the manager, the main interface and the windows the code finds rather than opens.
-        Root("GUI", typeof(Canvas), typeof(GUIManager), typeof(HUD), typeof(Bubbles), typeof(SoaringText), typeof(WindowBackground), typeof(GUIVignette), typeof(FontSizeSettings));
+        Root("GUI", typeof(Canvas), typeof(GUIManager), typeof(HUD), typeof(Bubbles), typeof(FontSizeSettings));
         var gui = GameObject.Find("GUI").transform;
-        var main = Child(gui, "MainInterface", typeof(UIMainInterface), typeof(UIActiveQuest), typeof(UIQuestNotification), typeof(ShopButton));
-        Nest(main.GetComponent<UIMainInterface>(), "newItemsInShopCountText");
+        Gui(gui, "WindowBackground", typeof(WindowBackground), typeof(TweenAlpha));
+        Gui(gui, "Vignette", typeof(GUIVignette));
+        Gui(gui, "SoaringText", typeof(SoaringText));
+        Gui(gui, "FestivalFireworks", typeof(FestivalFireworks));
+        var main = Gui(gui, "MainInterface", typeof(UIMainInterface), typeof(UIActiveQuest)).transform;
+        Gui(main, "QuestNotification", typeof(UIQuestNotification));
         foreach (var window in new[] { typeof(ShopWindow), typeof(UIBank), typeof(UIOrdersInterface), typeof(ItemDropInterface), typeof(UITraningAnim),
             typeof(UIHintInterface), typeof(UINewFestivalInterface), typeof(NeedPeopleMessages), typeof(UITutorialInterface), typeof(UISuperFriendly),
             typeof(UIProgressFestival), typeof(UICarQuests), typeof(UISaleItem), typeof(UIAchievementInterface) })
-            Child(gui, window.Name, window);
+            Gui(gui, window.Name, window);
+        // The prefabs of windows GUIManager makes when asked for, where data/ holds their fields.
+        foreach (var type in typeof(WindowBase).Assembly.GetTypes())
+            if (typeof(WindowBase).IsAssignableFrom(type) && !type.IsAbstract && File.Exists(System.IO.Path.Combine(DataDir, type.Name + ".json"))
+                && gui.Find(type.Name) == null)
+            {
+                var prefab = (WindowBase)Load(DataPrefabs.Create(type.Name).AddComponent(type), type.Name);
+                Link(prefab, new HashSet<object>());
+                GUIManager.Instance.AddWindowPrefab(prefab);
+            }
         Runtime.Step(FrameTime);
     }
 
-    // Puts a field's object into a holder of its own, where the code shows and hides the field through its parent.
-    static void Nest(Component owner, string field)
+    // A part of the GUI as its prefab holds it: built switched off, given its data and what GUIManager's prefab rules
+    // add (rows, badges, sprites), then placed under the GUI root as a live copy, whose parts wake with it.
+    static GameObject Gui(Transform gui, string name, params Type[] components)
     {
-        var part = (Component)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
-        var holder = new GameObject(field + "Holder");
-        holder.transform.SetParent(part.transform.parent, false);
-        part.transform.SetParent(holder.transform, false);
+        var prefab = new GameObject(name);
+        prefab.SetActive(false);
+        var added = new List<Component>();
+        foreach (var type in components) added.Add(Load(prefab.AddComponent(type), type.Name));
+        foreach (var c in added) Link(c, new HashSet<object>());
+        GUIManager.Instance.Prepare(prefab);
+        var live = UnityEngine.Object.Instantiate(prefab, gui, false);
+        live.name = name;
+        live.SetActive(true);
+        UnityEngine.Object.Destroy(prefab);
+        return live;
     }
 
-    static GameObject Child(Transform parent, string name, params Type[] components)
-    {
-        var go = Root(name, components);
-        go.transform.SetParent(parent, false);
-        return go;
-    }
 
     // A new play starts with the game's statics as the player's fresh domain has them: no handlers of a former
     // scene's objects, no references to them.

@@ -1,9 +1,26 @@
 using System;
+using Mimenia.SDK.GUI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
-// A zone of the map that the player unlocks to build in. ZoneBorder is its extent on the map.
-public class Area : MonoBehaviour
+// A zone of the map that the player unlocks to build in. ZoneBorder is its extent on the map. A tap on a
+// locked area says what it needs or offers it for its price.
+public class Area : MonoBehaviour, IPointerClickHandler
 {
+	// An area as data describes it.
+	[Serializable]
+	public class Settings
+	{
+		public string Name = "Area";
+		public int Index = -1;
+		public int Level;
+		public int BasicPrice;
+		public int Population;
+		public bool UnlockedByDefault;
+		public bool IsClickable = true;
+		public Bounds ZoneBorder = new Bounds(Vector3.zero, new Vector3(10f, 0f, 10f));
+	}
+
 	public static event Action<Area, bool> OnGlobalUnlocked;
 
 	public event Action<bool> OnUnlocked;
@@ -34,6 +51,35 @@ public class Area : MonoBehaviour
 	public Bounds ZoneBorder
 	{
 		get { return zoneBorder; }
+	}
+
+	// A new area under _parent, with its settings before it wakes.
+	public static Area Create(Settings _settings, Transform _parent)
+	{
+		var go = new GameObject(_settings.Name);
+		go.SetActive(false);
+		go.transform.SetParent(_parent, false);
+		go.transform.position = _settings.ZoneBorder.center;
+		Area area = go.AddComponent<Area>();
+		area.Index = _settings.Index;
+		area.Level = _settings.Level;
+		area.BasicPrice = _settings.BasicPrice;
+		area.Population = _settings.Population;
+		area.UnlockedByDefault = _settings.UnlockedByDefault;
+		area.IsClickable = _settings.IsClickable;
+		area.zoneBorder = _settings.ZoneBorder;
+		go.SetActive(true);
+		return area;
+	}
+
+	public void OnPointerClick(PointerEventData _eventData)
+	{
+		if (unlocked || !IsClickable)
+			return;
+		if (AreaManager.instance != null)
+			AreaManager.instance.Activate(Index);
+		if (GUIManager.Instance != null)
+			GUIManager.Instance.OnAreaSelect(this);
 	}
 
 	public bool Contains(Vector3 _position)

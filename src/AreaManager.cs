@@ -9,6 +9,10 @@ public class AreaManager : MonoBehaviour
 	[SerializeField]
 	private List<Area> areas = new List<Area>();
 
+	// The areas as data names them, made as child objects (named after them) when the scene holds none.
+	[SerializeField]
+	private List<Area.Settings> areaSettings = new List<Area.Settings>();
+
 	private readonly List<Area> unlocked = new List<Area>();
 	private Area selected;
 
@@ -40,8 +44,13 @@ public class AreaManager : MonoBehaviour
 	private void Awake()
 	{
 		instance = this;
+		areas.RemoveAll(a => a == null);
 		if (areas.Count == 0)
 			areas.AddRange(GetComponentsInChildren<Area>(true));
+		if (areas.Count == 0)
+			foreach (Area.Settings settings in areaSettings)
+				if (settings != null)
+					areas.Add(Area.Create(settings, transform));
 		for (int i = 0; i < areas.Count; i++)
 		{
 			if (areas[i] != null && areas[i].Index < 0)

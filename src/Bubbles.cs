@@ -543,7 +543,7 @@ public class Bubbles : MonoBehaviour
         DisableGroup(node);
         //Создать новый пузырек
         var group = new GameObject("__unnamed").transform;
-        BubbleSetParent( group, _root );
+        BubbleSetParent( group, node );
         // New group becomes child 0, the position DisableGroup and EnableGroup treat as the
         // visible one.
         group.SetAsFirstSibling();

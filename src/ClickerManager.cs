@@ -55,6 +55,12 @@ public class ClickerManager : MonoBehaviour
 	[SerializeField]
 	private int lastId = -1;
 
+	// Seconds until a tapped clicker of the map (an EntityClicker) has its drop again; a new one has it at once.
+	public float ClickerRegrowTime = 60f;
+
+	private readonly Dictionary<EntityClicker, float> regrowing = new Dictionary<EntityClicker, float>();
+	private readonly HashSet<EntityClicker> known = new HashSet<EntityClicker>();
+
 	private readonly HashSet<PrefabGroup> appearing = new HashSet<PrefabGroup>();
 
 	private void Awake()
@@ -68,6 +74,39 @@ public class ClickerManager : MonoBehaviour
 	{
 		if (Instance == this)
 			Instance = null;
+	}
+
+	// The player's clickers grow their drop: a new one at once, a tapped one after ClickerRegrowTime.
+	private void Update()
+	{
+		Player player = Player.Current;
+		if (player == null || !player.Loaded || player.Entities == null)
+			return;
+		List<EntityClicker> clickers = player.Entities.GetEntities<EntityClicker>();
+		known.RemoveWhere(c => c == null || !clickers.Contains(c));
+		foreach (EntityClicker gone in new List<EntityClicker>(regrowing.Keys))
+			if (!clickers.Contains(gone))
+				regrowing.Remove(gone);
+		foreach (EntityClicker clicker in clickers)
+		{
+			if (clicker.IsActive || !clicker.IsAvailable)
+			{
+				regrowing.Remove(clicker);
+				known.Add(clicker);
+				continue;
+			}
+			float readyAt;
+			if (!regrowing.TryGetValue(clicker, out readyAt))
+			{
+				readyAt = known.Add(clicker) ? Time.time : Time.time + ClickerRegrowTime;
+				regrowing[clicker] = readyAt;
+			}
+			if (Time.time >= readyAt)
+			{
+				regrowing.Remove(clicker);
+				clicker.IsActive = true;
+			}
+		}
 	}
 
 	public ClickerArea this[int _index]

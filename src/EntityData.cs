@@ -59,6 +59,9 @@ public class EntityData : DatabaseEntry
 	public EntityBuildData[] shopPacks = new EntityBuildData[0];
 	public List<ScriptableObject> Components = new List<ScriptableObject>();
 	public List<ScriptableObject> Settings = new List<ScriptableObject>();
+	// The scripts the blank model of an entity type without art carries besides what its components need
+	// (a citizen's walker and its look, ...).
+	public List<TypeSerialized> ViewComponents = new List<TypeSerialized>();
 
 	public Type GetBehaviour()
 	{
@@ -74,24 +77,73 @@ public class EntityData : DatabaseEntry
 		return database.DefaultBehaviour;
 	}
 
-	// Its own components, then its category's, then those its behaviour requires.
+	// Its own components, then its category's, then those its behaviour requires. A component named here is
+	// the database's shared asset of that type (the one the entities controller updates), whatever copy the
+	// data holds.
 	public override List<ScriptableObject> ComponentList()
 	{
 		List<ScriptableObject> list = new List<ScriptableObject>();
-		foreach (ScriptableObject component in Components)
-			if (component != null && !list.Contains(component))
-				list.Add(component);
 		EntityDatabase database = EntityDatabase.instance;
+		foreach (ScriptableObject component in Components)
+			AddShared(list, component, database);
 		if (database != null)
 		{
 			EntityDatabase.CategorySettings category = database.GetSettings(Category);
 			if (category != null)
 				foreach (ScriptableObject component in category.Components)
-					if (component != null && !list.Contains(component))
-						list.Add(component);
+					AddShared(list, component, database);
 			EntityDatabase.CategorySettings.CheckRequiredComponents(GetBehaviour(), list);
 		}
 		return list;
+	}
+
+	private static void AddShared(List<ScriptableObject> _list, ScriptableObject _component, EntityDatabase _database)
+	{
+		if (_component == null)
+			return;
+		if (_database != null)
+			_component = _database.Components.RequestComponent(_component.GetType());
+		if (!_list.Contains(_component))
+			_list.Add(_component);
+	}
+
+	// An entity type whose data names no model gets a blank one, as missing art is: an inactive template
+	// under its database, carrying what its components need on the view (an Animator for the animator
+	// component).
+	public override void OnLoaded()
+	{
+		base.OnLoaded();
+		if (prefab != null || Owner == null)
+			return;
+		Transform holder = Owner.transform.Find("Prefabs");
+		if (holder == null)
+		{
+			GameObject go = new GameObject("Prefabs");
+			go.SetActive(false);
+			go.transform.SetParent(Owner.transform, false);
+			holder = go.transform;
+		}
+		prefab = new GameObject(name);
+		prefab.transform.SetParent(holder, false);
+		foreach (ScriptableObject component in ComponentList())
+		{
+			for (Type type = component.GetType(); type != null; type = type.BaseType)
+			{
+				if (!type.IsGenericType || type.GetGenericTypeDefinition() != typeof(ComponentBase<,>))
+					continue;
+				foreach (RequireComponent require in type.GetGenericArguments()[1].GetCustomAttributes(typeof(RequireComponent), true))
+					foreach (Type needed in new[] { require.m_Type0, require.m_Type1, require.m_Type2 })
+						if (needed != null && typeof(Component).IsAssignableFrom(needed) && prefab.GetComponent(needed) == null)
+							prefab.AddComponent(needed);
+				break;
+			}
+		}
+		foreach (TypeSerialized view in ViewComponents)
+		{
+			Type type = view;
+			if (type != null && typeof(Component).IsAssignableFrom(type) && prefab.GetComponent(type) == null)
+				prefab.AddComponent(type);
+		}
 	}
 
 	public T GetSettings<T>() where T : class

@@ -13,6 +13,13 @@ public class GUIList : MonoBehaviour
 
 	private readonly List<GUIItem> items = new List<GUIItem>();
 
+	// The row the list copies; the GUI's prefab rules give it one of the class its owner expects.
+	public GUIItem Template
+	{
+		get { return template; }
+		set { template = value; }
+	}
+
 	private Transform Container
 	{
 		get { return container != null ? container : transform; }
@@ -56,7 +63,7 @@ public class GUIList : MonoBehaviour
 			while (items.Count <= _index)
 			{
 				GUIItem item = Instantiate(template, Container, false);
-				item.name = template.name + " " + items.Count;
+				item.name = template.name + items.Count;
 				item.index = items.Count;
 				item.gameObject.SetActive(false);
 				items.Add(item);

@@ -26,10 +26,32 @@ public class QuestData : ScriptableObject
 	[SerializeField]
 	private QuestActionsOrder order;
 
+	// Without an Order prefab, the stages it is built from on first use: one QuestActions each,
+	// carrying its steps in order.
+	public List<Stage> Stages = new List<Stage>();
+
+	[Serializable]
+	public class Stage
+	{
+		public bool IsCutscene;
+		public bool IsWeak;
+		public List<Step> Steps = new List<Step>();
+	}
+
+	// A TutorialStage or QuestLogic by its full class name, with its serialized fields as JSON.
+	[Serializable]
+	public class Step
+	{
+		public string Type;
+		public string Fields;
+	}
+
 	public QuestActionsOrder Order
 	{
 		get
 		{
+			if (order == null && Stages.Count > 0)
+				order = BuildOrder();
 			if (order != null && order.OwnerQuest == null)
 				order.OwnerQuest = this;
 			return order;
@@ -40,6 +62,23 @@ public class QuestData : ScriptableObject
 			if (order != null)
 				order.OwnerQuest = this;
 		}
+	}
+
+	private QuestActionsOrder BuildOrder()
+	{
+		GameObject root = DataPrefabs.Create("Quest " + id);
+		QuestActionsOrder result = root.AddComponent<QuestActionsOrder>();
+		result.OwnerQuest = this;
+		for (int i = 0; i < Stages.Count; i++)
+		{
+			GameObject stage = DataPrefabs.Create("Stage " + (i + 1), root.transform);
+			QuestActions actions = stage.AddComponent<QuestActions>();
+			actions.IsCutscene = Stages[i].IsCutscene;
+			actions.IsWeak = Stages[i].IsWeak;
+			foreach (Step step in Stages[i].Steps)
+				DataPrefabs.AddComponent(stage, step.Type, step.Fields);
+		}
+		return result;
 	}
 
 	public IEnumerable<QuestData> RequiredQuests

@@ -11,6 +11,13 @@ public abstract class QuestLogic<T> : QuestLogic where T : Objective, new()
 			Obj.OnGenerate();
 	}
 
+	// The prefab's numbers are made before the quest starts, so that ShouldAbandon can judge them.
+	public override void InitObjectives(bool _forced = false)
+	{
+		if (_forced)
+			OnGenerate();
+	}
+
 	public override JsonObject Serialize()
 	{
 		JsonObject json = base.Serialize();

@@ -201,6 +201,7 @@ public class TaskData : DatabaseEntry
 		{
 			var quest = new QuestInfo();
 			quest.state = combinedQuest.state;
+			quest.type = combinedQuest.type;
 			quest.tasks.Add(combinedQuest.tasks[i]);
 			// Rewards for each task are separated by null markers added in Generate. Reading up to
 			// the next null hands each single-task quest its own block, and the final block ends
@@ -222,6 +223,7 @@ public class TaskData : DatabaseEntry
 	{
 		var result = new QuestInfo();
 		result.state = QuestState.Active;
+		result.type = Category;
 		var settings = ((TaskDatabase)Owner).Settings.Find(t => t.Category == Category);
 
 		var rndArg = new Expression.Arg("R", UnityEngine.Random.value);

@@ -22,7 +22,13 @@ namespace UnityEngine.StandIn
             try
             {
                 foreach (var f in JsonUtility.SerializedFields(target.GetType()))
+                {
                     if (f.GetValue(target) == null || (f.GetValue(target) is Object o && !o)) { var v = Make(f.FieldType, f.Name, owner); if (v != null) f.SetValue(target, v); }
+                    // A sized array of engine objects (new Image[4]) holds its slots in the prefab: empty ones get placeholders.
+                    else if (f.GetValue(target) is Array a && a.Rank == 1 && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))
+                        for (int i = 0; i < a.Length; i++)
+                            if (!(a.GetValue(i) is Object e && e)) a.SetValue(Make(a.GetType().GetElementType(), f.Name + i, owner), i);
+                }
             }
             finally { chain.RemoveAt(chain.Count - 1); }
         }
@@ -155,7 +161,9 @@ namespace UnityEngine.StandIn
             }
             var type = value.GetType();
             if (type.IsPrimitive || type.IsEnum || !type.IsDefined(typeof(SerializableAttribute), false)) return value;
-            var copy = type.IsValueType ? value : Activator.CreateInstance(type, true);
+            // As Unity's serializer, a class without a parameterless constructor is made without running one.
+            var copy = type.IsValueType ? value : type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             foreach (var f in JsonUtility.SerializedFields(type)) f.SetValue(copy, Copy(f.GetValue(value), map));
             return copy;
         }

@@ -47,6 +47,16 @@ namespace Mimenia.SDK
 			}
 		}
 
+		// The entries know their database (Owner) from the start, also those reached by a plain walk of the list.
+		protected virtual void Awake()
+		{
+			Index(true);
+			// Then each entry completes what its data leaves out (an entity type's blank model, ...).
+			foreach (var entry in entries)
+				if (entry != null)
+					entry.OnLoaded();
+		}
+
 		public virtual string GetCategory(byte _index)
 		{
 			return _index.ToString();

@@ -16,6 +16,11 @@ namespace Mimenia.SDK
 		[NonSerialized]
 		public Database Owner;
 
+		// Called once its database has woken with its data, Owner set.
+		public virtual void OnLoaded()
+		{
+		}
+
 		public virtual List<ScriptableObject> ComponentList()
 		{
 			return new List<ScriptableObject>();

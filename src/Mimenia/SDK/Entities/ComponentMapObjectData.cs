@@ -118,6 +118,10 @@ namespace Mimenia.SDK.Entities
         public override void OnViewEnable(EntityView _viewObject)
         {
             base.OnViewEnable(_viewObject);
+            // On the map the model goes by its entity type's name and the entity's id ("Storage#21"), so two
+            // houses of one type are told apart when tapped.
+            if (Entity != null && Entity.EntityData != null)
+                _viewObject.name = Entity.EntityData.name + "#" + Entity.ID;
             var obj = _viewObject.GetComponent<MapObject>();
             if (obj == null)
                 obj = _viewObject.gameObject.AddComponent<MapObject>();

@@ -25,6 +25,10 @@ namespace Mimenia.SDK.GUI
         [SerializeField]
         private List<WindowBase> windowPrefabs = new List<WindowBase>();
 
+        [Tooltip("Что префабы окон содержат помимо данных: строки списков, пустые спрайты, значки")]
+        [SerializeField]
+        private List<PrefabRule> prefabRules = new List<PrefabRule>();
+
         private readonly List<WindowBase> known = new List<WindowBase>();
         private readonly List<WindowBase> opened = new List<WindowBase>();
         private readonly Queue<Action> queue = new Queue<Action>();
@@ -75,6 +79,29 @@ namespace Mimenia.SDK.GUI
                 Destroy(instance);
             }
             instance = this;
+            // The root's own parts (the bubble prefabs, say) as its prefab holds them.
+            Prepare(gameObject);
+        }
+
+        /// <summary>
+        /// Gives a GUI object, before it wakes, what its prefab holds beyond its data: the rows its
+        /// lists copy, the components its prefab fields carry, its sprite arrays, its badges.
+        /// </summary>
+        public void Prepare(GameObject _prefab)
+        {
+            PrefabRule.ApplyAll(prefabRules, _prefab);
+        }
+
+        /// <summary>
+        /// A window's prefab, made where prefabs are kept with its data: the window is created from
+        /// it when it is first asked for.
+        /// </summary>
+        public void AddWindowPrefab(WindowBase _prefab)
+        {
+            if (_prefab == null) return;
+            Prepare(_prefab.gameObject);
+            windowPrefabs.RemoveAll(p => p == null || p.GetType() == _prefab.GetType());
+            windowPrefabs.Add(_prefab);
         }
 
         /// <summary>
@@ -82,6 +109,8 @@ namespace Mimenia.SDK.GUI
         /// </summary>
         private void Start()
         {
+            // Parts placed under the root without their prefab's contents get them now.
+            Prepare(Root.gameObject);
             foreach (WindowBase window in Root.GetComponentsInChildren<WindowBase>(true))
             {
                 Register(window);
@@ -242,18 +271,17 @@ namespace Mimenia.SDK.GUI
         private T CreateWindow<T>() where T : WindowBase
         {
             WindowBase prefab = windowPrefabs.Find(p => p != null && p.GetType() == typeof(T));
-            T window;
-            if (prefab != null)
+            if (prefab == null)
             {
-                window = (T)Instantiate(prefab, Root, false);
-                window.name = prefab.name;
+                // Built as a prefab, switched off where prefabs are kept, so that its parts are in
+                // place before the copy placed under the root wakes.
+                GameObject go = DataPrefabs.Create(typeof(T).Name);
+                prefab = go.AddComponent<T>();
+                Prepare(go);
+                windowPrefabs.Add(prefab);
             }
-            else
-            {
-                GameObject go = new GameObject(typeof(T).Name);
-                go.transform.SetParent(Root, false);
-                window = go.AddComponent<T>();
-            }
+            T window = (T)Instantiate(prefab, Root, false);
+            window.name = prefab.name;
             Register(window);
             // It has woken up switched on, as scene windows do, and waits closed.
             if (!window.IsOpened) window.gameObject.SetActive(false);

@@ -14,6 +14,7 @@ namespace Mimenia.SDK.GUI
         private readonly List<Transform> elements = new List<Transform>();
         private int used;
         private bool collected;
+        private string rowName;
 
         /// <summary>
         /// The element at that place. A missing one is made when _create is set (and the ones
@@ -49,20 +50,23 @@ namespace Mimenia.SDK.GUI
             if (collected) return;
             collected = true;
             foreach (Transform child in transform) elements.Add(child);
+            rowName = elements.Count > 0 ? elements[0].name : "Element";
             used = 0;
             while (used < elements.Count && elements[used].gameObject.activeSelf) used++;
         }
 
+        // Copies are named by their place (the first child "Row", then "Row1", "Row2" ...), so that
+        // each can be told apart by its path.
         private Transform MakeElement()
         {
             if (elements.Count == 0)
             {
-                var go = new GameObject("Element");
+                var go = new GameObject(rowName);
                 go.transform.SetParent(transform, false);
                 return go.transform;
             }
             GameObject copy = Instantiate(elements[0].gameObject, transform, false);
-            copy.name = elements[0].name;
+            copy.name = rowName + elements.Count;
             return copy.transform;
         }
     }

@@ -139,6 +139,8 @@ namespace Mimenia.SDK.GUI
             IPooledScrollPanelItem item = TakeRow();
             if (item == null) return;
             shown[_index] = item;
+            // Named by the entry it shows, so that each row can be told apart by its path.
+            item.gameObject.name = Template.gameObject.name + _index;
             var rect = (RectTransform)item.transform;
             rect.anchoredPosition = Horizontal ? new Vector2(_index * Step, 0f) : new Vector2(0f, -_index * Step);
             item.gameObject.SetActive(true);

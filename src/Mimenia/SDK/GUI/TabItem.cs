@@ -6,11 +6,12 @@ namespace Mimenia.SDK.GUI
 {
     /// <summary>
     /// A category tab: icon, name or count of new entries, and a selected state. The selected tab
-    /// cannot be pressed; pressing another one reports its index.
+    /// cannot be pressed; pressing another one reports its index. The tab is its own button, as
+    /// ShopWindow.GetCategoryObject expects.
     /// </summary>
+    [RequireComponent(typeof(Button))]
     public class TabItem : MonoBehaviour
     {
-        [SerializeField]
         private Button button;
         [SerializeField]
         private Image icon;
@@ -26,6 +27,7 @@ namespace Mimenia.SDK.GUI
 
         private void Awake()
         {
+            button = GetComponent<Button>();
             button.onClick.AddListener(() =>
             {
                 if (onClick != null) onClick(index);

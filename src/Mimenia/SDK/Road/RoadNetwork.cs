@@ -17,6 +17,9 @@ namespace Mimenia.SDK.Road
 
         public EntityRoadBuilder RoadBuilder { get; set; }
 
+        // The tiles a new game starts with (cells of the opening city), paid for already.
+        public List<Vector3> DefaultPoints = new List<Vector3>();
+
         protected abstract string SaveKey { get; }
 
         protected virtual void Awake()
@@ -101,6 +104,12 @@ namespace Mimenia.SDK.Road
             JsonArray cells = _data != null ? _data.Get("p", (JsonArray)null) : null;
             if (cells == null)
             {
+                // A save without this network (a new game) has the opening city's tiles.
+                foreach (Vector3 position in DefaultPoints)
+                {
+                    Int3 cell = Snap(position);
+                    Points[cell] = new RoadPoint(cell);
+                }
                 return;
             }
             for (int i = 0; i + 2 < cells.Count; i += 3)
