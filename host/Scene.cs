@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Fences;
@@ -112,6 +113,10 @@ public static class Scene
         Root("Databases", typeof(ItemDatabase), typeof(EntityDatabase), typeof(TaskDatabase), typeof(QuestDatabase), typeof(BankBundles));
         Root("Main Camera", typeof(Camera), typeof(GameCamera)).tag = "MainCamera";
         Root("EventSystem", typeof(EventSystem));
+        // The player before the map and the GUI, which read its parts when they wake; it loads its save or starts
+        // a new game one frame after Start.
+        Root("Player", typeof(Player), typeof(PlayerItems), typeof(EntitiesController), typeof(CBQuestManager), typeof(QuestManagerCitizen),
+            typeof(QuestManagerBoard), typeof(QuestManagerCamelcade), typeof(QuestManagerBoat), typeof(Population), typeof(AreaSavedata), typeof(FriendReward), typeof(AchievementManager));
         Root("Map", typeof(AstarPath), typeof(Map), typeof(AreaManager), typeof(AreaInfoByOrder), typeof(Mimenia.SDK.Road.TheRoad), typeof(Mimenia.SDK.Road.Path),
             typeof(HouseFenceBuilder), typeof(ClickerManager), typeof(CitizenSpawner), typeof(CarSpawner));
         Root("FlyingShip", typeof(VehicleRoutes), typeof(FlyingShip));
@@ -120,10 +125,6 @@ public static class Scene
         Root("Festival", typeof(FestivalManager));
         Root("Boiler", typeof(Boiler));
         Root("Services", typeof(SpecialOffers), typeof(PushNotifications), typeof(BundleManager), typeof(CityBillboard), typeof(CharacterPrefabs));
-        // The player before the GUI, whose main interface reads its items when it wakes; it loads its save or starts
-        // a new game one frame after Start.
-        Root("Player", typeof(Player), typeof(PlayerItems), typeof(EntitiesController), typeof(CBQuestManager), typeof(QuestManagerCitizen),
-            typeof(QuestManagerBoard), typeof(QuestManagerCamelcade), typeof(QuestManagerBoat), typeof(Population), typeof(AreaSavedata), typeof(FriendReward), typeof(AchievementManager));
         Root("DeliveryStation", typeof(DeliveryStation));
         // The GUI root: the manager, the main interface and the windows the code finds rather than opens.
         Root("GUI", typeof(Canvas), typeof(GUIManager), typeof(HUD), typeof(Bubbles), typeof(FontSizeSettings));
@@ -168,19 +169,50 @@ public static class Scene
     }
 
 
-    // A new play starts with the game's statics as the player's fresh domain has them: no handlers of a former
-    // scene's objects, no references to them.
+    // A new play starts with the game's statics as the player's fresh domain has them: each static field holds again
+    // what its type's initializer gave it (collections with the same first contents), nothing of a former scene.
+    static List<(FieldInfo field, object value)> initialStatics;
+
     static void FreshStatics()
     {
-        foreach (var type in typeof(Player).Assembly.GetTypes())
+        if (initialStatics == null)
         {
-            if (type.ContainsGenericParameters) continue;
-            foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            initialStatics = new List<(FieldInfo, object)>();
+            foreach (var type in typeof(Player).Assembly.GetTypes())
             {
-                if (field.IsLiteral || field.IsInitOnly) continue;
-                if (typeof(Delegate).IsAssignableFrom(field.FieldType) || typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType))
-                    field.SetValue(null, null);
+                if (type.ContainsGenericParameters) continue;
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!field.IsLiteral)
+                        initialStatics.Add((field, Snapshot(field.GetValue(null))));
             }
+            return;
         }
+        foreach (var (field, value) in initialStatics)
+        {
+            var current = field.GetValue(null);
+            if (current is IList list && !(current is Array) && value is IList first && !field.FieldType.IsArray)
+            {
+                list.Clear();
+                foreach (var item in first) list.Add(item);
+            }
+            else if (current is IDictionary map && value is IDictionary firstMap)
+            {
+                map.Clear();
+                foreach (DictionaryEntry e in firstMap) map.Add(e.Key, e.Value);
+            }
+            else if (!field.IsInitOnly && !(current is UnityEngine.Object && value is UnityEngine.Object o && o))
+                field.SetValue(null, value is IList || value is IDictionary ? Snapshot(value) : value);
+        }
+    }
+
+    // Collections are kept as copies of their first contents; anything else as it is.
+    static object Snapshot(object value)
+    {
+        if (value is Array || !(value is IList || value is IDictionary)) return value;
+        var copy = Activator.CreateInstance(value.GetType());
+        if (value is IList list) foreach (var item in list) ((IList)copy).Add(item);
+        else foreach (DictionaryEntry e in (IDictionary)value) ((IDictionary)copy).Add(e.Key, e.Value);
+        return copy;
     }
 }

@@ -42,6 +42,7 @@ namespace Mimenia.SDK
 		private DateTime loadedAt;
 		private DateTime lastSync;
 		private bool hasSave;
+		private bool activated;
 
 		public static GameVersion CurrentVersion
 		{
@@ -117,8 +118,9 @@ namespace Mimenia.SDK
 
 		private void Awake()
 		{
+			// The user's own player is the one shown from the start; its parts are activated once its save is loaded.
 			if (Current == null)
-				Current = this;
+				Current = Active = this;
 			level = 1;
 			parts = GetComponents<PlayerStored>();
 			var names = new HashSet<string>();
@@ -302,16 +304,22 @@ namespace Mimenia.SDK
 		// they are shown.
 		internal static void MakeActive(Player _player)
 		{
-			if (Active == _player)
+			if (Active == _player && (_player == null || _player.activated))
 				return;
-			var previous = Active;
+			var previous = Active == _player ? null : Active;
 			Active = _player;
 			if (previous != null)
+			{
+				previous.activated = false;
 				foreach (var part in previous.parts)
 					part.OnDeactivated();
+			}
 			if (_player != null)
+			{
+				_player.activated = true;
 				foreach (var part in _player.parts)
 					part.OnActivated();
+			}
 			if (previous != null && OnActiveChanged != null)
 				OnActiveChanged(_player);
 		}
