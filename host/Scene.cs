@@ -28,13 +28,15 @@ public static class Scene
     {
         get
         {
-            foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+            foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory, SourceDir() })
                 for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
                     if (Directory.Exists(System.IO.Path.Combine(dir.FullName, "src")) && Directory.Exists(System.IO.Path.Combine(dir.FullName, "host")))
                         return System.IO.Path.Combine(dir.FullName, "data");
             throw new DirectoryNotFoundException("the game's folder (src/, host/, data/) not found");
         }
     }
+
+    static string SourceDir([CallerFilePath] string path = "") => System.IO.Path.GetDirectoryName(path);
 
     // Fills a scene object's serialized fields from data/<file>.json, where the file exists.
     public static T Load<T>(T target, string file) where T : class
