@@ -108,6 +108,7 @@ public static class Scene
     public static void Setup()
     {
         Runtime.Reset();
+        Application.dataPath = System.IO.Path.GetDirectoryName(DataDir);
         entries.Clear();
         quests.Clear();
         FreshStatics();

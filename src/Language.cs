@@ -100,18 +100,10 @@ public static class Language
 		}
 	}
 
-	// data/ sits beside src/ of the game's folder; the working folder may be anywhere below it.
+	// The table ships with the game's data, the streaming assets.
 	private static string FindFile()
 	{
-		foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
-		{
-			for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
-			{
-				string path = Path.Combine(dir.FullName, "data", FileName);
-				if (File.Exists(path))
-					return path;
-			}
-		}
-		return null;
+		string path = Path.Combine(Application.streamingAssetsPath, FileName);
+		return File.Exists(path) ? path : null;
 	}
 }

@@ -79,7 +79,8 @@ namespace UnityEngine
                 return dir;
             }
         }
-        public static string dataPath => Directory.GetCurrentDirectory();
+        // The game's folder, which holds data/ (the streaming assets); the host points it at the game.
+        public static string dataPath { get; set; } = Directory.GetCurrentDirectory();
         public static string streamingAssetsPath => Path.Combine(dataPath, "data");
         public static bool isPlaying => true;
         public static bool isEditor => false;
