@@ -22,8 +22,9 @@ public static class Commands
             switch (args[0])
             {
                 case "click" when args.Count == 2: Click(Find(args[1])); break;
-                case "drag" when args.Count == 3: Drag(Find(args[1]), FindTarget(args[2])); break;
+                case "drag" when args.Count == 3: DragTo(Find(args[1]), args[2]); break;
                 case "tap" when args.Count == 2: Tap(FindMapObject(args[1])); break;
+                case "type" when args.Count == 3: TypeText(Find(args[1]), args[2]); break;
                 case "wait" when args.Count == 2 && float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var s) && s >= 0:
                     Runtime.Run(s, Math.Max(Scene.FrameTime, s / 600f)); return true;
                 case "show" when args.Count <= 2: Show(args.Count == 2 ? Find(args[1]) : null, output); return true;
@@ -69,6 +70,21 @@ public static class Commands
     static GameObject FindMapObject(string name) =>
         GameObject.Find(name) ?? throw new CommandException("no such map object: " + name);
 
+    // A drop on a map point `x,z` (a free spot of the ground) is a drop on a marker standing there.
+    static void DragTo(GameObject source, string target)
+    {
+        var xz = target.Split(',');
+        if (xz.Length == 2 && float.TryParse(xz[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var x)
+            && float.TryParse(xz[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var z))
+        {
+            var point = new GameObject("map point " + target);
+            point.transform.position = new Vector3(x, 0f, z);
+            try { Drag(source, point); }
+            finally { UnityEngine.Object.Destroy(point); }
+        }
+        else Drag(source, FindTarget(target));
+    }
+
     static GameObject FindTarget(string pathOrName)
     {
         try { return Find(pathOrName); }
@@ -96,27 +112,73 @@ public static class Commands
         ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
     }
 
-    static void Tap(GameObject go) => Click(go);
+    // A map object without a touch handler of its own (a vehicle) is found by the camera's click handling at its point.
+    static void Tap(GameObject go)
+    {
+        if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) == null && GameCamera.instance != null) GameCamera.instance.Click(Pointer(go).position);
+        else Click(go);
+    }
+
+    // Typed text in an input field, as the keyboard leaves it.
+    static void TypeText(GameObject go, string text) =>
+        (go.GetComponent<InputField>() ?? throw new CommandException("not an input field: " + go.name)).text = text;
+
+    static bool OnMap(GameObject go) => go.GetComponentInParent<Canvas>() == null && GameCamera.instance != null;
+
+    // A drag on the map goes through the camera's drag handling: it moves the map object under the finger (or the
+    // building being placed) and drops it where the finger lifts, or scrolls.
+    static void MapDrag(Vector2 from, Vector2 to)
+    {
+        var camera = GameCamera.instance;
+        Input.mousePosition = from;
+        camera.BeginDrag(from);
+        for (int i = 1; i <= 3; i++)
+        {
+            var p = Vector2.Lerp(from, to, i / 3f);
+            Input.mousePosition = p;
+            camera.Drag(p, p - Vector2.Lerp(from, to, (i - 1) / 3f));
+            Runtime.Step(Scene.FrameTime);
+        }
+        camera.EndDrag(to);
+    }
 
     static void Drag(GameObject source, GameObject target)
     {
+        if (OnMap(source)) { MapDrag(ScreenPoint(source), ScreenPoint(target)); return; }
         var data = Pointer(source);
+        // The finger is down from the press to the lift: the game polls the button while it drags.
+        Input.SetMouseButton(0, true);
         ExecuteEvents.ExecuteHierarchy(source, data, ExecuteEvents.pointerDownHandler);
         var dragged = ExecuteEvents.GetEventHandler<IBeginDragHandler>(source) ?? source;
         data.pointerDrag = dragged;
         ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
         Vector2 from = data.position, to = ScreenPoint(target);
+        // Onto the map, the finger first pulls the UI object sideways out of its list to the screen's middle.
+        Vector2 end = OnMap(target) ? new Vector2(Screen.width / 2f, from.y) : to;
         for (int i = 1; i <= 3; i++)
         {
-            var p = Vector2.Lerp(from, to, i / 3f);
+            var p = Vector2.Lerp(from, end, i / 3f);
             data.delta = p - data.position;
             data.position = p;
             Input.mousePosition = p;
             ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
             Runtime.Step(Scene.FrameTime);
         }
+        // The same finger goes on over the map with what it pulled out (a shop card's building) and lifts on the target.
+        if (OnMap(target) && Mimenia.SDK.Entities.Map.HasInstance && Mimenia.SDK.Entities.Map.instance.CurrenltyDragged != null)
+            MapDrag(data.position, to);
+        // With nothing on the map under it (a fence card is laid on the house it lifts over) it just moves there.
+        // Frames run as it goes, for the game that polls what is under the finger (a tool over debris, a recipe over
+        // producers).
+        else if (OnMap(target))
+            for (int i = 1; i <= 3; i++)
+            {
+                Input.mousePosition = data.position = Vector2.Lerp(end, to, i / 3f);
+                Runtime.Step(Scene.FrameTime);
+            }
         ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
         ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
+        Input.SetMouseButton(0, false);
         ExecuteEvents.ExecuteHierarchy(source, data, ExecuteEvents.pointerUpHandler);
     }
 

@@ -122,22 +122,35 @@ public static class Scene
             typeof(QuestManagerBoard), typeof(QuestManagerCamelcade), typeof(QuestManagerBoat), typeof(Population), typeof(AreaSavedata), typeof(FriendReward), typeof(AchievementManager));
         Root("Map", typeof(AstarPath), typeof(Map), typeof(AreaManager), typeof(AreaInfoByOrder), typeof(Mimenia.SDK.Road.TheRoad), typeof(Mimenia.SDK.Road.Path),
             typeof(HouseFenceBuilder), typeof(ClickerManager), typeof(CitizenSpawner), typeof(CarSpawner));
-        Root("FlyingShip", typeof(VehicleRoutes), typeof(FlyingShip));
+        // The ship flies under a scene object of its own (its route is read in its parent's space).
+        Root("FlyingShip", typeof(VehicleRoutes), typeof(FlyingShip)).transform.SetParent(new GameObject("Sky").transform, false);
         Root("Boat", typeof(VehicleRoutes), typeof(Boat));
-        Root("Train", typeof(VehicleRoutes), typeof(Train));
+        // The train is part of the railway station's model, whose view hands it its owner (IEntityView).
+        // It waits at the end of its route, on the rails before the station (21.5, 0, 5).
+        var train = Model("RailwayStation", "Train", typeof(VehicleRoutes), typeof(Train));
+        train.transform.localPosition = new Vector3(0, 0, -3.5f);
+        Assets(train, "defaultCarriage");
         Root("Festival", typeof(FestivalManager));
         Root("Boiler", typeof(Boiler));
         Root("Services", typeof(SpecialOffers), typeof(PushNotifications), typeof(BundleManager), typeof(CityBillboard), typeof(CharacterPrefabs));
-        Root("DeliveryStation", typeof(DeliveryStation));
+        // The delivery station's script sits on its building's model, beside the view and map object it reads.
+        Assets(Model("DeliveryStation", null, typeof(DeliveryStation)), "orderLinePrefab", "markPrefab", "car");
+        VersionChanges();
         // The GUI root: the manager, the main interface and the windows the code finds rather than opens.
         Root("GUI", typeof(Canvas), typeof(GUIManager), typeof(HUD), typeof(Bubbles), typeof(FontSizeSettings));
         var gui = GameObject.Find("GUI").transform;
+        // The map's prefab fields (the car prefabs CarSpawner spawns) as the prefab rules give them.
+        GUIManager.Instance.Prepare(GameObject.Find("Map"));
         Gui(gui, "WindowBackground", typeof(WindowBackground), typeof(TweenAlpha));
         Gui(gui, "Vignette", typeof(GUIVignette));
         Gui(gui, "SoaringText", typeof(SoaringText));
         Gui(gui, "FestivalFireworks", typeof(FestivalFireworks));
         var main = Gui(gui, "MainInterface", typeof(UIMainInterface), typeof(UIActiveQuest)).transform;
         Gui(main, "QuestNotification", typeof(UIQuestNotification));
+        // The HUD's achievements button: its click opens the achievements window (an editor-wired call in the game).
+        var achievements = new GameObject("achievementsButton", typeof(UnityEngine.UI.Button));
+        achievements.transform.SetParent(main, false);
+        achievements.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => WindowBase.Open<UIAchievementInterface>());
         foreach (var window in new[] { typeof(ShopWindow), typeof(UIBank), typeof(UIOrdersInterface), typeof(ItemDropInterface), typeof(UITraningAnim),
             typeof(UIHintInterface), typeof(UINewFestivalInterface), typeof(NeedPeopleMessages), typeof(UITutorialInterface), typeof(UISuperFriendly),
             typeof(UIProgressFestival), typeof(UICarQuests), typeof(UISaleItem), typeof(UIAchievementInterface) })
@@ -151,7 +164,60 @@ public static class Scene
                 Link(prefab, new HashSet<object>());
                 GUIManager.Instance.AddWindowPrefab(prefab);
             }
+        // The player calls the game's [RuntimeInitializeOnLoadMethod] methods once the first scene is loaded
+        // (HouseBubbleCreator hooks the producers' bubbles there).
+        foreach (var type in typeof(Player).Assembly.GetTypes())
+            foreach (var method in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (method.IsDefined(typeof(RuntimeInitializeOnLoadMethodAttribute), false) && method.GetParameters().Length == 0)
+                    method.Invoke(null, null);
         Runtime.Step(FrameTime);
+    }
+
+    // The changes a new version makes to cities saved by an older one (VCReactor): VCFreeArea clears the box of its
+    // collider (east of the opening city: a house, the bench, path and road tiles) and, if it stored anything, plays
+    // its scene, a dialog telling the player where the buildings went.
+    static void VersionChanges()
+    {
+        var free = Root("VersionChanges", typeof(VCFreeArea)).GetComponent<VCFreeArea>();
+        free.Collider.center = new Vector3(16.5f, 0f, 9f);
+        free.Collider.size = new Vector3(5f, 2f, 6f);
+        var scene = new GameObject("FreeAreaTutorial");
+        scene.SetActive(false);
+        scene.transform.SetParent(free.transform, false);
+        free.LaunchOnTrigger = scene.AddComponent<Mimenia.SDK.Tutorial.Tutorial>();
+        scene.AddComponent<Mimenia.SDK.Tutorial.TutorialStageDialog>().Text = new StringLocale("vc_free_area");
+        scene.SetActive(true);
+    }
+
+    // Scripts an entity type's blank model carries, given their data: on the model itself (child null) or on a child of
+    // that name. The model is a prefab asset, so they wake in each view made from it.
+    static GameObject Model(string entity, string child, params Type[] components)
+    {
+        var model = entries.OfType<EntityData>().First(e => e.name == entity).prefab;
+        var go = model;
+        if (child != null)
+        {
+            go = new GameObject(child);
+            go.transform.SetParent(model.transform, false);
+        }
+        var added = new List<Component>();
+        foreach (var type in components) added.Add(Load(go.AddComponent(type), type.Name));
+        foreach (var c in added) Link(c, new HashSet<object>());
+        return go;
+    }
+
+    // The prefabs a model's scripts copy (a car, a carriage, an order line) are assets beside the model, not parts of
+    // it: they stay in the inactive prefab holder and are not copied, nor woken, with each view.
+    static void Assets(GameObject part, params string[] names)
+    {
+        var holder = FindHolder(part.transform);
+        foreach (var name in names) part.transform.Find(name).SetParent(holder, false);
+    }
+
+    static Transform FindHolder(Transform t)
+    {
+        while (t.parent != null && t.parent.name != "Prefabs") t = t.parent;
+        return t.parent ?? t;
     }
 
     // A part of the GUI as its prefab holds it: built switched off, given its data and what GUIManager's prefab rules
@@ -181,10 +247,12 @@ public static class Scene
         if (initialStatics == null)
         {
             initialStatics = new List<(FieldInfo, object)>();
+            // Every initializer first: one type's may subscribe to another's events (Population to EntityData.OnCanBuy).
+            foreach (var type in typeof(Player).Assembly.GetTypes())
+                if (!type.ContainsGenericParameters) RuntimeHelpers.RunClassConstructor(type.TypeHandle);
             foreach (var type in typeof(Player).Assembly.GetTypes())
             {
                 if (type.ContainsGenericParameters) continue;
-                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
                 foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (!field.IsLiteral)
                         initialStatics.Add((field, Snapshot(field.GetValue(null))));

@@ -65,7 +65,7 @@ public class Boiler : MonoBehaviour {
         BoilerJobQueueData = entity.GetData<ComponentJobQueueData>();
 
         var uiWindow = GUIManager.Instance.GetWindow<UIBoiler>();
-        uiWindow.OnItemPlaced += OnItemPlaced;
+        uiWindow.OnItemPlaced -= OnItemPlaced; uiWindow.OnItemPlaced += OnItemPlaced;
 
         // Animations are hooked only when animator is set at bind time.
         if (animator != null) {

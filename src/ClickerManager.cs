@@ -66,6 +66,9 @@ public class ClickerManager : MonoBehaviour
 	private void Awake()
 	{
 		Instance = this;
+		// Debris and pickups pay out their drop when collected.
+		EntityCollectable.OnCollect -= ToolsDropper.Collect;
+		EntityCollectable.OnCollect += ToolsDropper.Collect;
 		if (Areas.Count == 0)
 			Areas.AddRange(GetComponentsInChildren<ClickerArea>(true));
 	}

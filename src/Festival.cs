@@ -24,6 +24,23 @@ public class Festival : EntityBase
 		base.Init();
 		Instance = this;
 		jobs = GetData<ComponentJobQueueData>();
+		// The goods sold are paid for in coins when the sale's wait is over.
+		if (jobs != null)
+			jobs.OnProduceFinish += (_data, _job) => PayReward();
+		// A sale whose wait ended while the game was closed is paid once the save is loaded.
+		Mimenia.SDK.Player.OnAfterLoaded += OnLoaded;
+	}
+
+	private void OnLoaded(Mimenia.SDK.Player _player, bool _loaded)
+	{
+		if (_player == Player && !GotJob())
+			PayReward();
+	}
+
+	private void PayReward()
+	{
+		if (FestivalManager.Instance != null && FestivalManager.Instance.GotReward())
+			FestivalManager.Instance.GetReward();
 	}
 
 	public bool GotJob()
@@ -42,6 +59,7 @@ public class Festival : EntityBase
 	{
 		if (Instance == this)
 			Instance = null;
+		Mimenia.SDK.Player.OnAfterLoaded -= OnLoaded;
 		base.Destroy(_isClearing, _removeViewObject);
 	}
 }

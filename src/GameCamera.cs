@@ -111,6 +111,8 @@ public class GameCamera : MonoBehaviour
 	public Vector3 PickSize = Vector3.one;
 	// Orthographic sizes by ZoomLevel.
 	public float[] ZoomLevels = { 8f, 8f, 5f, 4f, 14f, 6f, 7f };
+	// The ground point the camera looks at when the scene starts (the scene's placing of the camera).
+	public Vector3 StartLookAt;
 
 	private Camera cam;
 	private Vector3 lookAt;
@@ -158,7 +160,7 @@ public class GameCamera : MonoBehaviour
 		{
 			camera.orthographic = true;
 			camera.transform.rotation = Quaternion.Euler(ViewAngles);
-			lookAt = GroundPoint(camera.transform.position, camera.transform.forward);
+			lookAt = StartLookAt != Vector3.zero ? StartLookAt : GroundPoint(camera.transform.position, camera.transform.forward);
 			Place();
 		}
 	}
@@ -511,28 +513,34 @@ public class GameCamera : MonoBehaviour
 		return view != null && view.Entity != null ? view.Entity.GetData<ComponentMapObjectData>() : null;
 	}
 
-	// A drag that starts on a draggable map object hands the drag to that object, reporting its
-	// start, every ground cell it enters and its end; any other drag scrolls the map.
+	// A drag that starts on a draggable map object moves that object on the map (Map's drag, with
+	// its free-space check on the drop), reporting its start, every ground cell it enters and its
+	// end; a building being placed follows any drag until it is put down; any other drag scrolls
+	// the map.
 	public void BeginDrag(Vector2 _screenPoint)
 	{
 		dragged = null;
 		scrolling = false;
-		foreach (GameObject hit in GetScreenPointObjects(_screenPoint))
-		{
-			MapObject map = hit.GetComponent<MapObject>();
-			if (map != null && map.CanDrag && IsClickAllowed(hit))
+		Map map = Map.instance;
+		if (map.CurrenltyDragged != null && map.IsPlacing)
+			dragged = map.CurrenltyDragged.gameObject;
+		else
+			foreach (GameObject hit in GetScreenPointObjects(_screenPoint))
 			{
-				dragged = hit;
-				break;
+				MapObject mapObject = hit.GetComponent<MapObject>();
+				if (mapObject != null && mapObject.CanDrag && IsClickAllowed(hit))
+				{
+					if (map.BeginDrag(mapObject))
+						dragged = hit;
+					break;
+				}
 			}
-		}
 		if (dragged != null)
 		{
 			followed = null;
 			draggedCell = Cell(ScreenPointToNavCoord(_screenPoint, camera));
 			if (OnDragStart != null)
 				OnDragStart(dragged.transform);
-			ExecuteEvents.Execute(dragged, Pointer(_screenPoint, Vector2.zero), ExecuteEvents.beginDragHandler);
 			return;
 		}
 		if ((restricted & (int)Restrictions.Move) != 0)
@@ -548,7 +556,7 @@ public class GameCamera : MonoBehaviour
 	{
 		if (dragged != null)
 		{
-			ExecuteEvents.Execute(dragged, Pointer(_screenPoint, _delta), ExecuteEvents.dragHandler);
+			Map.instance.DragTo(ScreenPointToNavCoord(_screenPoint, camera));
 			Vector3 cell = Cell(ScreenPointToNavCoord(_screenPoint, camera));
 			if (cell != draggedCell)
 			{
@@ -566,22 +574,19 @@ public class GameCamera : MonoBehaviour
 		Place();
 	}
 
+	// The end is reported while the object still stands where the finger left it (a building let
+	// go over the storage offers to store it), then the map puts it down: on taken cells a moved
+	// object goes back and one being placed stays in the placing.
 	public void EndDrag(Vector2 _screenPoint)
 	{
 		bool wasDragging = dragged != null || scrolling;
-		if (dragged != null)
-			ExecuteEvents.Execute(dragged, Pointer(_screenPoint, Vector2.zero), ExecuteEvents.endDragHandler);
+		bool drop = dragged != null;
 		dragged = null;
 		scrolling = false;
 		if (wasDragging && onDragEnd != null)
 			onDragEnd();
-	}
-
-	private PointerEventData Pointer(Vector2 _screenPoint, Vector2 _delta)
-	{
-		PointerEventData data = new PointerEventData(EventSystem.current) { position = _screenPoint, delta = _delta };
-		data.pointerDrag = dragged;
-		return data;
+		if (drop)
+			Map.instance.Drop();
 	}
 
 	private static Vector3 Cell(Vector3 _position)

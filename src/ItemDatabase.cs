@@ -170,7 +170,7 @@ public class ItemDatabase : Database
 		[ExpressionArgument("C", 1, "Цена компонентов")]
 		[ExpressionArgument("T", 180d, "Время производства")]
 		[ExpressionArgument("L", 1, "Уровень рецепта")]
-		public Expression PriceExpression = new Expression("С + (1 + T / 150) * (1 + L ^ 0.2)");
+		public Expression PriceExpression = new Expression("C + (1 + T / 150) * (1 + L ^ 0.2)");
 
 		[ExpressionArgument("T", 180, "Время производства")]
 		[ExpressionArgument("L", 1, "Уровень рецепта")]

@@ -84,6 +84,8 @@ public class UILoadGoods : WindowBase
 		if (item != null && UINewFestivalInterface.Instance != null)
 		{
 			WindowBase.Close<UINewStorage>();
+			// AddItem reopens the festival window, whose opening refreshes its slots.
+			WindowBase.Close<UINewFestivalInterface>();
 			UINewFestivalInterface.Instance.AddItem(count > 0 ? new Item(item.id, count) : null, box);
 		}
 		Close();

@@ -315,6 +315,7 @@ public class UIMainInterface : MonoBehaviour
         Player.NewBuildingListUpdate += SetCountOfNewInShop;
         Player.OnActiveChanged += PlayerOnOnActiveChanged;
         Population.OnValuesDown += SetPopulation;
+        Population.OnValuesGlobalChanged += _population => Population_OnValuesGlobalChanged();
         CityBillboard.OnNameLoad += newName => cityNameText.text = newName;
         renameCityButton.onClick.AddListener(BillboardInterface.Show);
         // Rating-prompt flags are stored under "vote" with the player's data, so they survive

@@ -23,6 +23,8 @@ namespace UnityEngine.StandIn
             {
                 foreach (var f in JsonUtility.SerializedFields(target.GetType()))
                 {
+                    // An asset made at run time (CreateInstance) is no prefab: its plain-class fields keep the null the code left.
+                    if (owner == null && chain.Count == 1 && f.FieldType.Assembly != Engine && !f.FieldType.IsArray && !f.FieldType.IsGenericType && !typeof(Object).IsAssignableFrom(f.FieldType)) continue;
                     if (f.GetValue(target) == null || (f.GetValue(target) is Object o && !o)) { var v = Make(f.FieldType, f.Name, owner); if (v != null) f.SetValue(target, v); }
                     // A sized array of engine objects (new Image[4]) holds its slots in the prefab: empty ones get placeholders.
                     else if (f.GetValue(target) is Array a && a.Rank == 1 && typeof(Object).IsAssignableFrom(a.GetType().GetElementType()))

@@ -89,12 +89,17 @@ namespace UnityEngine
         internal bool IsAsset => isAsset || (transform.parent != null && transform.parent.gameObject.IsAsset);
         internal bool ActiveIgnoringAsset => active && (transform.parent == null || transform.parent.gameObject.ActiveIgnoringAsset);
 
+        // As in Unity, an object still waking or sleeping from its last SetActive refuses another one.
+        bool activating;
         public void SetActive(bool value)
         {
             if (active == value) return;
+            if (activating) { Debug.LogError("GameObject is already being activated or deactivated: " + name); return; }
             bool was = activeInHierarchy;
             active = value;
-            Runtime.ActivationChanged(this, was);
+            activating = true;
+            try { Runtime.ActivationChanged(this, was); }
+            finally { activating = false; }
         }
 
         public bool CompareTag(string t) => tag == t;

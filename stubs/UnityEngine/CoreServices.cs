@@ -88,7 +88,7 @@ namespace UnityEngine
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static string version => "1.0";
-        public static string identifier => "";
+        public static string identifier => "com.mimenia.town";
         public static int targetFrameRate { get; set; } = 30;
         public static bool runInBackground { get; set; }
         public static void Quit() => Runtime.Quit();

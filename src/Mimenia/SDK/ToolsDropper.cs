@@ -28,6 +28,18 @@ namespace Mimenia.SDK
 			return result.Count > 0 ? result.ToArray() : null;
 		}
 
+		// Collecting a debris or pickup (EntityCollectable.OnCollect) pays out its type's drop; refused when the drop does
+		// not fit in the storage. Registered by the clicker manager, which the map carries.
+		public static bool Collect(EntityCollectable _entity, bool _forced)
+		{
+			if (_entity == null || _entity.Player == null)
+				return false;
+			var drop = GetEntityDrop(_entity.EntityData);
+			if (drop == null)
+				return true;
+			return _entity.Player.Items.AddItems(drop, _entity.ViewGameObject, Plugins.StatisticTag.GarbageOut, ProcessMethod.Reject, DisplayType.Drop);
+		}
+
 		public static IEnumerable<EntityData> GetDroppers(ItemData _item)
 		{
 			if (_item == null || EntityDatabase.instance == null)

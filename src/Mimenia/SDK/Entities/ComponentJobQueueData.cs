@@ -276,6 +276,9 @@ namespace Mimenia.SDK.Entities
                 var data = drop.AsItem;
                 if (_koefs != null && data != null && _koefs.TryGetValue(data, out koef))
                     count = Mathf.RoundToInt(count * koef);
+                // A running festival multiplies what is collected (CBQuestManager.festivalMultiplier).
+                if (CBQuestManager.currentFestivalMultiplier > 1f)
+                    count = Mathf.RoundToInt(count * CBQuestManager.currentFestivalMultiplier);
                 var item = new Item(drop.ID, count);
                 if (items.AddItem(item, Entity.ViewGameObject, StatisticTag.RECIPE, _forced ? ProcessMethod.NoCheck : ProcessMethod.Reject, _displayType))
                 {

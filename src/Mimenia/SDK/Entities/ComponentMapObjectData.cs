@@ -203,6 +203,8 @@ namespace Mimenia.SDK.Entities
                 if (jobs != null && jobs.GotJob())
                     gui.OpenWindow<UIProgressInterface>(_entity);
             }
+            else if (Boiler.Instance != null && Boiler.Instance.BoilerEntityBase == _entity)
+                gui.OpenWindow<UIBoiler>(_entity);
             else if (_entity is EntityBusiness)
                 gui.OpenWindow<UIFactory>(_entity);
             else if (_entity is EntityProducer)
@@ -215,6 +217,10 @@ namespace Mimenia.SDK.Entities
                 gui.OpenWindow<UIMobsInterface>(_entity);
             else if (_entity is EntityDecoration)
                 gui.OpenWindow<UIDecorHint>(_entity);
+            else if (_entity is Festival)
+                gui.OpenWindow<UINewFestivalInterface>(_entity);
+            else if (EntityDatabase.instance != null && _entity.EntityData.id == EntityDatabase.instance.storeId)
+                UINewStorage.Show();
             else if (jobs != null && jobs.GotJob())
                 gui.OpenWindow<UIProgressInterface>(_entity);
         }

@@ -73,6 +73,12 @@ namespace Mimenia.SDK.Entities
         /// </summary>
         public static EntityBuilder CreateDraggable(EntityData _entity, bool _takeMoney)
         {
+            // A fence is no building of its own: it goes around the house it is dropped on.
+            if (_entity != null && _entity.Category == EntityCategory.Fence)
+            {
+                Fences.HouseFenceBuilder.Instance.StartPlacing(_entity, _takeMoney);
+                return null;
+            }
             EntityData site = DatabaseEntry;
             if (site == null || _entity == null)
             {

@@ -26,7 +26,8 @@ namespace Mimenia.SDK.Entities
         }
 
         public EntityJob(ItemCraftData _recipe)
-            : this(_recipe.Time, _recipe.Item.id, (int) _recipe.Item.Count)
+            // A recipe without an item (a repair paid in coins) is a job of its length only.
+            : this(_recipe.Time, _recipe.Item != null ? _recipe.Item.id : -1, _recipe.Item != null ? (int) _recipe.Item.Count : 0)
         {
         }
 

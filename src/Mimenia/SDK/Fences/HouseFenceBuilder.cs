@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
 using Pathfinding;
 using UnityEngine;
 
@@ -38,9 +39,17 @@ namespace Mimenia.SDK.Fences
             }
         }
 
+        private EntityData placing;
+        private bool placingTakeMoney;
+
         private void Awake()
         {
             instance = this;
+            // The fence piece shows its sprite (fence or door) on a renderer of its own.
+            if (FencePrefab != null && FencePrefab.GetComponentInChildren<SpriteRenderer>(true) == null)
+            {
+                FencePrefab.gameObject.AddComponent<SpriteRenderer>();
+            }
             PlayerData.SerializationUnsubscribe(SaveKey);
             PlayerData.SerializationSubscribe<JsonObject>(SaveKey, Serialize, Deserialize);
             Player.OnAfterLoaded += OnPlayerLoaded;
@@ -50,6 +59,70 @@ namespace Mimenia.SDK.Fences
         {
             PlayerData.SerializationUnsubscribe(SaveKey);
             Player.OnAfterLoaded -= OnPlayerLoaded;
+        }
+
+        /// <summary>
+        /// A fence card pulled out of the shop: the fence goes to the house the finger lifts over, paid
+        /// at its shop price when _takeMoney; lifted anywhere else, nothing is bought.
+        /// </summary>
+        public void StartPlacing(EntityData _fence, bool _takeMoney)
+        {
+            placing = _fence;
+            placingTakeMoney = _takeMoney;
+        }
+
+        private void Update()
+        {
+            // A fence whose house was not on the map yet (a city still loading) is laid once the house is there.
+            foreach (ushort entityId in fences.Keys)
+            {
+                if (!views.ContainsKey(entityId))
+                {
+                    ReBuild(entityId);
+                }
+            }
+            if (placing == null || Input.GetMouseButton(0))
+            {
+                return;
+            }
+            EntityData fence = placing;
+            placing = null;
+            if (GameCamera.instance == null)
+            {
+                return;
+            }
+            foreach (GameObject hit in GameCamera.instance.GetScreenPointObjects(Input.mousePosition))
+            {
+                MapObject map = hit.GetComponent<MapObject>();
+                EntityBase house = map != null && map.data != null ? map.data.Entity : null;
+                if (house != null && house.EntityData.Category == EntityCategory.House && house.Player != null && house.Player.IsCurrent())
+                {
+                    BuildFence(house, fence, placingTakeMoney);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Gives the house a fence of kind _fence (in place of the one it had), paying its price first when
+        /// _takeMoney, and lays it around the house.
+        /// </summary>
+        public void BuildFence(EntityBase _house, EntityData _fence, bool _takeMoney)
+        {
+            ushort id = _house.ID;
+            Payment.EventHandler build = () =>
+            {
+                fences[id] = _fence.id;
+                ReBuild(id);
+            };
+            if (_takeMoney)
+            {
+                Payment.Pay(_fence.Price(), StatisticTag.SHOP_BUY, build, null, _house.ViewGameObject);
+            }
+            else
+            {
+                build();
+            }
         }
 
         public bool FenceExists(ushort _entityId)

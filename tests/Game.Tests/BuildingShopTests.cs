@@ -1,0 +1,49 @@
+// Issue 6, jobs 1-5: the building shop, roads and paths, storage of buildings and selling, unlocking an area, repairing a building.
+using System.Linq;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Items;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class BuildingShopTests : GameTest
+{
+    // The tutorial played through as a player does: two pages, the mushroom, two pages.
+    void FinishTutorial()
+    {
+        foreach (var line in new[] { "wait 1", "click GUI/UITutorialInterface/nextButton", "wait 1", "click GUI/UITutorialInterface/nextButton", "wait 1",
+            "tap Mushroom#43", "wait 3", "click GUI/UITutorialInterface/nextButton", "wait 5", "click GUI/UITutorialInterface/nextButton", "wait 1" })
+            Assert.DoesNotContain("error", Type(line));
+    }
+
+    int Coins => Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
+
+    // Job 1: the HUD's shop button, a card dragged onto a free map point: the site is paid, builds for its time and a tap
+    // on it puts up the house, which counts for the player; a card above the player's level is refused.
+    [Fact]
+    public void ShopCardDraggedOntoTheMapBuildsAPaidHouse()
+    {
+        FinishTutorial();
+        int coins = Coins;
+        var shop = Type("click GUI/MainInterface/shopButton") + Type("show GUI/ShopWindow");
+        Assert.Contains("nameText \"Cottage\"", shop);
+        Assert.Contains("descriptionText \"Needs level 3\"", shop);
+        Type("drag GUI/ShopWindow/items/Content/ShopItem1 18,16");
+        Assert.Empty(Player.Current.Entities.GetEntities<EntityBuilder>());
+        Assert.Equal(coins, Coins);
+
+        Assert.Equal("", Type("drag GUI/ShopWindow/items/Content/ShopItem0 18,16"));
+        var site = Player.Current.Entities.GetEntities<EntityBuilder>().Single();
+        Assert.Equal(coins - 100, Coins);
+        Type("click GUI/ShopWindow/closeButton");
+        Type("wait 10");
+        Type("tap " + site.ViewGameObject.name);
+        Assert.NotNull(site);
+        Type("wait 25");
+        Type("tap " + site.ViewGameObject.name);
+        Assert.Equal(3, Player.Current.Entities.GetEntities(EntityDatabase.instance[10]).Count);
+        Assert.Empty(Player.Current.Entities.GetEntities<EntityBuilder>());
+        Assert.Empty(Runtime.Errors);
+    }
+}

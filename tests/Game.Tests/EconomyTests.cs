@@ -1,0 +1,168 @@
+// Paying, the bank and special offers, the boiler, debris and clickers, population: played as typed commands.
+using System.Linq;
+using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class EconomyTests : GameTest
+{
+    const int Coins = 1, Gems = 2, Exp = 3, Wheat = 10, Hammer = 30;
+    const string Tool = "GUI/UIGarbageInterface/RecieptItems/DragItemPrefab";
+
+    public EconomyTests()
+    {
+        Type("wait 1");
+        // The tutorial's two opening pages, as a player turns them.
+        Type("click GUI/UITutorialInterface/nextButton");
+        Type("click GUI/UITutorialInterface/nextButton");
+    }
+
+    static int Count(int id) => Player.Current.Items.ItemCount(id);
+
+    static void Give(int id, int count) =>
+        Player.Current.Items.AddItem(id, count, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
+
+    static EntityGarbage Debris(string name) =>
+        Player.Current.Entities.GetEntities<EntityGarbage>().First(e => e.ViewGameObject != null && e.ViewGameObject.name == name);
+
+    // Taps the debris and drags its tool over it.
+    void UseTool(string debris)
+    {
+        Type("tap " + debris);
+        Type("wait 1");
+        Type("drag " + Tool + " " + debris);
+    }
+
+    [Fact]
+    public void PayingTakesOwnedGoodsOffersAShortageForGemsAndSendsToTheBank()
+    {
+        // A shortage of goods: the hammer is offered for gems; OK takes them.
+        UseTool("Stones#37");
+        var offer = Type("show GUI/UINeedResourcesInterface");
+        Assert.Contains("countText \"1\"", offer);
+        Assert.Contains("priceText \"1\"", offer);
+        Type("click GUI/UINeedResourcesInterface/okButton");
+        Assert.Equal(24, Count(Gems));
+        Assert.Equal(1, Debris("Stones#37").Lives);
+
+        // Enough of everything: the owned hammer is paid at once, no window.
+        Give(Hammer, 1);
+        UseTool("Stones#37");
+        Assert.Contains("error", Type("show GUI/UINeedResourcesInterface"));
+        Assert.Equal(0, Count(Hammer));
+        Assert.Equal(24, Count(Gems));
+
+        // A gem price the player cannot pay opens the gem bank.
+        Player.Current.Items.RemoveItem(Gems, Count(Gems), null, StatisticTag.QUEST);
+        UseTool("Stones#39");
+        Type("click GUI/UINeedResourcesInterface/okButton");
+        Assert.Contains("titleText \"Buy gems\"", Type("show GUI/UIBank"));
+        Assert.Equal(2, Debris("Stones#39").Lives);
+        Assert.Empty(Runtime.Errors);
+    }
+
+    [Fact]
+    public void TheBankSellsItsPacksOnlyWhenTheStorePaysAndAnOfferRunsItsTime()
+    {
+        Type("click GUI/MainInterface/addCoinsButton");
+        Type("wait 1");
+        var bank = Type("show GUI/UIBank");
+        Assert.Contains("countText \"6000\"", bank);
+        Assert.Contains("priceText \"$9.99\"", bank);
+        Type("click GUI/UIBank/items/container/BankItem0");
+        Assert.Equal(1000, Count(Coins));
+        Billing.AppStore.SucceedNextPurchase();
+        Type("click GUI/UIBank/items/container/BankItem0");
+        Assert.Equal(2000, Count(Coins));
+        Type("click GUI/UIBank/closeButton");
+
+        // Level 3 brings the gem offer: the HUD shows its time, its window opens, buying it ends it.
+        Give(Exp, 200);
+        Type("wait 10");
+        Assert.NotEqual("", Commands.Find("GUI/MainInterface/specialOfferTime").GetComponent<UnityEngine.UI.Text>().text);
+        var window = Type("show GUI/UISuperOfferInterface");
+        Assert.Contains("\"-60%\"", window);
+        Billing.AppStore.SucceedNextPurchase();
+        Type("click GUI/UISuperOfferInterface/buyNowButton");
+        Assert.Equal(25 + 120, Count(Gems));
+        Assert.Contains("error", Type("show GUI/MainInterface/SpecialOfferButton"));
+        Assert.Empty(Runtime.Errors);
+    }
+
+    [Fact]
+    public void TheBoilerTakesOneUnitASlotGivesItBackBrewsAndKeepsItsSlotsOverARestart()
+    {
+        const string Drag = "drag GUI/UIBoiler/ingridients/container/ColorDragItem0 GUI/UIBoiler/tasks";
+        Type("tap boiler#53");
+        Type(Drag);
+        Type(Drag);
+        Assert.Equal(3, Count(Wheat));
+        Type("click GUI/UIBoiler/tasks/container/ReceipeItem1");
+        Assert.Equal(4, Count(Wheat));
+        Assert.Null(Boiler.Instance.BoilerLoadedItems[1]);
+        Type(Drag);
+        Assert.False(Commands.Execute("quit", new System.IO.StringWriter()));
+
+        Scene.Setup();
+        Type("wait 1");
+        Assert.Equal(new[] { Wheat, Wheat }, Boiler.Instance.BoilerLoadedItems.Where(i => i != null).Select(i => i.id));
+        Type("tap boiler#53");
+        Type(Drag);
+        Type("click GUI/UIBoiler/StartButton");
+        Assert.Equal(2, Count(Wheat));
+        Assert.Contains("titleText \"Cauldron\"", Type("tap boiler#53") + Type("show GUI/UIProgressInterface"));
+        var job = Boiler.Instance.BoilerJobQueueData.GetCurrentJob();
+        Assert.Contains(job.ItemId, new[] { 12, 18 });
+        Assert.Empty(Runtime.Errors);
+    }
+
+    [Fact]
+    public void DebrisLosesALifePerToolAndKeepsItOverARestartAndClickersPayOnTap()
+    {
+        Type("tap Mushroom#43");
+        Assert.Equal(1005, Count(Coins));
+        Type("tap Mushroom#43");
+        Assert.Equal(1005, Count(Coins));
+
+        Give(Hammer, 1);
+        UseTool("Stones#37");
+        Assert.Equal(0, Count(Hammer));
+        Assert.Equal(1025, Count(Coins));
+        Assert.Equal(1, Debris("Stones#37").Lives);
+        Assert.False(Commands.Execute("quit", new System.IO.StringWriter()));
+
+        Scene.Setup();
+        Type("wait 1");
+        Assert.Equal(1, Debris("Stones#37").Lives);
+        Assert.Equal(2, Debris("Stones#39").Lives);
+        Assert.Empty(Runtime.Errors);
+    }
+
+    [Fact]
+    public void PopulationCountsHousesAndAtTheLimitTheHudWarnsAndHousesAreRefused()
+    {
+        Assert.Contains("peopleCount \"20\"", Type("show GUI/MainInterface"));
+        Type("click GUI/MainInterface/peopleButton");
+        var hint = Type("show GUI/UIHintInterface");
+        Assert.Contains("currentCountText \"20\"", hint);
+        Assert.Contains("maxCountText \"100\"", hint);
+        Type("click GUI/WindowBackground");
+
+        // Past the limit the HUD count turns red, the people button asks for houses and the shop refuses them.
+        Player.Current.Population.Limit = 15;
+        Assert.Equal(ItemPrefab.BadColor, Commands.Find("GUI/MainInterface/peopleCount").GetComponent<UnityEngine.UI.Text>().color);
+        Type("click GUI/MainInterface/peopleButton");
+        Type("wait 1");
+        Assert.Contains("titleText \"Not enough room\"", Type("show GUI/NeedPeopleMessages"));
+        Type("click GUI/NeedPeopleMessages/okButton");
+        Type("click GUI/MainInterface/shopButton");
+        Type("drag GUI/ShopWindow/items/Content/ShopItem0 Map/area_town");
+        Type("wait 1");
+        Assert.Equal(2, Type("show Player").Split('\n').Count(l => l.Contains("HouseSmall#")));
+        Assert.Contains("titleText", Type("show GUI/NeedPeopleMessages"));
+        Assert.Empty(Runtime.Errors);
+    }
+}

@@ -1,0 +1,100 @@
+// Quests, orders and deliveries as a player plays them (issue 8, jobs 1-4).
+using System.Linq;
+using Mimenia.SDK;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class QuestTests : GameTest
+{
+    const string QuestButton = "GUI/MainInterface/questGuiList/container/UiActiveQuestButton0/button";
+
+    // The opening tutorial played through: Granny's dialogs, the mushroom, her reward.
+    void FinishTutorial()
+    {
+        foreach (var line in new[] { "wait 2", "click GUI/UITutorialInterface/nextButton", "wait 1", "click GUI/UITutorialInterface/nextButton",
+            "wait 1", "tap Mushroom#43", "wait 3", "click GUI/UITutorialInterface/nextButton", "wait 6", "click GUI/UITutorialInterface/nextButton", "wait 3" })
+            Type(line);
+    }
+
+    static void Gain(int id, int count) =>
+        Player.Current.Items.AddItem(id, count, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
+
+    [Fact]
+    public void StoryQuestBeginsShowsItsProgressPaysItsRewardOnceAndSurvivesARestart()
+    {
+        FinishTutorial();
+        Type("click GUI/MainInterface/QuestNotification/Panel");
+        Type("wait 2");
+        Type("click " + QuestButton);
+        Type("wait 1");
+        var window = Type("show GUI/QuestsInterface");
+        Assert.Contains("The first harvest", window);
+        Assert.Contains("itemProgress \"0/5\"", window);
+        Assert.Contains("infoButton [button]", window);
+        Type("click GUI/QuestsInterface/takeRewardButton");
+        Type("wait 1");
+
+        Gain(10, 2);                                  // two wheat harvested
+        Assert.False(Commands.Execute("quit", new System.IO.StringWriter()));
+        Scene.Setup();
+        Type("wait 3");
+        Type("click " + QuestButton);
+        Type("wait 1");
+        Assert.Contains("itemProgress \"2/5\"", Type("show GUI/QuestsInterface"));
+        Type("click GUI/QuestsInterface/takeRewardButton");
+        Type("wait 1");
+
+        Gain(10, 3);
+        int coins = Player.Current.Items.ItemCount(1);
+        Type("click " + QuestButton);
+        Type("wait 1");
+        window = Type("show GUI/QuestsInterface");
+        Assert.Contains("itemProgress \"5/5\"", window);
+        Assert.DoesNotContain("takeRewardButton [button] \"Ok\"", window);
+        Type("click GUI/QuestsInterface/takeRewardButton");
+        Type("wait 3");
+        Assert.Equal(coins + 60, Player.Current.Items.ItemCount(1));
+        Assert.True(Player.Current.Quests.IsComplete(QuestDatabase.Instance[10]));
+        Type("wait 3");
+        Assert.Equal(coins + 60, Player.Current.Items.ItemCount(1));
+        Assert.Empty(Runtime.Errors);
+    }
+    [Fact]
+    public void CitizenOpensItsQuestOnTapIsPaidByDraggingTheGoodsAndRefuseDropsAQuest()
+    {
+        FinishTutorial();
+        var citizen = Player.Current.Entities.GetEntities<EntityCitizen>().First(c => c.GetType() == typeof(EntityCitizen) && c.IsWaitingForQuest);
+        var name = citizen.ViewGameObject.name;
+        var task = citizen.Quest.tasks[0];
+        var rewards = citizen.Quest.rewards.ToDictionary(r => r.itemID, r => r.itemCount);
+        Type("tap " + name);
+        Type("wait 1");
+        var window = Type("show GUI/UIMobsInterface");
+        Assert.Contains("countText \"" + Player.Current.Items.ItemCount(task.itemID) + "/" + task.itemCount + "\"", window);
+        Type("click GUI/UIMobsInterface/waitButton");
+        Assert.StartsWith("error:", Type("show GUI/UIMobsInterface"));
+
+        Gain(task.itemID, task.itemCount);
+        int goods = Player.Current.Items.ItemCount(task.itemID);
+        int coins = Player.Current.Items.ItemCount(1);
+        Type("tap " + name);
+        Type("wait 1");
+        Type("drag GUI/UIMobsInterface/taskItems/DragItemPrefab " + name);
+        Type("wait 2");
+        Assert.Equal(goods - task.itemCount, Player.Current.Items.ItemCount(task.itemID));
+        Assert.Equal(coins + rewards[1], Player.Current.Items.ItemCount(1));
+        Assert.Null(citizen.Quest);
+
+        var other = Player.Current.Entities.GetEntities<EntityCitizen>().First(c => c.GetType() == typeof(EntityCitizen) && c.IsWaitingForQuest);
+        Type("tap " + other.ViewGameObject.name);
+        Type("wait 1");
+        Type("click GUI/UIMobsInterface/noButton");
+        Type("wait 1");
+        Assert.False(other.IsWaitingForQuest);
+        Assert.Equal(coins + rewards[1], Player.Current.Items.ItemCount(1));
+        Assert.Empty(Runtime.Errors);
+    }
+
+}
