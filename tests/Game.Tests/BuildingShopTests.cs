@@ -10,13 +10,6 @@ using Xunit;
 public class BuildingShopTests : GameTest
 {
     // The tutorial played through as a player does: two pages, the mushroom, two pages.
-    void FinishTutorial()
-    {
-        foreach (var line in new[] { "wait 1", "click GUI/UITutorialInterface/nextButton", "wait 1", "click GUI/UITutorialInterface/nextButton", "wait 1",
-            "tap Mushroom#43", "wait 3", "click GUI/UITutorialInterface/nextButton", "wait 5", "click GUI/UITutorialInterface/nextButton", "wait 1" })
-            Assert.DoesNotContain("error", Type(line));
-    }
-
     int Coins => Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
 
     // Job 1: the HUD's shop button, a card dragged onto a free map point: the site is paid, builds for its time and a tap

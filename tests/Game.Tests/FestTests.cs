@@ -16,21 +16,6 @@ public class FestivalTutorialTests : GameTest
     static int Count(int id) => Player.Current.Items.ItemCount(id);
 
     // The opening tutorial, played through as a player does.
-    void FinishTutorial()
-    {
-        Type("wait 1");
-        Type("click " + Tut + "/nextButton");
-        Type("wait 1");
-        Type("click " + Tut + "/nextButton");
-        Type("wait 1");
-        Type("tap Mushroom#43");
-        Type("wait 3");
-        Type("click " + Tut + "/nextButton");
-        Type("wait 1");
-        Type("click " + Tut + "/nextButton");
-        Type("wait 1");
-    }
-
     void Restart()
     {
         Type("quit");

@@ -23,6 +23,14 @@ public abstract class GameTest : IDisposable
         return output.ToString();
     }
 
+    // Plays the opening tutorial through as a player does: Next, Next, the mushroom, Next, Next.
+    protected void FinishTutorial()
+    {
+        foreach (var line in new[] { "wait 2", "click GUI/UITutorialInterface/nextButton", "wait 1", "click GUI/UITutorialInterface/nextButton", "wait 1",
+            "tap Mushroom#43", "wait 3", "click GUI/UITutorialInterface/nextButton", "wait 6", "click GUI/UITutorialInterface/nextButton", "wait 3" })
+            Assert.DoesNotContain("error", Type(line));
+    }
+
     public void Dispose()
     {
         if (Directory.Exists(SaveDir)) Directory.Delete(SaveDir, true);

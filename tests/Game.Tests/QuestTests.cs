@@ -11,13 +11,6 @@ public class QuestTests : GameTest
     const string QuestButton = "GUI/MainInterface/questGuiList/container/UiActiveQuestButton0/button";
 
     // The opening tutorial played through: Granny's dialogs, the mushroom, her reward.
-    void FinishTutorial()
-    {
-        foreach (var line in new[] { "wait 2", "click GUI/UITutorialInterface/nextButton", "wait 1", "click GUI/UITutorialInterface/nextButton",
-            "wait 1", "tap Mushroom#43", "wait 3", "click GUI/UITutorialInterface/nextButton", "wait 6", "click GUI/UITutorialInterface/nextButton", "wait 3" })
-            Type(line);
-    }
-
     static void Gain(int id, int count) =>
         Player.Current.Items.AddItem(id, count, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
 
