@@ -112,11 +112,11 @@ public static class Commands
         ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
     }
 
-    // A map object without a touch handler of its own (a vehicle) is found by the camera's click handling at its point.
+    // A touch on the map at the object's screen point, through the camera's own click handling (its locks and OnClick).
     static void Tap(GameObject go)
     {
-        if (ExecuteEvents.GetEventHandler<IPointerClickHandler>(go) == null && GameCamera.instance != null) GameCamera.instance.Click(Pointer(go).position);
-        else Click(go);
+        if (GameCamera.instance == null) { Click(go); return; }
+        GameCamera.instance.Click(Pointer(go).position);
     }
 
     // Typed text in an input field, as the keyboard leaves it.

@@ -344,17 +344,24 @@ public class GameCamera : MonoBehaviour
 		return GetScreenPointObjects(Input.mousePosition);
 	}
 
-	// The map objects under the screen point, the nearest first; an object inside another one that
-	// is hit too comes before it.
+	// The map objects under the screen point; an object inside another one that is hit too comes
+	// before it, then the one standing nearest the point on the screen, then the one taking the least
+	// of the screen (the picking boxes are coarse: a citizen by a house, a house in a large area's box
+	// or a stone on a square is what the touch aims at), then the nearest.
 	public GameObject[] GetScreenPointObjects(Vector2 _screenPoint)
 	{
 		List<GameObject> hits = new List<GameObject>();
+		Dictionary<GameObject, Rect> rects = new Dictionary<GameObject, Rect>();
 		if (camera == null)
 			return hits.ToArray();
 		foreach (GameObject candidate in Candidates())
 		{
-			if (ScreenRect(Pick(candidate)).Contains(_screenPoint))
+			Rect rect = ScreenRect(Pick(candidate));
+			if (rect.Contains(_screenPoint))
+			{
 				hits.Add(candidate);
+				rects[candidate] = rect;
+			}
 		}
 		Vector3 forward = camera.transform.forward;
 		Vector3 eye = camera.transform.position;
@@ -364,6 +371,13 @@ public class GameCamera : MonoBehaviour
 				return -1;
 			if (IsInside(b.transform, a.transform))
 				return 1;
+			int byAim = ((Vector2)camera.WorldToScreenPoint(a.transform.position) - _screenPoint).sqrMagnitude
+				.CompareTo(((Vector2)camera.WorldToScreenPoint(b.transform.position) - _screenPoint).sqrMagnitude);
+			if (byAim != 0)
+				return byAim;
+			int bySize = (rects[a].width * rects[a].height).CompareTo(rects[b].width * rects[b].height);
+			if (bySize != 0)
+				return bySize;
 			return Vector3.Dot(Pick(a).center - eye, forward).CompareTo(Vector3.Dot(Pick(b).center - eye, forward));
 		});
 		return hits.ToArray();

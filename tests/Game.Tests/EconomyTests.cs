@@ -20,6 +20,13 @@ public class EconomyTests : GameTest
         Type("click GUI/UITutorialInterface/nextButton");
     }
 
+    // The rest of the opening tutorial (its mushroom and last two pages): till then its locks keep touches off the map.
+    void EndTutorial()
+    {
+        foreach (var line in new[] { "wait 1", "tap Mushroom#43", "wait 3", "click GUI/UITutorialInterface/nextButton", "wait 6", "click GUI/UITutorialInterface/nextButton", "wait 3" })
+            Type(line);
+    }
+
     static int Count(int id) => Player.Current.Items.ItemCount(id);
 
     static void Give(int id, int count) =>
@@ -39,6 +46,7 @@ public class EconomyTests : GameTest
     [Fact]
     public void PayingTakesOwnedGoodsOffersAShortageForGemsAndSendsToTheBank()
     {
+        EndTutorial();
         // A shortage of goods: the hammer is offered for gems; OK takes them.
         UseTool("Stones#37");
         var offer = Type("show GUI/UINeedResourcesInterface");
@@ -96,6 +104,7 @@ public class EconomyTests : GameTest
     public void TheBoilerTakesOneUnitASlotGivesItBackBrewsAndKeepsItsSlotsOverARestart()
     {
         const string Drag = "drag GUI/UIBoiler/ingridients/container/ColorDragItem0 GUI/UIBoiler/tasks";
+        EndTutorial();
         Type("tap boiler#53");
         Type(Drag);
         Type(Drag);
@@ -122,15 +131,15 @@ public class EconomyTests : GameTest
     [Fact]
     public void DebrisLosesALifePerToolAndKeepsItOverARestartAndClickersPayOnTap()
     {
+        EndTutorial();
+        Assert.Equal(1055, Count(Coins));
         Type("tap Mushroom#43");
-        Assert.Equal(1005, Count(Coins));
-        Type("tap Mushroom#43");
-        Assert.Equal(1005, Count(Coins));
+        Assert.Equal(1055, Count(Coins));
 
         Give(Hammer, 1);
         UseTool("Stones#37");
         Assert.Equal(0, Count(Hammer));
-        Assert.Equal(1025, Count(Coins));
+        Assert.Equal(1075, Count(Coins));
         Assert.Equal(1, Debris("Stones#37").Lives);
         Assert.False(Commands.Execute("quit", new System.IO.StringWriter()));
 

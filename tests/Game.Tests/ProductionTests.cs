@@ -17,7 +17,7 @@ public class ProductionTests : GameTest
     [Fact]
     public void DraggingARecipeOntoTheBakeryPaysItsWheatAndTheBasketCollectsTheFlour()
     {
-        Type("wait 1");
+        FinishTutorial();
         Type("tap Bakery#27");
         var window = Type("show GUI/UIProduceInterface/RecieptItems");
         // Flour (level 1) first and open; the level-2 and level-3 recipes after it, showing the level they need.
@@ -40,7 +40,7 @@ public class ProductionTests : GameTest
     [Fact]
     public void GemsFinishTheJobAtOnceAndTooFewOpenTheGemBank()
     {
-        Type("wait 1");
+        FinishTutorial();
         Type("tap Bakery#27");
         Type("drag " + Recipe + " Bakery#27");
         Type("tap Bakery#27");
@@ -66,7 +66,7 @@ public class ProductionTests : GameTest
     [Fact]
     public void AReadyBakeryShowsItsDropBubbleAndAMaterialsHintOpensTheShopOnItsProducer()
     {
-        Type("wait 1");
+        FinishTutorial();
         Type("tap Bakery#27");
         Type("drag " + Recipe + " Bakery#27");
         Type("wait 31");
@@ -85,7 +85,7 @@ public class ProductionTests : GameTest
     [Fact]
     public void TheStorageWindowCountsTheGoodsAndExtendingItBuysTheMissingMaterialsForGems()
     {
-        Type("wait 1");
+        FinishTutorial();
         Type("tap Storage#21");
         var storage = Type("show GUI/UINewStorage");
         Assert.Contains("nameText \"Materials\"", storage);
@@ -97,7 +97,7 @@ public class ProductionTests : GameTest
         Type("click GUI/UIExtendStorageInterface/extendButton");
         Type("click GUI/UINeedResourcesInterface/okButton");
         Assert.Equal(75, Items.Size);
-        Assert.Equal(500, Items.ItemCount(Items.Coins.id));
+        Assert.Equal(555, Items.ItemCount(Items.Coins.id));
         Assert.Equal(0, Items.ItemCount(Bricks));
         Assert.True(Items.ItemCount(Items.Gems.id) < 25);
     }

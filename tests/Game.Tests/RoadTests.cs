@@ -1,0 +1,22 @@
+using Mimenia.SDK;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Road;
+using Pathfinding;
+using UnityEngine;
+using Xunit;
+
+public class RoadTests : GameTest
+{
+    // A Road card from the shop's Roads tab, dropped on an empty cell, lays one tile there and charges its price (10).
+    [Fact]
+    public void RoadCardDroppedOnMapLaysTileAndChargesPrice()
+    {
+        FinishTutorial();
+        int coins = Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
+        Type("click GUI/MainInterface/shopButton"); Type("wait 1");
+        Type("click GUI/ShopWindow/tabs/TabItem5"); Type("wait 1");
+        Assert.DoesNotContain("error", Type("drag GUI/ShopWindow/items/Content/ShopItem0 19,16"));
+        Assert.True(TheRoad.Instance.Points.ContainsKey((Int3)new Vector3(19.5f, 0, 16.5f)));
+        Assert.Equal(coins - 10, Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+    }
+}
