@@ -68,7 +68,18 @@ public static class Commands
     }
 
     static GameObject FindMapObject(string name) =>
-        GameObject.Find(name) ?? throw new CommandException("no such map object: " + name);
+        GameObject.Find(name) ?? Nth(name) ?? throw new CommandException("no such map object: " + name);
+
+    // `name[N]`: the Nth (from 0) of the shown objects sharing that name under one parent (the train's carriages).
+    static GameObject Nth(string name)
+    {
+        var open = name.LastIndexOf('[');
+        if (open < 0 || !name.EndsWith("]") || !int.TryParse(name.Substring(open + 1, name.Length - open - 2), out var n)) return null;
+        var first = GameObject.Find(name.Substring(0, open));
+        if (first == null || first.transform.parent == null) return n == 0 ? first : null;
+        return first.transform.parent.Cast<Transform>().Select(t => t.gameObject)
+            .Where(g => g.name == first.name && g.activeInHierarchy).ElementAtOrDefault(n);
+    }
 
     // A drop on a map point `x,z` (a free spot of the ground) is a drop on a marker standing there.
     static void DragTo(GameObject source, string target)

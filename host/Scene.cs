@@ -122,9 +122,17 @@ public static class Scene
             typeof(QuestManagerBoard), typeof(QuestManagerCamelcade), typeof(QuestManagerBoat), typeof(Population), typeof(AreaSavedata), typeof(FriendReward), typeof(AchievementManager));
         Root("Map", typeof(AstarPath), typeof(Map), typeof(AreaManager), typeof(AreaInfoByOrder), typeof(Mimenia.SDK.Road.TheRoad), typeof(Mimenia.SDK.Road.Path),
             typeof(HouseFenceBuilder), typeof(ClickerManager), typeof(CitizenSpawner), typeof(CarSpawner));
+        ClickerAreas();
         // The ship flies under a scene object of its own (its route is read in its parent's space).
         Root("FlyingShip", typeof(VehicleRoutes), typeof(FlyingShip)).transform.SetParent(new GameObject("Sky").transform, false);
-        Root("Boat", typeof(VehicleRoutes), typeof(Boat));
+        // The boat sails on the sea as the ship flies in the sky, with its wake (the particles it plays under way) and its
+        // pier, which shows its repaired or broken look (PortViewer).
+        var boat = Root("Boat", typeof(VehicleRoutes), typeof(ParticleSystem), typeof(Boat), typeof(PortViewer));
+        boat.transform.SetParent(new GameObject("Sea").transform, false);
+        // The port's model carries its board of the flying ship's orders, lit once the port is repaired.
+        var portBoard = Model("Port", "PortBoard", typeof(PortBoard));
+        // and its safe, which plays while an order's reward waits there (QuestManagerBoard.ShowSafe).
+        Model("Port", "safe", typeof(Animator));
         // The train is part of the railway station's model, whose view hands it its owner (IEntityView).
         // It waits at the end of its route, on the rails before the station (21.5, 0, 5).
         var train = Model("RailwayStation", "Train", typeof(VehicleRoutes), typeof(Train));
@@ -133,14 +141,28 @@ public static class Scene
         Root("Festival", typeof(FestivalManager));
         Root("Boiler", typeof(Boiler));
         Root("Services", typeof(SpecialOffers), typeof(PushNotifications), typeof(BundleManager), typeof(CityBillboard), typeof(CharacterPrefabs));
+        // The tourists' stall: the paths its customers walk (data/CustomerStall.json).
+        Root("CustomerStall", typeof(CustomerStall));
+        // The effects pool (PoolManager.Pools["particles"]) with its puff, which the repaired port plays.
+        var puff = DataPrefabs.Create("Puff");
+        new GameObject("particle", typeof(ParticleSystem)).transform.SetParent(puff.transform, false);
+        Root("particles", typeof(SpawnPool)).GetComponent<SpawnPool>().CreatePrefabPool(new PrefabPool(puff.transform));
         // The delivery station's script sits on its building's model, beside the view and map object it reads.
-        Assets(Model("DeliveryStation", null, typeof(DeliveryStation)), "orderLinePrefab", "markPrefab", "car");
+        var delivery = Model("DeliveryStation", null, typeof(DeliveryStation), typeof(Mimenia.SDK.Entities.MapObject));
+        Assets(delivery, "orderLinePrefab", "markPrefab", "car");
+        // The prince's model carries his sword, shown once his quest is done.
+        Model("Prince", null, typeof(Prince));
         VersionChanges();
         // The GUI root: the manager, the main interface and the windows the code finds rather than opens.
         Root("GUI", typeof(Canvas), typeof(GUIManager), typeof(HUD), typeof(Bubbles), typeof(FontSizeSettings));
         var gui = GameObject.Find("GUI").transform;
         // The map's prefab fields (the car prefabs CarSpawner spawns) as the prefab rules give them.
         GUIManager.Instance.Prepare(GameObject.Find("Map"));
+        // The delivery car and the train's carriage, as their prefab rules give them.
+        GUIManager.Instance.Prepare(delivery);
+        GUIManager.Instance.Prepare(train.GetComponent<Train>().defaultCarriage.gameObject);
+        GUIManager.Instance.Prepare(boat);
+        GUIManager.Instance.Prepare(portBoard);
         Gui(gui, "WindowBackground", typeof(WindowBackground), typeof(TweenAlpha));
         Gui(gui, "Vignette", typeof(GUIVignette));
         Gui(gui, "SoaringText", typeof(SoaringText));
@@ -155,6 +177,17 @@ public static class Scene
             typeof(UIHintInterface), typeof(UINewFestivalInterface), typeof(NeedPeopleMessages), typeof(UITutorialInterface), typeof(UISuperFriendly),
             typeof(UIProgressFestival), typeof(UICarQuests), typeof(UISaleItem), typeof(UIAchievementInterface) })
             Gui(gui, window.Name, window);
+        // The offer to store a building dropped on the storage, with its sell button: it offers the building
+        // (UIMainInterface's dragged object) for sale instead (an editor-wired call in the game).
+        var store = Gui(gui, "UIMoveBuildingsInStorage", typeof(UIMoveBuildingsInStorage));
+        var sell = new GameObject("sellButton", typeof(UnityEngine.UI.Button));
+        sell.transform.SetParent(store.transform, false);
+        sell.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
+        {
+            var building = UIMainInterface.MainInterface.draggedObject.GetComponent<EntityView>().Entity;
+            store.GetComponent<UIMoveBuildingsInStorage>().Close();
+            UISaleBuilding.Show(building);
+        });
         // The prefabs of windows GUIManager makes when asked for, where data/ holds their fields.
         foreach (var type in typeof(WindowBase).Assembly.GetTypes())
             if (typeof(WindowBase).IsAssignableFrom(type) && !type.IsAbstract && File.Exists(System.IO.Path.Combine(DataDir, type.Name + ".json"))
@@ -187,6 +220,20 @@ public static class Scene
         free.LaunchOnTrigger = scene.AddComponent<Mimenia.SDK.Tutorial.Tutorial>();
         scene.AddComponent<Mimenia.SDK.Tutorial.TutorialStageDialog>().Text = new StringLocale("vc_free_area");
         scene.SetActive(true);
+    }
+
+    // The map's clicker area (Map/ClickerArea), whose pickups the map's ClickerManager spawns: the scene gives it its owner,
+    // data/ClickerArea.json its groups and their bounds (read once the owner is there, as a scene's reference is).
+    static void ClickerAreas()
+    {
+        var go = new GameObject("ClickerArea");
+        go.SetActive(false);
+        go.transform.SetParent(GameObject.Find("Map").transform, false);
+        var area = go.AddComponent<ClickerArea>();
+        typeof(ClickerArea).GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(area, ClickerManager.Instance);
+        Load(area, "ClickerArea");
+        ClickerManager.Instance.Areas.Add(area);
+        go.SetActive(true);
     }
 
     // Scripts an entity type's blank model carries, given their data: on the model itself (child null) or on a child of

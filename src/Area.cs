@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 
 // A zone of the map that the player unlocks to build in. ZoneBorder is its extent on the map. A tap on a
 // locked area says what it needs or offers it for its price.
-public class Area : MonoBehaviour, IPointerClickHandler
+public class Area : MonoBehaviour, IPointerClickHandler, Mimenia.SDK.IClickable
 {
 	// An area as data describes it.
 	[Serializable]
@@ -68,8 +68,16 @@ public class Area : MonoBehaviour, IPointerClickHandler
 		area.UnlockedByDefault = _settings.UnlockedByDefault;
 		area.IsClickable = _settings.IsClickable;
 		area.zoneBorder = _settings.ZoneBorder;
+		// The ground of the area takes the touches on it (GameCamera picks map objects by their colliders).
+		var ground = go.AddComponent<BoxCollider>();
+		ground.size = _settings.ZoneBorder.size;
 		go.SetActive(true);
 		return area;
+	}
+
+	public void OnTap()
+	{
+		OnPointerClick(null);
 	}
 
 	public void OnPointerClick(PointerEventData _eventData)

@@ -605,6 +605,7 @@ public class CBQuestManager : PlayerStored
 	public CarQuestInfo GenerateCarQuestInfo(bool checkOverflow = false)
 	{
 		List<int> enabledItems = new List<int>();
+		foreach (var e in ItemDatabase.instance.entries) if (e is ItemData d && d.Category == ItemCategory.Produceable && d.Level <= Player.Current.level) enabledItems.Add(d.id);
 		CarQuestInfo info = null;
 
 		//если есть предустановленные квесты - генерируем их
@@ -644,8 +645,6 @@ public class CBQuestManager : PlayerStored
 			if (checkOverflow)
 			{
 				int itemId = 0;
-				// enabledItems is a fresh, empty list here, so this loop and the item picks below
-				// that depend on it have nothing to iterate.
 				foreach (int enabledItem in enabledItems)
 				{
 					int maxOverflowCount = 0;

@@ -85,6 +85,8 @@ public class ClickerManager : MonoBehaviour
 		Player player = Player.Current;
 		if (player == null || !player.Loaded || player.Entities == null)
 			return;
+		if (!areasStarted)
+			StartAreas();
 		List<EntityClicker> clickers = player.Entities.GetEntities<EntityClicker>();
 		known.RemoveWhere(c => c == null || !clickers.Contains(c));
 		foreach (EntityClicker gone in new List<EntityClicker>(regrowing.Keys))
@@ -110,6 +112,22 @@ public class ClickerManager : MonoBehaviour
 				clicker.IsActive = true;
 			}
 		}
+	}
+
+	private bool areasStarted;
+
+	// Once the city is loaded the areas fill with pickups, spawned from the "clickers" pool of the default prefab.
+	private void StartAreas()
+	{
+		areasStarted = true;
+		SpawnPool pool;
+		if (!PoolManager.Pools.TryGetValue(PoolName, out pool))
+			pool = PoolManager.Pools.Create(PoolName);
+		if (DefaultObject != null && !pool.prefabPools.ContainsKey(DefaultObject.name))
+			pool.CreatePrefabPool(new PrefabPool(DefaultObject.transform));
+		foreach (ClickerArea area in Areas)
+			if (area != null)
+				area.Activate();
 	}
 
 	public ClickerArea this[int _index]

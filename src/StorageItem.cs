@@ -60,7 +60,15 @@ public class StorageItem : ClickableItemPrefab
         if (UINewStorage._numberBox > -1)
             UILoadGoods.Show(new Item(myId, 1), UINewStorage._numberBox);
         else
+        {
             base.OnPointerUp(eventData);
+            // The cell opens the sale dialog for what it holds (UISaleItem.Init takes either kind).
+            var sale = GUIManager.Instance.GetWindow<UISaleItem>();
+            if (entityData != null) sale.Init(entityData); else sale.Init(new Item(myId, 0));
+            // It stands in for the storage window, which its closing opens again.
+            GUIManager.Instance.GetWindow<UINewStorage>().Close();
+            sale.Open();
+        }
     }
 
 }

@@ -115,7 +115,7 @@ public class UINewFestivalInterface : WindowBase
 		{
 			// When the festival isn't available, the progress window opens in its place and this
 			// window stays closed.
-			WindowBase.Open<UIProgressInterface>(Festival.Instance);
+			WindowBase.Open<UIProgressFestival>(Festival.Instance);
 			return false;
 		}
     }

@@ -61,7 +61,7 @@ public class UISaleBuilding : UIMoveBuildingsInStorage
         // This closes the window before selling, unlike the base class, which stores first and
         // then closes.
         Close();
-        StartCoroutine(UIMainInterface.MainInterface.ResetObject(false));
+        UIMainInterface.MainInterface.StartCoroutine(UIMainInterface.MainInterface.ResetObject(false));
         if (entity.EntityData.Category == EntityCategory.House)
         {
             HouseFenceBuilder.Instance.DeleteFence(entity.ID);

@@ -263,6 +263,8 @@ namespace UnityEngine
                 if (!typeof(ScriptableObject).IsAssignableFrom(rt) || rt.IsAbstract) return false;
                 result = ScriptableObject.CreateInstance(rt);
                 if (result == null) return false;
+                // An asset's name, as Unity writes it (m_Name).
+                if (v.TryGetProperty("m_Name", out var mn) && mn.ValueKind == JsonValueKind.String) ((UnityEngine.Object)result).name = mn.GetString();
             }
             else if (current != null && current.GetType() == rt) result = current;
             else if (rt.IsAbstract || rt.IsInterface) return false;

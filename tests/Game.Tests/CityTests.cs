@@ -126,21 +126,5 @@ public class CityTests : GameTest
         Assert.DoesNotContain("HouseSmall#23", Type("show Player"));
         Assert.True(Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId) > coins);
     }
-
-    [Fact]
-    public void TappingTheOldWellInALockedAreaTellsItsLevelAndTheUnicornShowsThePrincess()
-    {
-        Start();
-        Type("tap OldWell#59");
-        Type("wait 0.2");
-        Assert.Contains("text \"Level 5 needed\"", Type("show GUI/SoaringText"));
-        Type("wait 4");
-        Type("tap Unicorn#61");
-        Type("wait 0.2");
-        Assert.Contains("text \"The princess needs your help!\"", Type("show GUI/SoaringText"));
-        Type("wait 2");
-        var centre = GameCamera.instance.ScreenPointToNavCoord(new UnityEngine.Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f), null);
-        var princess = UnityEngine.GameObject.Find("Princess#63").transform.position;
-        Assert.True((centre - princess).magnitude < 1f, centre + " " + princess);
-    }
+    // The old well and the unicorn (job 9) are tapped in CityStorageTests, with the other special characters.
 }

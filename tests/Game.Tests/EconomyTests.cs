@@ -69,6 +69,13 @@ public class EconomyTests : GameTest
         Type("click GUI/UINeedResourcesInterface/okButton");
         Assert.Contains("titleText \"Buy gems\"", Type("show GUI/UIBank"));
         Assert.Equal(2, Debris("Stones#39").Lives);
+
+        // A shortage of coins alone opens the coin bank (a house from the shop, with no coins left).
+        Player.Current.Items.RemoveItem(Coins, Count(Coins), null, StatisticTag.QUEST);
+        Type("click GUI/UIBank/closeButton");
+        Type("click GUI/MainInterface/shopButton");
+        Type("drag GUI/ShopWindow/items/Content/ShopItem0 18,16");
+        Assert.Contains("titleText \"Buy coins\"", Type("show GUI/UIBank"));
         Assert.Empty(Runtime.Errors);
     }
 

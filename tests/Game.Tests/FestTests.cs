@@ -37,6 +37,8 @@ public class FestivalTutorialTests : GameTest
         Type("tap Mushroom#43");
         Type("wait 3");
         Assert.Contains("Well done!", Type("show " + Tut));
+        Restart();                      // quit at "Well done": the next start resumes there
+        Assert.Contains("Well done!", Type("show " + Tut));
         Type("click " + Tut + "/nextButton");
         Type("wait 2");
         Assert.Contains("Your citizens will ask you", Type("show " + Tut));
@@ -48,6 +50,36 @@ public class FestivalTutorialTests : GameTest
         Type("wait 1");
         Assert.StartsWith("error:", Type("show " + Tut));
         Assert.Equal(1055, Count(1));
+        Assert.Empty(Runtime.Errors);
+    }
+
+    // Elvis (the opening city's Elvis#2001) is served as any citizen: his goods gained, his window opened, dragged.
+    EntityElvis ServeElvis()
+    {
+        var elvis = Player.Current.Entities.GetEntity<EntityElvis>();
+        Assert.NotNull(elvis.Quest);
+        foreach (var task in elvis.Quest.tasks)
+            Player.Current.Items.AddItem(task.itemID, task.itemCount, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
+        Type("tap Elvis#2001");
+        Type("drag GUI/UIMobsInterface/taskItems/DragItemPrefab Elvis#2001");
+        Type("wait 1");
+        return elvis;
+    }
+
+    [Fact]
+    public void ElvisProgressStartsTheFestivalWhenItReachesItsRequirement()
+    {
+        FinishTutorial();
+        Restart();
+        var elvis = ServeElvis();
+        Assert.Equal(1, elvis.Progress);
+        Assert.NotNull(elvis.Quest);                   // the next of his two
+        Restart();
+        elvis = ServeElvis();
+        Assert.Equal(2f, CBQuestManager.currentFestivalMultiplier);
+        Assert.Equal(0, elvis.Progress);
+        Assert.Equal(6, elvis.Required);               // 5 + L for the next one
+        Assert.Null(elvis.Quest);                      // none while the festival's cooldown runs
         Assert.Empty(Runtime.Errors);
     }
 
@@ -74,8 +106,18 @@ public class FestivalTutorialTests : GameTest
         Assert.Equal(3, Count(10));
         Type("wait 200");
         Assert.Equal(coins, Count(1));          // paid when the sale's wait (210 s) is over
-        Type("wait 20");
+
+        // While it runs the place opens its festival progress; 10 gems pay the sale now and add 30 min to its time.
+        Type("tap FestivalPlace#51");
+        Assert.Contains("timeText \"10s\"", Type("show GUI/UIProgressFestival"));
+        int gems0 = Count(2);
+        Type("click GUI/UIProgressFestival/speedUpButton");
+        Assert.Equal(gems0 - 10, Count(2));
         Assert.Equal(coins + 9, Count(1));
+        Type("tap FestivalPlace#51");
+        Assert.Matches("timeText \"30m ?(9|10)s\"", Type("show GUI/UIProgressFestival"));
+        Type("click GUI/UIProgressFestival/closeButton");
+        Type("wait 1811");
 
         // Buy the first offer (2 bricks for 44), then one that costs more than the coins held.
         Type("tap FestivalPlace#51");
@@ -114,21 +156,24 @@ public class FestivalTutorialTests : GameTest
         Assert.Contains("priceText", Type("show " + offer0));
         Type("click " + Fest + "/closeButton");
 
-        // The festival (started by Elvis, whom the opening city lacks): fireworks, twice the harvest, fireworks on
-        // every tenth collection, and an end after its time.
-        Player.Current.Quests.StartFestival();
+        // The festival, started by Elvis's second sale: fireworks, twice the harvest, fireworks on every tenth
+        // collection, and an end after its time.
+        ServeElvis();
+        ServeElvis();
         Assert.Equal(2f, CBQuestManager.currentFestivalMultiplier);
         Assert.Contains("(Clone)", Type("show GUI/FestivalFireworks"));
         Type("wait 7");
         Assert.StartsWith("error:", Type("show GUI/FestivalFireworks"));
-        var house = (EntityProducer)UnityEngine.GameObject.Find("HouseSmall#23").GetComponent<EntityView>().Entity;
-        for (int i = 1; i <= 10; i++)
+        for (int collected = 0; collected < 10; )
         {
             Type("wait 61");
             coins = Count(1);
-            Assert.True(house.TryCollect());
-            Assert.Equal(coins + 20, Count(1));   // the house gives 10
-            Assert.Equal(i == 10, !Type("show GUI/FestivalFireworks").StartsWith("error:"));
+            Type("tap HouseSmall#23");
+            Type("drag GUI/UIProduceInterface/RecieptItems/DragItemPrefab HouseSmall#23");   // the swipe takes the ready houses
+            int gained = Count(1) - coins;
+            Assert.True(gained > 0 && gained % 20 == 0, "a house gives 10, twice that in the festival: " + gained);
+            collected += gained / 20;
+            Assert.Equal(collected >= 10, !Type("show GUI/FestivalFireworks").StartsWith("error:"));
         }
         Type("wait 3600");
         Assert.Equal(1f, CBQuestManager.currentFestivalMultiplier);

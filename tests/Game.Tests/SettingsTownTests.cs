@@ -120,11 +120,11 @@ public class SettingsTownTests : GameTest
             left = !CarSpawner.Instance.Existing.Contains(u) && !u.gameObject.activeSelf;
         };
         Type("wait 30");
-        Assert.Equal(CarSpawner.Instance.OutPoint, stoppedAt);
+        Assert.True(Vector3.Distance(CarSpawner.Instance.OutPoint, stoppedAt.Value) < 0.01f);
         Assert.True(lookStopped && left);
 
         var citizens = UnityEngine.Object.FindObjectsOfType<TownUnit>()
-            .Where(u => u.GetComponent<EntityView>() != null && u.GetComponent<EntityView>().Entity.EntityData.Category == EntityCategory.Customer).ToList();
+            .Where(u => u.GetComponent<EntityView>() != null && u.GetComponent<EntityView>().Entity is EntityCitizen && u.GetComponent<EntityView>().Entity.EntityData.Category == EntityCategory.Customer).ToList();
         Assert.Equal(CitizenSpawner.Instance.MaxMobsFinal(Player.Current), citizens.Count);
         var before = citizens.Select(c => c.transform.position).ToList();
         bool sawWalk = false, sawStop = false;

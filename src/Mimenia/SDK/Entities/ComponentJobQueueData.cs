@@ -178,7 +178,8 @@ namespace Mimenia.SDK.Entities
         private void Finish(EntityJob _job)
         {
             jobs.Remove(_job);
-            if (_job.HasItem)
+            bool dropped = _job.HasItem || _job.LeavesDrop;
+            if (dropped)
             {
                 var drop = drops.Find(t => t.ID == _job.ItemId);
                 if (drop != null)
@@ -190,7 +191,7 @@ namespace Mimenia.SDK.Entities
             // whether another job follows.
             if (OnProduceFinish != null)
                 OnProduceFinish(this, _job);
-            if (_job.HasItem && OnDropUpdate != null)
+            if (dropped && OnDropUpdate != null)
                 OnDropUpdate(this);
             if (jobs.Count > 0 && jobs[0] != null && !jobs[0].IsStarted)
                 Begin(jobs[0], Math.Min(_job.EndTime, Clocks.time));
@@ -269,8 +270,15 @@ namespace Mimenia.SDK.Entities
         {
             var result = new ItemClaimResult();
             var items = Entity.Player.Items;
+            bool emptyClaimed = false;
             foreach (var drop in _drops)
             {
+                // An empty drop (a recipe job without an item) holds nothing: claiming it only ends the work.
+                if (drop.ID < 0 || drop.Count <= 0)
+                {
+                    emptyClaimed |= drops.Remove(drop);
+                    continue;
+                }
                 int count = drop.Count;
                 float koef;
                 var data = drop.AsItem;
@@ -291,7 +299,7 @@ namespace Mimenia.SDK.Entities
                 }
             }
 
-            if (result.Claimed.Count == 0)
+            if (result.Claimed.Count == 0 && !emptyClaimed)
                 return result;
             if (OnDropUpdate != null)
                 OnDropUpdate(this);
@@ -314,6 +322,8 @@ namespace Mimenia.SDK.Entities
             foreach (var job in jobs)
             {
                 var obj = new JsonObject { { "i", job.ItemId }, { "c", job.Count }, { "l", job.Length } };
+                if (job.LeavesDrop)
+                    obj["r"] = true;
                 if (job.IsStarted)
                     obj["e"] = job.EndTime;
                 arr.Add(obj);
@@ -347,6 +357,7 @@ namespace Mimenia.SDK.Entities
                     if (obj == null)
                         continue;
                     var job = new EntityJob(JSONHelper.Get(obj, "l", 0), JSONHelper.Get(obj, "i", -1), JSONHelper.Get(obj, "c", 0));
+                    job.LeavesDrop = JSONHelper.Get(obj, "r", false);
                     if (obj.ContainsKey("e"))
                     {
                         job.IsStarted = true;

@@ -198,7 +198,10 @@ namespace Mimenia.SDK.Entities
             if (gui == null)
                 return;
             var jobs = _entity.GetData<ComponentJobQueueData>();
-            if (_entity is EntityBuilder || _entity is EntityRepairable)
+            // The railway station leaves the tap while its train is away (EntityExportParts.OnSelect): calling it early.
+            if (_entity is EntityExportParts && ((EntityExportParts)_entity).SecondsTillArrival > 0)
+                gui.OpenWindow<UISpeedUpTrain>(_entity);
+            else if (_entity is EntityBuilder || _entity is EntityRepairable)
             {
                 if (jobs != null && jobs.GotJob())
                     gui.OpenWindow<UIProgressInterface>(_entity);
@@ -217,10 +220,20 @@ namespace Mimenia.SDK.Entities
                 gui.OpenWindow<UIMobsInterface>(_entity);
             else if (_entity is EntityDecoration)
                 gui.OpenWindow<UIDecorHint>(_entity);
+            else if (_entity is EntityCustomer)
+            {
+                // A customer waiting at the stall shows its order.
+                if (((EntityCustomer)_entity).IsWaitingForQuest)
+                    UIShopInTouristZoneInterface.Show((EntityCustomer)_entity);
+            }
             else if (_entity is Festival)
                 gui.OpenWindow<UINewFestivalInterface>(_entity);
             else if (EntityDatabase.instance != null && _entity.EntityData.id == EntityDatabase.instance.storeId)
                 UINewStorage.Show();
+            // The boat desk, the boat quests' target (QuestManagerBoat.GetTarget), opens the boat's cargo.
+            else if (_entity.Player != null && _entity.Player.GetComponent<Quests.QuestManagerBoat>() != null
+                     && _entity.Player.GetComponent<Quests.QuestManagerBoat>().GetTarget() == _entity)
+                UIBoatInterface.Show();
             else if (jobs != null && jobs.GotJob())
                 gui.OpenWindow<UIProgressInterface>(_entity);
         }

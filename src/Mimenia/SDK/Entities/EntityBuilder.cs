@@ -26,6 +26,7 @@ namespace Mimenia.SDK.Entities
         private bool isConfirmed;
         private bool takeMoney;
         private bool isBuilt;
+        private bool fromStorage;
         private ComponentJobQueueData jobs;
         private ComponentMapObjectData map;
 
@@ -138,6 +139,17 @@ namespace Mimenia.SDK.Entities
 
         private void Confirm()
         {
+            // A building taken out of storage was built already: it goes up at once, with no price and no reward.
+            if (!takeMoney && Player.Entities.GetEntitiesInStorage(Entity.id).Count > 0)
+            {
+                Player.Entities.RemoveEntityFromStorage(Entity);
+                fromStorage = isConfirmed = true;
+                IsTemporary = false;
+                if (OnGlobalConfirm != null)
+                    OnGlobalConfirm(this, true);
+                Build();
+                return;
+            }
             if (takeMoney && Pack.price > 0)
                 Payment.Pay(Pack.Item, StatisticTag.SHOP_BUY, OnPaid, Cancel, ViewGameObject);
             else
@@ -206,7 +218,7 @@ namespace Mimenia.SDK.Entities
                 return;
             entity.ViewObjectCreate();
             int reward = data.GetBuildReward(entity.Player);
-            if (reward > 0 && ItemDatabase.instance.exp != null)
+            if (reward > 0 && !fromStorage && ItemDatabase.instance.exp != null)
                 entity.Player.Items.AddItem(new Item(ItemDatabase.instance.exp, reward), entity.ViewGameObject, StatisticTag.SHOP_BUY, ProcessMethod.NoCheck, DisplayType.Normal);
             if (OnGlobalBuilt != null)
                 OnGlobalBuilt(entity, true);

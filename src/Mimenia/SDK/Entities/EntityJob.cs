@@ -26,10 +26,17 @@ namespace Mimenia.SDK.Entities
         }
 
         public EntityJob(ItemCraftData _recipe)
-            // A recipe without an item (a repair paid in coins) is a job of its length only.
+            // A recipe without an item (a repair paid in coins) still leaves a drop, an empty one: the work
+            // is done when it is claimed (the last tap on a repair's tent).
             : this(_recipe.Time, _recipe.Item != null ? _recipe.Item.id : -1, _recipe.Item != null ? (int) _recipe.Item.Count : 0)
         {
+            LeavesDrop = true;
         }
+
+        /// <summary>
+        /// A recipe's job leaves a drop when it ends, with or without an item; a plain timer only with one.
+        /// </summary>
+        public bool LeavesDrop { get; internal set; }
 
         public bool HasItem
         {

@@ -899,7 +899,7 @@ namespace Mimenia.SDK.Quests {
 			var qid = _questData.Get("id", -1);
 			QuestInfo quest;
 			if(qid >= 0) {
-				quest = GetPremadeById(QuestInfo.MakeComplexID(qid, _questData.Get("ow", -1)));
+				quest = getPremadeById(QuestInfo.MakeComplexID(qid, _questData.Get("ow", -1)));
 				if(quest == null) {
 					Debug.LogError("Premade quest not found");
 					return null;

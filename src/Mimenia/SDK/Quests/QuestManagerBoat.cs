@@ -126,7 +126,7 @@ namespace Mimenia.SDK.Quests
             {
                 int index = UnityEngine.Random.Range(0, generators.Count);
                 ActiveQuests[i * differentItems] =
-                    GenerateQuest(generators[index] as TaskData, -1);
+                    GenerateQuest(generators[index] as TaskData, i * differentItems);
                 // Each generator is removed after use so the three rows ask for different items.
                 generators.RemoveAt(index);
                 for (int j = 1; j < minCrateCount; j++)
@@ -279,7 +279,7 @@ namespace Mimenia.SDK.Quests
                 foreach (JsonObject obj in array)
                 {
                     if (obj.Count > 0)
-                        LoadQuest(obj);
+                        ActiveQuests.Add(LoadQuest(obj));
                     else
                         ActiveQuests.Add(null);
                 }

@@ -1,0 +1,91 @@
+// Selling goods from storage, the workshop's job queue, clickers in areas and the stall's customers, played as typed commands.
+using System.Linq;
+using Mimenia.SDK;
+using Mimenia.SDK.Quests;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class TradeTests : GameTest
+{
+    const int Coins = 1, Gems = 2, Wheat = 10;
+    static int Count(int id) => Player.Current.Items.ItemCount(id);
+
+    public TradeTests() => FinishTutorial();
+
+    [Fact]
+    public void AStorageCellSellsThePickedCountOfItsGoodsForCoins()
+    {
+        int coins = Count(Coins);
+        Type("tap Storage#21");
+        Type("click GUI/UINewStorage/items/container/StorageItem0");
+        // Half the 5 wheat to start with, priced at its base price (5); one more picked.
+        Assert.Contains("itemForLoadText \"2/5\"", Type("show GUI/UISaleItem"));
+        Type("click GUI/UISaleItem/upButton");
+        Assert.Contains("priceText \"15\"", Type("show GUI/UISaleItem"));
+        Type("click GUI/UISaleItem/saleButton");
+        Assert.Equal(2, Count(Wheat));
+        Assert.Equal(coins + 15, Count(Coins));
+        // Closing the dialog goes back to the storage window, its cell showing what is left.
+        Assert.Contains("countText \"2\"", Type("show GUI/UINewStorage/items/container/StorageItem0"));
+        Assert.Empty(Runtime.Errors);
+    }
+
+    [Fact]
+    public void TheWorkshopQueueShowsTheJobItsTimerAFreeSlotAndABuyableOne()
+    {
+        const string Panel = "GUI/UIFactory/TaskPanel";
+        Type("tap Workshop#981");
+        Assert.Contains("EmptyText", Type("show " + Panel));
+        // Nails need a plank the player lacks: it is bought for a gem and the job starts.
+        Type("drag GUI/UIFactory/RecieptItems/DragItemPrefab Workshop#981");
+        Type("click GUI/UINeedResourcesInterface/okButton");
+        Type("wait 2");
+        var panel = Type("show " + Panel);
+        Assert.Matches("TimerText \"3\\ds\"", panel);
+        Assert.Contains("SpeedUpButton", panel);
+        Assert.Contains("TaskItem0", panel);
+        Assert.Contains("priceText \"5\"", Type("show " + Panel + "/SlotItemsList/container/TaskItem3"));
+        // The buyable slot costs 5 gems and becomes a free one.
+        Type("click " + Panel + "/SlotItemsList/container/TaskItem3/OpenClotButton");
+        Assert.Equal(25 - 1 - 5, Count(Gems));
+        Assert.Contains("TaskItem1", Type("show " + Panel));
+        Assert.Empty(Runtime.Errors);
+    }
+
+    [Fact]
+    public void TheTownsClickerAreaFillsWithPickupsThatPayTheirDropOnTap()
+    {
+        var area = Type("show Map/ClickerArea");
+        Assert.Contains("DefaultObject001", area);
+        Assert.Contains("DefaultObject002", area);
+        // Its group drops 5 coins or a wheat.
+        int coins = Count(Coins), wheat = Count(Wheat);
+        Type("tap DefaultObject001");
+        Assert.DoesNotContain("DefaultObject001", Type("show Map/ClickerArea"));
+        Assert.True(Count(Coins) == coins + 5 || Count(Wheat) == wheat + 1);
+        Assert.Empty(Runtime.Errors);
+    }
+
+    [Fact]
+    public void TheStallsCustomerIsServedByPayingItsGoodsAndPaysItsReward()
+    {
+        var customer = Player.Current.Entities.GetEntities<EntityCustomer>().Single();
+        var quest = customer.Quest;
+        var task = quest.tasks[0];
+        int had = Count(task.itemID), coins = Count(Coins) + quest.rewards.Where(r => r.type == QuestRewardType.Items && r.itemID == Coins).Sum(r => r.itemCount);
+        Type("tap Tourist#983");
+        Assert.Contains("countText \"" + had + "/" + task.itemCount + "\"", Type("show GUI/UIShopInTouristZoneInterface/taskItems"));
+        // The goods are paid (a shortage for gems), the order is done and its reward paid.
+        Type("drag GUI/UIShopInTouristZoneInterface/taskItems/DragItemPrefab Tourist#983");
+        Type("click GUI/UINeedResourcesInterface/okButton");
+        Assert.Contains("error", Type("show GUI/UIShopInTouristZoneInterface"));
+        Assert.Equal(System.Math.Max(0, had - task.itemCount), Count(task.itemID));
+        Assert.Equal(coins, Count(Coins));
+        Assert.Null(customer.Quest);
+        // After its wait it comes back to the stall with a new order.
+        Type("wait 30");
+        Assert.NotNull(customer.Quest);
+        Assert.Contains("taskItems", Type("tap Tourist#983") + Type("show GUI/UIShopInTouristZoneInterface"));
+        Assert.Empty(Runtime.Errors);
+    }
+}
