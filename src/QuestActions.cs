@@ -215,7 +215,13 @@ public class QuestActions : TutorialBase
 		{
 			Stages.AddRange(AllStages);
 			if (resumeAt > 0)
-				Stages.RemoveRange(0, Mathf.Min(resumeAt, Stages.Count));
+			{
+				// Target selections already played run again: their targets are not saved, and the guided steps after
+				// them act on those targets.
+				List<TutorialStage> played = Stages.GetRange(0, Mathf.Min(resumeAt, Stages.Count));
+				Stages.RemoveRange(0, played.Count);
+				Stages.InsertRange(0, played.FindAll(s => s is TutorialActionSetTarget || s is TutorialActionClearTarget));
+			}
 		}
 		base.Begin();
 	}

@@ -19,7 +19,7 @@ public class BuildingShopTests : GameTest
     {
         FinishTutorial();
         int coins = Coins;
-        var shop = Type("click GUI/MainInterface/shopButton") + Type("show GUI/ShopWindow");
+        var shop = Type("click GUI/MainInterface/shopButton") + Type("click GUI/ShopWindow/tabs/TabItem") + Type("show GUI/ShopWindow");   // houses (the tutorial left it on decorations)
         Assert.Contains("nameText \"Cottage\"", shop);
         Assert.Contains("descriptionText \"Needs level 3\"", shop);
         Type("drag GUI/ShopWindow/items/Content/ShopItem1 18,16");
@@ -37,6 +37,22 @@ public class BuildingShopTests : GameTest
         Type("tap " + site.ViewGameObject.name);
         Assert.Equal(3, Player.Current.Entities.GetEntities(EntityDatabase.instance[10]).Count);
         Assert.Empty(Player.Current.Entities.GetEntities<EntityBuilder>());
+
+        // The maximum count: a fourth cottage reaches the level-1 limit of 4; the card then shows the count against it and
+        // the level that allows more, and a drag places nothing and charges nothing.
+        Type("click GUI/MainInterface/shopButton");
+        Type("drag GUI/ShopWindow/items/Content/ShopItem0 4,12");
+        Type("wait 31");
+        Type("tap " + Player.Current.Entities.GetEntities<EntityBuilder>().Single().ViewGameObject.name);
+        Type("click GUI/MainInterface/shopButton");
+        var card = Type("show GUI/ShopWindow/items/Content/ShopItem0");
+        Assert.Contains("priceText \"4/4\"", card);
+        Assert.Contains("descriptionText \"Needs level 3\"", card);
+        coins = Coins;
+        Type("drag GUI/ShopWindow/items/Content/ShopItem0 18,11");
+        Assert.Empty(Player.Current.Entities.GetEntities<EntityBuilder>());
+        Assert.Equal(coins, Coins);
+        Assert.Equal(4, Player.Current.Entities.GetEntities(EntityDatabase.instance[10]).Count);
         Assert.Empty(Runtime.Errors);
     }
 }

@@ -1,4 +1,5 @@
 // Issue 6, jobs 3, 4 and 9: storage of buildings and selling, unlocking an area, special characters and hints.
+using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
@@ -26,6 +27,7 @@ public class CityStorageTests : GameTest
         Type("click GUI/UINewStorage/closeButton");
         int coins = Coins;
         Type("click GUI/MainInterface/shopButton");
+        Type("click GUI/ShopWindow/tabs/TabItem");                      // houses (the tutorial left it on decorations)
         Type("drag GUI/ShopWindow/items/Content/ShopItem0 18,16");
         Type("wait 1");
         Assert.Equal(coins, Coins);

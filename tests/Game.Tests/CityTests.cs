@@ -8,20 +8,10 @@ using Xunit;
 
 public class CityTests : GameTest
 {
-    // A new game with its tutorial played through: Granny's dialog, the mushroom, her gift.
+    // A new game with its tutorial played through: Granny's dialog, the mushroom, the guided steps, her gift.
     void Start()
     {
-        Type("wait 1");
-        Type("click GUI/UITutorialInterface/nextButton");
-        Type("wait 1");
-        Type("click GUI/UITutorialInterface/nextButton");
-        Type("wait 1");
-        Type("tap Mushroom#43");
-        Type("wait 3");
-        Type("click GUI/UITutorialInterface/nextButton");
-        Type("wait 2");
-        Type("click GUI/UITutorialInterface/nextButton");
-        Type("wait 2");
+        FinishTutorial();
         Assert.Contains("no such object", Type("show GUI/UITutorialInterface"));
     }
 

@@ -45,9 +45,10 @@ public class DeliveryRailTests : GameTest
         Assert.Contains("QuestNumber \"2\"", Type("show GUI/UICarQuests"));
         var order = UICarQuests.Instance.SelectedQuest.QuestInfo;
         var need = order.tasks[0].Item;
-        Assert.Contains("20/" + (int)need.Count, Type("show GUI/UICarQuests/QuestItems"));
+        int had = Count(need.id);                                 // 20, with what the tutorial left of wheat and flour
+        Assert.Contains(had + "/" + (int)need.Count, Type("show GUI/UICarQuests/QuestItems"));
         Type("click GUI/UICarQuests/SendButton");
-        Assert.Equal(20 - (int)need.Count, Count(need.id));
+        Assert.Equal(had - (int)need.Count, Count(need.id));
         Type("wait 3");
         int gems = Count(2);
         Type("tap DeliveryStation#47");                            // on its way: gems bring it back now

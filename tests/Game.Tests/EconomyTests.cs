@@ -20,11 +20,11 @@ public class EconomyTests : GameTest
         Type("click GUI/UITutorialInterface/nextButton");
     }
 
-    // The rest of the opening tutorial (its mushroom and last two pages): till then its locks keep touches off the map.
+    // The rest of the opening tutorial (its mushroom, guided steps and last two pages): till then its locks keep touches off the map.
     void EndTutorial()
     {
-        foreach (var line in new[] { "wait 1", "tap Mushroom#43", "wait 3", "click GUI/UITutorialInterface/nextButton", "wait 6", "click GUI/UITutorialInterface/nextButton", "wait 3" })
-            Type(line);
+        Type("wait 1");
+        TutorialFromMushroom();
     }
 
     static int Count(int id) => Player.Current.Items.ItemCount(id);
@@ -53,7 +53,7 @@ public class EconomyTests : GameTest
         Assert.Contains("countText \"1\"", offer);
         Assert.Contains("priceText \"1\"", offer);
         Type("click GUI/UINeedResourcesInterface/okButton");
-        Assert.Equal(24, Count(Gems));
+        Assert.Equal(23, Count(Gems));                 // 25, less the tutorial's speed-up and the hammer
         Assert.Equal(1, Debris("Stones#37").Lives);
 
         // Enough of everything: the owned hammer is paid at once, no window.
@@ -61,7 +61,7 @@ public class EconomyTests : GameTest
         UseTool("Stones#37");
         Assert.Contains("error", Type("show GUI/UINeedResourcesInterface"));
         Assert.Equal(0, Count(Hammer));
-        Assert.Equal(24, Count(Gems));
+        Assert.Equal(23, Count(Gems));
 
         // A gem price the player cannot pay opens the gem bank.
         Player.Current.Items.RemoveItem(Gems, Count(Gems), null, StatisticTag.QUEST);
@@ -74,6 +74,7 @@ public class EconomyTests : GameTest
         Player.Current.Items.RemoveItem(Coins, Count(Coins), null, StatisticTag.QUEST);
         Type("click GUI/UIBank/closeButton");
         Type("click GUI/MainInterface/shopButton");
+        Type("click GUI/ShopWindow/tabs/TabItem");                      // houses (the tutorial left it on decorations)
         Type("drag GUI/ShopWindow/items/Content/ShopItem0 18,16");
         Assert.Contains("titleText \"Buy coins\"", Type("show GUI/UIBank"));
         Assert.Empty(Runtime.Errors);
@@ -115,9 +116,9 @@ public class EconomyTests : GameTest
         Type("tap boiler#53");
         Type(Drag);
         Type(Drag);
-        Assert.Equal(3, Count(Wheat));
+        Assert.Equal(1, Count(Wheat));                 // 3 left by the tutorial's flour
         Type("click GUI/UIBoiler/tasks/container/ReceipeItem1");
-        Assert.Equal(4, Count(Wheat));
+        Assert.Equal(2, Count(Wheat));
         Assert.Null(Boiler.Instance.BoilerLoadedItems[1]);
         Type(Drag);
         Assert.False(Commands.Execute("quit", new System.IO.StringWriter()));
@@ -128,7 +129,7 @@ public class EconomyTests : GameTest
         Type("tap boiler#53");
         Type(Drag);
         Type("click GUI/UIBoiler/StartButton");
-        Assert.Equal(2, Count(Wheat));
+        Assert.Equal(0, Count(Wheat));
         Assert.Contains("titleText \"Cauldron\"", Type("tap boiler#53") + Type("show GUI/UIProgressInterface"));
         var job = Boiler.Instance.BoilerJobQueueData.GetCurrentJob();
         Assert.Contains(job.ItemId, new[] { 12, 18 });
@@ -139,14 +140,14 @@ public class EconomyTests : GameTest
     public void DebrisLosesALifePerToolAndKeepsItOverARestartAndClickersPayOnTap()
     {
         EndTutorial();
-        Assert.Equal(1055, Count(Coins));
+        Assert.Equal(1005, Count(Coins));
         Type("tap Mushroom#43");
-        Assert.Equal(1055, Count(Coins));
+        Assert.Equal(1005, Count(Coins));
 
         Give(Hammer, 1);
         UseTool("Stones#37");
         Assert.Equal(0, Count(Hammer));
-        Assert.Equal(1075, Count(Coins));
+        Assert.Equal(1025, Count(Coins));
         Assert.Equal(1, Debris("Stones#37").Lives);
         Assert.False(Commands.Execute("quit", new System.IO.StringWriter()));
 

@@ -36,6 +36,40 @@ public class FestivalTutorialTests : GameTest
         Assert.Equal(1000, Count(1));   // the collect step waits for the player
         Type("tap Mushroom#43");
         Type("wait 3");
+        // The guided job: the bakery is the target, and only it takes a tap (the storage's is refused).
+        Assert.Contains("Tap the bakery", Type("show " + Tut));
+        Type("tap Storage#21");
+        Assert.StartsWith("error:", Type("show GUI/UINewStorage"));
+        var bakery = (EntityProducer)Player.Current.Entities.GetEntityByID(27);
+        const string Recipe = "drag GUI/UIProduceInterface/RecieptItems/DragItemPrefab Bakery#27";
+        Type("tap Bakery#27");
+        Type(Recipe);
+        Assert.True(bakery.IsWorking());                                  // started: 2 of the 5 wheat paid
+        Restart();                                                       // the next start resumes at the speed-up, on the bakery
+        bakery = (EntityProducer)Player.Current.Entities.GetEntityByID(27);
+        Assert.Contains("Tap the bakery to see", Type("show " + Tut));
+        Type("tap Bakery#27");
+        Type("click GUI/UIProgressInterface/speedUpButton");             // sped up for a gem
+        Assert.True(bakery.IsReady());
+        Assert.Equal(24, Count(2));
+        Type("wait 1");
+        Type("tap Bakery#27");
+        Type(Recipe);                                                    // collected
+        Assert.Equal(1, Count(11));
+        Type("wait 1");
+        // The guided purchase: Next, the shop, its decorations, the flowerbed card dropped on the town.
+        Assert.Contains("flowerbed", Type("show " + Tut));
+        Type("click " + Tut + "/nextButton");
+        Type("wait 1");
+        Type("click GUI/MainInterface/shopButton");
+        Type("wait 1");
+        Assert.Contains("Open the decorations", Type("show " + Tut));
+        Type("click GUI/ShopWindow/tabs/TabItem4");
+        Type("wait 1");
+        Type("drag GUI/ShopWindow/items/Content/ShopItem0 5,10");
+        Type("wait 3");
+        Assert.Equal(3, Player.Current.Entities.GetEntities(EntityDatabase.instance[50]).Count);   // placed, beside the city's two
+        Assert.Equal(955, Count(1));
         Assert.Contains("Well done!", Type("show " + Tut));
         Restart();                      // quit at "Well done": the next start resumes there
         Assert.Contains("Well done!", Type("show " + Tut));
@@ -45,11 +79,11 @@ public class FestivalTutorialTests : GameTest
         Type("click " + Tut + "/nextButton");
         Type("wait 2");
         Assert.StartsWith("error:", Type("show " + Tut));
-        Assert.Equal(1055, Count(1));   // 5 picked + the gift of 50
+        Assert.Equal(1005, Count(1));   // 5 picked - 50 for the flowerbed + the gift of 50
         Restart();
         Type("wait 1");
         Assert.StartsWith("error:", Type("show " + Tut));
-        Assert.Equal(1055, Count(1));
+        Assert.Equal(1005, Count(1));
         Assert.Empty(Runtime.Errors);
     }
 
@@ -97,13 +131,13 @@ public class FestivalTutorialTests : GameTest
         // Sell: an export slot, a stored good, two of it, send.
         Type("tap FestivalPlace#51");
         Type("click " + Fest + "/itemsExport/container/FestivalBoxItem0");
-        Type("click GUI/UINewStorage/items/container/StorageItem0");   // wheat, 5 in store
+        Type("click GUI/UINewStorage/items/container/StorageItem0");   // wheat, 3 in store
         Type("click GUI/UILoadGoods/plusButton");
         Type("click GUI/UILoadGoods/okButton");
         Assert.Contains("priceText \"9\"", Type("show " + Fest + "/itemsExport/container/FestivalBoxItem0"));
         int coins = Count(1);
         Type("click " + Fest + "/sendOrder");
-        Assert.Equal(3, Count(10));
+        Assert.Equal(1, Count(10));
         Type("wait 200");
         Assert.Equal(coins, Count(1));          // paid when the sale's wait (210 s) is over
 
@@ -164,17 +198,20 @@ public class FestivalTutorialTests : GameTest
         Assert.Contains("(Clone)", Type("show GUI/FestivalFireworks"));
         Type("wait 7");
         Assert.StartsWith("error:", Type("show GUI/FestivalFireworks"));
-        for (int collected = 0; collected < 10; )
+        int collected = 0;
+        for (int tries = 0; collected < 10 && tries < 30; tries++)
         {
             Type("wait 61");
             coins = Count(1);
             Type("tap HouseSmall#23");
             Type("drag GUI/UIProduceInterface/RecieptItems/DragItemPrefab HouseSmall#23");   // the swipe takes the ready houses
             int gained = Count(1) - coins;
-            Assert.True(gained > 0 && gained % 20 == 0, "a house gives 10, twice that in the festival: " + gained);
+            // A swipe may find no house ready yet; what it takes is doubled.
+            Assert.True(gained % 20 == 0, "a house gives 10, twice that in the festival: " + gained);
             collected += gained / 20;
             Assert.Equal(collected >= 10, !Type("show GUI/FestivalFireworks").StartsWith("error:"));
         }
+        Assert.True(collected >= 10);
         Type("wait 3600");
         Assert.Equal(1f, CBQuestManager.currentFestivalMultiplier);
         Assert.Equal(0L, Player.Current.Quests.FestivalEndTime);

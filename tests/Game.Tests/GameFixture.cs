@@ -23,11 +23,26 @@ public abstract class GameTest : IDisposable
         return output.ToString();
     }
 
-    // Plays the opening tutorial through as a player does: Next, Next, the mushroom, Next, Next.
+    // Plays the opening tutorial through as a player does: Next, Next, then the rest (TutorialFromMushroom).
     protected void FinishTutorial()
     {
-        foreach (var line in new[] { "wait 2", "click GUI/UITutorialInterface/nextButton", "wait 1", "click GUI/UITutorialInterface/nextButton", "wait 1",
-            "tap Mushroom#43", "wait 3", "click GUI/UITutorialInterface/nextButton", "wait 6", "click GUI/UITutorialInterface/nextButton", "wait 3" })
+        Play("wait 2", Next, "wait 1", Next, "wait 1");
+        TutorialFromMushroom();
+    }
+
+    const string Next = "click GUI/UITutorialInterface/nextButton", Recipe = "drag GUI/UIProduceInterface/RecieptItems/DragItemPrefab Bakery#27";
+
+    // The tutorial from its mushroom on: the mushroom, the guided job at the bakery (started, sped up for a gem, its flour
+    // collected), Next, the guided purchase (the shop, its decorations, a flowerbed dropped on 5,10), Next, Next.
+    protected void TutorialFromMushroom() => Play("tap Mushroom#43", "wait 3",
+        "tap Bakery#27", "wait 1", Recipe, "wait 1", "tap Bakery#27", "wait 1", "click GUI/UIProgressInterface/speedUpButton", "wait 1",
+        "tap Bakery#27", "wait 1", Recipe, "wait 1", Next, "wait 1",
+        "click GUI/MainInterface/shopButton", "wait 1", "click GUI/ShopWindow/tabs/TabItem4", "wait 1", "drag GUI/ShopWindow/items/Content/ShopItem0 5,10",
+        "wait 3", Next, "wait 6", Next, "wait 3");
+
+    void Play(params string[] lines)
+    {
+        foreach (var line in lines)
             Assert.DoesNotContain("error", Type(line));
     }
 

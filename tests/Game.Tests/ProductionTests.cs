@@ -26,13 +26,13 @@ public class ProductionTests : GameTest
         Assert.Contains("needLevelText \"2\"", Type("show " + Recipe + "1"));
 
         Type("drag " + Recipe + " Bakery#27");
-        Assert.Equal(5 - 2, Items.ItemCount(Wheat));
+        Assert.Equal(3 - 2, Items.ItemCount(Wheat));   // 3 left by the tutorial's flour
         Assert.True(Bakery.IsWorking());
 
         Type("wait 31");
         Type("tap Bakery#27");
         Type("drag " + Recipe + " Bakery#27");
-        Assert.Equal(1, Items.ItemCount(Flour));
+        Assert.Equal(2, Items.ItemCount(Flour));
         Assert.True(Bakery.IsIdle());
         Assert.Empty(Runtime.Errors);
     }
@@ -49,14 +49,15 @@ public class ProductionTests : GameTest
         Assert.Contains("priceText \"" + GamePricing.SpeedUpPrice(Bakery.jobs.GetCurrentJob()) + "\"", progress);
 
         Type("click GUI/UIProgressInterface/speedUpButton");
-        Assert.Equal(24, Items.ItemCount(Items.Gems.id));
+        Assert.Equal(23, Items.ItemCount(Items.Gems.id)); // one more went into the tutorial's speed-up
         Assert.True(Bakery.IsReady());
 
         Type("tap Bakery#27");
         Type("drag " + Recipe + " Bakery#27");
+        Items.AddItem(Wheat, 2, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);   // what the tutorial's flour took
         Type("tap Bakery#27");
         Type("drag " + Recipe + " Bakery#27");
-        Items.RemoveItem(Items.Gems.id, 24, null, StatisticTag.QUEST);
+        Items.RemoveItem(Items.Gems.id, 23, null, StatisticTag.QUEST);
         Type("tap Bakery#27");
         Type("click GUI/UIProgressInterface/speedUpButton");
         Assert.True(Bakery.IsWorking());
@@ -90,14 +91,14 @@ public class ProductionTests : GameTest
         var storage = Type("show GUI/UINewStorage");
         Assert.Contains("nameText \"Materials\"", storage);
         Assert.Contains("countText \"5\"", storage);
-        Assert.Contains("count \"10/50\"", storage);
+        Assert.Contains("count \"9/50\"", storage);      // 3 wheat, 1 flour (the tutorial's), 5 wood
 
         Type("click GUI/UINewStorage/extendButton");
         Assert.Contains("text \"Extend the storage to 75\"", Type("show GUI/UIExtendStorageInterface"));
         Type("click GUI/UIExtendStorageInterface/extendButton");
         Type("click GUI/UINeedResourcesInterface/okButton");
         Assert.Equal(75, Items.Size);
-        Assert.Equal(555, Items.ItemCount(Items.Coins.id));
+        Assert.Equal(505, Items.ItemCount(Items.Coins.id));
         Assert.Equal(0, Items.ItemCount(Bricks));
         Assert.True(Items.ItemCount(Items.Gems.id) < 25);
     }

@@ -15,7 +15,7 @@ public class RoadTests : GameTest
         int coins = Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId);
         Type("click GUI/MainInterface/shopButton"); Type("wait 1");
         Type("click GUI/ShopWindow/tabs/TabItem5"); Type("wait 1");
-        Assert.DoesNotContain("error", Type("drag GUI/ShopWindow/items/Content/ShopItem0 19,16"));
+        Assert.DoesNotContain("error", Type("drag GUI/ShopWindow/items/Content/ShopItem0 19.5,16.5"));
         Assert.True(TheRoad.Instance.Points.ContainsKey((Int3)new Vector3(19.5f, 0, 16.5f)));
         Assert.Equal(coins - 10, Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
     }

@@ -18,15 +18,15 @@ public class TradeTests : GameTest
         int coins = Count(Coins);
         Type("tap Storage#21");
         Type("click GUI/UINewStorage/items/container/StorageItem0");
-        // Half the 5 wheat to start with, priced at its base price (5); one more picked.
-        Assert.Contains("itemForLoadText \"2/5\"", Type("show GUI/UISaleItem"));
+        // Half the 3 wheat the tutorial's flour left, priced at its base price (5); one more picked.
+        Assert.Contains("itemForLoadText \"1/3\"", Type("show GUI/UISaleItem"));
         Type("click GUI/UISaleItem/upButton");
-        Assert.Contains("priceText \"15\"", Type("show GUI/UISaleItem"));
+        Assert.Contains("priceText \"10\"", Type("show GUI/UISaleItem"));
         Type("click GUI/UISaleItem/saleButton");
-        Assert.Equal(2, Count(Wheat));
-        Assert.Equal(coins + 15, Count(Coins));
+        Assert.Equal(1, Count(Wheat));
+        Assert.Equal(coins + 10, Count(Coins));
         // Closing the dialog goes back to the storage window, its cell showing what is left.
-        Assert.Contains("countText \"2\"", Type("show GUI/UINewStorage/items/container/StorageItem0"));
+        Assert.Contains("countText \"1\"", Type("show GUI/UINewStorage/items/container/StorageItem0"));
         Assert.Empty(Runtime.Errors);
     }
 
@@ -47,7 +47,7 @@ public class TradeTests : GameTest
         Assert.Contains("priceText \"5\"", Type("show " + Panel + "/SlotItemsList/container/TaskItem3"));
         // The buyable slot costs 5 gems and becomes a free one.
         Type("click " + Panel + "/SlotItemsList/container/TaskItem3/OpenClotButton");
-        Assert.Equal(25 - 1 - 5, Count(Gems));
+        Assert.Equal(24 - 1 - 5, Count(Gems));         // 24 left by the tutorial's speed-up
         Assert.Contains("TaskItem1", Type("show " + Panel));
         Assert.Empty(Runtime.Errors);
     }
@@ -60,8 +60,14 @@ public class TradeTests : GameTest
         Assert.Contains("DefaultObject002", area);
         // Its group drops 5 coins or a wheat.
         int coins = Count(Coins), wheat = Count(Wheat);
-        Type("tap DefaultObject001");
-        Assert.DoesNotContain("DefaultObject001", Type("show Map/ClickerArea"));
+        // A pickup may fall on a character's cell, where a touch takes the character: tap one that stands clear.
+        var name = new[] { "DefaultObject001", "DefaultObject002" }.First(n =>
+        {
+            var go = UnityEngine.GameObject.Find(n);
+            return GameCamera.instance.GetScreenPointObjects(GameCamera.instance.camera.WorldToScreenPoint(go.transform.position))[0] == go;
+        });
+        Type("tap " + name);
+        Assert.DoesNotContain(name, Type("show Map/ClickerArea"));
         Assert.True(Count(Coins) == coins + 5 || Count(Wheat) == wheat + 1);
         Assert.Empty(Runtime.Errors);
     }
