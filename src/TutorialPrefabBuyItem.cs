@@ -135,6 +135,7 @@ public class TutorialPrefabBuyItem : TutorialPrefab
 
         UITutorialInterface.Hide();
         FloatingGUI.Hide(Root);
+        GameCamera.Disallow(this);
 
         EntityBuilder.OnGlobalPlaced -= OnPlaced;
         EntityBuilder.OnGlobalConfirm -= OnBought;

@@ -34,6 +34,7 @@ public class FestivalTutorialTests : GameTest
         Type("click " + Tut + "/nextButton");
         Type("wait 5");
         Assert.Equal(1000, Count(1));   // the collect step waits for the player
+        Assert.Empty(CarSpawner.Instance.Existing);                      // no cars while the guided steps run
         Type("tap Mushroom#43");
         Type("wait 3");
         // The guided job: the bakery is the target, and only it takes a tap (the storage's is refused).
@@ -57,6 +58,8 @@ public class FestivalTutorialTests : GameTest
         Type(Recipe);                                                    // collected
         Assert.Equal(1, Count(11));
         Type("wait 1");
+        Assert.StartsWith("error:", Type("show " + Tut));                 // a 2-second wait before the next page
+        Type("wait 2");
         // The guided purchase: Next, the shop, its decorations, the flowerbed card dropped on the town.
         Assert.Contains("flowerbed", Type("show " + Tut));
         Type("click " + Tut + "/nextButton");
@@ -74,6 +77,10 @@ public class FestivalTutorialTests : GameTest
         Restart();                      // quit at "Well done": the next start resumes there
         Assert.Contains("Well done!", Type("show " + Tut));
         Type("click " + Tut + "/nextButton");
+        Type("wait 2");
+        Assert.StartsWith("error:", Type("show " + Tut));                 // the gift waits for a tap on the town
+        Assert.Equal(955, Count(1));
+        Type("tap area_town");
         Type("wait 2");
         Assert.Contains("Your citizens will ask you", Type("show " + Tut));
         Type("click " + Tut + "/nextButton");
