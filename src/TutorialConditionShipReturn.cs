@@ -12,6 +12,11 @@ public class TutorialConditionShipReturn : TutorialCondition
         FlyingShip.instance.OnShipReturn += OnShipReturn;
     }
 
+    protected override void End()
+    {
+        FlyingShip.instance.OnShipReturn -= OnShipReturn;
+    }
+
     void OnShipReturn()
     {
         Complete();

@@ -61,6 +61,10 @@ public class RepairPortTests : GameTest
     {
         FinishTutorial();
         LevelUpTo(2);
+        Type("click GUI/MainInterface/QuestNotification/Panel");   // the harvest quest, then the captain's (quest 20):
+        Type("wait 1");                                            // his greeting waits for his ship's return
+        Type("click GUI/MainInterface/QuestNotification/Panel");
+        Type("wait 1");
         Gain(16, 5); Gain(20, 3);                                  // the port's planks and bricks
         Type("tap Port#45");
         Assert.Contains("Help the pirate first!", Type("show GUI/SoaringText"));
@@ -72,6 +76,10 @@ public class RepairPortTests : GameTest
         Type("tap Port#45");
         Type("wait 2");
         Assert.True(Player.Current.Entities.GetEntity<EntityPort>().IsRepaired);
+        Assert.StartsWith("error:", Type("show GUI/UITutorialInterface"));
+        Type("wait 40");                                           // the ship docks at the port: the captain greets
+        Assert.Contains("Ahoy, mayor!", Type("show GUI/UITutorialInterface"));
+        Type("click GUI/UITutorialInterface/nextButton");
         var rows = Type("show Player/Port#45/PortBoard").Split('\n').Count(l => l.Trim().StartsWith("lists"));
         Assert.Equal(System.Math.Min(9, Player.Current.BoardQuests.ActiveQuests.Count), rows);   // the board shows the ship's orders
 
