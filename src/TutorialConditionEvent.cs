@@ -44,6 +44,7 @@ public class TutorialConditionEvent : TutorialCondition
     protected override void Begin()
     {
         invokeCount = 0;
+        InvokeTargets.Clear();
 
         // Type picks static or instance lookup. Only public events are found.
         ev = TargetType.Type.GetEvent(EventName, BindingFlags.Public | (Type == EventType.Static ? BindingFlags.Static : BindingFlags.Instance));

@@ -80,6 +80,8 @@ public class RepairPortTests : GameTest
         Type("wait 40");                                           // the ship docks at the port: the captain greets
         Assert.Contains("Ahoy, mayor!", Type("show GUI/UITutorialInterface"));
         Type("click GUI/UITutorialInterface/nextButton");
+        var captain = Player.Current.Quests.GetActive(QuestDatabase.Instance[20]).Active;   // his errands wait for level 3
+        Assert.IsType<TutorialConditionOnLevel>(captain.CurrentStage);
         var rows = Type("show Player/Port#45/PortBoard").Split('\n').Count(l => l.Trim().StartsWith("lists"));
         Assert.Equal(System.Math.Min(9, Player.Current.BoardQuests.ActiveQuests.Count), rows);   // the board shows the ship's orders
 
@@ -93,6 +95,8 @@ public class RepairPortTests : GameTest
         Type("wait 2");
         Type("tap Desk_ship#55");
         Type("wait 1");
+        captain = Player.Current.Quests.GetActive(QuestDatabase.Instance[20]).Active;   // then for a crate loaded on the boat
+        Assert.IsType<TutorialConditionEvent>(captain.CurrentStage);
         var boat = Player.Current.GetComponent<QuestManagerBoat>();
         var crates = boat.ActiveQuests.Take(9).Select((q, i) => (q, i)).Where(c => c.q != null).ToList();   // 3 rows of 3 slots
         Assert.Equal(3, crates.Count);
@@ -108,6 +112,7 @@ public class RepairPortTests : GameTest
             Assert.Equal(coins + coinReward, Count(1));
             Assert.Equal(exp + expReward, Count(3));               // the last crate also pays the full load's bonus
         }
+        Assert.IsType<QuestLogicQuestsComplete>(captain.CurrentStage);
         Type("wait 5");                                            // the full boat sails off along its route...
         Assert.NotEqual(new Vector3(36, 0, 20), Boat.instance.transform.position);
         Type("wait 40");                                           // ...and comes back to its end, the pier
