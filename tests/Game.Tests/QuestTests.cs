@@ -3,6 +3,7 @@ using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
+using Mimenia.SDK.Quests;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -52,6 +53,15 @@ public class QuestTests : GameTest
         Assert.True(Player.Current.Quests.IsComplete(QuestDatabase.Instance[10]));
         Type("wait 3");
         Assert.Equal(coins + 60, Player.Current.Items.ItemCount(1));
+
+        Type("click GUI/MainInterface/QuestNotification/Panel");   // the flour quest (11) first waits until the
+        Type("wait 1");                                             // stall's customer's order can be filled
+        var bakery = Player.Current.Quests.GetActive(QuestDatabase.Instance[11]).Active;
+        var order = Player.Current.Entities.GetEntities<EntityCustomer>().Single().Quest.tasks;
+        Assert.IsType<TutorialConditionQuestDone>(bakery.CurrentStage);
+        foreach (var task in order) Gain(task.itemID, task.itemCount);
+        Gain(11, 2);                                                // then the flour: on to serving customers
+        Assert.IsType<QuestLogicQuestsComplete>(bakery.CurrentStage);
         Assert.Empty(Runtime.Errors);
     }
     [Fact]
