@@ -231,8 +231,8 @@ namespace Mimenia.SDK.Entities
             else if (EntityDatabase.instance != null && _entity.EntityData.id == EntityDatabase.instance.storeId)
                 UINewStorage.Show();
             // The boat desk, the boat quests' target (QuestManagerBoat.GetTarget), opens the boat's cargo.
-            else if (_entity.Player != null && _entity.Player.GetComponent<Quests.QuestManagerBoat>() != null
-                     && _entity.Player.GetComponent<Quests.QuestManagerBoat>().GetTarget() == _entity)
+            else if (_entity.Player != null && _entity.Player.GetComponent<Quests.QuestManagerBoat>() is Quests.QuestManagerBoat boatQuests
+                     && boatQuests.GetTarget() == _entity)
                 UIBoatInterface.Show();
             else if (jobs != null && jobs.GotJob())
                 gui.OpenWindow<UIProgressInterface>(_entity);

@@ -140,16 +140,9 @@ namespace Mimenia.SDK.Entities
         private void Confirm()
         {
             // A building taken out of storage was built already: it goes up at once, with no price and no reward.
-            if (!takeMoney && Player.Entities.GetEntitiesInStorage(Entity.id).Count > 0)
-            {
+            fromStorage = !takeMoney && Player.Entities.GetEntitiesInStorage(Entity.id).Count > 0;
+            if (fromStorage)
                 Player.Entities.RemoveEntityFromStorage(Entity);
-                fromStorage = isConfirmed = true;
-                IsTemporary = false;
-                if (OnGlobalConfirm != null)
-                    OnGlobalConfirm(this, true);
-                Build();
-                return;
-            }
             if (takeMoney && Pack.price > 0)
                 Payment.Pay(Pack.Item, StatisticTag.SHOP_BUY, OnPaid, Cancel, ViewGameObject);
             else
@@ -160,7 +153,7 @@ namespace Mimenia.SDK.Entities
         {
             isConfirmed = true;
             IsTemporary = false;
-            int time = Entity.GetBuildTime(Player);
+            int time = fromStorage ? 0 : Entity.GetBuildTime(Player);
             if (time <= 0)
             {
                 if (OnGlobalConfirm != null)
