@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Text.Json;
 using Mimenia.SDK;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -10,7 +11,9 @@ using Object = UnityEngine.Object;
 /// Prefabs that data describes: objects kept under an inactive holder, so that their scripts do not
 /// run and Instantiate makes live copies of them. A component is given by its full class name and its
 /// serialized fields as JSON; database entries named in it ({"$type": "ItemData", "id": 3}) become the
-/// database's own entries, as an asset reference would.
+/// database's own entries, as an asset reference would; a scene object named by its path
+/// ({"$path": "GUI/MainInterface/peopleButton"}) fills a field of a component or GameObject type, as a
+/// reference to the scene would.
 /// </summary>
 public static class DataPrefabs
 {
@@ -42,9 +45,47 @@ public static class DataPrefabs
 		}
 		Component component = _object.AddComponent(type);
 		if (!string.IsNullOrEmpty(_fields))
+		{
 			JsonUtility.FromJsonOverwrite(_fields, component);
+			LinkScene(component, _fields);
+		}
 		Link(component, 0);
 		return component;
+	}
+
+	private static void LinkScene(Component _component, string _fields)
+	{
+		using (JsonDocument json = JsonDocument.Parse(_fields))
+			foreach (JsonProperty property in json.RootElement.EnumerateObject())
+			{
+				FieldInfo field = null;
+				for (Type type = _component.GetType(); field == null && type != null; type = type.BaseType)
+					field = type.GetField(property.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (field == null)
+					continue;
+				if (property.Value.ValueKind == JsonValueKind.Object && property.Value.TryGetProperty("$path", out JsonElement path))
+					field.SetValue(_component, SceneObject(path.GetString(), field.FieldType));
+				else if (property.Value.ValueKind == JsonValueKind.Array && field.FieldType.IsArray)
+				{
+					List<JsonElement> items = new List<JsonElement>(property.Value.EnumerateArray());
+					if (!items.Exists(i => i.ValueKind == JsonValueKind.Object && i.TryGetProperty("$path", out _)))
+						continue;
+					Array array = Array.CreateInstance(field.FieldType.GetElementType(), items.Count);
+					for (int i = 0; i < items.Count; i++)
+						array.SetValue(SceneObject(items[i].GetProperty("$path").GetString(), array.GetType().GetElementType()), i);
+					field.SetValue(_component, array);
+				}
+			}
+	}
+
+	private static Object SceneObject(string _path, Type _type)
+	{
+		GameObject found = GameObject.Find(_path);
+		if (found == null)
+			Debug.LogError("No scene object " + _path);
+		else if (_type != typeof(GameObject))
+			return found.GetComponent(_type);
+		return found;
 	}
 
 	private static void Link(object _target, int _depth)

@@ -65,7 +65,7 @@ public class BoardTests : GameTest
         Type("click " + Board + "/detailPanel/deleteButton");
         Type("wait 1");
         var timer = Type("show " + Board + "/timerPanel");
-        Assert.Contains("timeText \"10m 0s\"", timer);
+        Assert.Matches("timeText \"(10m 0s|9m 59s)\"", timer);      // a second may tick before the show
         int gems = Player.Current.Items.ItemCount(2), price = int.Parse(timer.Split("priceText \"")[1].Split('"')[0]);
         Type("click " + Board + "/timerPanel/speedUpButton");
         Type("wait 1");

@@ -5,6 +5,7 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Plugins;
+using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -31,11 +32,14 @@ public class FestivalTutorialTests : GameTest
         Type("click " + Tut + "/nextButton");
         Type("wait 1");
         Assert.Contains("Tap the mushroom", Type("show " + Tut));
+        Player.Current.Entities.GetEntityByID(43).Destroy();            // gone before its step: the step puts one back
         Type("click " + Tut + "/nextButton");
         Type("wait 5");
         Assert.Equal(1000, Count(1));   // the collect step waits for the player
         Assert.Empty(CarSpawner.Instance.Existing);                      // no cars while the guided steps run
-        Type("tap Mushroom#43");
+        var mushroom = Assert.Single(Player.Current.Entities.GetEntities(EntityDatabase.instance[65]));
+        Assert.Equal(new Vector3(11.5f, 0, 21.5f), mushroom.ViewObjectPosition);
+        Type("tap Mushroom#" + mushroom.ID);
         Type("wait 3");
         // The guided job: the bakery is the target, and only it takes a tap (the storage's is refused).
         Assert.Contains("Tap the bakery", Type("show " + Tut));
@@ -81,6 +85,16 @@ public class FestivalTutorialTests : GameTest
         Assert.StartsWith("error:", Type("show " + Tut));                 // the gift waits for a tap on the town
         Assert.Equal(955, Count(1));
         Type("tap area_town");
+        Type("wait 2");
+        // The people button: only it takes input (the bakery's tap is refused); its window open, the last page waits.
+        Assert.Contains("Tap the people button", Type("show " + Tut));
+        Type("tap Bakery#27");
+        Assert.StartsWith("error:", Type("show GUI/UIProduceInterface"));
+        Type("click GUI/MainInterface/peopleButton");
+        Type("wait 2");
+        Assert.Contains("currentCountText \"20\"", Type("show GUI/UIHintInterface"));
+        Assert.StartsWith("error:", Type("show " + Tut));
+        Type("click GUI/WindowBackground");
         Type("wait 2");
         Assert.Contains("Your citizens will ask you", Type("show " + Tut));
         Type("click " + Tut + "/nextButton");
