@@ -18,5 +18,11 @@ public class TutorialActionShowAnimation : TutorialAction {
         // The step finishes only when the animation window closes.
         UITraningAnim.instance.OnThisClosed += Complete;
     }
+
+    // The lock on everything but the OK button ends with the step.
+    protected override void End() {
+        UITraningAnim.instance.OnThisClosed -= Complete;
+        GameCamera.Disallow(this);
+    }
 	#endregion
 }

@@ -36,7 +36,8 @@ public class FestivalTutorialTests : GameTest
         Type("click " + Tut + "/nextButton");
         Type("wait 5");
         Assert.Equal(1000, Count(1));   // the collect step waits for the player
-        Assert.Empty(CarSpawner.Instance.Existing);                      // no cars while the guided steps run
+        Assert.Empty(CarSpawner.Instance.Existing);                      // no cars nor walkers while the guided steps run
+        Assert.False(CitizenSpawner.Instance.IsEnabled);
         var mushroom = Assert.Single(Player.Current.Entities.GetEntities(EntityDatabase.instance[65]));
         Assert.Equal(new Vector3(11.5f, 0, 21.5f), mushroom.ViewObjectPosition);
         Type("tap Mushroom#" + mushroom.ID);
@@ -67,6 +68,9 @@ public class FestivalTutorialTests : GameTest
         // The guided purchase: Next, the shop, its decorations, the flowerbed card dropped on the town.
         Assert.Contains("flowerbed", Type("show " + Tut));
         Type("click " + Tut + "/nextButton");
+        Type("wait 1");
+        Assert.Contains("TitleText \"Drag\"", Type("show GUI/UITraningAnim"));   // the drag animation first, till its OK
+        Type("click GUI/UITraningAnim/okButton");
         Type("wait 1");
         Type("click GUI/MainInterface/shopButton");
         Type("wait 1");
@@ -101,6 +105,7 @@ public class FestivalTutorialTests : GameTest
         Type("wait 2");
         Assert.StartsWith("error:", Type("show " + Tut));
         Assert.Equal(1005, Count(1));   // 5 picked - 50 for the flowerbed + the gift of 50
+        Assert.True(CitizenSpawner.Instance.IsEnabled);
         Restart();
         Type("wait 1");
         Assert.StartsWith("error:", Type("show " + Tut));
