@@ -68,11 +68,12 @@ public static class DataPrefabs
 				else if (property.Value.ValueKind == JsonValueKind.Array && field.FieldType.IsArray)
 				{
 					List<JsonElement> items = new List<JsonElement>(property.Value.EnumerateArray());
-					if (!items.Exists(i => i.ValueKind == JsonValueKind.Object && i.TryGetProperty("$path", out _)))
+					if (items.Count == 0 || !items.TrueForAll(i => i.ValueKind == JsonValueKind.Object && i.TryGetProperty("$path", out _)))
 						continue;
-					Array array = Array.CreateInstance(field.FieldType.GetElementType(), items.Count);
+					Type element = field.FieldType.GetElementType();
+					Array array = Array.CreateInstance(element, items.Count);
 					for (int i = 0; i < items.Count; i++)
-						array.SetValue(SceneObject(items[i].GetProperty("$path").GetString(), array.GetType().GetElementType()), i);
+						array.SetValue(SceneObject(items[i].GetProperty("$path").GetString(), element), i);
 					field.SetValue(_component, array);
 				}
 			}
