@@ -53,12 +53,14 @@ namespace Mimenia.SDK.Fences
             PlayerData.SerializationUnsubscribe(SaveKey);
             PlayerData.SerializationSubscribe<JsonObject>(SaveKey, Serialize, Deserialize);
             Player.OnAfterLoaded += OnPlayerLoaded;
+            EntityBase.OnEntityVisibility += OnEntityVisibility;
         }
 
         private void OnDestroy()
         {
             PlayerData.SerializationUnsubscribe(SaveKey);
             Player.OnAfterLoaded -= OnPlayerLoaded;
+            EntityBase.OnEntityVisibility -= OnEntityVisibility;
         }
 
         /// <summary>
@@ -73,14 +75,6 @@ namespace Mimenia.SDK.Fences
 
         private void Update()
         {
-            // A fence whose house was not on the map yet (a city still loading) is laid once the house is there.
-            foreach (ushort entityId in fences.Keys)
-            {
-                if (!views.ContainsKey(entityId))
-                {
-                    ReBuild(entityId);
-                }
-            }
             if (placing == null || Input.GetMouseButton(0))
             {
                 return;
@@ -252,6 +246,16 @@ namespace Mimenia.SDK.Fences
                 }
             }
             views.Remove(_entityId);
+        }
+
+        // A fence whose house was not on the map yet (a city still loading) is laid once the house is shown.
+        private void OnEntityVisibility(EntityView _view, bool _visible)
+        {
+            ushort id = _view.Entity.ID;
+            if (_visible && fences.ContainsKey(id) && !views.ContainsKey(id))
+            {
+                ReBuild(id);
+            }
         }
 
         private void OnPlayerLoaded(Player _player, bool _isNew)
