@@ -146,7 +146,7 @@ public class EntityPort : EntityRepairable
 
     void RemoveMob(EntityBase _entityBase, bool _b)
     {
-        if (Mob == null || Mob != (EntityCitizen)_entityBase) return;
+        if (Mob == null || Mob != _entityBase) return;
 
         Mob.OnThisVisibilityConfirm -= DisableMob;
         Mob = null;

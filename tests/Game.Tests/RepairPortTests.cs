@@ -56,6 +56,21 @@ public class RepairPortTests : GameTest
         Assert.Empty(Runtime.Errors);
     }
 
+    // From level 3 the unrepaired port keeps a visitor and forgets it when it goes; other entities going (a house
+    // put in storage) are not its visitor.
+    [Fact]
+    public void AtLevel3TheUnrepairedPortsVisitorLetsAHouseGoIntoStorage()
+    {
+        FinishTutorial();
+        LevelUpTo(3);
+        Assert.NotNull(Player.Current.Entities.GetEntity<EntityPort>().Mob);
+        Type("drag Player/HouseSmall#25 Storage#21");
+        Type("click GUI/UIMoveBuildingsInStorage/okButton");
+        Type("wait 1");
+        Assert.Single(Player.Current.Entities.GetEntitiesInStorage(10));
+        Assert.Empty(Runtime.Errors);
+    }
+
     [Fact]
     public void PortRepairedAfterItsQuestLightsTheBoardAndTheBoatsCratesPayGoodsRewardsAndTheFullLoadBonus()
     {
