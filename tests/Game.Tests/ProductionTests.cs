@@ -37,6 +37,22 @@ public class ProductionTests : GameTest
         Assert.Empty(Runtime.Errors);
     }
 
+    // The wheat field's one recipe is sown for its coins, and its basket brings the harvest into storage.
+    [Fact]
+    public void TheWheatFieldIsSownForCoinsAndItsHarvestLandsInStorage()
+    {
+        FinishTutorial();
+        int coins = Items.ItemCount(Items.Coins.id);
+        Type("tap WheatFarm#29");
+        Type("drag " + Recipe + " WheatFarm#29");
+        Assert.Equal(coins - 5, Items.ItemCount(Items.Coins.id));
+        Type("wait 21");
+        Type("tap WheatFarm#29");
+        Type("drag " + Recipe + " WheatFarm#29");
+        Assert.Equal(3 + 2, Items.ItemCount(Wheat));
+        Assert.Empty(Runtime.Errors);
+    }
+
     [Fact]
     public void GemsFinishTheJobAtOnceAndTooFewOpenTheGemBank()
     {
