@@ -440,10 +440,10 @@ public class EntitiesController: PlayerStored
         foreach (EntityBase entity in entities)
         {
             // Temporary entities are not saved, and their IDs go into the free list so they can be
-            // reused after loading.
+            // reused after loading. A default comes back with its own ID, which stays out of it.
             if (entity.IsTemporary)
             {
-                tempIDs.Add(EntityID.GetID(entity.ID));
+                if (!entity.IsDefault) tempIDs.Add(EntityID.GetID(entity.ID));
                 continue;
             }
 

@@ -38,4 +38,22 @@ public class NewGameTests : GameTest
             Type("show Player").Split('\n').Where(l => l.Contains('#')).Select(l => l.Trim()));
         Assert.Empty(Runtime.Errors);
     }
+
+    // Granny, the frog and the pirate are temporary defaults that come back with their own ids: over restarts the
+    // walkers and buildings that take freed ids never share one with another entity.
+    [Fact]
+    public void OverRestartsNoIdIsHandedOutTwice()
+    {
+        FinishTutorial();
+        for (int restart = 0; restart < 3; restart++)
+        {
+            Type("wait 30");
+            Assert.False(Commands.Execute("quit", new System.IO.StringWriter()));
+            Scene.Setup();
+        }
+        Type("wait 30");
+        var ids = Player.Current.Entities.GetEntities().Select(e => e.ID).ToList();
+        Assert.Equal(ids.Count, ids.Distinct().Count());
+        Assert.Empty(Runtime.Errors);
+    }
 }
