@@ -96,8 +96,8 @@ public class Boiler : MonoBehaviour {
         // A save without an items array leaves the slots untouched.
         if (items == null) return;
         foreach (JsonObject ingridient in items) {
-            // Key "lid" + i uses the array position, which matches the slot only when no earlier
-            // slot was empty on save.
+            // Empty slots are not saved, so i moves on to the slot number in the key "lid" + slot.
+            while (!ingridient.ContainsKey("lid" + i)) i++;
             var ingridientId = JSONHelper.Get(ingridient, "lid" + i, 0);
             BoilerLoadedItems[i] = new Item(ingridientId, 1);
             i++;

@@ -117,16 +117,19 @@ public class EconomyTests : GameTest
         Type(Drag);
         Type(Drag);
         Assert.Equal(1, Count(Wheat));                 // 3 left by the tutorial's flour
-        Type("click GUI/UIBoiler/tasks/container/ReceipeItem1");
+        Type("click GUI/UIBoiler/tasks/container/ReceipeItem0");
         Assert.Equal(2, Count(Wheat));
-        Assert.Null(Boiler.Instance.BoilerLoadedItems[1]);
-        Type(Drag);
+        Assert.Null(Boiler.Instance.BoilerLoadedItems[0]);
         Assert.False(Commands.Execute("quit", new System.IO.StringWriter()));
 
-        Scene.Setup();
+        Scene.Setup();                                 // the second slot keeps its wheat behind the empty first
         Type("wait 1");
-        Assert.Equal(new[] { Wheat, Wheat }, Boiler.Instance.BoilerLoadedItems.Where(i => i != null).Select(i => i.id));
+        Assert.Equal(new int?[] { null, Wheat, null }, Boiler.Instance.BoilerLoadedItems.Select(i => i?.id));
         Type("tap boiler#53");
+        Type("click GUI/UIBoiler/tasks/container/ReceipeItem1");
+        Assert.Equal(3, Count(Wheat));
+        Type(Drag);
+        Type(Drag);
         Type(Drag);
         Type("click GUI/UIBoiler/StartButton");
         Assert.Equal(0, Count(Wheat));
