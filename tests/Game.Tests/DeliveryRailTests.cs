@@ -86,12 +86,14 @@ public class DeliveryRailTests : GameTest
         Ready();
         Type("tap RailwayStation#49");
         Type("click GUI/UIDefaultNeedItem/okButton");              // 500 coins and a minute's work
-        Type("wait 62");
-        Type("tap RailwayStation#49");                             // the tent opens, the train comes in
+        Type("wait 62");                                           // repaired: the first train comes in loaded
         Type("wait 25");
-        Type("tap RailwayStation#49");                             // its first (empty) load is taken: requests come
-        Type("wait 3");
         var station = Player.Current.Entities.GetEntity<EntityExportParts>();
+        int before = Count(1), first = station.GetRewardList().Where(r => r.id == 1).Sum(r => (int)r.Count);
+        Type("tap RailwayStation#49");                             // its first load's rewards are taken: requests come
+        Type("wait 3");
+        Assert.True(first > 0);
+        Assert.Equal(before + first, Count(1));
         Assert.Equal(3, station.Requests.Length);
         Assert.All(station.Requests, r => Assert.Equal(QuestType.Camelcade, r.type));
         foreach (var task in station.Requests.SelectMany(r => r.tasks)) Gain(task.itemID, task.itemCount); // the goods asked

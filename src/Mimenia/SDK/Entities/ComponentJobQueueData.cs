@@ -178,7 +178,7 @@ namespace Mimenia.SDK.Entities
         private void Finish(EntityJob _job)
         {
             jobs.Remove(_job);
-            bool dropped = _job.HasItem || _job.LeavesDrop;
+            bool dropped = _job.HasItem;
             if (dropped)
             {
                 var drop = drops.Find(t => t.ID == _job.ItemId);
@@ -273,7 +273,7 @@ namespace Mimenia.SDK.Entities
             bool emptyClaimed = false;
             foreach (var drop in _drops)
             {
-                // An empty drop (a recipe job without an item) holds nothing: claiming it only ends the work.
+                // An empty drop (kept by an earlier save of a repair without an item) holds nothing: claiming it only ends the work.
                 if (drop.ID < 0 || drop.Count <= 0)
                 {
                     emptyClaimed |= drops.Remove(drop);
@@ -322,8 +322,6 @@ namespace Mimenia.SDK.Entities
             foreach (var job in jobs)
             {
                 var obj = new JsonObject { { "i", job.ItemId }, { "c", job.Count }, { "l", job.Length } };
-                if (job.LeavesDrop)
-                    obj["r"] = true;
                 if (job.IsStarted)
                     obj["e"] = job.EndTime;
                 arr.Add(obj);
@@ -357,7 +355,6 @@ namespace Mimenia.SDK.Entities
                     if (obj == null)
                         continue;
                     var job = new EntityJob(JSONHelper.Get(obj, "l", 0), JSONHelper.Get(obj, "i", -1), JSONHelper.Get(obj, "c", 0));
-                    job.LeavesDrop = JSONHelper.Get(obj, "r", false);
                     if (obj.ContainsKey("e"))
                     {
                         job.IsStarted = true;

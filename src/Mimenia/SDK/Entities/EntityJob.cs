@@ -26,17 +26,11 @@ namespace Mimenia.SDK.Entities
         }
 
         public EntityJob(ItemCraftData _recipe)
-            // A recipe without an item (a repair paid in coins) still leaves a drop, an empty one: the work
-            // is done when it is claimed (the last tap on a repair's tent).
+            // A recipe without an item (a repair paid in coins) is a job of its length only: it leaves no drop,
+            // so the repair is done when it ends (the railway's first train comes then, EntityExportParts.DidRepaired).
             : this(_recipe.Time, _recipe.Item != null ? _recipe.Item.id : -1, _recipe.Item != null ? (int) _recipe.Item.Count : 0)
         {
-            LeavesDrop = true;
         }
-
-        /// <summary>
-        /// A recipe's job leaves a drop when it ends, with or without an item; a plain timer only with one.
-        /// </summary>
-        public bool LeavesDrop { get; internal set; }
 
         public bool HasItem
         {
