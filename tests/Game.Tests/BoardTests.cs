@@ -75,6 +75,25 @@ public class BoardTests : GameTest
         Assert.Empty(Runtime.Errors);
     }
 
+    // A deleted premade order's slot keeps its cooldown over a restart, as a generated order's does.
+    [Fact]
+    public void ADeletedPremadeOrderKeepsItsCooldownOverARestart()
+    {
+        OpenBoard(out _);
+        Assert.IsType<Mimenia.SDK.Quests.PremadeQuest>(Player.Current.BoardQuests.ActiveQuests[0]);
+        Type("click " + Rows + "0");
+        Type("click " + Board + "/detailPanel/deleteButton");
+        Type("wait 1");
+        Assert.False(Commands.Execute("quit", new System.IO.StringWriter()));
+        Scene.Setup();
+        Type("wait 60");
+        Type("tap FlyingShip");
+        Type("wait 1");
+        Type("click " + Rows + "0");
+        Assert.Matches("timeText \"\\d+m", Type("show " + Board + "/timerPanel"));
+        Assert.StartsWith("error:", Type("show " + Board + "/detailPanel/sendButton"));
+    }
+
     // The order on board is saved with the game: after a restart the ship comes back with it and pays its reward.
     [Fact]
     public void AnOrderSentBeforeARestartIsPaidWhenTheShipReturns()

@@ -391,8 +391,8 @@ namespace Mimenia.SDK.Quests {
 	}
 
 	/// <summary>
-	/// Premade quest: its definition comes from the database, and only per-task progress and state
-	/// are saved.
+	/// Premade quest: its definition comes from the database, and only per-task progress, state and
+	/// the deleted order's cooldown time are saved.
 	/// </summary>
 	[Serializable]
 	public class PremadeQuest : QuestInfo {
@@ -419,6 +419,7 @@ namespace Mimenia.SDK.Quests {
 			serialized    = data;
 			ID            = data.Get("id", (short)-1);
 			OwnerID       = data.Get("ow", (short)-1);
+			time          = data.Get("tm", -1L);
 			var serTasks = data.Get("task", (JsonArray) null);
 			if(serTasks != null) {
 				for(int i = 0; i < serTasks.Count; i++) {
@@ -453,6 +454,8 @@ namespace Mimenia.SDK.Quests {
 				}
 
 				js.Add("task", jsArr);
+				if(time > Clocks.time)
+					js.Add("tm", time);
 				js.Add("st", (int)state);
 				serialized = js;
 			}
