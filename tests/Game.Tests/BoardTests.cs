@@ -42,6 +42,7 @@ public class BoardTests : GameTest
         Assert.Contains("UIOrderItem2", Type("show " + Board));
         Type("click " + Rows + "1");
         Assert.Contains($"countText \"{orders[1].rewards[0].itemCount}\"", Type("show " + Board + "/detailPanel/rewardList"));
+        Assert.Contains("title \"Order details\"", Type("show " + Board + "/detailPanel"));
 
         var order = orders[0];
         foreach (var task in order.tasks) Gain(task.itemID, task.itemCount);
