@@ -1,3 +1,4 @@
+using Mimenia.SDK;
 using Mimenia.SDK.Quests;
 using UnityEngine;
 
@@ -8,8 +9,9 @@ public class PortViewer : MonoBehaviour
 
     private void Awake()
     {
-        // Scenery changes only when OnRepaired fires; nothing here sets it at startup.
         QuestManagerBoat.OnRepaired += UpdateStatus;
+        // Every load (a new game's too) shows the loaded boat's state.
+        Player.OnAfterLoaded += (_player, _isFirstLoad) => UpdateStatus(_player.GetComponent<QuestManagerBoat>());
     }
 
     private void UpdateStatus(QuestManagerBoat _mng)

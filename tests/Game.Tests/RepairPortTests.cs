@@ -86,6 +86,7 @@ public class RepairPortTests : GameTest
         Assert.Equal(System.Math.Min(9, Player.Current.BoardQuests.ActiveQuests.Count), rows);   // the board shows the ship's orders
 
         LevelUpTo(4);
+        Assert.DoesNotContain("EnableOnRepair0", Type("show Sea/Boat"));   // the broken boat's scenery only
         Gain(16, 5); Gain(21, 3);                                  // the boat's repair
         Type("tap Desk_ship#55");
         Type("wait 2");
@@ -93,6 +94,9 @@ public class RepairPortTests : GameTest
         Assert.False(Commands.Execute("quit", new System.IO.StringWriter()));   // the crates survive a restart
         Scene.Setup();
         Type("wait 2");
+        var scenery = Type("show Sea/Boat");                       // and so does the repaired scenery
+        Assert.Contains("EnableOnRepair0", scenery);
+        Assert.DoesNotContain("DisableOnRepair0", scenery);
         Type("tap Desk_ship#55");
         Type("wait 1");
         captain = Player.Current.Quests.GetActive(QuestDatabase.Instance[20]).Active;   // then for a crate loaded on the boat
