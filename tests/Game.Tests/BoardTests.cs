@@ -42,6 +42,7 @@ public class BoardTests : GameTest
         Assert.Contains("UIOrderItem2", Type("show " + Board));
         Type("click " + Rows + "1");
         Assert.Contains($"countText \"{orders[1].rewards[0].itemCount}\"", Type("show " + Board + "/detailPanel/rewardList"));
+        Assert.Contains("title \"Order details\"", Type("show " + Board + "/detailPanel"));
 
         var order = orders[0];
         foreach (var task in order.tasks) Gain(task.itemID, task.itemCount);
@@ -73,6 +74,25 @@ public class BoardTests : GameTest
         Assert.True(orders[2].time <= 0);
         Assert.Contains("sendButton", Type("show " + Board + "/detailPanel"));
         Assert.Empty(Runtime.Errors);
+    }
+
+    // A deleted premade order's slot keeps its cooldown over a restart, as a generated order's does.
+    [Fact]
+    public void ADeletedPremadeOrderKeepsItsCooldownOverARestart()
+    {
+        OpenBoard(out _);
+        Assert.IsType<Mimenia.SDK.Quests.PremadeQuest>(Player.Current.BoardQuests.ActiveQuests[0]);
+        Type("click " + Rows + "0");
+        Type("click " + Board + "/detailPanel/deleteButton");
+        Type("wait 1");
+        Assert.False(Commands.Execute("quit", new System.IO.StringWriter()));
+        Scene.Setup();
+        Type("wait 60");
+        Type("tap FlyingShip");
+        Type("wait 1");
+        Type("click " + Rows + "0");
+        Assert.Matches("timeText \"\\d+m", Type("show " + Board + "/timerPanel"));
+        Assert.StartsWith("error:", Type("show " + Board + "/detailPanel/sendButton"));
     }
 
     // The order on board is saved with the game: after a restart the ship comes back with it and pays its reward.
