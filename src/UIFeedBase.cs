@@ -228,7 +228,7 @@ public abstract class UIFeedBase : WindowBase {
     }
 
     /// <summary>
-    /// All queued buildings' first-recipe components are merged into one purchase. Jobs are added
+    /// All queued buildings' components of the dragged recipe are merged into one purchase. Jobs are added
     /// only in the payment success callback. tmpQueue keeps the list alive after StartQueueClear
     /// nulls the field right after this call.
     /// </summary>
@@ -240,12 +240,12 @@ public abstract class UIFeedBase : WindowBase {
         var needComponent = new List<Item>(4);
         foreach (var item in tmpQueue) {
             var jobQue = item.GetData<ComponentJobQueueData>();
-            PlayerItems.AddItemsToListWithoutDuplicates(jobQue.Settings.RecipeList.First().Components, needComponent);
+            PlayerItems.AddItemsToListWithoutDuplicates(jobQue.Settings.GetRecipe(_recipeId).Components, needComponent);
         }
         Payment.Pay(needComponent, StatisticTag.BufferBuy, delegate {
             foreach (var item in tmpQueue) {
                 var jobQue = item.GetData<ComponentJobQueueData>();
-                item.GetData<ComponentJobQueueData>().AddJob(jobQue.Settings.RecipeList.First());
+                item.GetData<ComponentJobQueueData>().AddJob(jobQue.Settings.GetRecipe(_recipeId));
             }
         }, null, tmpQueue[0].ViewGameObject);
     }

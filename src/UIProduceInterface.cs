@@ -115,11 +115,13 @@ public class UIProduceInterface : UIFeedBase {
 					// is already hidden at this point.
 					if (target.EntityData.Category == EntityCategory.SpechialFactory && prod != target) return false;
 
-					if (receipeId != -1) producing = prod.jobs.Settings.RecipeList[0].Item.Data;
+					if (receipeId != -1) producing = ItemDatabase.instance[receipeId];
+					// A building of the group without the dragged recipe is passed over.
+					if (!prod.jobs.Settings.GotRecipe(producing)) return false;
 
 					// Buildings lacking ingredients are queued and bought together when the drag
 					// ends.
-					if (prod.CanStart(prod.jobs.Settings.RecipeList[0])) prod.StartJob(producing);
+					if (prod.CanStart(prod.jobs.Settings.GetRecipe(producing))) prod.StartJob(producing);
 					else StartQueueAdd(prod, producing.icon);
 					return true;
 				}

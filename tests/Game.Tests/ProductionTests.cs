@@ -8,7 +8,7 @@ using Xunit;
 
 public class ProductionTests : GameTest
 {
-    const int Wheat = 10, Flour = 11, Bricks = 20;
+    const int Wheat = 10, Flour = 11, Bread = 12, Bricks = 20;
     const string Recipe = "GUI/UIProduceInterface/RecieptItems/DragItemPrefab";
 
     static PlayerItems Items => Player.Current.Items;
@@ -35,6 +35,21 @@ public class ProductionTests : GameTest
         Assert.Equal(2, Items.ItemCount(Flour));
         Assert.True(Bakery.IsIdle());
         Assert.Empty(Runtime.Errors);
+    }
+
+    [Fact]
+    public void DraggingTheBreadStartsTheBreadAndBuysItsMissingMilk()
+    {
+        FinishTutorial();
+        Items.AddItem(Items.Experience.id, 60, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
+        Type("wait 2");
+        Type("click GUI/UILevelUpInterface/closeButton");
+        Type("tap Bakery#27");
+        Type("drag " + Recipe + "1 Bakery#27");   // bread: a flour (the tutorial's) and a milk, which is bought
+        Type("click GUI/UINeedResourcesInterface/okButton");
+        Assert.Equal(Bread, Bakery.jobs.GetCurrentJob().ItemId);
+        Assert.Equal(0, Items.ItemCount(Flour));
+        Assert.Equal(3, Items.ItemCount(Wheat));
     }
 
     [Fact]
