@@ -1,13 +1,16 @@
 // Selling goods from storage, the workshop's job queue, clickers in areas and the stall's customers, played as typed commands.
 using System.Linq;
 using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Quests;
 using UnityEngine.StandIn;
 using Xunit;
 
 public class TradeTests : GameTest
 {
-    const int Coins = 1, Gems = 2, Wheat = 10;
+    const int Coins = 1, Gems = 2, Wheat = 10, Planks = 16;
     static int Count(int id) => Player.Current.Items.ItemCount(id);
 
     public TradeTests() => FinishTutorial();
@@ -50,6 +53,23 @@ public class TradeTests : GameTest
         Assert.Equal(24 - 1 - 5, Count(Gems));         // 24 left by the tutorial's speed-up
         Assert.Contains("TaskItem1", Type("show " + Panel));
         Assert.Empty(Runtime.Errors);
+    }
+
+    [Fact]
+    public void SixWaitingDropsOfTheWorkshopRefuseASeventhJob()
+    {
+        const string Nails = "drag GUI/UIFactory/RecieptItems/DragItemPrefab Workshop#981";
+        Player.Current.Items.AddItem(Planks, 7, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
+        Type("tap Workshop#981");
+        for (int i = 0; i < 3; i++)
+        {
+            Type(Nails);
+            Type(Nails);
+            Type("wait 81");    // two slots: both jobs done
+        }
+        Type(Nails);
+        Assert.Equal(1, Count(Planks));
+        Assert.False(Player.Current.Entities.GetEntities<EntityBusiness>().Single(e => e.EntityData.name == "Workshop").IsWorking());
     }
 
     [Fact]

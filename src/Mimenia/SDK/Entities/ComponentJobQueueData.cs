@@ -181,11 +181,7 @@ namespace Mimenia.SDK.Entities
             bool dropped = _job.HasItem || _job.LeavesDrop;
             if (dropped)
             {
-                var drop = drops.Find(t => t.ID == _job.ItemId);
-                if (drop != null)
-                    drop.Count += _job.Count;
-                else
-                    drops.Add(new EntityDrop(_job));
+                drops.Add(new EntityDrop(_job));
             }
             // The finished job is out of the queue before the handlers run, so GotJob tells them
             // whether another job follows.
