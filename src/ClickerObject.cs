@@ -37,7 +37,12 @@ public class ClickerObject : ClickerObjectBase, IClickable
 			return;
 
 		PlayPuff(transform.position);
+		ClickerArea from = area;
 		Remove();
+		// The area fills again on its own timer as far as the group allows; a used-up group comes back after its appear time.
+		from.Activate();
+		if (group.AvailableCount <= 0)
+			ClickerManager.Instance.StartCoroutine(ClickerManager.Instance.ShowAppearTimer(group));
 	}
 
 	public void Remove()

@@ -73,7 +73,7 @@ public class TradeTests : GameTest
     }
 
     [Fact]
-    public void TheTownsClickerAreaFillsWithPickupsThatPayTheirDropOnTap()
+    public void TheTownsClickerAreaFillsWithPickupsThatPayTheirDropOnTapAndComeBack()
     {
         var area = Type("show Map/ClickerArea");
         Assert.Contains("DefaultObject001", area);
@@ -81,14 +81,21 @@ public class TradeTests : GameTest
         // Its group drops 5 coins or a wheat.
         int coins = Count(Coins), wheat = Count(Wheat);
         // A pickup may fall on a character's cell, where a touch takes the character: tap one that stands clear.
-        var name = new[] { "DefaultObject001", "DefaultObject002" }.First(n =>
+        string Clear() => new[] { "DefaultObject001", "DefaultObject002" }.First(n =>
         {
             var go = UnityEngine.GameObject.Find(n);
             return GameCamera.instance.GetScreenPointObjects(GameCamera.instance.camera.WorldToScreenPoint(go.transform.position))[0] == go;
         });
+        var name = Clear();
+        Type("tap " + name);
+        Assert.True(Count(Coins) == coins + 5 || Count(Wheat) == wheat + 1);
+        // The group puts out 3 a round, 2 at once: the tapped one comes back at once, the next after its 60 s.
+        Assert.Contains(name, Type("show Map/ClickerArea"));
+        name = Clear();
         Type("tap " + name);
         Assert.DoesNotContain(name, Type("show Map/ClickerArea"));
-        Assert.True(Count(Coins) == coins + 5 || Count(Wheat) == wheat + 1);
+        Type("wait 61");
+        Assert.Contains(name, Type("show Map/ClickerArea"));
         Assert.Empty(Runtime.Errors);
     }
 
