@@ -81,7 +81,7 @@ public class EconomyTests : GameTest
     }
 
     [Fact]
-    public void TheBankSellsItsPacksOnlyWhenTheStorePaysAndAnOfferRunsItsTime()
+    public void TheBankSellsItsPacksOnlyWhenTheStorePaysAndAnOfferRunsItsTimeAndComesAgainAfterItsCooldown()
     {
         Type("click GUI/MainInterface/addCoinsButton");
         Type("wait 1");
@@ -98,13 +98,17 @@ public class EconomyTests : GameTest
         // Level 3 brings the gem offer: the HUD shows its time, its window opens, buying it ends it.
         Give(Exp, 200);
         Type("wait 10");
-        Assert.NotEqual("", Commands.Find("GUI/MainInterface/specialOfferTime").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.NotEqual("", Commands.Find("GUI/MainInterface/SpecialOfferButton/specialOfferTime").GetComponent<UnityEngine.UI.Text>().text);
         var window = Type("show GUI/UISuperOfferInterface");
         Assert.Contains("\"-60%\"", window);
         Billing.AppStore.SucceedNextPurchase();
         Type("click GUI/UISuperOfferInterface/buyNowButton");
         Assert.Equal(25 + 120, Count(Gems));
         Assert.Contains("error", Type("show GUI/MainInterface/SpecialOfferButton"));
+        Assert.DoesNotContain("specialOfferTime", Type("show GUI/MainInterface"));   // its time goes with it
+        // After the 12-hour cooldown the offer comes again.
+        Type("wait 43210");
+        Assert.DoesNotContain("error", Type("show GUI/MainInterface/SpecialOfferButton"));
         Assert.Empty(Runtime.Errors);
     }
 
