@@ -187,10 +187,11 @@ public static class Commands
                 Input.mousePosition = data.position = Vector2.Lerp(end, to, i / 3f);
                 Runtime.Step(Scene.FrameTime);
             }
-        ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
-        ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
+        // The finger lifts: as Unity's input module, pointer-up first, then drop and end-drag.
         Input.SetMouseButton(0, false);
         ExecuteEvents.ExecuteHierarchy(source, data, ExecuteEvents.pointerUpHandler);
+        ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.dropHandler);
+        ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
     }
 
     // Prints the active objects under the path (all roots without one), with their texts and states: the screen.

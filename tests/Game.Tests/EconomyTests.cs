@@ -141,6 +141,20 @@ public class EconomyTests : GameTest
     }
 
     [Fact]
+    public void AToolDroppedOnOtherDebrisLeavesItsWindowOpenWithoutAHintAndTheMapTakesTaps()
+    {
+        EndTutorial();
+        Give(Hammer, 1);
+        Type("tap Stones#37");
+        Type("wait 1");
+        Type("drag " + Tool + " Bush#41");          // the bush needs a saw
+        Assert.Contains("countText \"1\"", Type("show " + Tool));
+        Assert.Contains("error", Type("show GUI/UIItemHInt"));
+        Type("tap Storage#21");
+        Assert.Contains("TabItem", Type("show GUI/UINewStorage/tabs"));
+    }
+
+    [Fact]
     public void DebrisLosesALifePerToolAndKeepsItOverARestartAndClickersPayOnTap()
     {
         EndTutorial();
