@@ -1,13 +1,16 @@
 // Selling goods from storage, the workshop's job queue, clickers in areas and the stall's customers, played as typed commands.
 using System.Linq;
 using Mimenia.SDK;
+using Mimenia.SDK.Entities;
+using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
 using Mimenia.SDK.Quests;
 using UnityEngine.StandIn;
 using Xunit;
 
 public class TradeTests : GameTest
 {
-    const int Coins = 1, Gems = 2, Wheat = 10;
+    const int Coins = 1, Gems = 2, Wheat = 10, Planks = 16;
     static int Count(int id) => Player.Current.Items.ItemCount(id);
 
     public TradeTests() => FinishTutorial();
@@ -53,7 +56,24 @@ public class TradeTests : GameTest
     }
 
     [Fact]
-    public void TheTownsClickerAreaFillsWithPickupsThatPayTheirDropOnTap()
+    public void SixWaitingDropsOfTheWorkshopRefuseASeventhJob()
+    {
+        const string Nails = "drag GUI/UIFactory/RecieptItems/DragItemPrefab Workshop#981";
+        Player.Current.Items.AddItem(Planks, 7, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
+        Type("tap Workshop#981");
+        for (int i = 0; i < 3; i++)
+        {
+            Type(Nails);
+            Type(Nails);
+            Type("wait 81");    // two slots: both jobs done
+        }
+        Type(Nails);
+        Assert.Equal(1, Count(Planks));
+        Assert.False(Player.Current.Entities.GetEntities<EntityBusiness>().Single(e => e.EntityData.name == "Workshop").IsWorking());
+    }
+
+    [Fact]
+    public void TheTownsClickerAreaFillsWithPickupsThatPayTheirDropOnTapAndComeBack()
     {
         var area = Type("show Map/ClickerArea");
         Assert.Contains("DefaultObject001", area);
@@ -61,14 +81,21 @@ public class TradeTests : GameTest
         // Its group drops 5 coins or a wheat.
         int coins = Count(Coins), wheat = Count(Wheat);
         // A pickup may fall on a character's cell, where a touch takes the character: tap one that stands clear.
-        var name = new[] { "DefaultObject001", "DefaultObject002" }.First(n =>
+        string Clear() => new[] { "DefaultObject001", "DefaultObject002" }.First(n =>
         {
             var go = UnityEngine.GameObject.Find(n);
             return GameCamera.instance.GetScreenPointObjects(GameCamera.instance.camera.WorldToScreenPoint(go.transform.position))[0] == go;
         });
+        var name = Clear();
+        Type("tap " + name);
+        Assert.True(Count(Coins) == coins + 5 || Count(Wheat) == wheat + 1);
+        // The group puts out 3 a round, 2 at once: the tapped one comes back at once, the next after its 60 s.
+        Assert.Contains(name, Type("show Map/ClickerArea"));
+        name = Clear();
         Type("tap " + name);
         Assert.DoesNotContain(name, Type("show Map/ClickerArea"));
-        Assert.True(Count(Coins) == coins + 5 || Count(Wheat) == wheat + 1);
+        Type("wait 61");
+        Assert.Contains(name, Type("show Map/ClickerArea"));
         Assert.Empty(Runtime.Errors);
     }
 
