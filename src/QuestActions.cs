@@ -110,10 +110,10 @@ public class QuestActions : TutorialBase
 		}
 	}
 
-	// A stage with objectives is shown on the quest informer.
+	// A stage with objectives is shown on the quest informer until its quest's reward is claimed.
 	public bool IsConditionalStage
 	{
-		get { return AllObjectives.Length > 0; }
+		get { return AllObjectives.Length > 0 && !Orders.IsComplete; }
 	}
 
 	public QuestLogic[] AllObjectives

@@ -47,8 +47,12 @@ public class QuestTests : GameTest
         window = Type("show GUI/QuestsInterface");
         Assert.Contains("itemProgress \"5/5\"", window);
         Assert.DoesNotContain("takeRewardButton [button] \"Ok\"", window);
+        UnityEngine.Debug.Logged.Clear();
         Type("click GUI/QuestsInterface/takeRewardButton");
-        Type("wait 3");
+        Type("wait 1");
+        Assert.DoesNotContain("UiActiveQuestButton", Type("show GUI/MainInterface/questGuiList"));   // claimed: off the list at once
+        Assert.DoesNotContain(UnityEngine.Debug.Logged, l => l.StartsWith("Error"));
+        Type("wait 2");
         Assert.Equal(coins + 60, Player.Current.Items.ItemCount(1));
         Assert.True(Player.Current.Quests.IsComplete(QuestDatabase.Instance[10]));
         Type("wait 3");
