@@ -197,8 +197,12 @@ public class QuestActions : TutorialBase
 		return result;
 	}
 
+	// Complete once the run has reached its reward step, with every objective met: the steps
+	// between the objectives (a condition, a dialog) have played too.
 	public bool IsComplete()
 	{
+		if (!(CurrentStage is QuestActionPutReward))
+			return false;
 		foreach (Objective objective in GetObjectives())
 			if (!objective.IsComplete)
 				return false;

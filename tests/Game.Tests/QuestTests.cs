@@ -69,6 +69,38 @@ public class QuestTests : GameTest
         Assert.Empty(Runtime.Errors);
     }
     [Fact]
+    public void AQuestHeldAtAStepBeforeItsRewardStaysOpenWhenItsObjectivesAreMet()
+    {
+        FinishTutorial();
+        var order = Player.Current.Entities.GetEntities<EntityCustomer>().Single().Quest.tasks;
+        foreach (var task in order)                                  // the stall's customer's order cannot be filled
+            Player.Current.Items.RemoveItem(task.itemID, Player.Current.Items.ItemCount(task.itemID), null, StatisticTag.QUEST);
+        Type("quit");
+        // The flour quest (11) resumed at its customer step (1), both its objectives met.
+        var save = System.IO.Path.Combine(SaveDir, "data_0.json");
+        System.IO.File.WriteAllText(save, System.IO.File.ReadAllText(save).Replace("\"str\":{\"c\":[],\"s\":[]}",
+            "\"str\":{\"c\":[10],\"s\":[{\"_i\":11,\"a\":0,\"d\":{\"i\":1,\"o\":[{\"c\":true,\"d\":{\"p\":2}},{\"c\":true,\"d\":{\"p\":2}}]}}]}"));
+        Scene.Setup();
+        Type("wait 3");
+        int coins = Player.Current.Items.ItemCount(1);
+        Type("click " + QuestButton);
+        Type("wait 1");
+        Type("click GUI/QuestsInterface/takeRewardButton");
+        Type("wait 3");
+        Assert.Equal(coins, Player.Current.Items.ItemCount(1));
+        Assert.Contains("UiActiveQuestButton0", Type("show GUI/MainInterface/questGuiList"));   // still open
+
+        foreach (var task in order) Gain(task.itemID, task.itemCount);   // the customer's order can be filled: on to the reward
+        Type("click " + QuestButton);
+        Type("wait 1");
+        Type("click GUI/QuestsInterface/takeRewardButton");
+        Type("wait 6");
+        Assert.Equal(coins + 100, Player.Current.Items.ItemCount(1));
+        Assert.True(Player.Current.Quests.IsComplete(QuestDatabase.Instance[11]));
+        Assert.Empty(Runtime.Errors);
+    }
+
+    [Fact]
     public void CitizenOpensItsQuestOnTapIsPaidByDraggingTheGoodsAndRefuseDropsAQuest()
     {
         FinishTutorial();
