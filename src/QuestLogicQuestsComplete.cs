@@ -3,7 +3,8 @@ using Mimenia.SDK.Quests;
 using UnityEngine;
 
 /// <summary>
-/// Counts finished quests of one QuestType, by either completion event.
+/// Counts finished quests of one QuestType by the type's completion event, which every completion
+/// raises (a quest manager's global event comes with it and is not counted again).
 /// </summary>
 public class QuestLogicQuestsComplete : QuestLogic
 {
@@ -26,8 +27,6 @@ public class QuestLogicQuestsComplete : QuestLogic
 	protected override void OnQuestBegin()
 	{
 		base.OnQuestBegin();
-		// Both events add progress, so a completion raised through both counts twice.
-		QuestManagerBasic.OnGlobalQuestComplete += CompleteCheck;
 		QuestManagerBasic.OnCompleteQuestType += CompleteCheckByType;
 	}
 
@@ -41,7 +40,6 @@ public class QuestLogicQuestsComplete : QuestLogic
 
 	protected override void OnEnd()
 	{
-		QuestManagerBasic.OnGlobalQuestComplete -= CompleteCheck;
 		QuestManagerBasic.OnCompleteQuestType -= CompleteCheckByType;
 	}
 

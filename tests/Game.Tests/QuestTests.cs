@@ -66,6 +66,16 @@ public class QuestTests : GameTest
         foreach (var task in order) Gain(task.itemID, task.itemCount);
         Gain(11, 2);                                                // then the flour: on to serving customers
         Assert.IsType<QuestLogicQuestsComplete>(bakery.CurrentStage);
+
+        var citizen = Player.Current.Entities.GetEntities<EntityCitizen>().First(c => c.GetType() == typeof(EntityCitizen) && c.IsWaitingForQuest);
+        foreach (var task in citizen.Quest.tasks) Gain(task.itemID, task.itemCount);
+        Type("tap " + citizen.ViewGameObject.name);
+        Type("wait 1");
+        Type("drag GUI/UIMobsInterface/taskItems/DragItemPrefab " + citizen.ViewGameObject.name);
+        Type("wait 1");
+        Type("click " + QuestButton);
+        Type("wait 1");
+        Assert.Contains("itemProgress \"1/2\"", Type("show GUI/QuestsInterface"));   // one served citizen counts once
         Assert.Empty(Runtime.Errors);
     }
     [Fact]
