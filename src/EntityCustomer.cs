@@ -292,6 +292,12 @@ public class EntityCustomer : EntityBase
 			// Clocks.time is in seconds, so the difference is the remaining wait.
 			yield return new WaitForSeconds( nextTimer - Clocks.time );
 		}
+		else
+		{
+			// A deadline already reached still waits a frame: StartTimer stores the handle after
+			// this first step, and it is cleared below.
+			yield return null;
+		}
 
 		TakeQuest();
 		nextTimer = 0;

@@ -92,6 +92,17 @@ public class TradeTests : GameTest
         Type("wait 30");
         Assert.NotNull(customer.Quest);
         Assert.Contains("taskItems", Type("tap Tourist#983") + Type("show GUI/UIShopInTouristZoneInterface"));
+        // So it does when served in a loaded game.
+        Type("quit");
+        Scene.Setup();
+        Type("wait 1");
+        customer = Player.Current.Entities.GetEntities<EntityCustomer>().Single();
+        Type("tap Tourist#983");
+        Type("drag GUI/UIShopInTouristZoneInterface/taskItems/DragItemPrefab Tourist#983");
+        Type("click GUI/UINeedResourcesInterface/okButton");
+        Assert.Null(customer.Quest);
+        Type("wait 30");
+        Assert.NotNull(customer.Quest);
         Assert.Empty(Runtime.Errors);
     }
 }
