@@ -113,10 +113,13 @@ public class FestivalTutorialTests : GameTest
         Assert.Empty(Runtime.Errors);
     }
 
-    // Elvis (the opening city's Elvis#2001) is served as any citizen: his goods gained, his window opened, dragged.
+    // Elvis (the opening city's Elvis#2001) is served as any citizen once out of his car: his goods gained, his window
+    // opened, dragged.
     EntityElvis ServeElvis()
     {
         var elvis = Player.Current.Entities.GetEntity<EntityElvis>();
+        for (int i = 0; i < 30 && Type("show Player/Elvis#2001").StartsWith("error:"); i++)
+            Type("wait 1");
         Assert.NotNull(elvis.Quest);
         foreach (var task in elvis.Quest.tasks)
             Player.Current.Items.AddItem(task.itemID, task.itemCount, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
@@ -130,8 +133,14 @@ public class FestivalTutorialTests : GameTest
     public void ElvisProgressStartsTheFestivalWhenItReachesItsRequirement()
     {
         FinishTutorial();
-        Restart();
-        var elvis = ServeElvis();
+        Type("quit");
+        Scene.Setup();
+        Type("wait 0.5");
+        var car = Player.Current.Entities.GetEntity<EntityCadillac>();   // from a start he drives his Cadillac,
+        Assert.Same(Player.Current.Entities.GetEntity<EntityElvis>(), car.Driver);
+        Assert.StartsWith("error:", Type("show Player/Elvis#2001"));
+        var elvis = ServeElvis();                                         // then steps out beside it
+        Assert.Null(car.Driver);
         Assert.Equal(1, elvis.Progress);
         Assert.NotNull(elvis.Quest);                   // the next of his two
         Restart();
