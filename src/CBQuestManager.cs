@@ -392,7 +392,7 @@ public class CBQuestManager : PlayerStored
 		return null;
 	}
 
-	[HideInInspector] public static float currentFestivalMultiplier { get; private set; }
+	[HideInInspector] public static float currentFestivalMultiplier { get; private set; } = 1.0f;
 
 	public int FestivalSpeedUp
 	{

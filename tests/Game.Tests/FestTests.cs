@@ -178,7 +178,9 @@ public class FestivalTutorialTests : GameTest
 
         // While it runs the place opens its festival progress; 10 gems pay the sale now and add 30 min to its time.
         Type("tap FestivalPlace#51");
-        Assert.Contains("timeText \"10s\"", Type("show GUI/UIProgressFestival"));
+        var progress = Type("show GUI/UIProgressFestival");
+        Assert.Contains("timeText \"10s\"", progress);
+        Assert.Contains("bonusText \"+ 0%\"", progress);   // no festival has run yet
         int gems0 = Count(2);
         Type("click GUI/UIProgressFestival/speedUpButton");
         Assert.Equal(gems0 - 10, Count(2));
