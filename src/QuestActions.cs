@@ -110,10 +110,10 @@ public class QuestActions : TutorialBase
 		}
 	}
 
-	// A stage with objectives is shown on the quest informer.
+	// A stage with objectives is shown on the quest informer until its quest's reward is claimed.
 	public bool IsConditionalStage
 	{
-		get { return AllObjectives.Length > 0; }
+		get { return AllObjectives.Length > 0 && !Orders.IsComplete; }
 	}
 
 	public QuestLogic[] AllObjectives
@@ -197,8 +197,12 @@ public class QuestActions : TutorialBase
 		return result;
 	}
 
+	// Complete once the run has reached its reward step, with every objective met: the steps
+	// between the objectives (a condition, a dialog) have played too.
 	public bool IsComplete()
 	{
+		if (!(CurrentStage is QuestActionPutReward))
+			return false;
 		foreach (Objective objective in GetObjectives())
 			if (!objective.IsComplete)
 				return false;

@@ -47,8 +47,12 @@ public class QuestTests : GameTest
         window = Type("show GUI/QuestsInterface");
         Assert.Contains("itemProgress \"5/5\"", window);
         Assert.DoesNotContain("takeRewardButton [button] \"Ok\"", window);
+        UnityEngine.Debug.Logged.Clear();
         Type("click GUI/QuestsInterface/takeRewardButton");
-        Type("wait 3");
+        Type("wait 1");
+        Assert.DoesNotContain("UiActiveQuestButton", Type("show GUI/MainInterface/questGuiList"));   // claimed: off the list at once
+        Assert.DoesNotContain(UnityEngine.Debug.Logged, l => l.StartsWith("Error"));
+        Type("wait 2");
         Assert.Equal(coins + 60, Player.Current.Items.ItemCount(1));
         Assert.True(Player.Current.Quests.IsComplete(QuestDatabase.Instance[10]));
         Type("wait 3");
@@ -62,8 +66,50 @@ public class QuestTests : GameTest
         foreach (var task in order) Gain(task.itemID, task.itemCount);
         Gain(11, 2);                                                // then the flour: on to serving customers
         Assert.IsType<QuestLogicQuestsComplete>(bakery.CurrentStage);
+
+        var citizen = Player.Current.Entities.GetEntities<EntityCitizen>().First(c => c.GetType() == typeof(EntityCitizen) && c.IsWaitingForQuest);
+        foreach (var task in citizen.Quest.tasks) Gain(task.itemID, task.itemCount);
+        Type("tap " + citizen.ViewGameObject.name);
+        Type("wait 1");
+        Type("drag GUI/UIMobsInterface/taskItems/DragItemPrefab " + citizen.ViewGameObject.name);
+        Type("wait 1");
+        Type("click " + QuestButton);
+        Type("wait 1");
+        Assert.Contains("itemProgress \"1/2\"", Type("show GUI/QuestsInterface"));   // one served citizen counts once
         Assert.Empty(Runtime.Errors);
     }
+    [Fact]
+    public void AQuestHeldAtAStepBeforeItsRewardStaysOpenWhenItsObjectivesAreMet()
+    {
+        FinishTutorial();
+        var order = Player.Current.Entities.GetEntities<EntityCustomer>().Single().Quest.tasks;
+        foreach (var task in order)                                  // the stall's customer's order cannot be filled
+            Player.Current.Items.RemoveItem(task.itemID, Player.Current.Items.ItemCount(task.itemID), null, StatisticTag.QUEST);
+        Type("quit");
+        // The flour quest (11) resumed at its customer step (1), both its objectives met.
+        var save = System.IO.Path.Combine(SaveDir, "data_0.json");
+        System.IO.File.WriteAllText(save, System.IO.File.ReadAllText(save).Replace("\"str\":{\"c\":[],\"s\":[]}",
+            "\"str\":{\"c\":[10],\"s\":[{\"_i\":11,\"a\":0,\"d\":{\"i\":1,\"o\":[{\"c\":true,\"d\":{\"p\":2}},{\"c\":true,\"d\":{\"p\":2}}]}}]}"));
+        Scene.Setup();
+        Type("wait 3");
+        int coins = Player.Current.Items.ItemCount(1);
+        Type("click " + QuestButton);
+        Type("wait 1");
+        Type("click GUI/QuestsInterface/takeRewardButton");
+        Type("wait 3");
+        Assert.Equal(coins, Player.Current.Items.ItemCount(1));
+        Assert.Contains("UiActiveQuestButton0", Type("show GUI/MainInterface/questGuiList"));   // still open
+
+        foreach (var task in order) Gain(task.itemID, task.itemCount);   // the customer's order can be filled: on to the reward
+        Type("click " + QuestButton);
+        Type("wait 1");
+        Type("click GUI/QuestsInterface/takeRewardButton");
+        Type("wait 6");
+        Assert.Equal(coins + 100, Player.Current.Items.ItemCount(1));
+        Assert.True(Player.Current.Quests.IsComplete(QuestDatabase.Instance[11]));
+        Assert.Empty(Runtime.Errors);
+    }
+
     [Fact]
     public void CitizenOpensItsQuestOnTapIsPaidByDraggingTheGoodsAndRefuseDropsAQuest()
     {
