@@ -273,6 +273,12 @@ public class EntityData : DatabaseEntry
 				if (Array.Exists(shopPacks, p => p != null && p.level > LevelOf(_player)))
 					result |= CanBuyResult.FailInsufficientLevel;
 			}
+			// A building whose pack needs workers is sold only to a city with that many citizens.
+			if (_player != null && _player.Population != null && _player.Population.Value < open.PopulationRequired)
+			{
+				result |= CanBuyResult.FailPoplulationLimit;
+				reasons.Add(CanBuyResult.FailPoplulationLimit.ToString());
+			}
 		}
 
 		if (OnCanBuy != null)

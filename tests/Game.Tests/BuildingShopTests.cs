@@ -3,6 +3,7 @@ using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
+using Mimenia.SDK.Plugins;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -55,4 +56,39 @@ public class BuildingShopTests : GameTest
         Assert.Equal(4, Player.Current.Entities.GetEntities(EntityDatabase.instance[10]).Count);
         Assert.Empty(Runtime.Errors);
     }
+
+    // The shop's population rules: a business whose pack needs more citizens than the city has says so on its card and
+    // its drag opens "Not enough workers" with the shop on Business; charged nothing, nothing placed.
+    [Fact]
+    public void ABusinessNeedingMoreCitizensThanTheCityHasIsRefused()
+    {
+        FinishTutorial();
+        LevelUp(60);                                                         // level 2, 20 citizens; the cafe needs 30
+        int coins = Coins;
+        Type("click GUI/MainInterface/shopButton");
+        Type("wait 1");
+        Type("click GUI/ShopWindow/tabs/TabItem3");
+        Type("wait 1");
+        var cafe = Card("Cafe");
+        Assert.Contains("descriptionText \"Needs 30 citizens\"", Type("show " + cafe));
+        Type("drag " + cafe + " 20,17");
+        Type("wait 1");
+        Assert.Equal(coins, Coins);
+        Assert.Empty(Player.Current.Entities.GetEntities<EntityBuilder>());
+        Assert.Contains("titleText \"Not enough workers\"", Type("show GUI/NeedPeopleMessages"));
+        Assert.Contains("Cafe", Type("show GUI/ShopWindow/items"));
+        Assert.Empty(Runtime.Errors);
+    }
+
+    void LevelUp(int exp)
+    {
+        Player.Current.Items.AddItem(ItemDatabase.instance.expId, exp, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
+        Type("wait 2");
+        Type("click GUI/UILevelUpInterface/closeButton");
+        Type("wait 1");
+    }
+
+    // The path of the shop's card of that building.
+    static string Card(string entity) => "GUI/ShopWindow/items/Content/" + GameObject.Find("GUI").transform.Find("ShopWindow/items/Content")
+        .Cast<Transform>().First(t => t.gameObject.activeSelf && t.GetComponent<ShopItem>().entity.name == entity).name;
 }
