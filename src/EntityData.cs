@@ -290,7 +290,7 @@ public class EntityData : DatabaseEntry
 				handler(this, ref canBuy, ref message);
 				if (canBuy)
 					continue;
-				result |= message == "FailPopulationLimit" ? CanBuyResult.FailPoplulationLimit : CanBuyResult.FailCustom;
+				result |= CanBuyResult.FailCustom;
 				if (!string.IsNullOrEmpty(message))
 					reasons.Add(message);
 			}

@@ -80,6 +80,33 @@ public class BuildingShopTests : GameTest
         Assert.Empty(Runtime.Errors);
     }
 
+    // The population limit: at 95 of 100 people the town house card says "Population limit reached" and its drag opens
+    // "Not enough room" with the shop on Houses; charged nothing, nothing placed.
+    [Fact]
+    public void AHouseAboveThePopulationLimitIsRefused()
+    {
+        FinishTutorial();
+        LevelUp(60);
+        LevelUp(130);                                                        // level 3
+        Player.Current.Population.Value = 95;
+        int coins = Coins;
+        Type("click GUI/MainInterface/shopButton");
+        Type("wait 1");
+        Type("click GUI/ShopWindow/tabs/TabItem");
+        Type("wait 1");
+        var house = Card("HouseBig");
+        Assert.Contains("descriptionText \"Population limit reached\"", Type("show " + house));
+        Type("drag " + house + " 20,17");
+        Type("wait 1");
+        Type("click GUI/UISuperOfferInterface/closeButton");           // the level's special offer, shown first
+        Type("wait 1");
+        Assert.Equal(coins, Coins);
+        Assert.Empty(Player.Current.Entities.GetEntities<EntityBuilder>());
+        Assert.Contains("titleText \"Not enough room\"", Type("show GUI/NeedPeopleMessages"));
+        Assert.Contains("Cottage", Type("show GUI/ShopWindow/items"));
+        Assert.Empty(Runtime.Errors);
+    }
+
     void LevelUp(int exp)
     {
         Player.Current.Items.AddItem(ItemDatabase.instance.expId, exp, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
