@@ -56,6 +56,14 @@ public class AreaManager : MonoBehaviour
 			if (areas[i] != null && areas[i].Index < 0)
 				areas[i].Index = i;
 		}
+		// Each cell of the map's grid knows the area it lies in (-1 outside every area).
+		var grid = Mimenia.SDK.Entities.Map.Grid;
+		if (grid != null)
+			foreach (Pathfinding.GraphNode node in grid.nodes)
+			{
+				Area area = FindArea((Vector3)node.position);
+				node.area = area != null ? area.Index : -1;
+			}
 		Refresh();
 	}
 

@@ -50,6 +50,7 @@ public class CityStorageTests : GameTest
     public void ALockedAreaTellsItsLevelThenIsBoughtRewardedAndStaysUnlocked()
     {
         FinishTutorial();
+        Assert.False(DropCottage("30,20"));                                 // locked land is not built on
         Type("tap area_east");
         Assert.Contains("text \"Level 2 needed\"", Type("show GUI/SoaringText"));
         Player.Current.Items.AddItem(ItemDatabase.instance.expId, 60, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
@@ -64,6 +65,7 @@ public class CityStorageTests : GameTest
         Assert.True(AreaManager.GetUnlocked(1));
         Assert.Equal(coins - 500, Coins);
         Assert.Equal(exp + 50, Player.Current.Items.ItemCount(ItemDatabase.instance.expId));
+        Assert.True(DropCottage("30,20"));
         Type("quit");
 
         Scene.Setup();
@@ -90,6 +92,23 @@ public class CityStorageTests : GameTest
         Type("click GUI/UIMobsInterface/waitButton");
         Assert.Equal(new UnityEngine.Vector3(28f, 2f, 28.5f), UnityEngine.GameObject.Find("Pirate#965").transform.position);
         Assert.Empty(Runtime.Errors);
+    }
+
+    // A cottage card dropped on the point: whether it was placed and paid (else its placing is cancelled at its bubble).
+    bool DropCottage(string point)
+    {
+        int coins = Coins;
+        Type("click GUI/MainInterface/shopButton");
+        Type("wait 1");
+        Type("click GUI/ShopWindow/tabs/TabItem");
+        Type("wait 1");
+        Type("drag GUI/ShopWindow/items/Content/ShopItem0 " + point);
+        Type("wait 1");
+        var site = Player.Current.Entities.GetEntities<Mimenia.SDK.Entities.EntityBuilder>().Single();
+        Assert.Equal(site.IsConfirmed ? coins - 100 : coins, Coins);
+        if (!site.IsConfirmed)
+            Type("click \"Player/" + site.ViewGameObject.name + "/bubble node/Confirm/BubbleCustomButtonPrefab(Clone)\"");
+        return site.IsConfirmed;
     }
 
     string TapForHint(string name)

@@ -93,8 +93,8 @@ namespace Mimenia.SDK.Entities
         }
 
         /// <summary>
-        /// Whether _object fits at _position: every cell of its footprint lies on the grid and is
-        /// free (or its own), or passes the object's own node rule when it has one.
+        /// Whether _object fits at _position: every cell of its footprint lies on the grid, outside
+        /// locked areas, and is free (or its own), or passes the object's own node rule when it has one.
         /// </summary>
         public static bool CheckFreeSpace(MapObject _object, Vector3 _position)
         {
@@ -112,6 +112,10 @@ namespace Mimenia.SDK.Entities
             EntityData entity = data != null && data.Entity != null ? data.Entity.EntityData : null;
             foreach (var node in nodes)
             {
+                // Land of an area still locked is not built on.
+                Area area = AreaManager.GetArea(node.area);
+                if (area != null && !area.Unlocked)
+                    return false;
                 if (rule != null)
                 {
                     if (!rule(_object, entity, node))
