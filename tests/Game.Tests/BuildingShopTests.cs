@@ -23,11 +23,11 @@ public class BuildingShopTests : GameTest
         var shop = Type("click GUI/MainInterface/shopButton") + Type("click GUI/ShopWindow/tabs/TabItem") + Type("show GUI/ShopWindow");   // houses (the tutorial left it on decorations)
         Assert.Contains("nameText \"Cottage\"", shop);
         Assert.Contains("descriptionText \"Needs level 3\"", shop);
-        Type("drag GUI/ShopWindow/items/Content/ShopItem1 18,16");
+        Type("drag GUI/ShopWindow/items/Content/ShopItem1 20,17");
         Assert.Empty(Player.Current.Entities.GetEntities<EntityBuilder>());
         Assert.Equal(coins, Coins);
 
-        Assert.Equal("", Type("drag GUI/ShopWindow/items/Content/ShopItem0 18,16"));
+        Assert.Equal("", Type("drag GUI/ShopWindow/items/Content/ShopItem0 20,17"));
         var site = Player.Current.Entities.GetEntities<EntityBuilder>().Single();
         Assert.Equal(coins - 100, Coins);
         Type("click GUI/ShopWindow/closeButton");
@@ -42,7 +42,7 @@ public class BuildingShopTests : GameTest
         // The maximum count: a fourth cottage reaches the level-1 limit of 4; the card then shows the count against it and
         // the level that allows more, and a drag places nothing and charges nothing.
         Type("click GUI/MainInterface/shopButton");
-        Type("drag GUI/ShopWindow/items/Content/ShopItem0 4,12");
+        Type("drag GUI/ShopWindow/items/Content/ShopItem0 6,17");
         Type("wait 31");
         Type("tap " + Player.Current.Entities.GetEntities<EntityBuilder>().Single().ViewGameObject.name);
         Type("click GUI/MainInterface/shopButton");
@@ -50,7 +50,7 @@ public class BuildingShopTests : GameTest
         Assert.Contains("priceText \"4/4\"", card);
         Assert.Contains("descriptionText \"Needs level 3\"", card);
         coins = Coins;
-        Type("drag GUI/ShopWindow/items/Content/ShopItem0 18,11");
+        Type("drag GUI/ShopWindow/items/Content/ShopItem0 9,17");
         Assert.Empty(Player.Current.Entities.GetEntities<EntityBuilder>());
         Assert.Equal(coins, Coins);
         Assert.Equal(4, Player.Current.Entities.GetEntities(EntityDatabase.instance[10]).Count);

@@ -28,7 +28,7 @@ public class CityStorageTests : GameTest
         int coins = Coins;
         Type("click GUI/MainInterface/shopButton");
         Type("click GUI/ShopWindow/tabs/TabItem");                      // houses (the tutorial left it on decorations)
-        Type("drag GUI/ShopWindow/items/Content/ShopItem0 18,16");
+        Type("drag GUI/ShopWindow/items/Content/ShopItem0 20,17");
         Type("wait 1");
         Assert.Equal(coins, Coins);
         Assert.Empty(Player.Current.Entities.GetEntitiesInStorage(10));

@@ -75,7 +75,7 @@ public class EconomyTests : GameTest
         Type("click GUI/UIBank/closeButton");
         Type("click GUI/MainInterface/shopButton");
         Type("click GUI/ShopWindow/tabs/TabItem");                      // houses (the tutorial left it on decorations)
-        Type("drag GUI/ShopWindow/items/Content/ShopItem0 18,16");
+        Type("drag GUI/ShopWindow/items/Content/ShopItem0 20,17");
         Assert.Contains("titleText \"Buy coins\"", Type("show GUI/UIBank"));
         Assert.Empty(Runtime.Errors);
     }

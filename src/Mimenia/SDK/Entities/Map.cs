@@ -94,7 +94,8 @@ namespace Mimenia.SDK.Entities
 
         /// <summary>
         /// Whether _object fits at _position: every cell of its footprint lies on the grid, outside
-        /// locked areas, and is free (or its own), or passes the object's own node rule when it has one.
+        /// locked areas, and is free (or its own, and no road or path tile), or passes the object's
+        /// own node rule when it has one.
         /// </summary>
         public static bool CheckFreeSpace(MapObject _object, Vector3 _position)
         {
@@ -126,6 +127,9 @@ namespace Mimenia.SDK.Entities
                 if (holder == _object)
                     continue;
                 if (!node.Walkable || holder != null && holder.ObjectType != MapObject.Type.Unit)
+                    return false;
+                // A road or path tile holds its cell.
+                if (Road.TheRoad.Instance.Points.ContainsKey(node.position) || Road.Path.Instance.Points.ContainsKey(node.position))
                     return false;
             }
             return true;
