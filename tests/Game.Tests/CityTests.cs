@@ -116,5 +116,32 @@ public class CityTests : GameTest
         Assert.DoesNotContain("HouseSmall#23", Type("show Player"));
         Assert.True(Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId) > coins);
     }
+
+    // A fence goes with its house: laid anew around it where it is moved, and off the map and out of the save when the
+    // house goes into storage.
+    [Fact]
+    public void AFenceMovesWithItsHouseAndLeavesWithItIntoStorage()
+    {
+        Start();
+        Type("click GUI/MainInterface/shopButton");
+        Type("wait 1");
+        Type("click GUI/ShopWindow/tabs/TabItem4");
+        Type("wait 1");
+        Type("drag GUI/ShopWindow/items/Content/ShopItem2 HouseSmall#25");
+        Type("wait 1");
+        Type("drag Player/HouseSmall#25 20,17");
+        Type("wait 1");
+        var pieces = UnityEngine.Object.FindObjectsOfType<Mimenia.SDK.Fences.FenceView>();
+        Assert.Equal(12, pieces.Length);
+        Assert.All(pieces, piece => Assert.True(UnityEngine.Vector3.Distance((UnityEngine.Vector3)piece.Tile.Node.position, new UnityEngine.Vector3(20, 0, 17)) < 2.2f));
+
+        Type("drag Player/HouseSmall#25 Storage#21");
+        Type("click GUI/UIMoveBuildingsInStorage/okButton");
+        Type("wait 1");
+        Assert.False(Mimenia.SDK.Fences.HouseFenceBuilder.Instance.FenceExists(25));
+        Assert.DoesNotContain("FencePrefab(Clone)", Type("show Map"));
+        Assert.Empty(Runtime.Errors);
+    }
+
     // The old well and the unicorn (job 9) are tapped in CityStorageTests, with the other special characters.
 }

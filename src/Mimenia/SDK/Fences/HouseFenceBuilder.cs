@@ -54,6 +54,8 @@ namespace Mimenia.SDK.Fences
             PlayerData.SerializationSubscribe<JsonObject>(SaveKey, Serialize, Deserialize);
             Player.OnAfterLoaded += OnPlayerLoaded;
             EntityBase.OnEntityVisibility += OnEntityVisibility;
+            EntityBase.OnEntityDestroy += OnEntityDestroy;
+            Map.OnDragFinalize += OnDragFinalize;
         }
 
         private void OnDestroy()
@@ -61,6 +63,8 @@ namespace Mimenia.SDK.Fences
             PlayerData.SerializationUnsubscribe(SaveKey);
             Player.OnAfterLoaded -= OnPlayerLoaded;
             EntityBase.OnEntityVisibility -= OnEntityVisibility;
+            EntityBase.OnEntityDestroy -= OnEntityDestroy;
+            Map.OnDragFinalize -= OnDragFinalize;
         }
 
         /// <summary>
@@ -255,6 +259,25 @@ namespace Mimenia.SDK.Fences
             if (_visible && fences.ContainsKey(id) && !views.ContainsKey(id))
             {
                 ReBuild(id);
+            }
+        }
+
+        // A fence goes with its house: it is laid anew where the house is dropped, and leaves the map and the save with
+        // the house (into storage, sold).
+        private void OnDragFinalize(MapObject _object)
+        {
+            EntityBase house = _object.data != null ? _object.data.Entity : null;
+            if (house != null && fences.ContainsKey(house.ID))
+            {
+                ReBuild(house.ID);
+            }
+        }
+
+        private void OnEntityDestroy(EntityBase _entity, bool _isClearing)
+        {
+            if (!_isClearing && _entity.EntityData.Category == EntityCategory.House && fences.ContainsKey(_entity.ID))
+            {
+                DeleteFence(_entity.ID);
             }
         }
 
