@@ -107,6 +107,32 @@ public class BuildingShopTests : GameTest
         Assert.Empty(Runtime.Errors);
     }
 
+    // A purchase that brings a level leaves no shop with the old level's cards: the flowerbed's point of experience reaches
+    // level 2, whose window comes first (no shop is reopened under it); the shop then sells the stone fence (level 2).
+    [Fact]
+    public void APurchaseThatBringsALevelLeavesNoShopOfTheOldLevel()
+    {
+        FinishTutorial();
+        Player.Current.Items.AddItem(ItemDatabase.instance.expId, 38, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);   // 49 of 50
+        Type("click GUI/MainInterface/shopButton");
+        Type("wait 1");
+        Type("click GUI/ShopWindow/tabs/TabItem4");
+        Type("wait 1");
+        Type("drag " + Card("Flowerbed") + " 20,17");
+        Type("wait 1");
+        Assert.Contains("levelText \"2\"", Type("show GUI/UILevelUpInterface"));
+        Assert.Contains("no such object", Type("show GUI/ShopWindow"));
+        LevelUp(0);
+        int coins = Coins;
+        Type("click GUI/MainInterface/shopButton");
+        Type("wait 1");
+        Type("drag " + Card("FenceStone") + " HouseSmall#23");
+        Type("wait 1");
+        Assert.True(Mimenia.SDK.Fences.HouseFenceBuilder.Instance.FenceExists(23, 56));
+        Assert.Equal(coins - 150, Coins);
+        Assert.Empty(Runtime.Errors);
+    }
+
     void LevelUp(int exp)
     {
         Player.Current.Items.AddItem(ItemDatabase.instance.expId, exp, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);

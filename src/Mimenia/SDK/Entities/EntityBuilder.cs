@@ -156,9 +156,10 @@ namespace Mimenia.SDK.Entities
             int time = fromStorage ? 0 : Entity.GetBuildTime(Player);
             if (time <= 0)
             {
+                // Built, and its experience paid, before the confirm handlers run: the shop they reopen shows the level reached.
+                Build();
                 if (OnGlobalConfirm != null)
                     OnGlobalConfirm(this, true);
-                Build();
                 return;
             }
             // The job exists before the confirm handlers run, so they can speed it up.
