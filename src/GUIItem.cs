@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-// A row of a GUIList. index is its place in the list; ShowInfo turns the row to its info side
-// until HideInfo (its close button).
+// A row of a GUIList. index is its place in the list; ShowInfo turns the row to its info side (hidden
+// until then), which shows InfoText, until HideInfo (its close button).
 public class GUIItem : MonoBehaviour
 {
 	public int index;
@@ -15,6 +15,12 @@ public class GUIItem : MonoBehaviour
 
 	private Action onInfoClosed;
 
+	// What the info side tells of the row's subject.
+	protected virtual string InfoText
+	{
+		get { return string.Empty; }
+	}
+
 	public virtual void ShowInfo(Action _onClosed)
 	{
 		if (infoView == null)
@@ -24,6 +30,9 @@ public class GUIItem : MonoBehaviour
 			return;
 		}
 		onInfoClosed = _onClosed;
+		Text text = infoView.GetComponent<Text>();
+		if (text != null)
+			text.text = InfoText;
 		infoView.SetActive(true);
 		if (infoCloseButton != null)
 		{

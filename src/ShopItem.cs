@@ -677,6 +677,8 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
     InfoBase data;
     public object Data { get { return data; } set { data = (InfoBase)value; } }
 
+    protected override string InfoText { get { return (entity.name + "_info").Localize(); } }
+
     /// <summary>
     /// Plain Info data is turned into a ShopItemInfo and cached in data, so later shows skip the
     /// conversion; Pump also plays the highlight animation.

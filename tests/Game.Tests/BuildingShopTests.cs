@@ -133,6 +133,24 @@ public class BuildingShopTests : GameTest
         Assert.Empty(Runtime.Errors);
     }
 
+    // A card's info button turns it to its info side, the building's info text, until its close button turns it back.
+    [Fact]
+    public void ACardsInfoButtonShowsItsInfoTextUntilItsCloseButton()
+    {
+        FinishTutorial();
+        Type("click GUI/MainInterface/shopButton");
+        Type("wait 1");
+        Type("click GUI/ShopWindow/tabs/TabItem");
+        Type("wait 1");
+        var card = Card("HouseSmall");
+        Assert.DoesNotContain("infoView", Type("show " + card));
+        Type("click " + card + "/infoButton");
+        Assert.Contains("infoView \"A small house: brings 10 citizens and pays rent\"", Type("show " + card));
+        Type("click " + card + "/infoView/infoCloseButton");
+        Assert.DoesNotContain("infoView", Type("show " + card));
+        Assert.Empty(Runtime.Errors);
+    }
+
     void LevelUp(int exp)
     {
         Player.Current.Items.AddItem(ItemDatabase.instance.expId, exp, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
