@@ -152,6 +152,8 @@ public static class Scene
         Assets(delivery, "orderLinePrefab", "markPrefab", "car");
         // The prince's model carries his sword, shown once his quest is done.
         Model("Prince", null, typeof(Prince));
+        // The storage's model shows the storage's level on its sprite (Store, its sprites by level in data/Store.json).
+        Model("Storage", null, typeof(SpriteRenderer), typeof(Store));
         VersionChanges();
         // The GUI root: the manager, the main interface and the windows the code finds rather than opens.
         Root("GUI", typeof(Canvas), typeof(GUIManager), typeof(HUD), typeof(Bubbles), typeof(FontSizeSettings));

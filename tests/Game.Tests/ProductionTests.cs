@@ -93,15 +93,19 @@ public class ProductionTests : GameTest
         Assert.Contains("countText \"5\"", storage);
         Assert.Contains("count \"9/50\"", storage);      // 3 wheat, 1 flour (the tutorial's), 5 wood
 
+        Assert.Equal("storage0", StorageSprite());
         Type("click GUI/UINewStorage/extendButton");
         Assert.Contains("text \"Extend the storage to 75\"", Type("show GUI/UIExtendStorageInterface"));
         Type("click GUI/UIExtendStorageInterface/extendButton");
         Type("click GUI/UINeedResourcesInterface/okButton");
         Assert.Equal(75, Items.Size);
+        Assert.Equal("storage1", StorageSprite());                  // the storage building shows its new level
         Assert.Equal(505, Items.ItemCount(Items.Coins.id));
         Assert.Equal(0, Items.ItemCount(Bricks));
         Assert.True(Items.ItemCount(Items.Gems.id) < 25);
     }
+
+    static string StorageSprite() => UnityEngine.GameObject.Find("Storage#21").GetComponent<UnityEngine.SpriteRenderer>()?.sprite?.name;
 
     [Fact]
     public void TheRecipePriceFormulaCountsTheComponentPrice()
