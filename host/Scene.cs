@@ -175,6 +175,19 @@ public static class Scene
         var achievements = new GameObject("achievementsButton", typeof(UnityEngine.UI.Button));
         achievements.transform.SetParent(main, false);
         achievements.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => WindowBase.Open<UIAchievementInterface>());
+        // The HUD's workers against the citizens (WorkPeopleIndicator), set as buildings and the population change (calls wired in
+        // the scene in the game): the workers the city's buildings need (their shop packs' PopulationRequired), red when more.
+        var workers = new GameObject("workPeopleIndicator", typeof(WorkPeopleIndicator)).GetComponent<WorkPeopleIndicator>();
+        workers.transform.SetParent(main, false);
+        Action countWorkers = () =>
+        {
+            if (Player.Current == null || Player.Current.Entities == null || Player.Current.Population == null) return;
+            workers.Value = Player.Current.Entities.GetEntities().Where(e => !(e is EntityBuilder)).Sum(e => e.EntityData.GetPackLast(Player.Current)?.PopulationRequired ?? 0);
+            if (workers.Value > Player.Current.Population.Value) workers.FinalPulse();
+        };
+        Population.OnValuesGlobalChanged += _ => countWorkers();
+        EntityBase.OnEntityCreate += _ => countWorkers();
+        EntityBase.OnEntityDestroy += (_, _) => countWorkers();
         foreach (var window in new[] { typeof(ShopWindow), typeof(UIBank), typeof(UIOrdersInterface), typeof(ItemDropInterface), typeof(UITraningAnim),
             typeof(UIHintInterface), typeof(UINewFestivalInterface), typeof(NeedPeopleMessages), typeof(UITutorialInterface), typeof(UISuperFriendly),
             typeof(UIProgressFestival), typeof(UICarQuests), typeof(UISaleItem), typeof(UIAchievementInterface) })

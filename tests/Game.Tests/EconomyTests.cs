@@ -162,6 +162,7 @@ public class EconomyTests : GameTest
     public void PopulationCountsHousesAndAtTheLimitTheHudWarnsAndHousesAreRefused()
     {
         Assert.Contains("peopleCount \"20\"", Type("show GUI/MainInterface"));
+        Assert.Contains("label \"15/20\"", Type("show GUI/MainInterface/workPeopleIndicator"));    // the workshop's workers, of the citizens
         Type("click GUI/MainInterface/peopleButton");
         var hint = Type("show GUI/UIHintInterface");
         Assert.Contains("currentCountText \"20\"", hint);
@@ -180,6 +181,11 @@ public class EconomyTests : GameTest
         Type("wait 1");
         Assert.Equal(2, Type("show Player").Split('\n').Count(l => l.Contains("HouseSmall#")));
         Assert.Contains("titleText", Type("show GUI/NeedPeopleMessages"));
+
+        // Fewer citizens than the buildings need workers: the workers turn red.
+        Player.Current.Population.Value = 10;
+        Assert.Contains("label \"15/10\"", Type("show GUI/MainInterface/workPeopleIndicator"));
+        Assert.Equal(ItemPrefab.BadColor, Commands.Find("GUI/MainInterface/workPeopleIndicator/label").GetComponent<UnityEngine.UI.Text>().color);
         Assert.Empty(Runtime.Errors);
     }
 }
