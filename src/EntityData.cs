@@ -273,6 +273,12 @@ public class EntityData : DatabaseEntry
 				if (Array.Exists(shopPacks, p => p != null && p.level > LevelOf(_player)))
 					result |= CanBuyResult.FailInsufficientLevel;
 			}
+			// A building whose pack needs workers is sold only to a city with that many citizens.
+			if (_player != null && _player.Population != null && _player.Population.Value < open.PopulationRequired)
+			{
+				result |= CanBuyResult.FailPoplulationLimit;
+				reasons.Add(CanBuyResult.FailPoplulationLimit.ToString());
+			}
 		}
 
 		if (OnCanBuy != null)
@@ -284,7 +290,7 @@ public class EntityData : DatabaseEntry
 				handler(this, ref canBuy, ref message);
 				if (canBuy)
 					continue;
-				result |= message == "FailPopulationLimit" ? CanBuyResult.FailPoplulationLimit : CanBuyResult.FailCustom;
+				result |= CanBuyResult.FailCustom;
 				if (!string.IsNullOrEmpty(message))
 					reasons.Add(message);
 			}
