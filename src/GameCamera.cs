@@ -480,8 +480,9 @@ public class GameCamera : MonoBehaviour
 	// ---- touches ----
 
 	// A touch on the map at the screen point: the nearest map object there that the restrictions
-	// allow is clicked. OnClick reports it (null when the touch found nothing), then the object
-	// reacts: a clickable is tapped, a map object or an entity view selects its entity.
+	// allow is clicked. The object reacts (a clickable is tapped, a map object or an entity view
+	// selects its entity), then OnClick reports it (null when the touch found nothing), so that a
+	// listener finds the window the tap opened.
 	public GameObject Click(Vector2 _screenPoint)
 	{
 		if (preClick != null)
@@ -501,20 +502,17 @@ public class GameCamera : MonoBehaviour
 		if (target == null && blocked)
 			return null;
 
+		if (target != null)
+		{
+			IClickable clickable = target.GetComponent<IClickable>();
+			ComponentMapObjectData data = MapDataOf(target);
+			if (clickable != null)
+				clickable.OnTap();
+			else if (data != null)
+				data.OnObjectSelect();
+		}
 		if (OnClick != null)
 			OnClick(target != null ? target.transform : null);
-		if (target == null)
-			return null;
-
-		IClickable clickable = target.GetComponent<IClickable>();
-		if (clickable != null)
-		{
-			clickable.OnTap();
-			return target;
-		}
-		ComponentMapObjectData data = MapDataOf(target);
-		if (data != null)
-			data.OnObjectSelect();
 		return target;
 	}
 

@@ -113,6 +113,16 @@ public class FestivalTutorialTests : GameTest
         Assert.Empty(Runtime.Errors);
     }
 
+    // The guided job's tap on the bakery opens its window before the next step, whose hand goes from the recipe to the bakery.
+    [Fact]
+    public void GuidedJobShowsTheHandFromTheRecipeToTheBakery()
+    {
+        Type("wait 2"); Type("click " + Tut + "/nextButton"); Type("wait 1"); Type("click " + Tut + "/nextButton"); Type("wait 1");
+        Type("tap Mushroom#43"); Type("wait 3");
+        Type("tap Bakery#27"); Type("wait 1");
+        Assert.Contains("Hand", Type("show FloatingGUI"));
+    }
+
     // Elvis (the opening city's Elvis#2001) is served as any citizen: his goods gained, his window opened, dragged.
     EntityElvis ServeElvis()
     {
