@@ -156,6 +156,7 @@ public class GameCamera : MonoBehaviour
 	private void Awake()
 	{
 		instance = this;
+		TutorialBase.OnGlobalStopEvent += OnTutorialStop;
 		if (camera != null)
 		{
 			camera.orthographic = true;
@@ -167,8 +168,15 @@ public class GameCamera : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		TutorialBase.OnGlobalStopEvent -= OnTutorialStop;
 		if (instance == this)
 			instance = null;
+	}
+
+	// A cutscene's targets lock the input only while it plays.
+	private static void OnTutorialStop(TutorialBase _tutorial)
+	{
+		UpdateRestrictions();
 	}
 
 	private void LateUpdate()
@@ -636,10 +644,12 @@ public class GameCamera : MonoBehaviour
 		allowedEntities.Clear();
 		allowedUI.Clear();
 		permissions.RemoveAll(p => p.Key is Object && (Object)p.Key == null);
+		Restrictions allowed = Restrictions.None;
 		foreach (KeyValuePair<object, Permission> pair in permissions)
 		{
 			Permission p = pair.Value;
 			restricted |= (int)(Restrictions.Everything & ~p.Allowed);
+			allowed |= p.Allowed;
 			if (p.Entities != null)
 				foreach (EntityBase entity in p.Entities)
 					if (entity != null)
@@ -649,11 +659,15 @@ public class GameCamera : MonoBehaviour
 					if (ui != null)
 						allowedUI.Add(ui);
 		}
-		// What a running tutorial points at stays usable under any lock.
+		// What a running tutorial points at stays usable under any lock; while a cutscene has
+		// targets, only they (and what the permissions allow) take input.
 		foreach (TutorialBase tutorial in Object.FindObjectsOfType<TutorialBase>())
 		{
 			if (tutorial == null || !tutorial.IsPlaying)
 				continue;
+			QuestActions quest = tutorial as QuestActions;
+			if ((quest == null || quest.IsCutscene) && (tutorial.Targets.Count > 0 || tutorial.UITargets.Count > 0))
+				restricted |= (int)(Restrictions.Everything & ~allowed);
 			foreach (EntityBase entity in tutorial.Targets)
 				if (entity != null)
 					allowedEntities.Add(entity);

@@ -113,6 +113,17 @@ public class FestivalTutorialTests : GameTest
         Assert.Empty(Runtime.Errors);
     }
 
+    // The mushroom step has the mushroom as its target: only it takes a tap.
+    [Fact]
+    public void MushroomStepTakesOnlyTheMushroomsTap()
+    {
+        Type("wait 2"); Type("click " + Tut + "/nextButton"); Type("wait 1"); Type("click " + Tut + "/nextButton"); Type("wait 1");
+        Type("tap Storage#21");
+        Type("tap Bakery#27");
+        Assert.StartsWith("error:", Type("show GUI/UINewStorage"));
+        Assert.StartsWith("error:", Type("show GUI/UIProduceInterface"));
+    }
+
     // The guided job's tap on the bakery opens its window before the next step, whose hand goes from the recipe to the bakery.
     [Fact]
     public void GuidedJobShowsTheHandFromTheRecipeToTheBakery()
