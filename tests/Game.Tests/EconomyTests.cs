@@ -161,6 +161,10 @@ public class EconomyTests : GameTest
     [Fact]
     public void PopulationCountsHousesAndAtTheLimitTheHudWarnsAndHousesAreRefused()
     {
+        EndTutorial();   // its steps hold the input: the HUD's message waits for them
+        Type("click GUI/MainInterface/shopButton");
+        Type("click GUI/ShopWindow/tabs/TabItem");   // houses (the tutorial left it on decorations)
+        Type("click GUI/ShopWindow/closeButton");
         Assert.Contains("peopleCount \"20\"", Type("show GUI/MainInterface"));
         Type("click GUI/MainInterface/peopleButton");
         var hint = Type("show GUI/UIHintInterface");
