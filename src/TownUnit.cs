@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using Mimenia.SDK.Entities;
+using Mimenia.SDK.Road;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
-// A unit walking the town in straight lines between waypoints at Speed units a second. Move
-// raises OnStop at the last waypoint; MoveAround keeps wandering until another order or Stop.
+// A unit walking the town at Speed units a second. Move finds its way to each point over the
+// tiles of its network (a car keeps to the roads, anyone else to the paths and the roads) and
+// raises OnStop at the last one; MoveAround keeps wandering in straight lines, over the network
+// with MoveAroundWithNavigator, until another order or Stop.
 public class TownUnit : Unit
 {
 	public float Speed = 2f;
@@ -50,12 +53,12 @@ public class TownUnit : Unit
 		return Move(new[] { _via, _target });
 	}
 
-	// False when there is nowhere to go.
+	// False when there is nowhere to go, or no way there over the unit's network.
 	public bool Move(Vector3[] _points)
 	{
 		wandering = false;
 		wanderPath = null;
-		return Go(_points);
+		return Go(_points, true);
 	}
 
 	public void MoveAround(Vector3 _center, Vector2 _size)
@@ -64,7 +67,7 @@ public class TownUnit : Unit
 		wanderPath = null;
 		wanderCenter = _center;
 		wanderSize = _size;
-		Go(new[] { NextWanderPoint() });
+		Go(new[] { NextWanderPoint() }, MoveAroundWithNavigator);
 	}
 
 	// Walks the path from point to linked point, starting at a random point of the path.
@@ -83,7 +86,7 @@ public class TownUnit : Unit
 		wandering = true;
 		wanderPath = _path;
 		wanderPoint = _start ?? _path.GetFirst();
-		Go(new[] { wanderPoint != null ? wanderPoint.GetRandomPoint() : Trans.position });
+		Go(new[] { wanderPoint != null ? wanderPoint.GetRandomPoint() : Trans.position }, MoveAroundWithNavigator);
 	}
 
 	public void Stop()
@@ -102,14 +105,36 @@ public class TownUnit : Unit
 		return 0.5f;
 	}
 
-	private bool Go(Vector3[] _points)
+	private RoadNetwork[] Networks
+	{
+		get { return this is TownUnitCar ? new RoadNetwork[] { TheRoad.Instance } : new RoadNetwork[] { Path.Instance, TheRoad.Instance }; }
+	}
+
+	// Routed, each point is reached over the tiles from the one nearest where the unit is to the
+	// one nearest the point (straight when that is one tile).
+	private bool Go(Vector3[] _points, bool _routed)
 	{
 		waypoints.Clear();
 		Vector3 from = Trans.position;
+		Vector3 last = from;
 		foreach (Vector3 point in _points)
 		{
-			if ((point - from).sqrMagnitude > 0.0001f)
-				waypoints.Enqueue(point);
+			List<Vector3> way = _routed ? RoadNetwork.FindWay(from, point, Networks) : null;
+			if (_routed && way == null)
+			{
+				waypoints.Clear();
+				moving = false;
+				return false;
+			}
+			if (way == null || way.Count < 2)
+				way = new List<Vector3>();
+			way.Add(point);
+			foreach (Vector3 waypoint in way)
+			{
+				if ((waypoint - last).sqrMagnitude > 0.0001f)
+					waypoints.Enqueue(waypoint);
+				last = waypoint;
+			}
 			from = point;
 		}
 		if (waypoints.Count == 0)
@@ -157,7 +182,7 @@ public class TownUnit : Unit
 
 		if (wandering)
 		{
-			Go(new[] { NextWanderPoint() });
+			Go(new[] { NextWanderPoint() }, MoveAroundWithNavigator);
 			if (moving)
 				return;
 		}

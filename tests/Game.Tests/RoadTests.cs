@@ -1,3 +1,4 @@
+using System.Linq;
 using Mimenia.SDK;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Road;
@@ -18,5 +19,25 @@ public class RoadTests : GameTest
         Assert.DoesNotContain("error", Type("drag GUI/ShopWindow/items/Content/ShopItem0 19.5,16.5"));
         Assert.True(TheRoad.Instance.Points.ContainsKey((Int3)new Vector3(19.5f, 0, 16.5f)));
         Assert.Equal(coins - 10, Player.Current.Items.ItemCount(ItemDatabase.instance.basicCurrencyId));
+    }
+
+    // A car finds its way over the road: from the road's start to the end of its branch it keeps to road tiles; a road
+    // tile that no road joins is no way.
+    [Fact]
+    public void ACarKeepsToTheRoadTilesAndFindsNoWayToAnUnjoinedTile()
+    {
+        Type("wait 4");
+        var car = (TownUnit)CarSpawner.Instance.Existing.First();
+        TheRoad.Instance.AddPoint(new Vector3(30.5f, 0, 30.5f));
+        Assert.False(car.Move(new Vector3(30.5f, 0, 30.5f)));
+        car.transform.position = CarSpawner.Instance.InPoint;
+        Assert.True(car.Move(new Vector3(17.5f, 0, 17.5f)));
+        var grid = AstarPath.active.astarData.gridGraph;
+        for (int i = 0; i < 200 && car.IsMoving; i++)
+        {
+            Type("wait 0.1");
+            Assert.True(TheRoad.Instance.Points.ContainsKey(grid.GetNearest(car.transform.position).node.position), car.transform.position.ToString());
+        }
+        Assert.False(car.IsMoving);
     }
 }

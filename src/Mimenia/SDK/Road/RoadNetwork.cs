@@ -79,6 +79,69 @@ namespace Mimenia.SDK.Road
             return (Int3)new Vector3(Mathf.Floor(_position.x) + 0.5f, 0f, Mathf.Floor(_position.z) + 0.5f);
         }
 
+        /// <summary>
+        /// The way over the tiles of the networks, cell by neighbouring cell of the nav grid, from
+        /// the tile nearest _from to the tile nearest _to; null when the networks have no tiles or
+        /// no tiles join those two.
+        /// </summary>
+        public static List<Vector3> FindWay(Vector3 _from, Vector3 _to, params RoadNetwork[] _networks)
+        {
+            Int3 start, end;
+            if (!Nearest(_from, _networks, out start) || !Nearest(_to, _networks, out end))
+            {
+                return null;
+            }
+            int step = Mathf.RoundToInt((AstarPath.active != null ? AstarPath.active.astarData.gridGraph.nodeSize : 1f) * Int3.FloatPrecision);
+            Int3[] sides = { new Int3(step, 0, 0), new Int3(-step, 0, 0), new Int3(0, 0, step), new Int3(0, 0, -step) };
+            // Breadth first: every step costs the same, so the first time the end is reached is by a shortest way.
+            Dictionary<Int3, Int3> cameFrom = new Dictionary<Int3, Int3> { { start, start } };
+            Queue<Int3> open = new Queue<Int3>();
+            open.Enqueue(start);
+            while (open.Count > 0 && !cameFrom.ContainsKey(end))
+            {
+                Int3 cell = open.Dequeue();
+                foreach (Int3 side in sides)
+                {
+                    Int3 next = cell + side;
+                    if (!cameFrom.ContainsKey(next) && System.Array.Exists(_networks, n => n.Points.ContainsKey(next)))
+                    {
+                        cameFrom.Add(next, cell);
+                        open.Enqueue(next);
+                    }
+                }
+            }
+            if (!cameFrom.ContainsKey(end))
+            {
+                return null;
+            }
+            List<Vector3> way = new List<Vector3> { (Vector3)end };
+            for (Int3 cell = end; cell != start; cell = cameFrom[cell])
+            {
+                way.Insert(0, (Vector3)cameFrom[cell]);
+            }
+            return way;
+        }
+
+        private static bool Nearest(Vector3 _position, RoadNetwork[] _networks, out Int3 _nearest)
+        {
+            _nearest = Int3.zero;
+            float best = float.MaxValue;
+            foreach (RoadNetwork network in _networks)
+            {
+                foreach (Int3 cell in network.Points.Keys)
+                {
+                    Vector3 offset = (Vector3)cell - _position;
+                    float distance = offset.x * offset.x + offset.z * offset.z;
+                    if (distance < best)
+                    {
+                        best = distance;
+                        _nearest = cell;
+                    }
+                }
+            }
+            return best < float.MaxValue;
+        }
+
         private JsonObject Serialize(Player _player)
         {
             // Pending tiles are not paid for and are not saved.
