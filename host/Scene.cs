@@ -114,6 +114,9 @@ public static class Scene
         FreshStatics();
         // Data first: the databases every other object looks its entries up in.
         Root("Databases", typeof(ItemDatabase), typeof(EntityDatabase), typeof(TaskDatabase), typeof(QuestDatabase), typeof(BankBundles));
+        // The walkers' looks name their idle clips (data/UnitAppearance2DSpine.json), as their art does.
+        foreach (var look in entries.OfType<EntityData>().Where(e => e.prefab != null).SelectMany(e => e.prefab.GetComponents<UnitAppearance2DSpine>()))
+            Load(look, "UnitAppearance2DSpine");
         Root("Main Camera", typeof(Camera), typeof(GameCamera)).tag = "MainCamera";
         Root("EventSystem", typeof(EventSystem));
         // The player before the map and the GUI, which read its parts when they wake; it loads its save or starts

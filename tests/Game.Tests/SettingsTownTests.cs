@@ -132,7 +132,7 @@ public class SettingsTownTests : GameTest
         {
             Type("wait 1");
             sawWalk |= citizens.Any(c => c.IsMoving && ((UnitAppearance2DSpine)c.appearance).Skeleton.AnimationName == "walk");
-            sawStop |= citizens.Any(c => !c.IsMoving);
+            sawStop |= citizens.Any(c => !c.IsMoving && ((UnitAppearance2DSpine)c.appearance).Skeleton.AnimationName == "idle");   // stopped: an idle clip of its look
         }
         Assert.True(sawWalk && sawStop);
         Assert.Contains(citizens, c => c.transform.position != before[citizens.IndexOf(c)]);
