@@ -132,10 +132,13 @@ public class SettingsTownTests : GameTest
         {
             Type("wait 1");
             sawWalk |= citizens.Any(c => c.IsMoving && ((UnitAppearance2DSpine)c.appearance).Skeleton.AnimationName == "walk");
-            sawStop |= citizens.Any(c => !c.IsMoving && ((UnitAppearance2DSpine)c.appearance).Skeleton.AnimationName == "idle");   // stopped: an idle clip of its look
+            sawStop |= citizens.Any(c => !c.IsMoving);
         }
         Assert.True(sawWalk && sawStop);
         Assert.Contains(citizens, c => c.transform.position != before[citizens.IndexOf(c)]);
+        var walker = UnityEngine.Object.FindObjectsOfType<TownUnit>().First(u => u.IsMoving && u.appearance is UnitAppearance2DSpine);
+        walker.Stop();
+        Assert.Equal("idle", ((UnitAppearance2DSpine)walker.appearance).Skeleton.AnimationName);   // stopped: an idle clip of its look
         Assert.Empty(Runtime.Errors);
     }
 }
