@@ -156,6 +156,7 @@ public class GameCamera : MonoBehaviour
 	private void Awake()
 	{
 		instance = this;
+		TutorialBase.OnGlobalStopEvent += OnTutorialStop;
 		if (camera != null)
 		{
 			camera.orthographic = true;
@@ -167,8 +168,15 @@ public class GameCamera : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		TutorialBase.OnGlobalStopEvent -= OnTutorialStop;
 		if (instance == this)
 			instance = null;
+	}
+
+	// A cutscene's targets lock the input only while it plays.
+	private static void OnTutorialStop(TutorialBase _tutorial)
+	{
+		UpdateRestrictions();
 	}
 
 	private void LateUpdate()
@@ -480,8 +488,9 @@ public class GameCamera : MonoBehaviour
 	// ---- touches ----
 
 	// A touch on the map at the screen point: the nearest map object there that the restrictions
-	// allow is clicked. OnClick reports it (null when the touch found nothing), then the object
-	// reacts: a clickable is tapped, a map object or an entity view selects its entity.
+	// allow is clicked. The object reacts (a clickable is tapped, a map object or an entity view
+	// selects its entity), then OnClick reports it (null when the touch found nothing), so that a
+	// listener finds the window the tap opened.
 	public GameObject Click(Vector2 _screenPoint)
 	{
 		if (preClick != null)
@@ -501,20 +510,17 @@ public class GameCamera : MonoBehaviour
 		if (target == null && blocked)
 			return null;
 
+		if (target != null)
+		{
+			IClickable clickable = target.GetComponent<IClickable>();
+			ComponentMapObjectData data = MapDataOf(target);
+			if (clickable != null)
+				clickable.OnTap();
+			else if (data != null)
+				data.OnObjectSelect();
+		}
 		if (OnClick != null)
 			OnClick(target != null ? target.transform : null);
-		if (target == null)
-			return null;
-
-		IClickable clickable = target.GetComponent<IClickable>();
-		if (clickable != null)
-		{
-			clickable.OnTap();
-			return target;
-		}
-		ComponentMapObjectData data = MapDataOf(target);
-		if (data != null)
-			data.OnObjectSelect();
 		return target;
 	}
 
@@ -638,10 +644,12 @@ public class GameCamera : MonoBehaviour
 		allowedEntities.Clear();
 		allowedUI.Clear();
 		permissions.RemoveAll(p => p.Key is Object && (Object)p.Key == null);
+		Restrictions allowed = Restrictions.None;
 		foreach (KeyValuePair<object, Permission> pair in permissions)
 		{
 			Permission p = pair.Value;
 			restricted |= (int)(Restrictions.Everything & ~p.Allowed);
+			allowed |= p.Allowed;
 			if (p.Entities != null)
 				foreach (EntityBase entity in p.Entities)
 					if (entity != null)
@@ -651,11 +659,15 @@ public class GameCamera : MonoBehaviour
 					if (ui != null)
 						allowedUI.Add(ui);
 		}
-		// What a running tutorial points at stays usable under any lock.
+		// What a running tutorial points at stays usable under any lock; while a cutscene has
+		// targets, only they (and what the permissions allow) take input.
 		foreach (TutorialBase tutorial in Object.FindObjectsOfType<TutorialBase>())
 		{
 			if (tutorial == null || !tutorial.IsPlaying)
 				continue;
+			QuestActions quest = tutorial as QuestActions;
+			if ((quest == null || quest.IsCutscene) && (tutorial.Targets.Count > 0 || tutorial.UITargets.Count > 0))
+				restricted |= (int)(Restrictions.Everything & ~allowed);
 			foreach (EntityBase entity in tutorial.Targets)
 				if (entity != null)
 					allowedEntities.Add(entity);

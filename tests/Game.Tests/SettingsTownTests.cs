@@ -136,6 +136,9 @@ public class SettingsTownTests : GameTest
         }
         Assert.True(sawWalk && sawStop);
         Assert.Contains(citizens, c => c.transform.position != before[citizens.IndexOf(c)]);
+        var walker = UnityEngine.Object.FindObjectsOfType<TownUnit>().First(u => u.IsMoving && u.appearance is UnitAppearance2DSpine);
+        walker.Stop();
+        Assert.Equal("idle", ((UnitAppearance2DSpine)walker.appearance).Skeleton.AnimationName);   // stopped: an idle clip of its look
         Assert.Empty(Runtime.Errors);
     }
 }
