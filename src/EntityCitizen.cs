@@ -420,7 +420,8 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             EntityBase entityBase = null;
             if (this.targetPrevious != null)
             {
-                EntityCitizen.freeTargets.Add(this.targetPrevious);
+                // Handed back after the pick, as the current target is, so the building just left is not drawn again.
+                entityBase = this.targetPrevious;
             }
             else
             {

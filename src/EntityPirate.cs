@@ -53,7 +53,9 @@ public class EntityPirate : EntityCitizen
     /// </summary>
     protected override bool TargetMatch(EntityBase _entityBase)
     {
-        if (AstarPath.active.astarData.gridGraph.GetNodesInArea(_entityBase.GetData<ComponentMapObjectData>().mapObject.BoundingBox) is List<GraphNode> nodes){
+        // An entity off the map (a citizen inside a building) has no footprint there.
+        MapObject mapObject = _entityBase.GetData<ComponentMapObjectData>().mapObject;
+        if (mapObject != null && AstarPath.active.astarData.gridGraph.GetNodesInArea(mapObject.BoundingBox) is List<GraphNode> nodes){
             if (nodes.Contains(x => AreaManager.instance[x.area] != null && AreaManager.instance[x.area].UnlockedByDefault))
             {
                 if (_entityBase.name.ToLower().Contains("storage") || possibleCategories.Contains(_entityBase.EntityData.Category))

@@ -137,6 +137,9 @@ public class TownUnit : Unit
 			}
 			from = point;
 		}
+		// Sent to where it stands, a unit has arrived: it stops on the next frame, as at the end of a walk.
+		if (waypoints.Count == 0 && _points.Length > 0 && !wandering)
+			waypoints.Enqueue(last);
 		if (waypoints.Count == 0)
 		{
 			moving = false;

@@ -122,6 +122,7 @@ public class QuestTests : GameTest
         Type("wait 1");
         var window = Type("show GUI/UIMobsInterface");
         Assert.Contains("countText \"" + Player.Current.Items.ItemCount(task.itemID) + "/" + task.itemCount + "\"", window);
+        Assert.Contains("bubbleText \"Rewards\"", window);
         Type("click GUI/UIMobsInterface/waitButton");
         Assert.StartsWith("error:", Type("show GUI/UIMobsInterface"));
 

@@ -30,7 +30,8 @@ public class RoadTests : GameTest
     }
 
     // A car finds its way over the road: from the road's start to the end of its branch it keeps to road tiles; a road
-    // tile that no road joins is no way.
+    // tile that no road joins is no way. A walker finds its way from the road's far end over the paths to the houses'
+    // sides and the storage's entrance, and sent to where it stands it has arrived: it stops there.
     [Fact]
     public void ACarKeepsToTheRoadTilesAndFindsNoWayToAnUnjoinedTile()
     {
@@ -47,5 +48,18 @@ public class RoadTests : GameTest
             Assert.True(TheRoad.Instance.Points.ContainsKey(grid.GetNearest(car.transform.position).node.position), car.transform.position.ToString());
         }
         Assert.False(car.IsMoving);
+
+        var walker = UnityEngine.Object.FindObjectsOfType<TownUnit>().First(u => !(u is TownUnitCar) && u.GetComponent<EntityView>()?.Entity is EntityCitizen);
+        foreach (var point in new[] { new Vector3(12, 0, 8.5f), new Vector3(15, 0, 5.5f), new Vector3(7.5f, 0, 5.5f) })
+        {
+            walker.transform.position = new Vector3(23.5f, 0, 11.5f);
+            Assert.True(walker.Move(point), point.ToString());
+        }
+        bool stopped = false;
+        walker.OnStop += u => stopped = true;
+        walker.transform.position = new Vector3(7.5f, 0, 11.5f);
+        Assert.True(walker.Move(new Vector3(7.5f, 0, 11.5f)));
+        Type("wait 0.1");
+        Assert.True(stopped);
     }
 }

@@ -126,16 +126,18 @@ public class SettingsTownTests : GameTest
         var citizens = UnityEngine.Object.FindObjectsOfType<TownUnit>()
             .Where(u => u.GetComponent<EntityView>() != null && u.GetComponent<EntityView>().Entity is EntityCitizen && u.GetComponent<EntityView>().Entity.EntityData.Category == EntityCategory.Customer).ToList();
         Assert.Equal(CitizenSpawner.Instance.MaxMobsFinal(Player.Current), citizens.Count);
-        var before = citizens.Select(c => c.transform.position).ToList();
         bool sawWalk = false, sawStop = false;
+        citizens.ForEach(c => c.OnStop += u => sawStop = true);
+        var moved = new System.Collections.Generic.HashSet<TownUnit>();
         for (int i = 0; i < 40; i++)
         {
+            var before = citizens.Select(c => c.transform.position).ToList();
             Type("wait 1");
             sawWalk |= citizens.Any(c => c.IsMoving && ((UnitAppearance2DSpine)c.appearance).Skeleton.AnimationName == "walk");
-            sawStop |= citizens.Any(c => !c.IsMoving);
+            if (i >= 20) moved.UnionWith(citizens.Where(c => c.transform.position != before[citizens.IndexOf(c)]));
         }
         Assert.True(sawWalk && sawStop);
-        Assert.Contains(citizens, c => c.transform.position != before[citizens.IndexOf(c)]);
+        Assert.Equal(citizens.Count, moved.Count);   // none stands on one spot for good
         var walker = UnityEngine.Object.FindObjectsOfType<TownUnit>().First(u => u.IsMoving && u.appearance is UnitAppearance2DSpine);
         walker.Stop();
         Assert.Equal("idle", ((UnitAppearance2DSpine)walker.appearance).Skeleton.AnimationName);   // stopped: an idle clip of its look
