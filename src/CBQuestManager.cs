@@ -645,9 +645,9 @@ public class CBQuestManager : PlayerStored
 			if (checkOverflow)
 			{
 				int itemId = 0;
+				int maxOverflowCount = 0;
 				foreach (int enabledItem in enabledItems)
 				{
-					int maxOverflowCount = 0;
 					int count = Player.Current.Items.ItemCount(enabledItem);
 					if (count >= minOverflowCount && count > maxOverflowCount)
 					{
@@ -1261,6 +1261,10 @@ public class CBQuestManager : PlayerStored
 			for (int i = active.Count - 1; i >= 0; --i)
 				active[i].Destroy();
 			active.Clear();
+			// The timeout stops with the list, so a later Begin is not held back by it.
+			if (timer != null)
+				Owner.StopCoroutine(timer);
+			timer = null;
 		}
 
 		[CanBeNull]
@@ -1511,6 +1515,7 @@ public class CBQuestManager : PlayerStored
 
 			active.Clear();
 
+			queued.Clear();
 			__savegames.Clear();
 			JsonArray arrayOfActive = JSONHelper.Get<JsonArray>(_data, "s");
 			if (arrayOfActive != null)

@@ -182,14 +182,15 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         {
             return false;
         }
+        // CompleteQuest clears this.Quest, so the handlers get the sold quest from a copy.
+        QuestInfo quest = this.Quest;
         this.TakeReward();
         this.CompleteQuest();
-        // Handlers get this.Quest, which CompleteQuest has already set to null.
-        EntityCitizen.OnGlobalSold.Execute(this, this.Quest);
+        EntityCitizen.OnGlobalSold.Execute(this, quest);
         Action<EntityCitizen, QuestInfo> onSold = this.OnSold;
         if (onSold != null)
         {
-            onSold(this, this.Quest);
+            onSold(this, quest);
         }
         return true;
     }
@@ -211,16 +212,16 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         {
             return false;
         }
+        QuestInfo quest = this.Quest;
         Controller.Player.CitizenQuests.forceReject(this.Quest);
         this.CompleteQuest();
-        // Quest is already null here as well, so listeners receive null.
-        EntityCitizen.OnGlobalRejected.Execute(this, this.Quest);
+        EntityCitizen.OnGlobalRejected.Execute(this, quest);
         Action<EntityCitizen, QuestInfo> onRejected = this.OnRejected;
         if (onRejected == null)
         {
             return true;
         }
-        onRejected(this, this.Quest);
+        onRejected(this, quest);
         return true;
     }
 

@@ -130,8 +130,8 @@ public class EntityElvis : EntityCitizen
             return false;
         }
 
-        // Before the cooldown ends no quest is given unless progress still falls short of the
-        // requirement.
+        // Before the cooldown ends no quest is given while progress still falls short of the
+        // requirement, so the next festival waits for it.
         if (DateTime.Now < NextFestivalTime && Progress < Required)
         {
             return false;

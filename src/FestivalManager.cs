@@ -599,8 +599,10 @@ public class FestivalManager : MonoBehaviour
         // Reads RestockHours through Instance, which is only valid once Awake has set it.
         closestHour = Mimenia.SDK.Tools.Clocks.GetClosestHour(Instance.RestockHours);
 
-        // Each load starts another endless restock coroutine; none is stopped on a later load.
-        StartCoroutine(RefreshImport(closestHour));
+        // Each load restarts the endless restock coroutine, so only one runs.
+        if (refreshImport != null)
+            StopCoroutine(refreshImport);
+        refreshImport = StartCoroutine(RefreshImport(closestHour));
     }
 
     void TryCall()
@@ -669,6 +671,7 @@ public class FestivalManager : MonoBehaviour
     }
 
     private int closestHour;
+    private Coroutine refreshImport;
     public IEnumerator RefreshImport(int closestHour)
     {
         var sec = new WaitForSeconds(1);
@@ -688,7 +691,8 @@ public class FestivalManager : MonoBehaviour
 
     void OnDestroy()
     {
-        if (!string.IsNullOrEmpty(SaveKey))
+        // Only the instance that subscribed the save key takes it away; a disabled copy leaves it.
+        if (Instance == this && !string.IsNullOrEmpty(SaveKey))
         {
             PlayerData.SerializationUnsubscribe(SaveKey);
         }

@@ -152,8 +152,9 @@ public class QuestLogicBuild : QuestLogic
 		{
 			List<EntityBuilder> builders = Player.Current.Entities.GetEntities<EntityBuilder>(Data);
 			// Too few existing plus under-construction entities means the shop is opened to buy
-			// more; otherwise the camera goes to the nearest builder.
-			if (GetProgress() + builders.Count < Count)
+			// more; otherwise the camera goes to the nearest builder. With IncludeIncomplete the
+			// progress already counts the builders.
+			if (GetProgress() + (IncludeIncomplete ? 0 : builders.Count) < Count)
 			{
 				ShopWindow.Show(Data);
 			}
@@ -166,7 +167,7 @@ public class QuestLogicBuild : QuestLogic
 		case Kind.ByCategory:
 		{
 			List<EntityBuilder> builders = Player.Current.Entities.GetEntities<EntityBuilder>(Category);
-			if (GetProgress() + builders.Count < Count)
+			if (GetProgress() + (IncludeIncomplete ? 0 : builders.Count) < Count)
 			{
 				ShopWindow.Show(Category);
 			}

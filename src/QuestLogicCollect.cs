@@ -267,7 +267,8 @@ public class QuestLogicCollect : QuestLogic
 
 	public override void Deserialize(JsonObject _data)
 	{
-		// Deserialize skips base.Deserialize; the missing "p" key reads as 0.
+		base.Deserialize(_data);
+		// The missing "p" key reads as 0.
 		progress = JSONHelper.Get(_data, "p", 0);
 	}
 }

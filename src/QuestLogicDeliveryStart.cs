@@ -34,8 +34,9 @@ public class QuestLogicDeliveryStart : QuestLogic
 	{
 		++doneQuestsCount;
         onProgressUpdate.Execute();
-        // Every car quest completes this quest, whatever the value of QuestCount.
-        Complete();
+        // Done once QuestCount car quests are delivered, as OnStart and the objective compare.
+        if (doneQuestsCount >= QuestCount)
+            Complete();
 	}
 
     public override QuestActions.Objective GetObjectivesInfo()

@@ -121,6 +121,8 @@ public class QuestsInterface : WindowBase
 	private void LoadData(QuestActionsOrder questActionsOrder, bool isSkip)
 	{
 		StopAllCoroutines();
+		// A listener of an earlier Show would take the reward with that quest's allDone.
+		takeRewardButton.onClick.RemoveAllListeners();
 		_isSkip = isSkip;
 		StartCoroutine(IenumeratorLoad(questActionsOrder));
 		ShowMob(questActionsOrder.OwnerQuest.GiverPrefab);

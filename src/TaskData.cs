@@ -195,6 +195,9 @@ public class TaskData : DatabaseEntry
 	public List<QuestInfo> GenerateMulti(ItemData _targetItem = null, params Expression.Arg[] _customArguments)
 	{
 		var combinedQuest = Generate(_targetItem, true, _customArguments);
+		// A target that is not on the request list gives no quest, and so no quests here.
+		if (combinedQuest == null)
+			return new List<QuestInfo>();
 		var result = new List<QuestInfo>(combinedQuest.tasks.Count);
 		var rewardIndex = 0;
 		for (var i = 0; i < combinedQuest.tasks.Count; i++)
@@ -676,8 +679,9 @@ public class TaskData : DatabaseEntry
 			if (_cache.List.Count == 0)
 				return null;
 
-			// Random.Range with floats can return MaxWeight itself, which falls in no half-open
-			// range.
+			// Random.Range with floats can return MaxWeight itself, and float drift after Use can
+			// leave MaxWeight above the last range; such a weight falls in no half-open range, so
+			// the range the search narrows down to is taken.
 			var weight = UnityEngine.Random.Range(0, _cache.MaxWeight);
 			int leftIndex = 0;
 			int rightIndex = _cache.List.Count - 1;
@@ -685,7 +689,7 @@ public class TaskData : DatabaseEntry
 			{
 				var index = (leftIndex + rightIndex) / 2;
 				var item = _cache.List[index];
-				if (weight >= item.WeightLeft && weight < item.WeightRight)
+				if (leftIndex == rightIndex || weight >= item.WeightLeft && weight < item.WeightRight)
 					return item;
 				else if (weight >= item.WeightRight)
 					leftIndex = index + 1;

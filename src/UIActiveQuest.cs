@@ -27,6 +27,18 @@ public class UIActiveQuest : MonoBehaviour
 		CBQuestManager.OnQuestStage += CBQuestManager_OnQuestStage;
 	}
 
+	void OnDestroy()
+	{
+		Mimenia.SDK.Player.OnAfterLoaded -= Player_OnAfterLoaded;
+		Mimenia.SDK.Player.OnActiveChanged -= PlayerOnOnAfterLoaded;
+		GUIManager.OnWindowOpened -= GUIManager_OnWindowOpened;
+		GUIManager.OnWindowClosed -= GUIManager_OnWindowClosed;
+		CBQuestManager.OnQuestPending -= CBQuestManager_OnQuestPending;
+		CBQuestManager.OnQuestBegin -= CbQuestManagerOnOnQuestBegin;
+		CBQuestManager.OnQuestComplete -= CBQuestManager_OnQuestComplete;
+		CBQuestManager.OnQuestStage -= CBQuestManager_OnQuestStage;
+	}
+
 	void GUIManager_OnWindowClosed(WindowBase obj = null)
 	{
 		// The list comes back only when no window is open or queued.
@@ -48,7 +60,8 @@ public class UIActiveQuest : MonoBehaviour
 
 	void GUIManager_OnWindowOpened(WindowBase obj = null)
 	{
-		if (obj != null && ((int)obj.Settings & 0x100) <= 0) questGuiList.gameObject.SetActive(false);
+		// Without a window (another player became active) the list is hidden as well.
+		if (obj == null || ((int)obj.Settings & 0x100) <= 0) questGuiList.gameObject.SetActive(false);
 	}
 
 	void PlayerOnOnAfterLoaded(Mimenia.SDK.Player player)

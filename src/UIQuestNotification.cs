@@ -252,7 +252,7 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
         else
         {
             SkeletonAnimation spine = _clicker.GetComponent<SkeletonAnimation>();
-            if (spine != null)
+            if (spine != null && mobAnimStates.Count > 0)
             {
                 StartCoroutine(UpdateClickerAnimation(spine, mobAnimStates));
             }

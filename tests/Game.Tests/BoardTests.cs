@@ -36,9 +36,13 @@ public class BoardTests : GameTest
     [Fact]
     public void BoardOrdersAreShownSentByShipAlongItsRoutePaidOnReturnAndADeletedSlotCoolsDownUntilGemsSkipIt()
     {
+        var announced = new System.Collections.Generic.List<Mimenia.SDK.Quests.QuestInfo>();
+        Mimenia.SDK.Quests.QuestManagerBasic.OnGlobalQuestNew += (m, q) => announced.Add(q);
         var ship = OpenBoard(out var end);
         var orders = Player.Current.BoardQuests.ActiveQuests;
         Assert.Equal(3, orders.Count);
+        Assert.IsType<Mimenia.SDK.Quests.PremadeQuest>(orders[0]);                 // a premade order is announced as often as
+        Assert.Equal(announced.Count(q => q == orders[1]), announced.Count(q => q == orders[0]));   // a generated one
         Assert.Contains("UIOrderItem2", Type("show " + Board));
         Type("click " + Rows + "1");
         Assert.Contains($"countText \"{orders[1].rewards[0].itemCount}\"", Type("show " + Board + "/detailPanel/rewardList"));

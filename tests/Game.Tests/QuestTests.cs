@@ -118,6 +118,10 @@ public class QuestTests : GameTest
         var name = citizen.ViewGameObject.name;
         var task = citizen.Quest.tasks[0];
         var rewards = citizen.Quest.rewards.ToDictionary(r => r.itemID, r => r.itemCount);
+        var sold = citizen.Quest;
+        QuestInfo soldSeen = null, rejectedSeen = null;
+        EntityCitizen.OnGlobalSold += (c, q) => soldSeen = q;
+        EntityCitizen.OnGlobalRejected += (c, q) => rejectedSeen = q;
         Type("tap " + name);
         Type("wait 1");
         var window = Type("show GUI/UIMobsInterface");
@@ -136,15 +140,32 @@ public class QuestTests : GameTest
         Assert.Equal(goods - task.itemCount, Player.Current.Items.ItemCount(task.itemID));
         Assert.Equal(coins + rewards[1], Player.Current.Items.ItemCount(1));
         Assert.Null(citizen.Quest);
+        Assert.Same(sold, soldSeen);                                 // the sold quest reaches its listeners
 
         var other = Player.Current.Entities.GetEntities<EntityCitizen>().First(c => c.GetType() == typeof(EntityCitizen) && c.IsWaitingForQuest);
+        var refused = other.Quest;
         Type("tap " + other.ViewGameObject.name);
         Type("wait 1");
         Type("click GUI/UIMobsInterface/noButton");
         Type("wait 1");
         Assert.False(other.IsWaitingForQuest);
+        Assert.Same(refused, rejectedSeen);
         Assert.Equal(coins + rewards[1], Player.Current.Items.ItemCount(1));
         Assert.Empty(Runtime.Errors);
     }
 
+    // An order generator's draw past its last range (float drift after Use leaves MaxWeight above it) takes that range,
+    // and a target off its request list gives no quests.
+    [Fact]
+    public void AGeneratorsDrawPastItsLastRangeTakesItAndATargetOffItsListGivesNoQuests()
+    {
+        Type("wait 1");
+        var generator = (TaskData)TaskDatabase.instance[1];
+        var list = generator.RequestList.ParseList();
+        list.MaxWeight *= 1000000;
+        var pick = System.Threading.Tasks.Task.Run(() => generator.RequestList.FindRandom(list));
+        Assert.True(pick.Wait(5000));
+        Assert.Same(list.List.Last(), pick.Result);
+        Assert.Empty(generator.GenerateMulti((ItemData)ItemDatabase.instance[1]));
+    }
 }

@@ -792,7 +792,7 @@ namespace Mimenia.SDK.Quests {
 
 		/// <summary>
 		/// Returns the first available premade in list order and marks it active. The listeners run
-		/// before it is added to ActiveQuests.
+		/// once it is in ActiveQuests.
 		/// </summary>
 		public QuestInfo GetPremade(IList<PremadeQuest> _quests) {
 			foreach(var t in _quests) {
@@ -802,8 +802,8 @@ namespace Mimenia.SDK.Quests {
 				t.state   = QuestState.Active;
 				t.complex = QuestComplexity.Premade;
 
-				onQuestNew.Execute(t);
 				ActiveQuests.AddOnce(t);
+				onQuestNew.Execute(t);
 
 				return t;
 			}
@@ -848,9 +848,9 @@ namespace Mimenia.SDK.Quests {
 			}
 
 			// A quest with no tasks is dropped before it is added or announced. A premade is
-			// already active and announced by this point.
+			// already active and announced by this point, so it is not added again.
 			if(quest.tasks.Count == 0) return null; // no data to show
-			AddQuest(quest, _index);
+			if(quest.complex != QuestComplexity.Premade) AddQuest(quest, _index);
 
 			return quest;
 		}

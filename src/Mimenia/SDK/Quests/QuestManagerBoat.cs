@@ -91,7 +91,7 @@ namespace Mimenia.SDK.Quests
             if (!Player.Items.RemoveItems(RepairItems, FlyingShip.instance.gameObject, StatisticTag.REPAIR))
                 if (!_forced)
                 {
-                    Payment.Pay(RepairItems, Plugins.StatisticTag.CHAMPION_RESPAWN, delegate { TryRepair(true); }, null, FlyingShip.instance.gameObject);
+                    Payment.Pay(RepairItems, Plugins.StatisticTag.REPAIR, delegate { TryRepair(true); }, null, FlyingShip.instance.gameObject);
                     return false;
                 }
 
