@@ -24,6 +24,12 @@ public class Boat : Vehicle
         Player.OnLoaded += OnLoad;
     }
 
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        Player.OnLoaded -= OnLoad;
+    }
+
     protected void OnLoad(Player player, bool first)
     {        
         StopCoroutine("StartPathRoutine");

@@ -104,9 +104,8 @@ public class CarSpawner : MonoBehaviour
 
 	private void OnLevelUp(Player obj)
 	{
-		// Only the list capacity follows the new cap; cars already tracked are dropped from the
-		// list, not despawned.
-		Existing = new List<Unit>(CurrentCount);
+		// Only the list capacity follows the new cap; the cars already tracked stay in it.
+		Existing.Capacity = Math.Max(Existing.Count, CurrentCount);
 	}
 
 	private void OnVisible(EntityView _entityView, bool _b)

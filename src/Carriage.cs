@@ -55,9 +55,9 @@ public class Carriage : MonoBehaviour, IEventSystemHandler, IClickable
 	{
 		var gotReward = Owner.Owner.GotRewards;
 		RefreshIcon(gotReward);
-		// Gold overrides everything; otherwise a finished task shows the product and an open one
-		// shows waiting.
-		MyAnimatror.CrossFade(gotReward ? AnimLoadedMoney : MyTask.IsComplete ? AnimLoadedItem : AnimWaitFoLoad, 0.1f, 0, Random.value);
+		// Gold overrides everything; otherwise a carriage with no request stands idle, a finished
+		// task shows the product and an open one shows waiting.
+		MyAnimatror.CrossFade(gotReward ? AnimLoadedMoney : MyTask == null ? AnimIdle : MyTask.IsComplete ? AnimLoadedItem : AnimWaitFoLoad, 0.1f, 0, Random.value);
 		ImageGold.SetActive(gotReward);
 	}
 

@@ -173,6 +173,7 @@ public class CitizenSpawner : MonoBehaviour
 		}
 
 		EntityBase v = EntityBase.Create(kind.Entity, pos, null, _player.Entities);
+		existing.Add(v);
 		if (kind.Existing == null)
 			kind.Existing = new List<EntityBase>(kind.MaxCount);
 		kind.Existing.Add(v);
@@ -184,6 +185,9 @@ public class CitizenSpawner : MonoBehaviour
 
 	private void DoSpawn(Player _player)
 	{
+		// A disabled spawner spawns nothing; enabling it spawns again.
+		if (!isEnabled)
+			return;
 		if (loading != null)
 			StopCoroutine(loading);
 

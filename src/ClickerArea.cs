@@ -53,6 +53,9 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
         foreach (var _info in _gr.Group.Clickers)
           info.Add(new ParsedInfo(_gr, _info));
     }
+    // Groups without clicker entries have nothing to spawn.
+    if (info.Count == 0)
+      return;
 
     int _onBoard = objects.Count;
     if (_onBoard >= MaxCount)
@@ -125,9 +128,13 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
           _info.Nodes = _grid.GetNodesInArea(_bounds).FindAll(x => x.Walkable);
         }
         // Prefers walkable nodes with no map object and no safety zones. If none is free, any
-        // walkable node is used; with an empty node list, _node is null and the position cast
-        // fails.
+        // walkable node is used; with no walkable node the pickup goes back to its pool unplaced.
         var _node = _info.Nodes.FindAll(x => x.mapObject == null && x.SafetyZones.CountSafe() == 0).GetRandom() ?? _info.Nodes.GetRandom();
+        if (_node == null)
+        {
+          PoolManager.Pools["clickers"].Despawn(_tr);
+          return;
+        }
         _tr.position = (Vector3)_node.position;
       }
       else
@@ -162,10 +169,14 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
 
   public void Clear()
   {
+    // The fill stops with the clear; the next Activate starts it again.
+    if (activationRoutine != null)
+      StopCoroutine(activationRoutine);
+    activationRoutine = null;
     if (objects == null)
       return;
     foreach (var _clickerObject in objects)
-      Destroy(_clickerObject.gameObject);
+      PoolManager.Pools["clickers"].Despawn(_clickerObject.transform);
     objects.Clear();
   }
 

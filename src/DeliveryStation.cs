@@ -272,11 +272,16 @@ public class DeliveryStation : MonoBehaviour, IEventSystemHandler, IClickable
         Player.Current.Quests.EndCarQuest();
     }
 
+    // Unity calls OnDestroy, which runs the cleanup in Destroy.
+    private void OnDestroy()
+    {
+        Destroy();
+    }
+
     private void Destroy() {
         Player.Current.Items.ItemsUpdatedEvent -= OnItemsUpdated;
         Player.OnLevelUp -= OnLevelUp;
         GameCamera.OnClick -= CarClick_OnClick;
-        // Named Destroy, so Unity never calls it on its own.
         car.OnStop -= OnGetBack;
         car.OnStop -= OnGetDestination;
         car.Stop();

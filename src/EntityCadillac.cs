@@ -17,6 +17,9 @@ public class EntityCadillac : EntityCitizen
 
     private bool IsReversed;
 
+    // Targets whose road point could not be reached, left out until a move succeeds or none is left.
+    private readonly List<EntityBase> unreachable = new List<EntityBase>();
+
     /// <summary>
     /// Setting a driver starts the drive and clearing it stops the car; assigning the same value
     /// does nothing.
@@ -52,6 +55,7 @@ public class EntityCadillac : EntityCitizen
             // Drops the current or previous stop from the candidates so the car does not pick the
             // same building twice in a row.
             bases.Remove(target != null ? target : targetPrevious);
+            bases.RemoveAll(unreachable.Contains);
             Target = bases.GetRandom();
         }
         else
@@ -89,13 +93,17 @@ public class EntityCadillac : EntityCitizen
 
             if (!moved)
             {
-                // A failed move picks a new random target; this recurses until a move succeeds or
-                // no target is left.
+                // A failed move picks a new random target among those not yet failed; this recurses
+                // until a move succeeds or no target is left.
+                unreachable.Add(Target);
                 StartMoving();
             }
+            else
+                unreachable.Clear();
         }
         else
         {
+            unreachable.Clear();
             OnStop(unit);
         }
     }

@@ -48,6 +48,13 @@ public class FlyingShip : Vehicle
 		instance = this;
 	}
 
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		Player.OnAfterLoaded -= PlayerOnOnAfterLoaded;
+		GameCamera.OnClick -= OnClick;
+	}
+
 	protected override void Start()
 	{
 		// Start summons the ship at high speed at once.

@@ -10,8 +10,19 @@ public class PortViewer : MonoBehaviour
     private void Awake()
     {
         QuestManagerBoat.OnRepaired += UpdateStatus;
-        // Every load (a new game's too) shows the loaded boat's state.
-        Player.OnAfterLoaded += (_player, _isFirstLoad) => UpdateStatus(_player.GetComponent<QuestManagerBoat>());
+        Player.OnAfterLoaded += OnLoaded;
+    }
+
+    private void OnDestroy()
+    {
+        QuestManagerBoat.OnRepaired -= UpdateStatus;
+        Player.OnAfterLoaded -= OnLoaded;
+    }
+
+    // Every load (a new game's too) shows the loaded boat's state.
+    private void OnLoaded(Player _player, bool _isFirstLoad)
+    {
+        UpdateStatus(_player.GetComponent<QuestManagerBoat>());
     }
 
     private void UpdateStatus(QuestManagerBoat _mng)

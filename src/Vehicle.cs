@@ -194,11 +194,11 @@ public class Vehicle : MonoBehaviour
 		// Starts summing at index 1 at least, since every step reads the node before it.
 		int num = ((this.path.nodes.IndexOf(transform) == 0) ? 1 : this.path.nodes.IndexOf(transform));
 		float num2 = Vector3.Distance(base.transform.position, transform.position);
-		// Both branches sum the forward path's node distances; only the loop bound differs when
-		// the reversed path is used.
+		// Both branches sum the forward path's node distances; a reversed path is the forward one
+		// reversed (there is no dedicated reverse path then), so its bound is the forward path's too.
 		if (IsPathReversed)
 		{
-			for (int j = num; j < reversePath.nodes.Length - 1; j++)
+			for (int j = num; j < path.nodes.Length - 1; j++)
 			{
 				num2 += Vector3.Distance(path.nodes[j].position, path.nodes[j - 1].position);
 			}
@@ -330,6 +330,8 @@ public class Vehicle : MonoBehaviour
 			}
 			IsPathReversed = false;
 			IsGoingBack = false;
+			// A one-shot handler of an earlier trip is replaced, so it is unsubscribed first.
+			this.onReturn -= onReturnOnce;
 			onReturnOnce = _onReturn;
 			if (onReturnOnce != null)
 			{

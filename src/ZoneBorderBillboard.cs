@@ -32,7 +32,8 @@ public class ZoneBorderBillboard : ZoneBorderElement
 
 	public override float Init(Side _side)
 	{
-		if (chanceRoutine == null)
+		// A billboard with another variant count gets weights of its own size.
+		if (chanceRoutine == null || variantChances.Length != Variants.Length)
 		{
 			GameObject go = new GameObject();
 

@@ -141,6 +141,23 @@ public class SettingsTownTests : GameTest
         var walker = UnityEngine.Object.FindObjectsOfType<TownUnit>().First(u => u.IsMoving && u.appearance is UnitAppearance2DSpine);
         walker.Stop();
         Assert.Equal("idle", ((UnitAppearance2DSpine)walker.appearance).Skeleton.AnimationName);   // stopped: an idle clip of its look
+
+        // A level up keeps the cars on their way; the tutorial's guided steps stop the spawner and take its walkers away,
+        // and a level up meanwhile brings none back.
+        for (int i = 0; i < 60 && CarSpawner.Instance.Existing.Count == 0; i++) Type("wait 1");
+        var driving = CarSpawner.Instance.Existing.ToList();
+        Player.Current.Items.AddItem(ItemDatabase.instance.expId, 100, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
+        Assert.NotEmpty(driving);
+        Assert.Equal(driving, CarSpawner.Instance.Existing);
+        int Walkers() => Player.Current.Entities.GetEntities(83).Count + Player.Current.Entities.GetEntities(84).Count;
+        Type("click GUI/UITutorialInterface/nextButton");
+        Type("click GUI/UITutorialInterface/nextButton");
+        Type("wait 1");
+        Assert.False(CitizenSpawner.Instance.IsEnabled);
+        Assert.Equal(0, Walkers());
+        Player.Current.Items.AddItem(ItemDatabase.instance.expId, 300, null, StatisticTag.QUEST, ProcessMethod.Force, DisplayType.Hidden);
+        Type("wait 8");
+        Assert.Equal(0, Walkers());
         Assert.Empty(Runtime.Errors);
     }
 }

@@ -234,7 +234,7 @@ namespace Mimenia.SDK.Entities
                 _controller = Player.Current.Entities;
             }
 
-            _position = _controller.Transform.worldToLocalMatrix.MultiplyVector(_position);
+            _position = _controller.Transform.InverseTransformPoint(_position);
             obj.ViewObjectPosition = _position;
             var comps = _data.ComponentList();
             obj.components = comps;
@@ -521,9 +521,8 @@ namespace Mimenia.SDK.Entities
                 return;
             }
 
-            // Stores the world position into the local field, so a later recreate puts the model
-            // at that value in local space.
-            ViewObjectPosition = ViewObject.Transform.position;
+            // Keeps the local position, so a later recreate puts the model back where it stood.
+            ViewObjectPosition = ViewObject.Transform.localPosition;
             OnThisEntityVisibility.Execute(ViewObject, false);
             OnEntityVisibility.Execute(ViewObject, false);
             // Errors from disable handlers are logged so the view is still destroyed.
