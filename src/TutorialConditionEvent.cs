@@ -81,8 +81,11 @@ public class TutorialConditionEvent : TutorialCondition
             {
                 var cmp = op.GetData(TargetType);
 
-                // A target without this component still adds its result to InvokeTargets.
-                InvokeTargets.Add(cmp);
+                // A target without this component is skipped.
+                if(cmp != null)
+                {
+                    InvokeTargets.Add(cmp);
+                }
             }
         }
         else if(typeof(PlayerStored).IsAssignableFrom(TargetType))

@@ -42,7 +42,7 @@ public class TutorialConditionOnLevel : TutorialCondition
 
     void WindowBase_OnClosed(WindowBase window)
     {
-        if(window is UILevelUpInterface)
+        if(window is UILevelUpInterface && Player.Current.level >= Level)
         {
             Complete();
         }

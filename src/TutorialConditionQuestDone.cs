@@ -17,6 +17,7 @@ public class TutorialConditionQuestDone : TutorialCondition
 	
     protected override void Begin()
     {
+		customers = new List<EntityCustomer>();
         if(Owner.Targets.Count == 0)
         {
             Debug.LogError("No targets selected. Can't select a quest");
@@ -24,7 +25,6 @@ public class TutorialConditionQuestDone : TutorialCondition
             return;
         }
 
-		customers = new List<EntityCustomer>();
 		for(var i = Owner.Targets.Count-1; i >= 0; --i)
 		{
 			var customer = Owner.Targets[i] as EntityCustomer;

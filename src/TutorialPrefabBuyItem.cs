@@ -331,7 +331,8 @@ public class TutorialPrefabBuyItem : TutorialPrefab
     }
 
     /// <summary>
-    /// Only the first placement of this entity counts; the handler unsubscribes itself.
+    /// The first placement of this entity counts; the handler unsubscribes itself until
+    /// Finisher sends the player back to the shop.
     /// </summary>
     private void OnPlaced(EntityBuilder _entityBuilder)
     {
@@ -376,12 +377,16 @@ public class TutorialPrefabBuyItem : TutorialPrefab
     private void Finisher(Mimenia.SDK.Entities.EntityBase _target, bool _success)
     {
         ShowPosition(false);
+        // The next placement enters Placing again; removing before adding keeps one subscription.
+        EntityBuilder.OnGlobalPlaced -= OnPlaced;
+        EntityBuilder.OnGlobalPlaced += OnPlaced;
 
-        // On cancellation it returns to shopping without updating hints.
+        // On cancellation it returns to shopping and its hints.
         if (!_success)
         {
             Debug.Log("It was cancelled! Damn it!");
             state = State.Shopping;
+            UpdateStage();
             return;
         }
 

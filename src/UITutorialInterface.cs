@@ -177,11 +177,12 @@ public class UITutorialInterface : WindowBase
 		{
 			window.Open();
 		}
+		// The mob first: its animation start stops every coroutine, the just-shown one too.
+		window.ShowMob(mob);
 		if (window.gameObject.activeSelf)
 		{
 			window.StartCoroutine(window.JustShownRoutine());
 		}
-		window.ShowMob(mob);
 		// Closes this popup when any other primary window opens; the handler unsubscribes itself
 		// once that happens.
 		GUIElement<WindowBase>.OnOpened += OnAnyWindowOpened;
@@ -338,12 +339,13 @@ public class UITutorialInterface : WindowBase
 			list = component.IdleAnimationStates;
 		}
 		Animator animator = clicker.GetComponent<Animator>() ?? clicker.GetComponentInChildren<Animator>();
-		if (animator != null)
+		// Without a UnitAppearance there are no idle states to play.
+		if (animator != null && component != null)
 		{
 			StartAnim(animator, component);
 		}
 		SkeletonAnimation component2 = clicker.GetComponent<SkeletonAnimation>();
-		if (component2 != null)
+		if (component2 != null && component != null)
 		{
 			StartCoroutine(UpdateClickerAnimation(component2, list));
 		}

@@ -103,10 +103,11 @@ namespace Mimenia.SDK.Tutorial
 
         protected override void End()
         {
-            // Releases the camera lock and the close handler even when the step ended without a
+            // Releases the camera lock and the close handlers even when the step ended without a
             // click.
             GameCamera.Disallow(this);
             GUIManager.Instance.GetWindow<UITutorialInterface>().OnThisClosed -= OnNext;
+            GUIManager.OnWindowClosed -= ShowDialog;
         }
     }
 }
