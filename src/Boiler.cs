@@ -61,7 +61,7 @@ public class Boiler : MonoBehaviour {
     private void ResetBoiler(EntityBase entity) {
         
         BoilerEntityBase = entity;
-        // Handlers are added on every bind without removal, so rebinding stacks subscriptions.
+        // The animation handlers are added on every bind without removal, so rebinding stacks them.
         BoilerJobQueueData = entity.GetData<ComponentJobQueueData>();
 
         var uiWindow = GUIManager.Instance.GetWindow<UIBoiler>();

@@ -716,7 +716,7 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
         {
             foreach (var item in entity.shopPacks)
             {
-                if (Player.Current.Entities.GetEntities(ScoringSum).Count < item.maxSelfCount)
+                if (Player.Current.Entities.GetEntities(entity).Count < item.maxSelfCount)
                 {
                     ScoringSum = item.level;
                     break;

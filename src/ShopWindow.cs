@@ -283,6 +283,9 @@ public class ShopWindow : WindowBase
                 allTabsLoad = true;
             }
         }
+
+        // The badge is written once every tab has been counted.
+        SetNewCountText();
     }
 
     /// <summary>
@@ -361,7 +364,6 @@ public class ShopWindow : WindowBase
 
     private void LoadAllItems()
     {
-        SetNewCountText();
         // isLoading is cleared before the events fire, so listeners see the finished state.
         isLoading = false;
         OnAllItemsLoad.Execute();

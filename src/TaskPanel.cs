@@ -131,11 +131,12 @@ public class TaskPanel : MonoBehaviour
 
     void InitSlotUp()
     {
-        // Buy slot goes right after the current slot count, matching the price checked in Init.
+        // The price is for owning one slot more, as checked in Init; the buy slot's row follows the
+        // waiting slots, which number one less than the slots (the running job holds one).
         int l = _jobData.GetQueueSlots() + 1;
         int slotPrice = _jobData.SlotPrice(l);
 
-        TaskItem item = ((TaskItem)SlotItemsList.getElement(l));
+        TaskItem item = ((TaskItem)SlotItemsList.getElement(l - 2));
         item.Init(BuySlot, slotPrice);
     }
 

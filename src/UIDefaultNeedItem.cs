@@ -17,6 +17,7 @@ public class UIDefaultNeedItem : UINeedBuyItem {
 
     public void Set(IList<Item> _items, Payment.EventHandler _onPayAccepted, Payment.EventHandler _onPayDeclined, string titleTag, string textTag, StatisticTag pStatisticTag, GameObject pObj)
     {
+        bool shown = IsOpened;
         Open();
         myTag = pStatisticTag;
         myObj = pObj;
@@ -26,12 +27,12 @@ public class UIDefaultNeedItem : UINeedBuyItem {
         onPayAccepted = _onPayAccepted;
         onPayDeclined = _onPayDeclined;
 
-        // Added on every Set call, so reopening stacks decline callbacks on the close button.
-        closeButton.onClick.AddListener(() =>
+        // Added once a showing (OnClose removes it); it calls the latest Set's decline callback.
+        if (!shown) closeButton.onClick.AddListener(() =>
         {
-            if (_onPayDeclined != null)
+            if (onPayDeclined != null)
             {
-                _onPayDeclined();
+                onPayDeclined();
             }
         });
 

@@ -200,6 +200,15 @@ public class UIFactory : UIProduceInterface
         }
 
         TaskPanel.Close();
+        // Lets go of the handlers SetTargets added, so a closed window no longer takes the
+        // building's events.
+        if (_factory != null)
+        {
+            var data2 = _factory.GetData<ComponentJobQueueData>();
+            data2.OnDropUpdate -= JobOnOnDropUpdate;
+            data2.OnProduceBegin -= JobOnOnProduceBegin;
+            data2.OnProduceFinish -= JobOnOnProduceBegin;
+        }
         _factory = null;
 
         base.OnClose();

@@ -302,6 +302,8 @@ public abstract class UIFeedBase : WindowBase {
         }
         UpdateUI();
         AfterInit();
+        // UpdateUI may have closed the window: no route line, no handlers for a closed one.
+        if (!IsOpened) return;
         // When the main target has drop, the line links the buildings with drop; otherwise it
         // links idle ones.
         var isDropped = targetJob != null && targetJob.GotDrop();

@@ -100,8 +100,9 @@ public class UINewStorage : WindowBase
                 buttons.AddRange(itemsCat);
         }
 
+        // Item cells follow the entity cells (one per distinct entity), so neither overwrites the other.
         if (buttons != null)
-            StartCoroutine(LoadItemCoroutine(buttons));
+            StartCoroutine(LoadItemCoroutine(buttons, entities.Distinct().Count()));
     }
 
     public void Refresh()
@@ -111,7 +112,7 @@ public class UINewStorage : WindowBase
     }
 
 
-    private IEnumerator LoadItemCoroutine(System.Collections.Generic.IList<Item> itemsArray)
+    private IEnumerator LoadItemCoroutine(System.Collections.Generic.IList<Item> itemsArray, int first = 0)
     {
         int i = 0;
         while (i < itemsArray.Count)
@@ -121,7 +122,7 @@ public class UINewStorage : WindowBase
             // Zero-count items are skipped but still use their index and their delay.
             if (count > 0)
             {
-                (items.getElement(i, true) as StorageItem).Init(item);
+                (items.getElement(first + i, true) as StorageItem).Init(item);
             }
 
             i++;

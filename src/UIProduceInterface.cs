@@ -109,15 +109,14 @@ public class UIProduceInterface : UIFeedBase {
 				break;
 			case Mode.BeginJob:
 				if (prod.IsIdle()) {
-					HidePanelAndItems();
-
-					// Special factories accept only the building the window was opened for. Panel
-					// is already hidden at this point.
+					// Special factories accept only the building the window was opened for. The
+					// panel is hidden only for a building that takes the drag.
 					if (target.EntityData.Category == EntityCategory.SpechialFactory && prod != target) return false;
 
 					if (receipeId != -1) producing = ItemDatabase.instance[receipeId];
 					// A building of the group without the dragged recipe is passed over.
 					if (!prod.jobs.Settings.GotRecipe(producing)) return false;
+					HidePanelAndItems();
 
 					// Buildings lacking ingredients are queued and bought together when the drag
 					// ends.

@@ -119,8 +119,8 @@ public class UIRoulette : WindowBase
 
         if (rolling)
         {
-            // Two phases. The spin is armed only after the speed has fallen under 100 in either
-            // direction, so the zero speed before the wheel spins up does not end it at once.
+            // Two phases. The spin is armed only once the speed has passed 100 in either direction,
+            // so the zero speed before the wheel spins up does not end it at once.
             if (_roll)
             {
                 if (rollerCircle.angularVelocity == 0)
@@ -128,7 +128,7 @@ public class UIRoulette : WindowBase
                     StopRolling();
                 }
             }
-            else if(rollerCircle.angularVelocity < 100 && rollerCircle.angularVelocity > -100)
+            else if(rollerCircle.angularVelocity > 100 || rollerCircle.angularVelocity < -100)
             {
                 _roll = true;
             }

@@ -29,15 +29,16 @@ public class UITimer : WindowBase
     {
         // The price is recomputed from the end time at click, so it matches what the player last
         // saw only to within the one-second refresh.
+        var action = _action;
         Payment.Pay
             (new Item(Mimenia.SDK.Player.Current.Items.Gems.id, GamePricing.SpeedUpPrice(_endTime)),
             StatisticTag.SpendGems_SpeedUp,
             () =>
                     {
-                        _action.Execute();
+                        action.Execute();
                     },null, myObj);
-        // Closes at once without waiting for payment; Close runs OnClose, which clears the action
-        // the success callback invokes.
+        // Closes at once without waiting for payment; Close runs OnClose, which clears _action, so
+        // the success callback runs the action kept above.
         Close();
     }
 

@@ -54,6 +54,11 @@ public class BuildingShopTests : GameTest
         Assert.Empty(Player.Current.Entities.GetEntities<EntityBuilder>());
         Assert.Equal(coins, Coins);
         Assert.Equal(4, Player.Current.Entities.GetEntities(EntityDatabase.instance[10]).Count);
+        // A build quest's shop button shows the cottage's card: it tells the level that allows more.
+        Type("click GUI/ShopWindow/closeButton");
+        ShopWindow.Show(EntityDatabase.instance[10]);
+        Type("wait 1");
+        Assert.Contains("text \"Level 3 needed\"", Type("show GUI/SoaringText"));
         Assert.Empty(Runtime.Errors);
     }
 
@@ -69,6 +74,7 @@ public class BuildingShopTests : GameTest
         Type("wait 1");
         Type("click GUI/ShopWindow/tabs/TabItem3");
         Type("wait 1");
+        Assert.Contains("newInShopCountText \"4\"", Type("show GUI/ShopWindow/newInShop"));   // level 2's new buildings, less the seen fence
         var cafe = Card("Cafe");
         Assert.Contains("descriptionText \"Needs 30 citizens\"", Type("show " + cafe));
         Type("drag " + cafe + " 20,17");

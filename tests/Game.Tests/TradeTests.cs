@@ -47,11 +47,12 @@ public class TradeTests : GameTest
         Assert.Matches("TimerText \"3\\ds\"", panel);
         Assert.Contains("SpeedUpButton", panel);
         Assert.Contains("TaskItem0", panel);
-        Assert.Contains("priceText \"5\"", Type("show " + Panel + "/SlotItemsList/container/TaskItem3"));
-        // The buyable slot costs 5 gems and becomes a free one.
-        Type("click " + Panel + "/SlotItemsList/container/TaskItem3/OpenClotButton");
+        Assert.Contains("priceText \"5\"", Type("show " + Panel + "/SlotItemsList/container/TaskItem1"));   // right after the free one
+        // The buyable slot costs 5 gems and becomes a free one; the next (10 gems) follows it.
+        Type("click " + Panel + "/SlotItemsList/container/TaskItem1/OpenClotButton");
         Assert.Equal(24 - 1 - 5, Count(Gems));         // 24 left by the tutorial's speed-up
         Assert.Contains("TaskItem1", Type("show " + Panel));
+        Assert.Contains("priceText \"10\"", Type("show " + Panel + "/SlotItemsList/container/TaskItem2"));
         Assert.Empty(Runtime.Errors);
     }
 
