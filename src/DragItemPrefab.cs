@@ -75,10 +75,13 @@ public class DragItemPrefab : ClickableItemPrefab, IDragHandler, IEndDragHandler
     }
     protected void Discolor(bool key)
     {
-        // Inactive items use the grayscale material. The background copies the image's material so
-        // both always match.
+        // Inactive items use the grayscale material. The background, where the slot has one, copies
+        // the image's material so both always match.
         image.material = key ? null : Materials.Get(MaterialType.Grayscale);
-        bg.material = image.material;
+        if (bg != null)
+        {
+            bg.material = image.material;
+        }
     }
     public virtual void OnBeginDrag(PointerEventData eventData)
     {

@@ -97,8 +97,11 @@ public class GUIVignette : MonoBehaviour
 
 	void Reset()
 	{
-		Image = GetComponent<Image> () ?? gameObject.AddComponent<Image> ();
-		Alpha = GetComponent<FloatLinearTweener> () ?? gameObject.AddComponent<FloatLinearTweener> ();
+		// ?? would pass the editor's stand-in for a missing component, which only == null sees.
+		Image = GetComponent<Image> ();
+		if (Image == null) Image = gameObject.AddComponent<Image> ();
+		Alpha = GetComponent<FloatLinearTweener> ();
+		if (Alpha == null) Alpha = gameObject.AddComponent<FloatLinearTweener> ();
 	}
 
 

@@ -34,8 +34,8 @@ public class MagicButtonAnim : MonoBehaviour
     public Image[] stars = new Image[4];
     public void SetSprite(bool IsCurrent)
     {
-        // With fewer than 2 sprites, the index [1] lookup throws when IsCurrent is false.
-        if (sprites.Length < 1) return;
+        // Both states need their sprite.
+        if (sprites.Length < 2) return;
         ShopImage.sprite = IsCurrent ? sprites[0] : sprites[1];
         foreach (var star in stars)
         {

@@ -69,17 +69,13 @@ public struct PackedLayoutPosition_UINT
 		// Computed in uint so that fields above bit 15 still get a mask.
 		this.maskSelect = ~(uint.MaxValue << _bitSize) << bitOffset;
 	}
-	/// <summary>
-	/// The result is cut down to ushort, so any bits above 15 in the packed value are dropped on
-	/// return.
-	/// </summary>
-	public ushort Set(uint _pack, uint _value)
+	public uint Set(uint _pack, uint _value)
 	{
 		if (_value > maxValue)
 			throw new ArgumentOutOfRangeException("_value", "Maximum value is " + maxValue);
-		return (ushort)((_pack & ~maskSelect) | (_value << bitOffset));
+		return (_pack & ~maskSelect) | (_value << bitOffset);
 	}
-	public ushort Set(uint _pack, bool _value)
+	public uint Set(uint _pack, bool _value)
 	{
 		return Set(_pack, (uint)(_value ? 1 : 0));
 	}

@@ -43,9 +43,9 @@ public class SoaringText : MonoBehaviour
             text.color = Color.white;
             text.text = string.Format(Language.Get(needLevelKey), level);
             this.duration = duration;
-            // StopCoroutine with a new enumerator does not stop a running WaitStart, so an earlier
-            // wait can still start the animation.
-            StopCoroutine(WaitStart());
+            // WaitStart is the only coroutine here; StopCoroutine with a new enumerator would not stop
+            // a running one.
+            StopAllCoroutines();
             StartCoroutine(WaitStart());
         }
 	}
@@ -60,7 +60,7 @@ public class SoaringText : MonoBehaviour
             text.gameObject.transform.localScale = Vector3.one;
             text.color = Color.white;
             text.text = pText;
-            StopCoroutine(WaitStart());
+            StopAllCoroutines();
             StartCoroutine(WaitStart());
         }
 	}
@@ -83,7 +83,7 @@ public class SoaringText : MonoBehaviour
         text.gameObject.SetActive(false);
         scaleTweener.enabled = false;
         colorTweener.enabled = false;
-        StopCoroutine(WaitStart());
+        StopAllCoroutines();
     }
 
     void OnEnable()

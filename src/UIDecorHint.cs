@@ -86,7 +86,8 @@ public class UIDecorHint : WindowBase
         else
             hintTransform.pivot = new Vector2(1.25f, 0.5f);
 
-        hintTransform.transform.localPosition = pos;
+        // pos is a world point now; the hint keeps its own depth.
+        hintTransform.transform.position = new Vector3(pos.x, pos.y, hintTransform.transform.position.z);
 
     }
 }

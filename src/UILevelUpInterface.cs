@@ -155,5 +155,6 @@ public class UILevelUpInterface : WindowBase
         ShareWithFriend();
         PlayerExperience.TakeLevelReward();
         newItemPanel.Clear();
+        rewardItems.Clear();
     }
 }

@@ -99,8 +99,8 @@ public class UIMainInterface : MonoBehaviour
         coinsCountText.text = Player.Current.Items.Coins.Count.ToString();
 
         GameCamera.instance.OnDragStart += OnDragStart;
-        // Drop checks compare against this entity; OnDragEnd reads its nodes, so it must be found
-        // before any drag ends.
+        // Drop checks compare against this entity and read its nodes; without it no drop offers
+        // the storage.
         Storage = Player.Current.Entities.GetEntity("Storage");
 
         if (Storage == null)
@@ -150,7 +150,7 @@ public class UIMainInterface : MonoBehaviour
             return;
         if (_ev.Entity.EntityData.Category == EntityCategory.Road)
             return;
-        if (_ev.Entity == Storage)
+        if (Storage == null || _ev.Entity == Storage)
             return;
 
         var _astar = AstarPath.active.astarData.gridGraph;

@@ -33,7 +33,7 @@ public class SettingsTownTests : GameTest
     [Fact]
     public void SettingsSwitchTheLanguageShowTheBundleInfoAndOpenTheForumAndTheReportMail()
     {
-        Type("wait 1");
+        FinishTutorial();
         Type("click GUI/MainInterface/settingsButton");
         Type("click GUI/UISettingsInterface/rusButton");
         Assert.Equal(LanguageCode.RU, Language.CurrentLanguage);
@@ -44,6 +44,8 @@ public class SettingsTownTests : GameTest
 
         Type("click GUI/UISettingsInterface/infoButton");
         Assert.Contains("infoText \"com.mimenia.town GOOGLE v1.0 (Android)\"", Type("show GUI/UISystemInfo"));
+        Type("click GUI/UISystemInfo/closeButton");     // the backdrop goes back directly under the settings
+        Assert.Equal(GameObject.Find("GUI/UISettingsInterface").transform.GetSiblingIndex() - 1, GameObject.Find("GUI/WindowBackground").transform.GetSiblingIndex());
         Debug.Logged.Clear();
         Type("click GUI/UISettingsInterface/forumButton");
         Type("click GUI/UISettingsInterface/helpButton");

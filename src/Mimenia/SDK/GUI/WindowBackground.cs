@@ -74,9 +74,10 @@ namespace Mimenia.SDK.GUI
 
             // The sibling index only means something once the backdrop shares the window's parent.
             Instance.transform.SetParent(windowTransform.parent);
-            // One index below the window puts the backdrop directly before it among its siblings,
-            // so it draws beneath the window but over earlier siblings.
-            Instance.transform.SetSiblingIndex(windowTransform.GetSiblingIndex() - 1);
+            // Directly before the window among its siblings, so it draws beneath the window but over
+            // earlier siblings; a backdrop standing before the window leaves one place as it moves.
+            int windowIndex = windowTransform.GetSiblingIndex();
+            Instance.transform.SetSiblingIndex(Instance.transform.GetSiblingIndex() < windowIndex ? windowIndex - 1 : windowIndex);
         }
 
         public static void Show(bool show, WindowBase window)
@@ -163,6 +164,7 @@ namespace Mimenia.SDK.GUI
                 {
                     Instance = backImages[0];
                     Instance.backImage = Instance.gameObject.GetComponent<Image>();
+                    Instance.alphaTweener = Instance.gameObject.GetComponent<TweenAlpha>();
                 }
                 else
                 {
