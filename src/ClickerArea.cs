@@ -132,7 +132,7 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
         var _node = _info.Nodes.FindAll(x => x.mapObject == null && x.SafetyZones.CountSafe() == 0).GetRandom() ?? _info.Nodes.GetRandom();
         if (_node == null)
         {
-          PoolManager.Pools["clickers"].Despawn(_tr);
+          _cldr.Remove();
           return;
         }
         _tr.position = (Vector3)_node.position;
@@ -175,8 +175,9 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
     activationRoutine = null;
     if (objects == null)
       return;
-    foreach (var _clickerObject in objects)
-      PoolManager.Pools["clickers"].Despawn(_clickerObject.transform);
+    // Remove takes each pickup out of this list and back to its pool.
+    for (int _i = objects.Count - 1; _i >= 0; _i--)
+      objects[_i].Remove();
     objects.Clear();
   }
 
