@@ -209,13 +209,13 @@ public class CBQuestManager : PlayerStored
 
 			if (value)
 			{
-				foreach (QuestList activeQuest in AllQuests)
-					activeQuest.Begin();
+				foreach (QuestList questList in AllQuests)
+					questList.Begin();
 			}
 			else
 			{
-				foreach (QuestList activeQuest in AllQuests)
-					activeQuest.Stop();
+				foreach (QuestList questList in AllQuests)
+					questList.Stop();
 			}
 		}
 	}
@@ -674,14 +674,14 @@ public class CBQuestManager : PlayerStored
 						info.IsSpecialQuest = true;
 						for (int t = 0; t < tasks.Length; t++)
 						{
-							int itemId2 = 0;
-							int itemCount2 = 0;
+							int taskItemId = 0;
+							int taskItemCount = 0;
 
 							//первое задание - переполняющий итем
 							if (t == 0)
 							{
-								itemId2 = itemId;
-								itemCount2 =
+								taskItemId = itemId;
+								taskItemCount =
 									UnityEngine.Random.Range(_quest.GoalItemMinCount, _quest.GoalItemMaxCount + 1);
 							}
 							//итемы, которые есть на складе
@@ -691,8 +691,8 @@ public class CBQuestManager : PlayerStored
 								{
 									if (Player.Current.Items.ItemCount(enabledItem) > 0)
 									{
-										itemId2 = enabledItem;
-										itemCount2 = UnityEngine.Random.Range(1,
+										taskItemId = enabledItem;
+										taskItemCount = UnityEngine.Random.Range(1,
 											Math.Min(Player.Current.Items.ItemCount(enabledItem) + 1,
 												GetMaxCarQuestItems() + 1));
 										break;
@@ -700,31 +700,31 @@ public class CBQuestManager : PlayerStored
 								}
 							}
 							//итемы, которых может не быть на складе
-							if (itemId2 == 0)
+							if (taskItemId == 0)
 							{
-								itemId2 = enabledItems[UnityEngine.Random.Range(0, enabledItems.Count)];
+								taskItemId = enabledItems[UnityEngine.Random.Range(0, enabledItems.Count)];
 								// Random.Range with int bounds excludes the upper bound, so this
 								// count is at most GetMaxCarQuestItems minus one.
-								itemCount2 = UnityEngine.Random.Range(1, GetMaxCarQuestItems());
+								taskItemCount = UnityEngine.Random.Range(1, GetMaxCarQuestItems());
 							}
-							Item require = new Item(itemId2, itemCount2);
+							Item require = new Item(taskItemId, taskItemCount);
 
 							Item[] reward = new Item[]
 							{
 								new Item(Player.Current.Items.Coins.id,
 									(int) (require.Data.BasicPrice *
 									       KoefCarItem *
-									       (int) itemCount2)),
+									       (int) taskItemCount)),
 								new Item(Player.Current.Items.Experience.id,
 									(int) require.Data.ExpOnUse *
-									(int) itemCount2)
+									(int) taskItemCount)
 							};
 
 							OtherQuestTask qt = new OtherQuestTask(_qinfo, require, reward);
 							tasks[t] = qt;
 							// Each item is removed after use so that one quest never asks twice
 							// for the same item.
-							enabledItems.Remove(itemId2);
+							enabledItems.Remove(taskItemId);
 						}
 					}
 				}
@@ -1483,11 +1483,11 @@ public class CBQuestManager : PlayerStored
 			complete.Clear();
 
 			if (arrayOfComplete != null)
-				foreach (object t_complete in arrayOfComplete)
+				foreach (object savedId in arrayOfComplete)
 				{
-					QuestData _data2 = QuestDatabase.Instance[t_complete.Cast(-1)];
-					if (_data2 != null)
-						complete.Add(_data2);
+					QuestData savedQuest = QuestDatabase.Instance[savedId.Cast(-1)];
+					if (savedQuest != null)
+						complete.Add(savedQuest);
 				}
 
 
@@ -1522,16 +1522,16 @@ public class CBQuestManager : PlayerStored
 			{
 				foreach (JsonObject jsonObject in arrayOfActive)
 				{
-					QuestData _data2 = QuestDatabase.Instance[JSONHelper.Get<int>(jsonObject, "_i", -1)];
+					QuestData savedQuest = QuestDatabase.Instance[JSONHelper.Get<int>(jsonObject, "_i", -1)];
 					// Duplicates and unknown ids are skipped, so each quest is queued once at
 					// most.
-					if (_data2 == null || __savegames.ContainsKey(_data2.id) || queued.Contains(_data2))
+					if (savedQuest == null || __savegames.ContainsKey(savedQuest.id) || queued.Contains(savedQuest))
 						continue;
 
 					// Each restored quest goes into the queue with its save; GotSavegame then lets
 					// Begin start it at once and skip the pending step.
-					queued.Enqueue(_data2);
-					__savegames.Add(_data2.id, jsonObject);
+					queued.Enqueue(savedQuest);
+					__savegames.Add(savedQuest.id, jsonObject);
 				}
 			}
 		}

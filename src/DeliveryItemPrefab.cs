@@ -37,8 +37,8 @@ public class DeliveryItemPrefab : ItemPrefab
 	{
 		Item = component;
 		int count = (int)component.Count;
-		int num = Mimenia.SDK.Player.Current.Items.ItemCount(component.id);
-		Mark.SetActive(num >= count);
+		int ownedCount = Mimenia.SDK.Player.Current.Items.ItemCount(component.id);
+		Mark.SetActive(ownedCount >= count);
 		base.Init(component);
 	}
 }

@@ -499,9 +499,9 @@ public class FestivalManager : MonoBehaviour
             jResult["t"] = NextAvailable.ToBinary();
         }
 
-        foreach (var i in RestockHours)
+        foreach (var hour in RestockHours)
         {
-            if (!_player.IsTimeReachedNow(i))
+            if (!_player.IsTimeReachedNow(hour))
             {
                 continue;
             }
@@ -562,19 +562,19 @@ public class FestivalManager : MonoBehaviour
             isFirst = false;
         }
 
-        bool flag = false;
-        foreach (var i in RestockHours)
+        bool restockPassed = false;
+        foreach (var hour in RestockHours)
         {
-            if (_player.IsTimeReachedOffline(i))
+            if (_player.IsTimeReachedOffline(hour))
             {
-                flag = true;
+                restockPassed = true;
                 break;
             }
         }
 
         // Saved goods are kept only if no restock hour passed while offline; otherwise a fresh
         // list is generated.
-        if (!flag && _jsonObject != null)
+        if (!restockPassed && _jsonObject != null)
         {
             Items.Clear();
 

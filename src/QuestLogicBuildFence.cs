@@ -14,14 +14,14 @@ public class QuestLogicBuildFence : QuestLogicBuild
 	/// </summary>
 	public override int GetProgress()
 	{
-		int num = 0;
+		int count = 0;
 		foreach (var entity in Player.Current.Entities.GetEntities(EntityCategory.BUILDING))
 		{
 			if (HouseFenceBuilder.Instance.FenceExists(entity.ID, Data.id))
 			{
-				num++;
+				count++;
 			}
 		}
-		return num;
+		return count;
 	}
 }

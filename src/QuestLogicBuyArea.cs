@@ -75,14 +75,14 @@ public class QuestLogicBuyArea : QuestLogic
 			return;
 		}
 		Area area = null;
-		int num = int.MaxValue;
+		int lowestPrice = int.MaxValue;
 		foreach (Area candidate in AreaManager.instance.Areas)
 		{
 			// Only locked areas below the player's level qualify; ties keep the first one found.
 			// No candidate leaves Target null, and ShouldAbandon then drops the quest.
-			if (!candidate.Unlocked && candidate.Level < Player.Current.level && candidate.BasicPrice < num)
+			if (!candidate.Unlocked && candidate.Level < Player.Current.level && candidate.BasicPrice < lowestPrice)
 			{
-				num = candidate.BasicPrice;
+				lowestPrice = candidate.BasicPrice;
 				area = candidate;
 			}
 		}

@@ -167,7 +167,7 @@ public class UICarQuests : WindowBase
         // Each tick moves the frame by AnimationTime in world Y. After every 15 moves it waits
         // AnimationTime.
         float step = WindowBase.AnimationTime;
-        int coef = 15;
+        int movesLeft = 15;
         // The loop stops once the frame is within one step of the target, so it can end up to one
         // step off.
         while (Math.Abs(Frame.transform.position.y - SelectedQuest.transform.position.y) > step)
@@ -182,10 +182,10 @@ public class UICarQuests : WindowBase
                 Frame.transform.position = new Vector3(Frame.transform.position.x,
                           Frame.transform.position.y - step, Frame.transform.position.z);
             }
-            coef--;
-            if (coef == 0)
+            movesLeft--;
+            if (movesLeft == 0)
             {
-                coef = 15;
+                movesLeft = 15;
                 yield return new WaitForSeconds(WindowBase.AnimationTime);
             }
         }

@@ -26,11 +26,11 @@ public class UIOrderItem : GUIItem, IPointerClickHandler {
         if(isActive) {
             checkMark.SetActive(quest.ready);
             rewardList.Clear();
-            int all = 0;
+            int rewardIndex = 0;
             foreach(QuestReward reward in quest.rewards) {
                 // Reward slots are filled by position, so the list has exactly one slot per
                 // reward.
-                ItemPrefab item = (ItemPrefab) rewardList.getElement(all++);
+                ItemPrefab item = (ItemPrefab) rewardList.getElement(rewardIndex++);
                 item.Init(reward.itemID, reward.itemCount.ToString());
             }
         }
