@@ -81,8 +81,8 @@ public class QuestsInterface : WindowBase
 		var skipList = new List<QuestActions.Objective>();
 		foreach (var stage in stages)
 		{
-			var objective = stage.GetObjectives();
-			foreach (var obj in objective)
+			var objectives = stage.GetObjectives();
+			foreach (var obj in objectives)
 			{
 				((QuestLine)questItem.getElement(i++)).Init(obj);
 				if (!obj.IsComplete)
@@ -194,51 +194,51 @@ public class QuestsInterface : WindowBase
 	{
 		// The instance is a display copy: gameplay components and the collider are turned off so
 		// it does not act or take clicks.
-		GameObject c = Instantiate(prefab);
-		c.name = c.name.Replace("(Clone)", string.Empty);
-		allMobs.Add(c);
-		UnitAppearance mA = c.GetComponent<UnitAppearance>();
-		if (mA != null)
+		GameObject mob = Instantiate(prefab);
+		mob.name = mob.name.Replace("(Clone)", string.Empty);
+		allMobs.Add(mob);
+		UnitAppearance appearance = mob.GetComponent<UnitAppearance>();
+		if (appearance != null)
 		{
-			mA.enabled = false;
+			appearance.enabled = false;
 		}
 
-		Billboard b = c.GetComponent<Billboard>();
-		if (b != null)
+		Billboard billboard = mob.GetComponent<Billboard>();
+		if (billboard != null)
 		{
-			b.enabled = false;
+			billboard.enabled = false;
 		}
 
-		YardUnit u = c.GetComponent<YardUnit>();
-		if (u != null)
+		YardUnit yardUnit = mob.GetComponent<YardUnit>();
+		if (yardUnit != null)
 		{
-			u.enabled = false;
+			yardUnit.enabled = false;
 		}
 
-		BoxCollider bC = c.GetComponent<BoxCollider>();
-		if (bC != null)
+		BoxCollider boxCollider = mob.GetComponent<BoxCollider>();
+		if (boxCollider != null)
 		{
-			bC.enabled = false;
+			boxCollider.enabled = false;
 		}
 
-		ClickerObject cO = c.GetComponent<ClickerObject>();
-		if (cO != null)
+		ClickerObject clickerObject = mob.GetComponent<ClickerObject>();
+		if (clickerObject != null)
 		{
-			cO.enabled = false;
+			clickerObject.enabled = false;
 		}
 
 		// Layer 5 is Unity's built-in UI layer, set on the root and every child so the UI camera
 		// draws it.
-		c.gameObject.layer = 5;
-		c.transform.SetParent(mobParent.transform);
+		mob.gameObject.layer = 5;
+		mob.transform.SetParent(mobParent.transform);
 
-		Transform[] all = c.GetComponentsInChildren<Transform>(true);
-		c.layer = 5;
+		Transform[] all = mob.GetComponentsInChildren<Transform>(true);
+		mob.layer = 5;
 
-		var sG = c.GetComponentInChildren<UnityEngine.Rendering.SortingGroup>();
-		if (sG != null)
+		var sortingGroup = mob.GetComponentInChildren<UnityEngine.Rendering.SortingGroup>();
+		if (sortingGroup != null)
 		{
-			sG.sortingOrder = 1;
+			sortingGroup.sortingOrder = 1;
 		}
 
 		foreach (Transform child in all)
@@ -247,7 +247,7 @@ public class QuestsInterface : WindowBase
 
 			// Without a SortingGroup each sprite is moved to the Overlay sorting layer so it draws
 			// above the scene.
-			if (sG == null)
+			if (sortingGroup == null)
 			{
 				SpriteRenderer spriteRenderer = child.GetComponent<SpriteRenderer>();
 				if (spriteRenderer != null)
@@ -257,15 +257,15 @@ public class QuestsInterface : WindowBase
 			}
 		}
 
-		c.SetActive(false);
-		c.transform.SetParent(mobParent.transform);
-		c.transform.localPosition = Vector3.zero;
-		c.transform.localScale = Vector3.one;
-		c.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+		mob.SetActive(false);
+		mob.transform.SetParent(mobParent.transform);
+		mob.transform.localPosition = Vector3.zero;
+		mob.transform.localScale = Vector3.one;
+		mob.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
 
-		c.SetActive(true);
-		allMobs.Add(c);
-		StartClickerAnim(c);
+		mob.SetActive(true);
+		allMobs.Add(mob);
+		StartClickerAnim(mob);
 	}
 
 	private void StartClickerAnim(GameObject clicker)
@@ -274,10 +274,10 @@ public class QuestsInterface : WindowBase
 		this.StopCoroutine(ref animationRoutine);
 
 		var mobAnimStates = new List<StringHashed>();
-		UnitAppearance mA = clicker.GetComponent<UnitAppearance>();
-		if (mA != null)
+		UnitAppearance appearance = clicker.GetComponent<UnitAppearance>();
+		if (appearance != null)
 		{
-			mobAnimStates = mA.IdleAnimationStates;
+			mobAnimStates = appearance.IdleAnimationStates;
 		}
 
 		Animator animator = clicker.GetComponent<Animator>() ?? clicker.GetComponentInChildren<Animator>();

@@ -57,10 +57,10 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
 
     public void OnPointerClick(PointerEventData eventData)
     {
-        var isquest = Quest != null;
+        var hadQuest = Quest != null;
         // HideAll clears Quest, so whether a quest was pending is read first.
         HideAll();
-        if (!isquest) return;
+        if (!hadQuest) return;
         Quest = null;
         Mimenia.SDK.Player.Current.Quests.QuestPendingBegin();
     }
@@ -130,10 +130,10 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
         // The quest is stored even if it can't show yet; a later window close brings the panel up.
         Panel.gameObject.SetActive(CanShow);
         HideMobPrefabs();
-        var cust = Quest.GiverPrefab;
-        if (cust != null)
+        var giver = Quest.GiverPrefab;
+        if (giver != null)
         {
-            ShowPrefab(cust);
+            ShowPrefab(giver);
         }
     }
 
@@ -162,92 +162,92 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
 
     private void DeactivateBehaviour<T>(GameObject _object) where T : MonoBehaviour
     {
-        var t = _object.GetComponent<T>();
-        if (t != null)
+        var behaviour = _object.GetComponent<T>();
+        if (behaviour != null)
         {
-            t.enabled = false;
+            behaviour.enabled = false;
         }
     }
 
     private GameObject GetMobPrefab(GameObject _prefab)
     {
-        GameObject c;
-        if (Pool.TryGetValue(_prefab, out c))
-        { return c;}
+        GameObject mob;
+        if (Pool.TryGetValue(_prefab, out mob))
+        { return mob;}
         
 
-        c = Instantiate(_prefab);
-        c.SetActive(false);
-        c.name = c.name.Replace("(Clone)", string.Empty);
-        Pool.Add(_prefab, c);
-        DeactivateBehaviour<UnitAppearance>(c);
-        DeactivateBehaviour<Billboard>(c);
-        DeactivateBehaviour<Unit>(c);
-        DeactivateBehaviour<ClickerObject>(c);
+        mob = Instantiate(_prefab);
+        mob.SetActive(false);
+        mob.name = mob.name.Replace("(Clone)", string.Empty);
+        Pool.Add(_prefab, mob);
+        DeactivateBehaviour<UnitAppearance>(mob);
+        DeactivateBehaviour<Billboard>(mob);
+        DeactivateBehaviour<Unit>(mob);
+        DeactivateBehaviour<ClickerObject>(mob);
 
         // Colliders are destroyed, not disabled, so the pooled copy never takes scene clicks.
-        foreach (var collider in c.GetComponents<Collider>())
+        foreach (var collider in mob.GetComponents<Collider>())
         {
             Destroy(collider);
         }
-        c.gameObject.layer = 5;
-        c.transform.SetParent(Panel);
+        mob.gameObject.layer = 5;
+        mob.transform.SetParent(Panel);
 
-        Transform[] all = c.GetComponentsInChildren<Transform>(true);
-        c.layer = 5;
+        Transform[] all = mob.GetComponentsInChildren<Transform>(true);
+        mob.layer = 5;
         foreach (Transform child in all)
         {
             child.gameObject.layer = 5;
         }
 
-        c.transform.localPosition = Vector3.zero;
+        mob.transform.localPosition = Vector3.zero;
         // Scaled by 100 so a world-sized model is visible on the UI panel.
-        c.transform.localScale = Vector3.one * 100f;
-        c.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
-        return c;
+        mob.transform.localScale = Vector3.one * 100f;
+        mob.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+        return mob;
     }
 
     private GameObject GetMobPrefab(Sprite _image)
     {
-        GameObject c;
-        if (Pool.TryGetValue((object)_image, out c))
-        { return c; }
-        c = new GameObject(_image.name);
-        c.SetActive(false);
-        Pool.Add(_image, c);
-        c.gameObject.layer = 5;
-        c.transform.SetParent(Panel, false);
+        GameObject mob;
+        if (Pool.TryGetValue((object)_image, out mob))
+        { return mob; }
+        mob = new GameObject(_image.name);
+        mob.SetActive(false);
+        Pool.Add(_image, mob);
+        mob.gameObject.layer = 5;
+        mob.transform.SetParent(Panel, false);
 
-        c.transform.localPosition = Vector3.zero;
-        c.transform.localScale = Vector3.one * 100f;
+        mob.transform.localPosition = Vector3.zero;
+        mob.transform.localScale = Vector3.one * 100f;
 
         // The image is built under the panel first so SetNativeSize and the anchors work in UI
         // space, then moved under the holder keeping its world placement.
-        GameObject n = new GameObject("img");
-        n.transform.SetParent(Panel.transform, false);
-        var img = n.AddComponent<Image>();
+        GameObject imageObject = new GameObject("img");
+        imageObject.transform.SetParent(Panel.transform, false);
+        var img = imageObject.AddComponent<Image>();
         img.sprite = _image;
         img.SetNativeSize();
 
-        var rt = (RectTransform)n.transform;
+        var rt = (RectTransform)imageObject.transform;
         rt.localPosition = Vector3.zero;
         rt.anchoredPosition = new Vector2(rt.anchoredPosition.x, 0f);
         rt.localScale = Vector3.one;
         rt.rotation = new Quaternion(0f, 0f, 0f, 0f);
-        n.transform.SetParent(c.transform, true);
+        imageObject.transform.SetParent(mob.transform, true);
 
-        return c;
+        return mob;
     }
 
     private void StartClickerAnim(GameObject _clicker)
     {
-        var mA = _clicker.GetComponent<UnitAppearance>();
+        var appearance = _clicker.GetComponent<UnitAppearance>();
         PlayAppearance();
-        var mobAnimStates = mA != null ? mA.IdleAnimationStates : new List<StringHashed>();
-        var a = _clicker.GetComponentInChildren<Animator>();
-        if (a != null)
+        var mobAnimStates = appearance != null ? appearance.IdleAnimationStates : new List<StringHashed>();
+        var animator = _clicker.GetComponentInChildren<Animator>();
+        if (animator != null)
         {
-            StartAnim(a,mobAnimStates);
+            StartAnim(animator,mobAnimStates);
         }
         else
         {
