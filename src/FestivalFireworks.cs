@@ -76,12 +76,12 @@ public class FestivalFireworks : MonoBehaviour
             for (var i = 0; i < fireworkCount; i++)
             {
                 // Each firework uses a random prefab; an empty prefab array throws here.
-                Transform newItemObjectTransform = Instantiate(fireworkPrefab[Random.Range(0, fireworkPrefab.Length)]);
-                newItemObjectTransform.SetParent(transform);
-                newItemObjectTransform.localScale = Vector3.one;
-                newItemObjectTransform.localPosition = NewFireworkTransform();
-                newItemObjectTransform.gameObject.SetActive(true);
-                fireworks.Add(newItemObjectTransform.gameObject);
+                Transform newFirework = Instantiate(fireworkPrefab[Random.Range(0, fireworkPrefab.Length)]);
+                newFirework.SetParent(transform);
+                newFirework.localScale = Vector3.one;
+                newFirework.localPosition = NewFireworkTransform();
+                newFirework.gameObject.SetActive(true);
+                fireworks.Add(newFirework.gameObject);
                 yield return sec;
             }
         }

@@ -165,11 +165,11 @@ namespace Mimenia.SDK.Quests
             {
                 // Coins are split off and added with the Drop display, while the other items use
                 // the Normal display.
-                List<Item> exp = pendingReward.FindAll(x => x.id == Player.Items.Coins.id);
-                foreach (Item item in exp)
+                List<Item> coins = pendingReward.FindAll(x => x.id == Player.Items.Coins.id);
+                foreach (Item item in coins)
                     pendingReward.Remove(item);
                 Player.Items.AddItems(pendingReward, FlyingShip.instance.gameObject, StatisticTag.RECIPE, ProcessMethod.NoCheck, DisplayType.Normal);
-                Player.Items.AddItems(exp, FlyingShip.instance.gameObject, StatisticTag.RECIPE, ProcessMethod.NoCheck, DisplayType.Drop);
+                Player.Items.AddItems(coins, FlyingShip.instance.gameObject, StatisticTag.RECIPE, ProcessMethod.NoCheck, DisplayType.Drop);
                 pendingReward.Clear();
                 if(safe != null)
                     safe.Play("collect");
