@@ -935,7 +935,7 @@ public class CBQuestManager : PlayerStored
 			OnStart();
 	}
 
-	private void OnStart(Player _player, bool _b)
+	private void OnStart(Player _player, bool _isFirstLoad)
 	{
 		OnStart(_player);
 	}

@@ -650,7 +650,7 @@ public class FestivalManager : MonoBehaviour
         }
     }
 
-    private void PlayerOnOnAfterLoaded(Player player, bool b)
+    private void PlayerOnOnAfterLoaded(Player player, bool isFirstLoad)
     {
         // If the stall entity does not exist yet, goods are generated when it is first created.
         if (Player.Current.Entities.GetEntity(FestivalEntity) == null)

@@ -65,7 +65,7 @@ public class QuestLogicBuild : QuestLogic
 	/// <summary>
 	/// Only builders matching the selection are sped up; ByKind compares against Data by reference.
 	/// </summary>
-	private void TrySpeedUp(EntityBuilder _entityBuilder, bool _b)
+	private void TrySpeedUp(EntityBuilder _entityBuilder, bool _confirmed)
 	{
 		EntityData entity = _entityBuilder.Entity;
 		if (SelectionType == Kind.ByCategory)
@@ -108,12 +108,12 @@ public class QuestLogicBuild : QuestLogic
 	/// <summary>
 	/// Finished entities arrive here; their EntityData goes through the same filter as builders.
 	/// </summary>
-	private void CheckComplete(EntityBase _entityBase, bool _b)
+	private void CheckComplete(EntityBase _entityBase, bool _built)
 	{
 		CheckComplete(_entityBase.EntityData);
 	}
 
-	private void CheckComplete(EntityBuilder _entityBuilder, bool _b)
+	private void CheckComplete(EntityBuilder _entityBuilder, bool _confirmed)
 	{
 		CheckComplete(_entityBuilder.Entity);
 	}

@@ -107,10 +107,10 @@ public class QuestLogicBuyArea : QuestLogic
 		Area.OnGlobalUnlocked -= CheckUnlocked;
 	}
 
-	private void CheckUnlocked(Area _area, bool _b)
+	private void CheckUnlocked(Area _area, bool _unlocked)
 	{
 		// Only unlock events for the current player and this exact area with a true flag count.
-		if (Player.Active.IsCurrent() && _area.Index == AreaIndex && _b)
+		if (Player.Active.IsCurrent() && _area.Index == AreaIndex && _unlocked)
 		{
 			onProgressUpdate.Execute();
 			Complete();

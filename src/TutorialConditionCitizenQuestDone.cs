@@ -12,7 +12,7 @@ public class TutorialConditionCitizenQuestDone : TutorialCondition
     /// <summary>
     /// Any target citizen selling finishes the step.
     /// </summary>
-    void citizen_OnSold(EntityCitizen arg1, QuestInfo arg2)
+    void citizen_OnSold(EntityCitizen citizen, QuestInfo quest)
     {
         Complete();
     }

@@ -18,7 +18,7 @@ public class UIActiveQuest : MonoBehaviour
 	{
 		instance = this;
 		Mimenia.SDK.Player.OnAfterLoaded += Player_OnAfterLoaded;
-		Mimenia.SDK.Player.OnActiveChanged += PlayerOnOnAfterLoaded;
+		Mimenia.SDK.Player.OnActiveChanged += PlayerOnOnActiveChanged;
 		GUIManager.OnWindowOpened += GUIManager_OnWindowOpened;
 		GUIManager.OnWindowClosed += GUIManager_OnWindowClosed;
 		CBQuestManager.OnQuestPending += CBQuestManager_OnQuestPending;
@@ -30,7 +30,7 @@ public class UIActiveQuest : MonoBehaviour
 	void OnDestroy()
 	{
 		Mimenia.SDK.Player.OnAfterLoaded -= Player_OnAfterLoaded;
-		Mimenia.SDK.Player.OnActiveChanged -= PlayerOnOnAfterLoaded;
+		Mimenia.SDK.Player.OnActiveChanged -= PlayerOnOnActiveChanged;
 		GUIManager.OnWindowOpened -= GUIManager_OnWindowOpened;
 		GUIManager.OnWindowClosed -= GUIManager_OnWindowClosed;
 		CBQuestManager.OnQuestPending -= CBQuestManager_OnQuestPending;
@@ -64,7 +64,7 @@ public class UIActiveQuest : MonoBehaviour
 		if (obj == null || ((int)obj.Settings & 0x100) <= 0) questGuiList.gameObject.SetActive(false);
 	}
 
-	void PlayerOnOnAfterLoaded(Mimenia.SDK.Player player)
+	void PlayerOnOnActiveChanged(Mimenia.SDK.Player player)
 	{
 		if (player.IsCurrent())
 		{
@@ -76,9 +76,9 @@ public class UIActiveQuest : MonoBehaviour
 		}
 	}
 
-    void Player_OnAfterLoaded(Mimenia.SDK.Player arg1, bool arg2)
+    void Player_OnAfterLoaded(Mimenia.SDK.Player player, bool isFirstLoad)
     {
-		if(arg1.IsCurrent())
+		if(player.IsCurrent())
 		{
 			_newtList.Clear();
 			this.Reset();
@@ -89,7 +89,7 @@ public class UIActiveQuest : MonoBehaviour
 		}
     }
 
-    void CBQuestManager_OnQuestStage(QuestActionsOrder questActionsOrder, QuestActions arg2)
+    void CBQuestManager_OnQuestStage(QuestActionsOrder questActionsOrder, QuestActions actions)
 	{
 		Reset();
 	}

@@ -219,12 +219,12 @@ public class UINewFestivalInterface : WindowBase
 			StartCoroutine(RefreshImport(closestHour));
     }
 
-	private void ItemUpdate(int pId, int removedCount, StatisticTag pStatisticTag)
+	private void ItemUpdate(int pId, int pCount, StatisticTag pStatisticTag)
 	{
 		// Only negative counts clear slots; added items leave the selection alone.
-		if (removedCount < 0)
+		if (pCount < 0)
 		{
-			int count = -(removedCount);
+			int count = -(pCount);
 
 			for (var i = 0; i < exportItemArray.Length; i++)
 			{

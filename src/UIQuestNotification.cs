@@ -76,7 +76,7 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
             PendQuest(obj);
     }
 
-    private void HideAll(Mimenia.SDK.Player _player, bool _b)
+    private void HideAll(Mimenia.SDK.Player _player, bool _isFirstLoad)
     {
         HideAll();
     }

@@ -128,9 +128,9 @@ public class UiActiveQuestButton : GUIItem
     /// <summary>
     /// Reacts only when the updated actions are this order's active ones.
     /// </summary>
-    private void CBQuestManager_OnQuestUpdateProgress(QuestActions arg1, QuestLogic arg2)
+    private void CBQuestManager_OnQuestUpdateProgress(QuestActions actions, QuestLogic logic)
     {
-        if (_questActionsOrder.Active == arg1)
+        if (_questActionsOrder.Active == actions)
         {
             if (IsComplete())
                 ShowDone();
