@@ -227,13 +227,12 @@ public class QuestsInterface : WindowBase
 			clickerObject.enabled = false;
 		}
 
-		// Layer 5 is Unity's built-in UI layer, set on the root and every child so the UI camera
-		// draws it.
-		mob.gameObject.layer = 5;
+		// The UI layer is set on the root and every child so the UI camera draws it.
+		mob.gameObject.layer = LayersManager.uiLayer;
 		mob.transform.SetParent(mobParent.transform);
 
 		Transform[] all = mob.GetComponentsInChildren<Transform>(true);
-		mob.layer = 5;
+		mob.layer = LayersManager.uiLayer;
 
 		var sortingGroup = mob.GetComponentInChildren<UnityEngine.Rendering.SortingGroup>();
 		if (sortingGroup != null)
@@ -243,7 +242,7 @@ public class QuestsInterface : WindowBase
 
 		foreach (Transform child in all)
 		{
-			child.gameObject.layer = 5;
+			child.gameObject.layer = LayersManager.uiLayer;
 
 			// Without a SortingGroup each sprite is moved to the Overlay sorting layer so it draws
 			// above the scene.

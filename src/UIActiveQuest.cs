@@ -46,8 +46,8 @@ public class UIActiveQuest : MonoBehaviour
 		{
 			return;
 		}
-		// Settings flag 0x100 marks windows that leave the list alone on both open and close.
-		if(obj != null && ((int)obj.Settings & 0x100) > 0) return;
+		// The NoCloseallOnOpen flag marks windows that leave the list alone on both open and close.
+		if(obj != null && ((int)obj.Settings & (int)WindowSettings.NoCloseallOnOpen) > 0) return;
 		if(Mimenia.SDK.Player.Active.IsCurrent())
 		{
 			questGuiList.gameObject.SetActive(true);
@@ -61,7 +61,7 @@ public class UIActiveQuest : MonoBehaviour
 	void GUIManager_OnWindowOpened(WindowBase obj = null)
 	{
 		// Without a window (another player became active) the list is hidden as well.
-		if (obj == null || ((int)obj.Settings & 0x100) <= 0) questGuiList.gameObject.SetActive(false);
+		if (obj == null || ((int)obj.Settings & (int)WindowSettings.NoCloseallOnOpen) <= 0) questGuiList.gameObject.SetActive(false);
 	}
 
 	void PlayerOnOnActiveChanged(Mimenia.SDK.Player player)

@@ -49,9 +49,9 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
 
     private bool CanShow
     {
-        // Bit 1 of the camera restrictions blocks the pop-up, as does any open or queued window or
-        // a non-current player.
-        get { return Mimenia.SDK.Player.Active.IsCurrent() && ((int) GameCamera.GetRestrictions() & 1) <= 0 && !GUIManager.Instance.AnyWindowsOpened(false) && !GUIManager.Instance.AnyInQueue(); }
+        // A UI restriction of the camera blocks the pop-up, as does any open or queued window or a
+        // non-current player.
+        get { return Mimenia.SDK.Player.Active.IsCurrent() && ((int) GameCamera.GetRestrictions() & (int)GameCamera.Restrictions.UI) <= 0 && !GUIManager.Instance.AnyWindowsOpened(false) && !GUIManager.Instance.AnyInQueue(); }
     }
 
 
@@ -190,14 +190,14 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
         {
             Destroy(collider);
         }
-        mob.gameObject.layer = 5;
+        mob.gameObject.layer = LayersManager.uiLayer;
         mob.transform.SetParent(Panel);
 
         Transform[] all = mob.GetComponentsInChildren<Transform>(true);
-        mob.layer = 5;
+        mob.layer = LayersManager.uiLayer;
         foreach (Transform child in all)
         {
-            child.gameObject.layer = 5;
+            child.gameObject.layer = LayersManager.uiLayer;
         }
 
         mob.transform.localPosition = Vector3.zero;
@@ -215,7 +215,7 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
         mob = new GameObject(_image.name);
         mob.SetActive(false);
         Pool.Add(_image, mob);
-        mob.gameObject.layer = 5;
+        mob.gameObject.layer = LayersManager.uiLayer;
         mob.transform.SetParent(Panel, false);
 
         mob.transform.localPosition = Vector3.zero;
