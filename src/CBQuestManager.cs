@@ -714,10 +714,10 @@ public class CBQuestManager : PlayerStored
 								new Item(Player.Current.Items.Coins.id,
 									(int) (require.Data.BasicPrice *
 									       KoefCarItem *
-									       (int) taskItemCount)),
+									       taskItemCount)),
 								new Item(Player.Current.Items.Experience.id,
 									(int) require.Data.ExpOnUse *
-									(int) taskItemCount)
+									taskItemCount)
 							};
 
 							OtherQuestTask qt = new OtherQuestTask(_qinfo, require, reward);
@@ -747,7 +747,7 @@ public class CBQuestManager : PlayerStored
 
 					Item[]
 						reward = new Item[]{new Item(Player.Current.Items.Coins.id,(int) (require.Data.BasicPrice * KoefCarItem * itemCount)),
-							new Item(Player.Current.Items.Experience.id,(int) require.Data.ExpOnUse * (int) itemCount)};
+							new Item(Player.Current.Items.Experience.id,(int) require.Data.ExpOnUse * itemCount)};
 
 					OtherQuestTask qt = new OtherQuestTask(_qinfo, require, reward);
 					tasks[t] = qt;

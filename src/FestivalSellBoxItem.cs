@@ -47,8 +47,7 @@ public class FestivalSellBoxItem : GUIItem, IPointerClickHandler
     }
     public void OnPointerClick(PointerEventData eventData)
     {
-        // The cast to Item makes this compare against null through Item.
-        if (_myItem == (Item)null)
+        if (_myItem == null)
         {
             return;
         }

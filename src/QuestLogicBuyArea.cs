@@ -39,7 +39,7 @@ public class QuestLogicBuyArea : QuestLogic
 		}
 		set
 		{
-			AreaIndex = ((value != null) ? value.Index : (-1));
+			AreaIndex = value != null ? value.Index : -1;
 		}
 	}
 
@@ -61,7 +61,7 @@ public class QuestLogicBuyArea : QuestLogic
 
 	public override void InitObjectives(bool _forced = false)
 	{
-		if (!(Target != null) || _forced)
+		if (Target == null || _forced)
 		{
 			SelectArea();
 		}

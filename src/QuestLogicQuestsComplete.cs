@@ -96,7 +96,7 @@ public class QuestLogicQuestsComplete : QuestLogic
 			questManagerBasic = Player.Current.GetComponent<QuestManagerCamelcade>();
 			break;
 		}
-		if (!(questManagerBasic == null))
+		if (questManagerBasic != null)
 		{
 			ShowObject(questManagerBasic.GetTarget(null), false);
 		}

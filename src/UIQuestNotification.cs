@@ -210,7 +210,7 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
     private GameObject GetMobPrefab(Sprite _image)
     {
         GameObject mob;
-        if (Pool.TryGetValue((object)_image, out mob))
+        if (Pool.TryGetValue(_image, out mob))
         { return mob; }
         mob = new GameObject(_image.name);
         mob.SetActive(false);
