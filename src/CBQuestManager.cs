@@ -455,8 +455,7 @@ public class CBQuestManager : PlayerStored
 
 		foreach (var kvp in itemCount)
 		{
-			Item item = new Item(kvp.Key, kvp.Value);
-			rewards.Add(item);
+			rewards.Add(new Item(kvp.Key, kvp.Value));
 		}
 
 		return rewards;
@@ -628,8 +627,7 @@ public class CBQuestManager : PlayerStored
 						(int) PremadeCarQuests[premadeIndex].Items[t].Count)
 				};
 
-				OtherQuestTask qt = new OtherQuestTask(_qinfo, PremadeCarQuests[premadeIndex].Items[t], reward);
-				tasks[t] = qt;
+				tasks[t] = new OtherQuestTask(_qinfo, PremadeCarQuests[premadeIndex].Items[t], reward);
 			}
 
 			info = new CarQuestInfo(_qinfo);
@@ -720,8 +718,7 @@ public class CBQuestManager : PlayerStored
 									taskItemCount)
 							};
 
-							OtherQuestTask qt = new OtherQuestTask(_qinfo, require, reward);
-							tasks[t] = qt;
+							tasks[t] = new OtherQuestTask(_qinfo, require, reward);
 							// Each item is removed after use so that one quest never asks twice
 							// for the same item.
 							enabledItems.Remove(taskItemId);
@@ -749,8 +746,7 @@ public class CBQuestManager : PlayerStored
 						reward = new Item[]{new Item(Player.Current.Items.Coins.id,(int) (require.Data.BasicPrice * KoefCarItem * itemCount)),
 							new Item(Player.Current.Items.Experience.id,(int) require.Data.ExpOnUse * itemCount)};
 
-					OtherQuestTask qt = new OtherQuestTask(_qinfo, require, reward);
-					tasks[t] = qt;
+					tasks[t] = new OtherQuestTask(_qinfo, require, reward);
 					enabledItems.Remove(itemId);
 				}
 			}

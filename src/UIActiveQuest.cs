@@ -142,9 +142,8 @@ public class UIActiveQuest : MonoBehaviour
 
 		questGuiList.Clear();
 		var actives = new List<QuestActionsOrder>();
-		var ql = Mimenia.SDK.Player.Current.Quests.AllQuests;
-		foreach (var q in ql)
-		{ actives.AddRange(q.GetCurrents()); }
+		foreach (var questList in Mimenia.SDK.Player.Current.Quests.AllQuests)
+		{ actives.AddRange(questList.GetCurrents()); }
 		var i = 0;
 		foreach (var active in actives)
 		{

@@ -44,8 +44,7 @@ public class UINewFestivalInterface : WindowBase
 
 	private void SendOrder()
 	{
-		var items = exportItemList;
-        if (FestivalManager.Instance.Sell(items,false))
+        if (FestivalManager.Instance.Sell(exportItemList,false))
 		{
 			Close();
 			// Slots are cleared only when the sale succeeds, so a refused order keeps the player's
@@ -237,8 +236,7 @@ public class UINewFestivalInterface : WindowBase
 					if (item.Count > count)
 					{
 						var value = (int)item.Count;
-						var newItem = new Item(item.id, (value) - count);
-						exportItemArray[i] = newItem;
+						exportItemArray[i] = new Item(item.id, value - count);
 						count -= value;
 					}
 					else

@@ -113,8 +113,7 @@ public class UiActiveQuestButton : GUIItem
     /// </summary>
     private bool IsComplete()
     {
-        var acts = _questActionsOrder.Acts;
-        foreach (QuestActions actions in acts)
+        foreach (QuestActions actions in _questActionsOrder.Acts)
         {
             List<QuestActions.Objective> objectives = actions.GetObjectives();
             foreach (QuestActions.Objective objective in objectives)

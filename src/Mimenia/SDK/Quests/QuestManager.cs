@@ -384,9 +384,7 @@ namespace Mimenia.SDK.Quests {
 		/// with the original.
 		/// </summary>
 		public QuestInfo Clone() {
-			var clone = MemberwiseClone() as QuestInfo;
-
-			return clone;
+			return MemberwiseClone() as QuestInfo;
 		}
 	}
 
