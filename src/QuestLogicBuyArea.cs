@@ -39,7 +39,7 @@ public class QuestLogicBuyArea : QuestLogic
 		}
 		set
 		{
-			AreaIndex = ((value != null) ? value.Index : (-1));
+			AreaIndex = value != null ? value.Index : -1;
 		}
 	}
 
@@ -61,7 +61,7 @@ public class QuestLogicBuyArea : QuestLogic
 
 	public override void InitObjectives(bool _forced = false)
 	{
-		if (!(Target != null) || _forced)
+		if (Target == null || _forced)
 		{
 			SelectArea();
 		}
@@ -75,14 +75,14 @@ public class QuestLogicBuyArea : QuestLogic
 			return;
 		}
 		Area area = null;
-		int num = int.MaxValue;
+		int lowestPrice = int.MaxValue;
 		foreach (Area candidate in AreaManager.instance.Areas)
 		{
 			// Only locked areas below the player's level qualify; ties keep the first one found.
 			// No candidate leaves Target null, and ShouldAbandon then drops the quest.
-			if (!candidate.Unlocked && candidate.Level < Player.Current.level && candidate.BasicPrice < num)
+			if (!candidate.Unlocked && candidate.Level < Player.Current.level && candidate.BasicPrice < lowestPrice)
 			{
-				num = candidate.BasicPrice;
+				lowestPrice = candidate.BasicPrice;
 				area = candidate;
 			}
 		}
@@ -107,10 +107,10 @@ public class QuestLogicBuyArea : QuestLogic
 		Area.OnGlobalUnlocked -= CheckUnlocked;
 	}
 
-	private void CheckUnlocked(Area _area, bool _b)
+	private void CheckUnlocked(Area _area, bool _unlocked)
 	{
 		// Only unlock events for the current player and this exact area with a true flag count.
-		if (Player.Active.IsCurrent() && _area.Index == AreaIndex && _b)
+		if (Player.Active.IsCurrent() && _area.Index == AreaIndex && _unlocked)
 		{
 			onProgressUpdate.Execute();
 			Complete();

@@ -18,7 +18,7 @@ public class UIActiveQuest : MonoBehaviour
 	{
 		instance = this;
 		Mimenia.SDK.Player.OnAfterLoaded += Player_OnAfterLoaded;
-		Mimenia.SDK.Player.OnActiveChanged += PlayerOnOnAfterLoaded;
+		Mimenia.SDK.Player.OnActiveChanged += PlayerOnOnActiveChanged;
 		GUIManager.OnWindowOpened += GUIManager_OnWindowOpened;
 		GUIManager.OnWindowClosed += GUIManager_OnWindowClosed;
 		CBQuestManager.OnQuestPending += CBQuestManager_OnQuestPending;
@@ -30,7 +30,7 @@ public class UIActiveQuest : MonoBehaviour
 	void OnDestroy()
 	{
 		Mimenia.SDK.Player.OnAfterLoaded -= Player_OnAfterLoaded;
-		Mimenia.SDK.Player.OnActiveChanged -= PlayerOnOnAfterLoaded;
+		Mimenia.SDK.Player.OnActiveChanged -= PlayerOnOnActiveChanged;
 		GUIManager.OnWindowOpened -= GUIManager_OnWindowOpened;
 		GUIManager.OnWindowClosed -= GUIManager_OnWindowClosed;
 		CBQuestManager.OnQuestPending -= CBQuestManager_OnQuestPending;
@@ -46,8 +46,8 @@ public class UIActiveQuest : MonoBehaviour
 		{
 			return;
 		}
-		// Settings flag 0x100 marks windows that leave the list alone on both open and close.
-		if(obj != null && ((int)obj.Settings & 0x100) > 0) return;
+		// The NoCloseallOnOpen flag marks windows that leave the list alone on both open and close.
+		if(obj != null && ((int)obj.Settings & (int)WindowSettings.NoCloseallOnOpen) > 0) return;
 		if(Mimenia.SDK.Player.Active.IsCurrent())
 		{
 			questGuiList.gameObject.SetActive(true);
@@ -61,10 +61,10 @@ public class UIActiveQuest : MonoBehaviour
 	void GUIManager_OnWindowOpened(WindowBase obj = null)
 	{
 		// Without a window (another player became active) the list is hidden as well.
-		if (obj == null || ((int)obj.Settings & 0x100) <= 0) questGuiList.gameObject.SetActive(false);
+		if (obj == null || ((int)obj.Settings & (int)WindowSettings.NoCloseallOnOpen) <= 0) questGuiList.gameObject.SetActive(false);
 	}
 
-	void PlayerOnOnAfterLoaded(Mimenia.SDK.Player player)
+	void PlayerOnOnActiveChanged(Mimenia.SDK.Player player)
 	{
 		if (player.IsCurrent())
 		{
@@ -76,9 +76,9 @@ public class UIActiveQuest : MonoBehaviour
 		}
 	}
 
-    void Player_OnAfterLoaded(Mimenia.SDK.Player arg1, bool arg2)
+    void Player_OnAfterLoaded(Mimenia.SDK.Player player, bool isFirstLoad)
     {
-		if(arg1.IsCurrent())
+		if(player.IsCurrent())
 		{
 			_newtList.Clear();
 			this.Reset();
@@ -89,7 +89,7 @@ public class UIActiveQuest : MonoBehaviour
 		}
     }
 
-    void CBQuestManager_OnQuestStage(QuestActionsOrder questActionsOrder, QuestActions arg2)
+    void CBQuestManager_OnQuestStage(QuestActionsOrder questActionsOrder, QuestActions actions)
 	{
 		Reset();
 	}
@@ -142,9 +142,8 @@ public class UIActiveQuest : MonoBehaviour
 
 		questGuiList.Clear();
 		var actives = new List<QuestActionsOrder>();
-		var ql = Mimenia.SDK.Player.Current.Quests.AllQuests;
-		foreach (var q in ql)
-		{ actives.AddRange(q.GetCurrents()); }
+		foreach (var questList in Mimenia.SDK.Player.Current.Quests.AllQuests)
+		{ actives.AddRange(questList.GetCurrents()); }
 		var i = 0;
 		foreach (var active in actives)
 		{

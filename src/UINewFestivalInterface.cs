@@ -44,8 +44,7 @@ public class UINewFestivalInterface : WindowBase
 
 	private void SendOrder()
 	{
-		var items = exportItemList;
-        if (FestivalManager.Instance.Sell(items,false))
+        if (FestivalManager.Instance.Sell(exportItemList,false))
 		{
 			Close();
 			// Slots are cleared only when the sale succeeds, so a refused order keeps the player's
@@ -219,12 +218,12 @@ public class UINewFestivalInterface : WindowBase
 			StartCoroutine(RefreshImport(closestHour));
     }
 
-	private void ItemUpdate(int pId, int removedCount, StatisticTag pStatisticTag)
+	private void ItemUpdate(int pId, int pCount, StatisticTag pStatisticTag)
 	{
 		// Only negative counts clear slots; added items leave the selection alone.
-		if (removedCount < 0)
+		if (pCount < 0)
 		{
-			int count = -(removedCount);
+			int count = -(pCount);
 
 			for (var i = 0; i < exportItemArray.Length; i++)
 			{
@@ -237,8 +236,7 @@ public class UINewFestivalInterface : WindowBase
 					if (item.Count > count)
 					{
 						var value = (int)item.Count;
-						var newItem = new Item(item.id, (value) - count);
-						exportItemArray[i] = newItem;
+						exportItemArray[i] = new Item(item.id, value - count);
 						count -= value;
 					}
 					else

@@ -113,8 +113,7 @@ public class UiActiveQuestButton : GUIItem
     /// </summary>
     private bool IsComplete()
     {
-        var acts = _questActionsOrder.Acts;
-        foreach (QuestActions actions in acts)
+        foreach (QuestActions actions in _questActionsOrder.Acts)
         {
             List<QuestActions.Objective> objectives = actions.GetObjectives();
             foreach (QuestActions.Objective objective in objectives)
@@ -128,9 +127,9 @@ public class UiActiveQuestButton : GUIItem
     /// <summary>
     /// Reacts only when the updated actions are this order's active ones.
     /// </summary>
-    private void CBQuestManager_OnQuestUpdateProgress(QuestActions arg1, QuestLogic arg2)
+    private void CBQuestManager_OnQuestUpdateProgress(QuestActions actions, QuestLogic logic)
     {
-        if (_questActionsOrder.Active == arg1)
+        if (_questActionsOrder.Active == actions)
         {
             if (IsComplete())
                 ShowDone();
