@@ -234,9 +234,9 @@ public class UITutorialInterface : WindowBase
 
 	private void HideMobsPrefabs()
 	{
-		foreach (GameObject allMob in allMobs)
+		foreach (GameObject mob in allMobs)
 		{
-			allMob.SetActive(false);
+			mob.SetActive(false);
 		}
 	}
 
@@ -247,12 +247,12 @@ public class UITutorialInterface : WindowBase
 	private void ShowMobsPrefab(GameObject prefab)
 	{
 		HideMobsPrefabs();
-		foreach (GameObject allMob in allMobs)
+		foreach (GameObject mob in allMobs)
 		{
-			if (allMob.name == prefab.name)
+			if (mob.name == prefab.name)
 			{
-				allMob.gameObject.SetActive(true);
-				StartClickerAnim(allMob);
+				mob.gameObject.SetActive(true);
+				StartClickerAnim(mob);
 				return;
 			}
 		}
@@ -265,89 +265,88 @@ public class UITutorialInterface : WindowBase
 	/// </summary>
 	private void SetMobsPrefab(GameObject prefab)
 	{
-		GameObject gameObject = Instantiate(prefab);
-		gameObject.name = prefab.name;
-		allMobs.Add(gameObject);
-		UnitAppearance component = gameObject.GetComponent<UnitAppearance>();
-		if (component != null)
+		GameObject mob = Instantiate(prefab);
+		mob.name = prefab.name;
+		allMobs.Add(mob);
+		UnitAppearance appearance = mob.GetComponent<UnitAppearance>();
+		if (appearance != null)
 		{
-			component.enabled = false;
+			appearance.enabled = false;
 		}
-		Billboard component2 = gameObject.GetComponent<Billboard>();
-		if (component2 != null)
+		Billboard billboard = mob.GetComponent<Billboard>();
+		if (billboard != null)
 		{
-			component2.enabled = false;
+			billboard.enabled = false;
 		}
-		YardUnit component3 = gameObject.GetComponent<YardUnit>();
-		if (component3 != null)
+		YardUnit yardUnit = mob.GetComponent<YardUnit>();
+		if (yardUnit != null)
 		{
-			component3.enabled = false;
+			yardUnit.enabled = false;
 		}
-		BoxCollider component4 = gameObject.GetComponent<BoxCollider>();
-		if (component4 != null)
+		BoxCollider boxCollider = mob.GetComponent<BoxCollider>();
+		if (boxCollider != null)
 		{
-			component4.enabled = false;
+			boxCollider.enabled = false;
 		}
-		ClickerObject component5 = gameObject.GetComponent<ClickerObject>();
-		if (component5 != null)
+		ClickerObject clickerObject = mob.GetComponent<ClickerObject>();
+		if (clickerObject != null)
 		{
-			component5.enabled = false;
+			clickerObject.enabled = false;
 		}
-		gameObject.layer = 5;
-		gameObject.transform.SetParent(mobParent.transform);
-		Transform[] componentsInChildren = gameObject.GetComponentsInChildren<Transform>(true);
-		gameObject.layer = 5;
-		UnityEngine.Rendering.SortingGroup componentInChildren = gameObject.GetComponentInChildren<UnityEngine.Rendering.SortingGroup>();
-		if (componentInChildren != null)
+		mob.layer = 5;
+		mob.transform.SetParent(mobParent.transform);
+		Transform[] children = mob.GetComponentsInChildren<Transform>(true);
+		mob.layer = 5;
+		UnityEngine.Rendering.SortingGroup sortingGroup = mob.GetComponentInChildren<UnityEngine.Rendering.SortingGroup>();
+		if (sortingGroup != null)
 		{
-			componentInChildren.sortingOrder = 1;
+			sortingGroup.sortingOrder = 1;
 		}
-		Transform[] array = componentsInChildren;
-		foreach (Transform transform in array)
+		foreach (Transform child in children)
 		{
-			transform.gameObject.layer = 5;
+			child.gameObject.layer = 5;
 			// Without a SortingGroup, each sprite goes to the Overlay sorting layer so it draws
 			// above the scene.
-			if (componentInChildren == null)
+			if (sortingGroup == null)
 			{
-				SpriteRenderer component6 = transform.GetComponent<SpriteRenderer>();
-				if (component6 != null)
+				SpriteRenderer sprite = child.GetComponent<SpriteRenderer>();
+				if (sprite != null)
 				{
-					component6.sortingLayerName = "Overlay";
+					sprite.sortingLayerName = "Overlay";
 				}
 			}
 		}
 		// Toggled off and on around the reset of position, scale and rotation so it reappears with
 		// that state.
-		gameObject.SetActive(false);
-		gameObject.transform.SetParent(mobParent.transform);
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
-		gameObject.SetActive(true);
-		allMobs.Add(gameObject);
-		StartClickerAnim(gameObject);
+		mob.SetActive(false);
+		mob.transform.SetParent(mobParent.transform);
+		mob.transform.localPosition = Vector3.zero;
+		mob.transform.localScale = Vector3.one;
+		mob.transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+		mob.SetActive(true);
+		allMobs.Add(mob);
+		StartClickerAnim(mob);
 	}
 
 	private void StartClickerAnim(GameObject clicker)
 	{
 		StopAllCoroutines();
-		System.Collections.Generic.List<StringHashed> list = new System.Collections.Generic.List<StringHashed>();
-		UnitAppearance component = clicker.GetComponent<UnitAppearance>();
-		if (component != null)
+		System.Collections.Generic.List<StringHashed> idleStates = new System.Collections.Generic.List<StringHashed>();
+		UnitAppearance appearance = clicker.GetComponent<UnitAppearance>();
+		if (appearance != null)
 		{
-			list = component.IdleAnimationStates;
+			idleStates = appearance.IdleAnimationStates;
 		}
 		Animator animator = clicker.GetComponent<Animator>() ?? clicker.GetComponentInChildren<Animator>();
 		// Without a UnitAppearance there are no idle states to play.
-		if (animator != null && component != null)
+		if (animator != null && appearance != null)
 		{
-			StartAnim(animator, component);
+			StartAnim(animator, appearance);
 		}
-		SkeletonAnimation component2 = clicker.GetComponent<SkeletonAnimation>();
-		if (component2 != null && component != null)
+		SkeletonAnimation spine = clicker.GetComponent<SkeletonAnimation>();
+		if (spine != null && appearance != null)
 		{
-			StartCoroutine(UpdateClickerAnimation(component2, list));
+			StartCoroutine(UpdateClickerAnimation(spine, idleStates));
 		}
 	}
 
