@@ -261,7 +261,7 @@ public class UITutorialInterface : WindowBase
 
 	/// <summary>
 	/// Builds a UI copy of a world unit: gameplay, billboard and click components are switched off,
-	/// and the whole hierarchy is moved to layer 5 so the UI camera draws it.
+	/// and the whole hierarchy is moved to the UI layer so the UI camera draws it.
 	/// </summary>
 	private void SetMobsPrefab(GameObject prefab)
 	{
@@ -293,10 +293,10 @@ public class UITutorialInterface : WindowBase
 		{
 			clickerObject.enabled = false;
 		}
-		mob.layer = 5;
+		mob.layer = LayersManager.uiLayer;
 		mob.transform.SetParent(mobParent.transform);
 		Transform[] children = mob.GetComponentsInChildren<Transform>(true);
-		mob.layer = 5;
+		mob.layer = LayersManager.uiLayer;
 		UnityEngine.Rendering.SortingGroup sortingGroup = mob.GetComponentInChildren<UnityEngine.Rendering.SortingGroup>();
 		if (sortingGroup != null)
 		{
@@ -304,7 +304,7 @@ public class UITutorialInterface : WindowBase
 		}
 		foreach (Transform child in children)
 		{
-			child.gameObject.layer = 5;
+			child.gameObject.layer = LayersManager.uiLayer;
 			// Without a SortingGroup, each sprite goes to the Overlay sorting layer so it draws
 			// above the scene.
 			if (sortingGroup == null)
