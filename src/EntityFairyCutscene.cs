@@ -14,7 +14,7 @@ public class EntityFairyCutscene : EntityStaticNPC
   /// <summary>
   /// The quest can be taken only once the required entity is present among the player's entities.
   /// </summary>
-  protected override bool CanTakeQuest() => (Object) Player.Entities.GetEntity(this.settings.RequieredEntity) != (Object) null;
+  protected override bool CanTakeQuest() => Player.Entities.GetEntity(this.settings.RequieredEntity) != null;
 
   protected override void OnAfterStateChanged(EntityState _newState)
   {
@@ -24,10 +24,10 @@ public class EntityFairyCutscene : EntityStaticNPC
         // Settings are read on entering BROKEN; without a FairySettings view component the
         // character stays idle.
         this.settings = this.GetViewComponentInChildren<FairySettings>();
-        if ((Object) this.settings == (Object) null)
+        if (this.settings == null)
           break;
         EntityBase entity = Player.Entities.GetEntity(this.settings.RequieredEntity);
-        if ((Object) entity != (Object) null)
+        if (entity != null)
         {
           // If the required entity already exists, no subscriptions are made and the character
           // goes straight to its entrance.
@@ -35,9 +35,9 @@ public class EntityFairyCutscene : EntityStaticNPC
           break;
         }
         // Otherwise wait for the entity to be created and show a bubble with its icon meanwhile.
-        EntityBase.OnEntityCreate += new System.Action<EntityBase>(this.EntityBuilder_OnEntityCreate);
-        Bubbles.ShowCustom(this.BubbleNode, "questBubble", Bubbles.BIcon(this.settings.RequieredEntity.icon, (System.Action) null));
-        this.acm.OnSelectFirst += new System.Func<bool, bool>(this.map_OnSelectFirst);
+        EntityBase.OnEntityCreate += this.EntityBuilder_OnEntityCreate;
+        Bubbles.ShowCustom(this.BubbleNode, "questBubble", Bubbles.BIcon(this.settings.RequieredEntity.icon, null));
+        this.acm.OnSelectFirst += this.map_OnSelectFirst;
         break;
     }
   }
@@ -48,9 +48,9 @@ public class EntityFairyCutscene : EntityStaticNPC
   /// </summary>
   private bool map_OnSelectFirst(bool _isCurrent)
   {
-    EntityBuilder entityBuilder = Player.Entities.GetEntities<EntityBuilder>().Find((System.Predicate<EntityBuilder>) (x => (Object) x.Entity == (Object) this.settings.RequieredEntity));
-    if ((Object) entityBuilder != (Object) null)
-      GameCamera.instance.ShowObject(entityBuilder.ViewObjectTransform, (GameCamera.ShowEventHandler) null);
+    EntityBuilder entityBuilder = Player.Entities.GetEntities<EntityBuilder>().Find(x => x.Entity == this.settings.RequieredEntity);
+    if (entityBuilder != null)
+      GameCamera.instance.ShowObject(entityBuilder.ViewObjectTransform, null);
     else
       ShopWindow.Show(this.settings.RequieredEntity);
     // Always reports the click as handled.
@@ -73,19 +73,19 @@ public class EntityFairyCutscene : EntityStaticNPC
   {
     // Other created entities are ignored; unsubscribing happens only after the matching one
     // appears.
-    if ((Object) _entityBase.EntityData != (Object) this.settings.RequieredEntity)
+    if (_entityBase.EntityData != this.settings.RequieredEntity)
       return;
     this.MoveToEntrace(_entityBase);
-    this.acm.OnSelectFirst -= new System.Func<bool, bool>(this.map_OnSelectFirst);
-    EntityBase.OnEntityCreate -= new System.Action<EntityBase>(this.EntityBuilder_OnEntityCreate);
+    this.acm.OnSelectFirst -= this.map_OnSelectFirst;
+    EntityBase.OnEntityCreate -= this.EntityBuilder_OnEntityCreate;
   }
 
   public override void Destroy(bool _isClearing = false, bool _removeViewObject = true)
   {
     // Both handlers are removed here as well, since the character can be destroyed before the
     // entity is ever created.
-    this.acm.OnSelectFirst -= new System.Func<bool, bool>(this.map_OnSelectFirst);
-    EntityBase.OnEntityCreate -= new System.Action<EntityBase>(this.EntityBuilder_OnEntityCreate);
+    this.acm.OnSelectFirst -= this.map_OnSelectFirst;
+    EntityBase.OnEntityCreate -= this.EntityBuilder_OnEntityCreate;
     base.Destroy(_isClearing, _removeViewObject);
   }
 }
