@@ -350,16 +350,16 @@ public class TutorialPrefabBuyItem : TutorialPrefab
     /// <summary>
     /// Forces the preferred position before treating the purchase as built.
     /// </summary>
-    void OnBought(EntityBuilder _entityBuilder, bool _b)
+    void OnBought(EntityBuilder _entityBuilder, bool _success)
     {
         if (UsePreferedPosition)
         {
             _entityBuilder.ViewObjectPosition = PreferedPosition;
         }
-        OnBuilt(_entityBuilder, _b);
+        OnBuilt(_entityBuilder, _success);
     }
 
-    void OnBuilt(Mimenia.SDK.Entities.EntityBase _entityBase, bool _b)
+    void OnBuilt(Mimenia.SDK.Entities.EntityBase _entityBase, bool _success)
     {
         if (_entityBase is EntityBuilder)
         {
@@ -371,7 +371,7 @@ public class TutorialPrefabBuyItem : TutorialPrefab
             return;
         }
 
-        Finisher(_entityBase, _b);
+        Finisher(_entityBase, _success);
     }
 
     private void Finisher(Mimenia.SDK.Entities.EntityBase _target, bool _success)

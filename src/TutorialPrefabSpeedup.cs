@@ -190,11 +190,11 @@ public class TutorialPrefabSpeedup : TutorialPrefab
     }
 
     /// <summary>
-    /// The step completes when the builder entity is destroyed with a false flag.
+    /// The step completes when the builder entity is destroyed other than by clearing.
     /// </summary>
-    void OnComplete(bool _b)
+    void OnComplete(bool _isClearing)
     {
-        if(!_b)
+        if(!_isClearing)
         {
             Complete();
         }
