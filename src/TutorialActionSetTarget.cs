@@ -35,7 +35,7 @@ public class TutorialActionSetTarget : TutorialAction {
     /// </summary>
     static TutorialActionSetTarget() {
         EntityBase.OnEntityCreate += OnCreate;
-        EntityBase.OnEntityDestroy += OnDestroy;
+        EntityBase.OnEntityDestroy += OnEntityDestroyed;
     }
 
     public ushort[] Data = new ushort[1];
@@ -72,7 +72,7 @@ public class TutorialActionSetTarget : TutorialAction {
         }
     }
 
-    private static void OnDestroy(EntityBase _entityBase, bool _b) { UpdateTargets(); }
+    private static void OnEntityDestroyed(EntityBase _entityBase, bool _isClearing) { UpdateTargets(); }
 
     private static void OnCreate(EntityBase _entityBase) { UpdateTargets(); }
 
@@ -89,32 +89,32 @@ public class TutorialActionSetTarget : TutorialAction {
         foreach (TutorialActionSetTarget action in Listeners.Values) GetTargets(action.Owner.Targets, action.Type, action.Order, action.Data);
     }
 
-    public static void GetTargets(List<EntityBase> _list, SortType Type, params ushort[] Data) {
+    public static void GetTargets(List<EntityBase> _list, SortType _type, params ushort[] _data) {
         // Results from several Data values are concatenated without removing duplicates, so
         // overlapping categories can list the same entity twice.
         _list.Clear();
         // можно искать сразу несколько сущностей
         // для этого значения одно за другим передаются в data
-        foreach (ushort data in Data) {
-            switch (Type) {
+        foreach (ushort data in _data) {
+            switch (_type) {
                 case SortType.ByID: // искать по ИД
                     EntityBase eb = Player.Current.Entities.GetEntityByID(data);
                     if (eb != null) _list.Add(eb);
                     break;
                 case SortType.ByEntity: // искать по данным сущности
-                    List<EntityBase> list1 = Player.Current.Entities.GetEntities(EntityDatabase.instance[data]);
-                    if (list1 != null) _list.AddRange(list1);
+                    List<EntityBase> ofEntity = Player.Current.Entities.GetEntities(EntityDatabase.instance[data]);
+                    if (ofEntity != null) _list.AddRange(ofEntity);
                     break;
                 case SortType.ByCategory:
-                    List<EntityBase> list2 = Player.Current.Entities.GetEntities((EntityCategory)data);
-                    if (list2 != null) _list.AddRange(list2);
+                    List<EntityBase> ofCategory = Player.Current.Entities.GetEntities((EntityCategory)data);
+                    if (ofCategory != null) _list.AddRange(ofCategory);
                     break;
             }
         }
     }
 
-    public static void GetTargets(List<EntityBase> _list, SortType Type, OrderType _order, params ushort[] Data) {
-        GetTargets(_list, Type, Data);
+    public static void GetTargets(List<EntityBase> _list, SortType _type, OrderType _order, params ushort[] _data) {
+        GetTargets(_list, _type, _data);
         SortTargets(_list, _order);
     }
 
@@ -133,9 +133,9 @@ public class TutorialActionSetTarget : TutorialAction {
                 }
                 break;
             case OrderType.Reversed:
-                List<EntityBase> samples1 = new List<EntityBase>(_list);
+                List<EntityBase> original = new List<EntityBase>(_list);
                 _list.Clear();
-                for (int i = samples1.Count-1; i >= 0; i--) _list.Add(samples1[i]);
+                for (int i = original.Count-1; i >= 0; i--) _list.Add(original[i]);
                 break;
             case OrderType.LeftToRight:
                 _list.Sort(SortL2R);
