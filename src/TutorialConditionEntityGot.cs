@@ -50,9 +50,9 @@ public class TutorialConditionEntityGot : TutorialCondition
         EntityRepairable.OnEntityRepaired += OnEntityRepaired;
     }
 
-    void OnEntityRepaired(EntityBase obj)
+    void OnEntityRepaired(EntityBase _entityBase)
     {
-        if(obj.EntityData == Entity)
+        if(_entityBase.EntityData == Entity)
         {
             Complete();
         }

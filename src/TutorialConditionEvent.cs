@@ -65,26 +65,26 @@ public class TutorialConditionEvent : TutorialCondition
         else if(typeof(EntityBase).IsAssignableFrom(TargetType))
         {
             //Entity is a class
-            foreach(var op in Owner.Targets)
+            foreach(var entity in Owner.Targets)
             {
                 // Needs an exact runtime type match, so subclasses of TargetType are skipped.
-                if(op.GetType() == TargetType.Type)
+                if(entity.GetType() == TargetType.Type)
                 {
-                    InvokeTargets.Add(op);
+                    InvokeTargets.Add(entity);
                 }
             }
 
         }
         else if(typeof(iComponentData).IsAssignableFrom(TargetType))
         {
-            foreach(var op in Owner.Targets)
+            foreach(var entity in Owner.Targets)
             {
-                var cmp = op.GetData(TargetType);
+                var component = entity.GetData(TargetType);
 
                 // A target without this component is skipped.
-                if(cmp != null)
+                if(component != null)
                 {
-                    InvokeTargets.Add(cmp);
+                    InvokeTargets.Add(component);
                 }
             }
         }
@@ -108,9 +108,9 @@ public class TutorialConditionEvent : TutorialCondition
             return;
         }
 
-        foreach(var i in InvokeTargets)
+        foreach(var target in InvokeTargets)
         {
-            ev.AddEventHandler(i, del);
+            ev.AddEventHandler(target, del);
         }
     }
 

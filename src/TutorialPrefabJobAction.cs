@@ -105,11 +105,11 @@ public abstract class TutorialPrefabJobAction : TutorialPrefab
 
         this.AddStage<TutorialActionPause>();
 
-        var c = this.AddStage<TutorialActionClearTarget>();
-        c.ClearUIs = true;
-        c.ClearEntities = true;
+        var clearStage = this.AddStage<TutorialActionClearTarget>();
+        clearStage.ClearUIs = true;
+        clearStage.ClearEntities = true;
 
-        failStage = c;
+        failStage = clearStage;
 
         this.AddStage<TutorialActionArrow>().ArrowMode = TutorialActionArrow.Mode.Hide;
 

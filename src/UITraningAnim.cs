@@ -18,11 +18,11 @@ public class UITraningAnim : WindowBase
     {
         get
         {
-            foreach(var a in Animators_list)
+            foreach(var entry in Animators_list)
             {
-                if(a.State.Equals(_currentState))
+                if(entry.State.Equals(_currentState))
                 {
-                    return a.Animation;
+                    return entry.Animation;
                 }
             }
             return null;
@@ -37,9 +37,9 @@ public class UITraningAnim : WindowBase
 
 	public override void OnClose()
 	{
-        foreach(var animationGO in Animators_list)
+        foreach(var entry in Animators_list)
         {
-            animationGO.Animation.gameObject.SetActive(false);
+            entry.Animation.gameObject.SetActive(false);
         }
 
 		okButton.onClick.RemoveAllListeners();
@@ -67,9 +67,9 @@ public class UITraningAnim : WindowBase
 		base.OnOpen();		
 	}
 
-    public void PlayAnim(TraningAnimationEnum anim)
+    public void PlayAnim(TraningAnimationEnum state)
     {
-        _currentState = anim;
+        _currentState = state;
         Open();
     }
 }

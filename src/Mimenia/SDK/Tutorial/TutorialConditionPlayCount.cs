@@ -68,9 +68,9 @@ namespace Mimenia.SDK.Tutorial
             return res;
         }
 
-        void OnTutorial(Tutorial _tutorial, int _i)
+        void OnTutorial(Tutorial _tutorial, int _playCount)
         {
-            if(_tutorial == Target && CheckCondition(_i))
+            if(_tutorial == Target && CheckCondition(_playCount))
             {
                 Complete();
             }
