@@ -17,7 +17,7 @@ public class TutorialActionSpawnClicker : TutorialAction {
             // are not removed and keep their places.
             for (int i = area.Existing.Count; i < Positions.Length; i++) area.Activate(true);
             // раставить по местам
-            for (int i = Mathf.Min(area.Existing.Count, Positions.Length)-1; i >= 0; i--) { ClickerObject c = area.Existing[i]; c.transform.position = Positions[i];}
+            for (int i = Mathf.Min(area.Existing.Count, Positions.Length)-1; i >= 0; i--) { area.Existing[i].transform.position = Positions[i];}
         } else Debug.LogError("Area with index " + ClickerAreaIndex + "not found");
 
         Complete();

@@ -451,14 +451,12 @@ public class TutorialPrefabBuyItem : TutorialPrefab
                 anim.enabled = false;
             }
 
-            var ps = obj.GetComponentsInChildren<ParticleSystem>(true);
-            foreach (var particle in ps)
+            foreach (var particle in obj.GetComponentsInChildren<ParticleSystem>(true))
             {
                 particle.enableEmission = false;
             }
 
-            var renders = obj.GetComponentsInChildren<SpriteRenderer>(true);
-            foreach (var render in renders)
+            foreach (var render in obj.GetComponentsInChildren<SpriteRenderer>(true))
             {
                 var col = render.color;
                 col.a = 0.2f;

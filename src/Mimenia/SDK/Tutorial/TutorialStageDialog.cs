@@ -74,7 +74,6 @@ namespace Mimenia.SDK.Tutorial
             // Hide & next button
             if (!HideNextButton)
             {
-                var tut = Root as QuestActions;
                 // With DoNotWait no callback is passed and the step completes at once, leaving the
                 // window open.
                 UITutorialInterface.Show(Text, DoNotWait ? (System.Action) null : OnNext, Position, DoNotWait, SpeakerObject, CloseOnAnyClick);
