@@ -33,7 +33,7 @@ public class DragItemPrefab : ClickableItemPrefab, IDragHandler, IEndDragHandler
     protected Animator sowItemDragAnim;
 
     protected Canvas myCanvas;
-    public bool IsDrug { get; set; }
+    public bool IsDrag { get; set; }
 
     protected void Awake()
     {
@@ -45,16 +45,16 @@ public class DragItemPrefab : ClickableItemPrefab, IDragHandler, IEndDragHandler
         }
     }
 
-    public void ActiveBG(bool key)
+    public void ActiveBG(bool active)
     {
         if (bg != null)
         {
             // The count label's parent is shown or hidden together with the background, but only
             // when a background exists.
-            bg.enabled = key;
+            bg.enabled = active;
             if (countText != null)
             {
-                countText.transform.parent.gameObject.SetActive(key);
+                countText.transform.parent.gameObject.SetActive(active);
             }
         }
     }
@@ -73,11 +73,11 @@ public class DragItemPrefab : ClickableItemPrefab, IDragHandler, IEndDragHandler
         SetStartPosition();
         base.Init(id, count, need, _showHint);
     }
-    protected void Discolor(bool key)
+    protected void Discolor(bool active)
     {
         // Inactive items use the grayscale material. The background, where the slot has one, copies
         // the image's material so both always match.
-        image.material = key ? null : Materials.Get(MaterialType.Grayscale);
+        image.material = active ? null : Materials.Get(MaterialType.Grayscale);
         if (bg != null)
         {
             bg.material = image.material;
@@ -86,7 +86,7 @@ public class DragItemPrefab : ClickableItemPrefab, IDragHandler, IEndDragHandler
     public virtual void OnBeginDrag(PointerEventData eventData)
     {
         if (!Active) return;
-        IsDrug = true;
+        IsDrag = true;
         // worldPositionStays keeps the icon in place on screen while it leaves the slot's layout.
         // SetAsLastSibling draws it above its new siblings.
         image.transform.SetParent(dragParentTransform, true);
@@ -147,11 +147,11 @@ public class DragItemPrefab : ClickableItemPrefab, IDragHandler, IEndDragHandler
     public override void OnPointerUp(PointerEventData eventData)
     {
         // A press that never became a drag counts as a tap, so the hint is shown only then.
-        if (!IsDrug)
+        if (!IsDrag)
         {
             ShowHint();
         }
-        IsDrug = false;
+        IsDrag = false;
     }
     void OnEnable()
     {
@@ -190,7 +190,7 @@ public class DragItemPrefab : ClickableItemPrefab, IDragHandler, IEndDragHandler
         image.transform.SetParent(myTransform, true);
         // Sibling index 1 keeps the image above the first child, presumably the background.
         image.transform.SetSiblingIndex(1);
-        IsDrug = false;
+        IsDrag = false;
         ActiveBG(true);
         MinIcon();
         image.transform.localPosition = Vector3.zero;

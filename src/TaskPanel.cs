@@ -60,7 +60,7 @@ public class TaskPanel : MonoBehaviour
             else
                 CurrentJobCountText.enabled = false;
 
-            int l = 0;
+            int slot = 0;
 
             Queue<EntityJob> jobs = new Queue<EntityJob>(jobData.GetJobs());
             // Drops the first job, which is shown as the current one.
@@ -68,15 +68,15 @@ public class TaskPanel : MonoBehaviour
 
             foreach (EntityJob job in jobs)
             {
-                ((TaskItem)SlotItemsList.getElement(l++)).Init(job.AsItem.icon);
+                ((TaskItem)SlotItemsList.getElement(slot++)).Init(job.AsItem.icon);
             }
 
             // Pads with empty slots up to the waiting slot count.
-            if (l < queueSlots)
+            if (slot < queueSlots)
             {
-                for (; l < queueSlots; l++)
+                for (; slot < queueSlots; slot++)
                 {
-                    ((TaskItem)SlotItemsList.getElement(l)).Init(null);
+                    ((TaskItem)SlotItemsList.getElement(slot)).Init(null);
                 }
             }
 
@@ -103,9 +103,9 @@ public class TaskPanel : MonoBehaviour
 
         // Price is checked for the slot after the owned ones, past the running job; a positive
         // price shows the buy slot.
-        bool slotPrice = _jobData.SlotPrice(queueSlots + 2) > 0;
+        bool slotForSale = _jobData.SlotPrice(queueSlots + 2) > 0;
 
-        if (slotPrice)
+        if (slotForSale)
             InitSlotUp();
     }
 
@@ -133,10 +133,10 @@ public class TaskPanel : MonoBehaviour
     {
         // The price is for owning one slot more, as checked in Init; the buy slot's row follows the
         // waiting slots, which number one less than the slots (the running job holds one).
-        int l = _jobData.GetQueueSlots() + 1;
-        int slotPrice = _jobData.SlotPrice(l);
+        int slots = _jobData.GetQueueSlots() + 1;
+        int slotPrice = _jobData.SlotPrice(slots);
 
-        TaskItem item = ((TaskItem)SlotItemsList.getElement(l - 2));
+        TaskItem item = (TaskItem)SlotItemsList.getElement(slots - 2);
         item.Init(BuySlot, slotPrice);
     }
 

@@ -71,10 +71,10 @@ public class UIFactory : UIProduceInterface
         {
             mode = Mode.BeginJob;
 
-            var items = targetJob.Settings.RecipeList;
-            if (items.Count > 0)
+            var recipes = targetJob.Settings.RecipeList;
+            if (recipes.Count > 0)
             {
-                _info.Receipes = items;
+                _info.Receipes = recipes;
             }
         }
 
@@ -89,14 +89,14 @@ public class UIFactory : UIProduceInterface
         // opened one moved to the front.
         if ((target as EntityProducer).IsReady())
         {
-            var sprite = _entity.GetSettings<ComponentJobQueueSettings>().CollectorImage;
+            var collectorImage = _entity.GetSettings<ComponentJobQueueSettings>().CollectorImage;
             var list = _entity.Player.Entities.GetEntities(typeof(EntityProducer));
             for (var i = list.Count - 1; i >= 0; i--)
             {
-                var data = list[i].GetSettings<ComponentJobQueueSettings>();
+                var settings = list[i].GetSettings<ComponentJobQueueSettings>();
 
-                if (data == null ||
-                    data.CollectorImage != sprite)
+                if (settings == null ||
+                    settings.CollectorImage != collectorImage)
                 {
                     list.RemoveAt(i);
                 }
@@ -111,18 +111,18 @@ public class UIFactory : UIProduceInterface
             return;
         }
 
-        var data2 = target.GetData<ComponentJobQueueData>();
+        var jobData = target.GetData<ComponentJobQueueData>();
         // OnProduceFinish goes to the same handler as OnProduceBegin, so the task panel rebuilds
         // on both events.
-        data2.OnDropUpdate += JobOnOnDropUpdate;
-        data2.OnProduceBegin += JobOnOnProduceBegin;
-        data2.OnProduceFinish += JobOnOnProduceBegin;
+        jobData.OnDropUpdate += OnJobDropUpdate;
+        jobData.OnProduceBegin += OnJobProduceBegin;
+        jobData.OnProduceFinish += OnJobProduceBegin;
         _factory = target as EntityBusiness;
-        TaskPanel.Init(data2);
+        TaskPanel.Init(jobData);
         attentionText.enabled = _factory.DropIsFull();
     }
 
-    void JobOnOnDropUpdate(ComponentJobQueueData componentJobQueueData)
+    void OnJobDropUpdate(ComponentJobQueueData componentJobQueueData)
     {
         if (_factory == null)
         {
@@ -137,7 +137,7 @@ public class UIFactory : UIProduceInterface
         attentionText.enabled = _factory.DropIsFull();
     }
 
-    void JobOnOnProduceBegin(ComponentJobQueueData componentJobQueueData, EntityJob entityJob)
+    void OnJobProduceBegin(ComponentJobQueueData componentJobQueueData, EntityJob entityJob)
     {
         // A null _factory lets any building's event refresh the panel.
         if (_factory == null || componentJobQueueData.Entity == _factory)
@@ -178,9 +178,9 @@ public class UIFactory : UIProduceInterface
 
     protected override bool DragHandle(GameObject _mouseObject, int receipeId)
     {
-        var casted = _mouseObject.GetComponent<EntityView>();
+        var view = _mouseObject.GetComponent<EntityView>();
 
-        if (casted == null) return false;
+        if (view == null) return false;
 
         if (mode == Mode.BeginJob)
         {
@@ -204,10 +204,10 @@ public class UIFactory : UIProduceInterface
         // building's events.
         if (_factory != null)
         {
-            var data2 = _factory.GetData<ComponentJobQueueData>();
-            data2.OnDropUpdate -= JobOnOnDropUpdate;
-            data2.OnProduceBegin -= JobOnOnProduceBegin;
-            data2.OnProduceFinish -= JobOnOnProduceBegin;
+            var jobData = _factory.GetData<ComponentJobQueueData>();
+            jobData.OnDropUpdate -= OnJobDropUpdate;
+            jobData.OnProduceBegin -= OnJobProduceBegin;
+            jobData.OnProduceFinish -= OnJobProduceBegin;
         }
         _factory = null;
 

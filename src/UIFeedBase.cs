@@ -85,8 +85,8 @@ public abstract class UIFeedBase : WindowBase {
     protected abstract void SetUIInfo(ref FeedUIResult _info);
 
     protected Sprite GetSawingIcon(EntityBase _entity) {
-        var cei = customIcons.Find(t => t.Entity == _entity.EntityData);
-        return (cei != null) ? cei.Icon : null;
+        var custom = customIcons.Find(t => t.Entity == _entity.EntityData);
+        return (custom != null) ? custom.Icon : null;
     }
     public GroupLayoutPool getRecieptItems { get { return RecieptItems; } }
     /// <summary>
@@ -104,8 +104,8 @@ public abstract class UIFeedBase : WindowBase {
         while (true) {
             var found = targetGroupLayout.getElement(i++, false);
             if (found == null) break;
-            var data = found.GetComponent<DragItemPrefab>();
-            if (data.ItemId == itemId) return found.gameObject;
+            var item = found.GetComponent<DragItemPrefab>();
+            if (item.ItemId == itemId) return found.gameObject;
         }
         return null;
         
@@ -121,7 +121,7 @@ public abstract class UIFeedBase : WindowBase {
         foreach (var itemPrefab in dragItemPrefabs) {
             // An element still being dragged stays active so the drag is not cut off; only its
             // background is hidden.
-            if (!itemPrefab.IsDrug) {
+            if (!itemPrefab.IsDrag) {
                 itemPrefab.gameObject.SetActive(false);
             }
             else {
@@ -158,10 +158,10 @@ public abstract class UIFeedBase : WindowBase {
         // Runs every frame while the left button is held. One drag may act on many buildings, and
         // DragHandle guards repeats through CollectedItem.
         while (Input.GetMouseButton(0)) {
-            var find = GameCamera.instance.GetScreenPointObjects();
-            for (int i = 0; i < find.Length; i++)
+            var hits = GameCamera.instance.GetScreenPointObjects();
+            for (int i = 0; i < hits.Length; i++)
             {
-                if (DragHandle(find[i], _reciepeId)) {
+                if (DragHandle(hits[i], _reciepeId)) {
                     ++swiped;
                     // After two successful hits, low-level players get a zoom-out. swiped is
                     // pinned at int.MinValue so this fires once per drag. lastZoom keeps the old
@@ -238,14 +238,14 @@ public abstract class UIFeedBase : WindowBase {
         }
         var tmpQueue = this.startQueue;
         var needComponent = new List<Item>(4);
-        foreach (var item in tmpQueue) {
-            var jobQue = item.GetData<ComponentJobQueueData>();
+        foreach (var entity in tmpQueue) {
+            var jobQue = entity.GetData<ComponentJobQueueData>();
             PlayerItems.AddItemsToListWithoutDuplicates(jobQue.Settings.GetRecipe(_recipeId).Components, needComponent);
         }
         Payment.Pay(needComponent, StatisticTag.BufferBuy, delegate {
-            foreach (var item in tmpQueue) {
-                var jobQue = item.GetData<ComponentJobQueueData>();
-                item.GetData<ComponentJobQueueData>().AddJob(jobQue.Settings.GetRecipe(_recipeId));
+            foreach (var entity in tmpQueue) {
+                var jobQue = entity.GetData<ComponentJobQueueData>();
+                entity.GetData<ComponentJobQueueData>().AddJob(jobQue.Settings.GetRecipe(_recipeId));
             }
         }, null, tmpQueue[0].ViewGameObject);
     }
@@ -338,12 +338,12 @@ public abstract class UIFeedBase : WindowBase {
             var dir = (prevTarget != null) ? (prevTarget.ViewObjectWorldPosition - lastPos).normalized : Vector3.zero;
             EntityBase closest = null;
             foreach (var _target in drawTargets) {
-                var v = _target.ViewObjectWorldPosition - lastPos;
-                var distance = v.magnitude;
-                var dist = distance + ((prevTarget != null) ? Vector3.Dot(dir, v / distance) * 25f : 0);
-                if (dist < minDist) {
+                var offset = _target.ViewObjectWorldPosition - lastPos;
+                var distance = offset.magnitude;
+                var score = distance + ((prevTarget != null) ? Vector3.Dot(dir, offset / distance) * 25f : 0);
+                if (score < minDist) {
                     closest = _target;
-                    minDist = dist;
+                    minDist = score;
                 }
             }
             if (closest == null) break;
@@ -355,12 +355,12 @@ public abstract class UIFeedBase : WindowBase {
         // Only points near the first building are drawn, at most MaxLinePlotItems. The radius
         // grows with zoom: at zoom 4 the squared limit is 1600, i.e. 40 units.
         float areaSqr = 400f * GameCamera.instance.zoom;
-        var campos = processed.First().ViewObjectWorldPosition;
+        var firstPos = processed.First().ViewObjectWorldPosition;
         int queueCounter = 0;
         var positions = new List<Vector3>(processed.Count);
-        foreach (var _jq in processed) {
-            var jobPos = _jq.ViewObjectWorldPosition;
-            if ((jobPos - campos).sqrMagnitude >= areaSqr) continue;
+        foreach (var entity in processed) {
+            var jobPos = entity.ViewObjectWorldPosition;
+            if ((jobPos - firstPos).sqrMagnitude >= areaSqr) continue;
             positions.Add(jobPos);
             if (++queueCounter >= MaxLinePlotItems) break;
         }
@@ -368,9 +368,8 @@ public abstract class UIFeedBase : WindowBase {
 
         // выставляем пути в рендере и запускаем анимацию
         var camOffset = Camera.main.transform.forward * 2f;
-        int index = 0;
         LineDrawer.SetVertexCount(positions.Count);
-        for (int i = 0; i < positions.Count; i++) LineDrawer.SetPosition(index++, positions[i] - camOffset);
+        for (int i = 0; i < positions.Count; i++) LineDrawer.SetPosition(i, positions[i] - camOffset);
         LineDrawer.enabled = true;
         gameObject.SetActive(true);
         // Started by name so OnClose can stop it with StopCoroutine(string).
@@ -393,40 +392,40 @@ public abstract class UIFeedBase : WindowBase {
             _subdivisions = 0;
         }
 
-        int num = 1 << _subdivisions;
+        int segmentPoints = 1 << _subdivisions;
 
         // The result comes from the A* ListPool; it is never returned to the pool here.
-        System.Collections.Generic.List<Vector3> list = Pathfinding.Util.ListPool<Vector3>.Claim();
+        List<Vector3> smoothed = Pathfinding.Util.ListPool<Vector3>.Claim();
         for (int i = 0; i < _path.Count - 1; i++) {
-            Vector3 vector;
+            Vector3 startTangent;
             if (i == 0) {
-                vector = _path[i + 1] - _path[i];
+                startTangent = _path[i + 1] - _path[i];
             }
             else {
-                vector = _path[i + 1] - _path[i - 1];
+                startTangent = _path[i + 1] - _path[i - 1];
             }
 
-            Vector3 vector2;
+            Vector3 endTangent;
             if (i >= _path.Count - 2) {
-                vector2 = _path[i] - _path[i + 1];
+                endTangent = _path[i] - _path[i + 1];
             }
             else {
-                vector2 = _path[i] - _path[i + 2];
+                endTangent = _path[i] - _path[i + 2];
             }
 
-            vector *= _bezierTangentLength;
-            vector2 *= _bezierTangentLength;
-            Vector3 v = _path[i];
-            Vector3 v2 = v + vector;
-            Vector3 vector3 = _path[i + 1];
-            Vector3 v3 = vector3 + vector2;
-            for (int j = 0; j < num; j++) {
-                list.Add(Pathfinding.AstarMath.CubicBezier(v, v2, v3, vector3, j/(float) num));
+            startTangent *= _bezierTangentLength;
+            endTangent *= _bezierTangentLength;
+            Vector3 start = _path[i];
+            Vector3 startControl = start + startTangent;
+            Vector3 end = _path[i + 1];
+            Vector3 endControl = end + endTangent;
+            for (int j = 0; j < segmentPoints; j++) {
+                smoothed.Add(Pathfinding.AstarMath.CubicBezier(start, startControl, endControl, end, j/(float) segmentPoints));
             }
         }
 
-        list.Add(_path[_path.Count - 1]);
-        return list;
+        smoothed.Add(_path[_path.Count - 1]);
+        return smoothed;
     }
 
     IEnumerator DrawerShow() {
@@ -500,11 +499,11 @@ public abstract class UIFeedBase : WindowBase {
         availableReceipts.AddRange(receipts.FindAll(x => x.Level <= Player.Current.level));
         availableReceipts.AddRange(receipts.FindAll(x => x.Level > Player.Current.level));
         foreach (var receipt in availableReceipts) {
-            var inOperator = RecieptItems.getElement(++index, true).GetComponent<DragItemPrefab>();
+            var button = RecieptItems.getElement(++index, true).GetComponent<DragItemPrefab>();
             int itemDataId = receipt.Item.id;
             // A single recipe shows the generic start-basket icon instead of the item icon.
             var icon = receipts.Count == 1 ? Icons.basket_start.GetSprite() : receipt.Item.Data.icon;
-            inOperator.Init(icon, target.EntityData.Category, receipt, receipt.Level <= Player.Current.level, itemDataId, receipts.Count > 1);
+            button.Init(icon, target.EntityData.Category, receipt, receipt.Level <= Player.Current.level, itemDataId, receipts.Count > 1);
         }
 
         // Вызов события об ивенте перетаскивания для обработчика
@@ -518,10 +517,10 @@ public abstract class UIFeedBase : WindowBase {
     }
 
     protected virtual void InitBasket(Sprite _spr) {
-        var inOperator = RecieptItems.getElement(0, true).GetComponent<DragItemPrefab>();
-        inOperator.transform.localPosition = GetPosition(1)[0];
+        var button = RecieptItems.getElement(0, true).GetComponent<DragItemPrefab>();
+        button.transform.localPosition = GetPosition(1)[0];
         var category = target.EntityData.Category;
-        inOperator.Init(_spr, category, null, true, -1);
+        button.Init(_spr, category, null, true, -1);
     }
 
     void Unsubscribe() {
@@ -560,7 +559,7 @@ public abstract class UIFeedBase : WindowBase {
         UIEventManager.onReciepeDragEnd -= ReciepeDragEnd;
         var dragItemPrefabs = GetComponentsInChildren<DragItemPrefab>();
         foreach (var itemPrefab in dragItemPrefabs) {
-            if (!itemPrefab.IsDrug) {
+            if (!itemPrefab.IsDrag) {
                 itemPrefab.gameObject.SetActive(false);
             }
             else {

@@ -35,11 +35,11 @@ public class UIProduceInterface : UIFeedBase {
 			case Mode.Collect:
 				// Collect groups every producer with the same collector image, so one basket drag
 				// gathers from all of them.
-				var newSprite = _entity.GetSettings<ComponentJobQueueSettings>().CollectorImage;
+				var collectorImage = _entity.GetSettings<ComponentJobQueueSettings>().CollectorImage;
 				found = _entity.Player.Entities.GetEntities(typeof(EntityProducer));
 				for (int i = found.Count - 1; i >= 0; --i) {
-					var cqjs = found[i].GetSettings<ComponentJobQueueSettings>();
-					if (cqjs == null || cqjs.CollectorImage != newSprite) {
+					var settings = found[i].GetSettings<ComponentJobQueueSettings>();
+					if (settings == null || settings.CollectorImage != collectorImage) {
 						found.RemoveAt(i);
 					}
 				}

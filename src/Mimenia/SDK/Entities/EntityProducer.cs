@@ -72,12 +72,12 @@ namespace Mimenia.SDK.Entities
             }
         }
 
-        private void JobsOnOnProduceBegin(ComponentJobQueueData componentJobQueueData, EntityJob entityJob)
+        private void OnJobsProduceBegin(ComponentJobQueueData componentJobQueueData, EntityJob entityJob)
         {
             StartDisney();
         }
 
-        private void JobsOnOnProduceFinish(ComponentJobQueueData componentJobQueueData, EntityJob entityJob)
+        private void OnJobsProduceFinish(ComponentJobQueueData componentJobQueueData, EntityJob entityJob)
         {
             map.StopDisney();
         }
@@ -196,23 +196,23 @@ namespace Mimenia.SDK.Entities
             // Starts at 1 and adds each nearby decoration's bonus: two decorations at 0.25 give
             // 1.5, before the fence bonus.
             float coinKoef = 1f;
-            foreach (var n in map.mapObject.BonusNodes)
+            foreach (var node in map.mapObject.BonusNodes)
             {
-                if (n.mapObject == null)
+                if (node.mapObject == null)
                 {
                     continue;
                 }
-                var decore = n.mapObject.data.Entity as EntityDecoration;
-                if (decore == null)
+                var decoration = node.mapObject.data.Entity as EntityDecoration;
+                if (decoration == null)
                 {
                     continue;
                 }
-                coinKoef += decore.CoinBonus;
+                coinKoef += decoration.CoinBonus;
             }
             coinKoef += HouseFenceBuilder.Instance.GetCoinBonus(map.mapObject.data.Entity.ID);
-            Dictionary<ItemData, float> res = new Dictionary<ItemData, float>();
-            res.Add(Player.Items.Coins.Data, coinKoef);
-            return res;
+            Dictionary<ItemData, float> bonus = new Dictionary<ItemData, float>();
+            bonus.Add(Player.Items.Coins.Data, coinKoef);
+            return bonus;
         }
 
         public bool TryCollect()
