@@ -81,7 +81,7 @@ public class Boiler : MonoBehaviour {
         }
     }
 
-    private void Player_OnAfterLoaded(Mimenia.SDK.Player arg1, bool arg2) {
+    private void Player_OnAfterLoaded(Mimenia.SDK.Player _player, bool _isFirstLoad) {
         var entity = Mimenia.SDK.Player.Current.Entities.GetEntity("boiler");
         if (entity == null) {
             return;
@@ -155,46 +155,46 @@ public class Boiler : MonoBehaviour {
 
         // Every configured result starts at weight 0; ingredient weights for items not in Results
         // are ignored.
-        var fullcountDictionary = new Dictionary<int, float>();
+        var weights = new Dictionary<int, float>();
 
         foreach (var result in Results) {
-            fullcountDictionary.Add(result.id, 0);
+            weights.Add(result.id, 0);
         }
 
         foreach (var loadedItem in BoilerLoadedItems) {
             Ingridient ingridient = null;
-            foreach (var ingr in Ingridients) {
+            foreach (var candidate in Ingridients) {
                 // With duplicate ingredient entries the last match wins.
-                if (ingr.IngridientItem.id == loadedItem.id) {
-                    ingridient = ingr;
+                if (candidate.IngridientItem.id == loadedItem.id) {
+                    ingridient = candidate;
                 }
             }
             if (ingridient != null) {
                 foreach (var result in ingridient.ResultWeights) {
-                    if (fullcountDictionary.ContainsKey(result.Item.id)) {
-                        fullcountDictionary[result.Item.id] += result.Weight;
+                    if (weights.ContainsKey(result.Item.id)) {
+                        weights[result.Item.id] += result.Weight;
                     }
                 }
             }
         }
 
-        float full = 0;
+        float totalWeight = 0;
 
-        foreach (var item in fullcountDictionary) {
-            full += item.Value;
+        foreach (var entry in weights) {
+            totalWeight += entry.Value;
         }
 
         // Example: weights 2 and 6 give full 8; a roll of 1.5 picks the first, 5 picks the second.
-        var random = UnityEngine.Random.Range(0f, full);
+        var random = UnityEngine.Random.Range(0f, totalWeight);
 
         var current = 0f;
         int resultId = -1;
-        foreach (var item in fullcountDictionary) {
-            current += item.Value;
+        foreach (var entry in weights) {
+            current += entry.Value;
             // The <= lets a roll equal to a running total choose that entry; a total of zero picks
             // the first result.
             if (random <= current) {
-                resultId = item.Key;
+                resultId = entry.Key;
                 break;
             }
         }

@@ -69,10 +69,10 @@ public class UIBoiler : WindowBase {
     public void SetItems()
     {
         int i = 0;
-        foreach (Ingridient ing in Boiler.Instance.Ingridients)
+        foreach (Ingridient ingridient in Boiler.Instance.Ingridients)
         {
             ColorDragItem nextItem = (ColorDragItem)ingridients.getElement(i);
-            nextItem.Init(ing.IngridientItem.id);
+            nextItem.Init(ingridient.IngridientItem.id);
             i++;
         }
     }
@@ -81,10 +81,10 @@ public class UIBoiler : WindowBase {
     {
         for (int i = 0; i < Boiler.Instance.BoilerLoadedItems.Length; i++)
         {
-            ReceipeItem tempItem = (ReceipeItem)tasks.getElement(i);
-            Item tempIndridient = Boiler.Instance.BoilerLoadedItems[i];
-            tempItem.OnReceipeItemClear += Boiler.Instance.DeleteItem;
-            tempItem.RefreshItem(tempIndridient);
+            ReceipeItem slot = (ReceipeItem)tasks.getElement(i);
+            Item loadedItem = Boiler.Instance.BoilerLoadedItems[i];
+            slot.OnReceipeItemClear += Boiler.Instance.DeleteItem;
+            slot.RefreshItem(loadedItem);
         }
     }
 
@@ -99,9 +99,9 @@ public class UIBoiler : WindowBase {
         // Only the first empty slot gets the item; with every slot filled the drop is ignored.
         for (int i = 0; i < Boiler.Instance.BoilerIngridientsCount; i++)
         {
-            ReceipeItem tempItem = (ReceipeItem)tasks.getElement(i);
+            ReceipeItem slot = (ReceipeItem)tasks.getElement(i);
             
-            if(tempItem.IsEmpty() == true)
+            if(slot.IsEmpty() == true)
             {
                 // Subscribed before OnItemPlaced so the slot still refreshes if the boiler reports
                 // the addition during that call.
@@ -114,8 +114,8 @@ public class UIBoiler : WindowBase {
 
     private void OnItemAdded(int index)
     {
-        ReceipeItem tempItem = (ReceipeItem)tasks.getElement(index);
-        tempItem.RefreshItem(dragedItem);
+        ReceipeItem slot = (ReceipeItem)tasks.getElement(index);
+        slot.RefreshItem(dragedItem);
         SetItems();
         // Unsubscribes itself, so each drop refreshes at most once.
         Boiler.Instance.OnItemAdded -= OnItemAdded;
@@ -125,8 +125,8 @@ public class UIBoiler : WindowBase {
     {
         for (int i = 0; i < Boiler.Instance.BoilerIngridientsCount; i++)
         {
-            ReceipeItem tempItem = (ReceipeItem)tasks.getElement(i);
-            tempItem.OnReceipeItemClear -= Boiler.Instance.DeleteItem;
+            ReceipeItem slot = (ReceipeItem)tasks.getElement(i);
+            slot.OnReceipeItemClear -= Boiler.Instance.DeleteItem;
         }
     }
 }

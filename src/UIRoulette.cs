@@ -40,13 +40,13 @@ public class UIRoulette : WindowBase
     /// </summary>
     public static bool rolling = true;
 
-    private HingeJoint2D joy;
+    private HingeJoint2D hinge;
     public Mimenia.SDK.GUI.UILocale extraBtnText;
     
-    private float f;
-    private int strt;
+    private float blinkTimer;
+    private int colorShift;
     
-    private bool _roll;
+    private bool _armed;
     
     public UIRoulette()
     {
@@ -58,39 +58,39 @@ public class UIRoulette : WindowBase
         {
             Vector2 pos = pointImage.rectTransform.anchoredPosition;
 
-            float r = pos.magnitude;
+            float radius = pos.magnitude;
 
             // 33 angles (32 down to 0) minus the 9 multiples of 4 leave exactly 24 lights, so this
             // size must change with the loop bounds.
             pointImages = new Image[24];
-            Image _img = null;
+            Image light = null;
 
-            int ind = 0;
+            int index = 0;
             // Steps of PI/16 go round the rim; i = 32 and i = 0 land on the same point but both
             // are skipped as multiples of 4.
             for (int i = 32; i >= 0;i--)
             {
                 if (i % 4 == 0) continue;
                 
-                if (_img == null)
+                if (light == null)
                 {
                     // The first light reuses the template image, and the rest are copies of it, so
                     // the template itself ends up in the array.
-                    _img = pointImage;
+                    light = pointImage;
                 }
                 else
                 {
-                    GameObject _pObj = Instantiate(pointImage.gameObject);
-                    _img = _pObj.GetComponent<Image>();
+                    GameObject copy = Instantiate(pointImage.gameObject);
+                    light = copy.GetComponent<Image>();
                 }
 
-                _img.transform.parent = roll;
-                _img.transform.localScale = Vector3.one;
-                // Sin for x and Cos for y put i = 0 at the top, keeping the template's radius r; i
-                // = 8, for example, sits at (r, 0).
-                _img.rectTransform.anchoredPosition  = new Vector2(Mathf.Sin(i * Mathf.PI / 16) * r, Mathf.Cos(i * Mathf.PI / 16) * r);
-                pointImages[ind] = _img;
-                ind++;
+                light.transform.parent = roll;
+                light.transform.localScale = Vector3.one;
+                // Sin for x and Cos for y put i = 0 at the top, keeping the template's radius; i
+                // = 8, for example, sits at (radius, 0).
+                light.rectTransform.anchoredPosition  = new Vector2(Mathf.Sin(i * Mathf.PI / 16) * radius, Mathf.Cos(i * Mathf.PI / 16) * radius);
+                pointImages[index] = light;
+                index++;
             }
         }
     }
@@ -99,29 +99,29 @@ public class UIRoulette : WindowBase
     {
         // Counts down to the next blink. Everything below, including the stop check, runs only
         // once per 0.25 s, not every frame.
-        f -= Time.deltaTime;
+        blinkTimer -= Time.deltaTime;
 
-        if (f < 0)
-            f = 0.25f;
+        if (blinkTimer < 0)
+            blinkTimer = 0.25f;
         else
             return;
 
-        strt++;
+        colorShift++;
 
-        if (strt > 3)
-            strt = 0;
+        if (colorShift > 3)
+            colorShift = 0;
 
-        // colors needs at least 4 entries. Shifting strt by one each tick makes the pattern appear
+        // colors needs at least 4 entries. Shifting colorShift by one each tick makes the pattern appear
         // to run round the rim.
         for(int i = 0; i < pointImages.Length; i++)
-            pointImages[i].color = colors[(strt+i) % 4];
+            pointImages[i].color = colors[(colorShift+i) % 4];
         
 
         if (rolling)
         {
             // Two phases. The spin is armed only once the speed has passed 100 in either direction,
             // so the zero speed before the wheel spins up does not end it at once.
-            if (_roll)
+            if (_armed)
             {
                 if (rollerCircle.angularVelocity == 0)
                 {
@@ -130,7 +130,7 @@ public class UIRoulette : WindowBase
             }
             else if(rollerCircle.angularVelocity > 100 || rollerCircle.angularVelocity < -100)
             {
-                _roll = true;
+                _armed = true;
             }
         }
     }
@@ -143,7 +143,7 @@ public class UIRoulette : WindowBase
     private void StopRolling()
     {
         rolling = false;
-        _roll = false;
+        _armed = false;
         
         rollerCircle.angularVelocity = 0;
         
@@ -155,7 +155,7 @@ public class UIRoulette : WindowBase
         base.Awake();
         // Awake needs a HingeJoint2D on roll, and ReGenPoints must run here because Update indexes
         // pointImages without a null check.
-        joy = roll.GetComponent<HingeJoint2D>();
+        hinge = roll.GetComponent<HingeJoint2D>();
         ReGenPoints();
     }
 
@@ -171,7 +171,7 @@ public class UIRoulette : WindowBase
         rollButton.onClick.AddListener(doRoll);
         rollButton2.onClick.AddListener(doRoll);
 
-        joy.useMotor = false;
+        hinge.useMotor = false;
         
         // Resets the shared flag so a fresh window can be closed.
         rolling = false;
@@ -202,13 +202,13 @@ public class UIRoulette : WindowBase
     {
         rolling = true;
 
-        joy.useMotor = true;
+        hinge.useMotor = true;
 
         // The motor drives the wheel for one second; after that it spins freely until Update sees
         // it stop.
         yield return new WaitForSeconds(1);
 
-        joy.useMotor = false;
+        hinge.useMotor = false;
     }
 
     public static void Show()
