@@ -69,8 +69,8 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
     {
         if (entity == null)
             return 0;
-        var packager = entity.GetPackLast(Player.Current);
-        return packager != null ? packager.maxSelfCount : 0;
+        var pack = entity.GetPackLast(Player.Current);
+        return pack != null ? pack.maxSelfCount : 0;
     }
 
     /// <summary>
@@ -90,8 +90,8 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
         }
         // Buildings without recipes show the localized "<name>_info" text instead of the recipe
         // row and arrow.
-        var set = entity.GetSettings<ComponentJobQueueSettings>();
-        if (set == null || set.RecipeList == null || set.RecipeList.Count < 1)
+        var settings = entity.GetSettings<ComponentJobQueueSettings>();
+        if (settings == null || settings.RecipeList == null || settings.RecipeList.Count < 1)
         {
             descriptionText.enabled = true;
             arrowImage.enabled = false;
@@ -101,9 +101,9 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
         {
             descriptionText.enabled = false;
             arrowImage.enabled = true;
-            if (set.RecipeList != null && set.RecipeList.Count > 0)
+            if (settings.RecipeList != null && settings.RecipeList.Count > 0)
             {
-                var recipe = set.RecipeList[0];
+                var recipe = settings.RecipeList[0];
                 // Starts at -1 so that each "++count" fills slots 0, 1, 2 in order and skips none
                 // when an entry is missing.
                 int count = -1;
@@ -112,26 +112,26 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
                 int cost = recipe.Components != null && recipe.Components.Count > 0 ? (int)recipe.Components[recipe.Components.Count - 1].Count : -1;
                 if (cost > 0)
                 {
-                    var g = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
-                    g.Init(recipe.Components[recipe.Components.Count - 1].Data.icon, cost);
+                    var row = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
+                    row.Init(recipe.Components[recipe.Components.Count - 1].Data.icon, cost);
                 }
                 int times = recipe.Time;
                 if (times > 0)
                 {
-                    var g = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
-                    g.Init(Clocks.SecToTime(times));
+                    var row = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
+                    row.Init(Clocks.SecToTime(times));
                 }
                 int result = (int)recipe.Item.Count;
                 if (result > 0)
                 {
-                    var g = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
-                    g.Init(recipe.Item.Data.icon, result, true);
+                    var row = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
+                    row.Init(recipe.Item.Data.icon, result, true);
                 }
 
                 // When the building adds housing, the price slot is reused to show "+limit" with a
                 // people icon instead of a price.
-                var popul = Population.GetPopulationInfo(entity);
-                int limit = popul.Limit(Player.Current);
+                var population = Population.GetPopulationInfo(entity);
+                int limit = population.Limit(Player.Current);
                 if (limit > 0)
                 {
                     coinImage.enabled = true;
@@ -140,16 +140,16 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
                     priceText.text = "+" + limit;
                 }
             }
-            Item[] drops;
-            if ((drops = ToolsDropper.GetEntityDrop(entity)) != null)
+            Item[] drops = ToolsDropper.GetEntityDrop(entity);
+            if (drops != null)
             {
-                int c = 0;
-                foreach (var i in drops)
-                    if (set.RecipeList[0].Item.Data != i.Data && i.Data.id != Player.Current.Items.Experience.id)
+                int slot = 0;
+                foreach (var drop in drops)
+                    if (settings.RecipeList[0].Item.Data != drop.Data && drop.Data.id != Player.Current.Items.Experience.id)
                     {
-                        var go = additionalItems.getElement(c, true) as ItemPrefab;
-                        go.Init(i.id);
-                        c++;
+                        var cell = additionalItems.getElement(slot, true) as ItemPrefab;
+                        cell.Init(drop.id);
+                        slot++;
                     }
             }
         }
@@ -160,23 +160,23 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
     /// </summary>
     void SetDescriptionList(List<ItemCraftData> reciepts = null)
     {
-        var popul = Population.GetPopulationInfo(entity);
+        var population = Population.GetPopulationInfo(entity);
         int count = -1;
-        int limit = popul.Limit(Player.Current);
+        int limit = population.Limit(Player.Current);
         if (limit > 0)
         {
-            var add = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
-            add.Init(limit);
+            var row = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
+            row.Init(limit);
         }
         if (reciepts == null)
         {
             return;
         }
-        int val = popul.Value;
+        int val = population.Value;
         if (val > 0)
         {
-            var add = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
-            add.Init(ShopWindow.GetPriceSprite(SpritesEnum.People), val, true);
+            var row = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
+            row.Init(ShopWindow.GetPriceSprite(SpritesEnum.People), val, true);
         }
         // Only when no population entry was added do more than three recipes, or a special
         // factory, switch to the compact icon list.
@@ -186,11 +186,11 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
             {
                 foreach (ItemCraftData r in reciepts)
                 {
-                    int dfg = (int)r.Item.Count;
-                    if (dfg > 0)
+                    int amount = (int)r.Item.Count;
+                    if (amount > 0)
                     {
-                        var go = descriptionSpecialItems.getElement(++count) as ItemPrefab;
-                        go.Init(r.Item.id);
+                        var cell = descriptionSpecialItems.getElement(++count) as ItemPrefab;
+                        cell.Init(r.Item.id);
                     }
                 }
                 return;
@@ -198,11 +198,11 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
         }
         foreach (ItemCraftData r in reciepts)
         {
-            int dfg = (int)r.Item.Count;
-            if (dfg > 0)
+            int amount = (int)r.Item.Count;
+            if (amount > 0)
             {
-                var add = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
-                add.Init(r.Item.Data.icon, dfg, true);
+                var row = descriptionItems.getElement(++count) as ShopItemDescriptionPrefab;
+                row.Init(r.Item.Data.icon, amount, true);
             }
         }
     }
@@ -212,21 +212,21 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
         // Starts active; callers that check buyability override this afterwards.
         Active = true;
 
-        var set = entity.GetSettings<ComponentJobQueueSettings>();
+        var settings = entity.GetSettings<ComponentJobQueueSettings>();
         if (entity.Category == EntityCategory.Decoration || entity.Category == EntityCategory.Fence)
         {
             descriptionText.enabled = false;
-            var add = descriptionItems.getElement(0) as ShopItemDescriptionPrefab;
+            var row = descriptionItems.getElement(0) as ShopItemDescriptionPrefab;
             // Decorations and fences show a coin bonus percentage taken from their "coins" value,
             // defaulting to 0.
-            add.Init(Player.Current.Items.Coins.Data.icon, "+" + entity.GetValue<int>("coins", 0) + "%");
+            row.Init(Player.Current.Items.Coins.Data.icon, "+" + entity.GetValue<int>("coins", 0) + "%");
         }
         else if (entity.Category == EntityCategory.Road)
         {
             descriptionText.enabled = true;
             descriptionText.text = (entity.name + "_info").Localize();
         }
-        else if (set == null)
+        else if (settings == null)
         {
             descriptionText.enabled = true;
             descriptionText.text = (entity.name + "_info").Localize();
@@ -235,9 +235,9 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
         {
             descriptionText.enabled = false;
 
-            if (set.RecipeList != null && set.RecipeList.Count > 0)
+            if (settings.RecipeList != null && settings.RecipeList.Count > 0)
             {
-                SetDescriptionList(set.RecipeList);
+                SetDescriptionList(settings.RecipeList);
             }
             else
             {
@@ -256,11 +256,11 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
         // Recomputes buyability from a fresh ShopItemInfo instead of reusing the caller's result.
         Active = canbuy.Type == EntityData.CanBuyResult.Success;
 
-        var Price = EntityHelper.Price(entity);
+        var price = EntityHelper.Price(entity);
         coinImage.enabled = true;
         priceText.enabled = true;
-        priceText.text = Price.Count.ToString();
-        coinImage.sprite = Price.Data != null ? Price.Data.icon : coinImage.sprite;
+        priceText.text = price.Count.ToString();
+        coinImage.sprite = price.Data != null ? price.Data.icon : coinImage.sprite;
         newBuildingImage.enabled = Player.Current.IsNewBuilding(ent.id);
     }
 
@@ -283,8 +283,8 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
             descriptionText.enabled = true;
             if (entityBuildData != null)
             {
-                var rep = entityBuildData.PopulationRequired;
-                descriptionText.text = string.Format(EntityData.CanBuyResult.FailPoplulationLimit.ToString().Localize(), rep);
+                var required = entityBuildData.PopulationRequired;
+                descriptionText.text = string.Format(EntityData.CanBuyResult.FailPoplulationLimit.ToString().Localize(), required);
             }
             var coin = entityBuildData != null ? entityBuildData.Item : new Item(ItemDatabase.instance.basicCurrency, 0);
             coinImage.sprite = coin.Data != null ? coin.Data.icon : coinImage.sprite;
@@ -330,8 +330,8 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
         {
             // Level of the last shop pack; at or below the player's level, a reached limit means
             // the building is sold out and not just locked for now.
-            int lev = ent.shopPacks[ent.shopPacks.Length - 1].level;
-            if (canbuy.Type.CheckFlag(EntityData.CanBuyResult.FailLimitReached) && lev <= Player.Current.level)
+            int lastLevel = ent.shopPacks[ent.shopPacks.Length - 1].level;
+            if (canbuy.Type.CheckFlag(EntityData.CanBuyResult.FailLimitReached) && lastLevel <= Player.Current.level)
             {
                 saledText.enabled = true;
                 saledText.text = string.Format(EntityData.CanBuyResult.FailLimitReached.ToString().Localize());
@@ -345,11 +345,11 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
                 {
                     // Uses the level of the first pack whose maxSelfCount is still above the
                     // number owned; later packs do not overwrite it.
-                    foreach (var item in ent.shopPacks)
+                    foreach (var pack in ent.shopPacks)
                     {
-                        if (Player.Current.Entities.GetEntities(ent).Count < item.maxSelfCount && revLevel == string.Empty)
+                        if (Player.Current.Entities.GetEntities(ent).Count < pack.maxSelfCount && revLevel == string.Empty)
                         {
-                            revLevel = item.level.ToString();
+                            revLevel = pack.level.ToString();
                         }
                     }
                     fail = EntityData.CanBuyResult.FailInsufficientLevel.ToString().Localize();
@@ -362,11 +362,11 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
 
                     fail = canbuy.Message;
 
-                    var m = fail.Split(',');
+                    var keys = fail.Split(',');
                     fail = string.Empty;
-                    foreach (var i in m)
+                    foreach (var key in keys)
                     {
-                        fail += i.Localize() + " ";
+                        fail += key.Localize() + " ";
                     }
                 }
                 int count = Player.Current.Entities.GetEntities(entity).Count;
@@ -416,8 +416,8 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
         entity = _info.Data;
         // Buildings already held in storage are placed for free and count as active, whatever
         // their buy status.
-        var def = Player.Current.Entities.GetEntitiesInStorage(entity.id).Count > 0;
-        takeMoney = !def;
+        var inStorage = Player.Current.Entities.GetEntitiesInStorage(entity.id).Count > 0;
+        takeMoney = !inStorage;
         image.sprite = entity.icon;
         nameText.enabled = true;
         nameText.text = _info.Name;
@@ -439,7 +439,7 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
             infoButtonToggle.Active = true;
         }
 
-        if (def)
+        if (inStorage)
         {
             Active = true;
         }
@@ -619,7 +619,7 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
                 EntityBuilder.CreateDraggable(entity, takeMoney);
             }
 
-            ShopWindow shop = GUIManager.Instance.GetWindow<ShopWindow>() as ShopWindow;
+            ShopWindow shop = GUIManager.Instance.GetWindow<ShopWindow>();
             shop.Close();
         }
         else
@@ -691,8 +691,8 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
         }
         else
         {
-            Info info;
-            if ((info = data as Info) != null)
+            Info info = data as Info;
+            if (info != null)
             {
                 data = new ShopItemInfo(info.Data as EntityData);
                 Init((ShopItemInfo)data);
@@ -710,22 +710,22 @@ public class ShopItem : GUIItem, IPointerClickHandler, IEndDragHandler, IDragHan
 
     public void ShowAnimation()
     {
-        int ScoringSum = 0;
-        var Buyable = entity.CanBuy(Player.Current);
-        if (Buyable.Type.CheckFlag(EntityData.CanBuyResult.FailLimitReached) || Buyable.Type.CheckFlag(EntityData.CanBuyResult.FailInsufficientLevel))
+        int nextLevel = 0;
+        var canBuy = entity.CanBuy(Player.Current);
+        if (canBuy.Type.CheckFlag(EntityData.CanBuyResult.FailLimitReached) || canBuy.Type.CheckFlag(EntityData.CanBuyResult.FailInsufficientLevel))
         {
-            foreach (var item in entity.shopPacks)
+            foreach (var pack in entity.shopPacks)
             {
-                if (Player.Current.Entities.GetEntities(entity).Count < item.maxSelfCount)
+                if (Player.Current.Entities.GetEntities(entity).Count < pack.maxSelfCount)
                 {
-                    ScoringSum = item.level;
+                    nextLevel = pack.level;
                     break;
                 }
             }
         }
-        if (ScoringSum > 0)
+        if (nextLevel > 0)
         {
-            SoaringText.instance.Init(ScoringSum, 1f);
+            SoaringText.instance.Init(nextLevel, 1f);
         }
         StartCoroutine(Wait());
     }

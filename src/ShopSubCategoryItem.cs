@@ -77,11 +77,11 @@ public class ShopSubCategoryItem : MonoBehaviour
 
 
     /// <summary>
-    /// Despite its name, true shows the item and its mask and false hides them.
+    /// True shows the item and its mask, false hides them.
     /// </summary>
-    public void ElementsActive(bool hide)
+    public void ElementsActive(bool active)
     {
-        gameObject.SetActive(hide);
-        mask.gameObject.SetActive(hide);
+        gameObject.SetActive(active);
+        mask.gameObject.SetActive(active);
     }
 }

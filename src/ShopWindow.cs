@@ -125,13 +125,13 @@ public class ShopWindow : WindowBase
     [NotNull]
     public Button GetCategoryObject(ShopItemPath _path)
     {
-        var re = tabs.getElement(_path.CategoryIndex);
-        if (re == null)
+        var tab = tabs.getElement(_path.CategoryIndex);
+        if (tab == null)
         {
             Debug.LogError("GetCategoryObject returned null value!");
             return null;
         }
-        return re.GetComponent<Button>();
+        return tab.GetComponent<Button>();
     }
 
     [CanBeNull]
@@ -152,9 +152,7 @@ public class ShopWindow : WindowBase
         if (!IsSubcatSelected(_path))
             return null;
 
-        var content = (GUIItem) items.Find(_o => _o != null && ((ShopItem.InfoBase) _o).Data == _path.Item);
-
-        return content;
+        return (GUIItem) items.Find(_o => _o != null && ((ShopItem.InfoBase) _o).Data == _path.Item);
     }
 
     public Sprite GetCategoryIcon(Mimenia.SDK.Entities.EntityCategory category)
@@ -170,29 +168,29 @@ public class ShopWindow : WindowBase
 
     public void changeCategory(EntityData _entity)
     {
-        var x = GetItemPath(_entity);
+        var path = GetItemPath(_entity);
 
         // An entity not listed in any category opens the first category instead.
-        if (x == null)
+        if (path == null)
         {
             changeCategory();
             return;
         }
 
-        changeCategory(x.Category, x.Subcategory);
+        changeCategory(path.Category, path.Subcategory);
     }
 
     public void changeCategory(Mimenia.SDK.Entities.EntityCategory category)
     {
-        var x = GetItemPath(category);
+        var path = GetItemPath(category);
 
-        if (x == null)
+        if (path == null)
         {
             changeCategory();
             return;
         }
 
-        changeCategory(x.Category, x.Subcategory);
+        changeCategory(path.Category, path.Subcategory);
     }
 
     /// <summary>
@@ -221,18 +219,18 @@ public class ShopWindow : WindowBase
     private void LoadItems()
     {
         StartCoroutine(FillTabs(currentCatNo));
-        var sortedItems = FillItems(currentSubCat.entetys);
+        var sortedIds = FillItems(currentSubCat.entetys);
         allItems.Clear();
         int indexToCenter = -1;
-        var sorted = new object[sortedItems.Count];
+        var sorted = new object[sortedIds.Count];
         // Keeps the sorted order. The row of the requested entity is flagged and its index saved
         // for centring.
-        for (var i = sortedItems.Count - 1; i >= 0; i--)
+        for (var i = sortedIds.Count - 1; i >= 0; i--)
         {
-            var item = EntityDatabase.instance[sortedItems[i]];
-            if (item == currentEntityData)
+            var entity = EntityDatabase.instance[sortedIds[i]];
+            if (entity == currentEntityData)
                 indexToCenter = i;
-            sorted[i] = new ShopItem.Info(item, item == currentEntityData);
+            sorted[i] = new ShopItem.Info(entity, entity == currentEntityData);
         }
 
         items.Set(sorted);
@@ -253,16 +251,15 @@ public class ShopWindow : WindowBase
     /// </summary>
     private IEnumerator FillTabs(int pTabNo = 0)
     {
-        var catCnt = Categories.Length;
         var catNo = 0;
         if (allTabsLoad)
         {
-            foreach (var ShopCategory in Categories)
+            foreach (var category in Categories)
             {
-                var newItemCnt = Player.Current.NewsInList(ItemsInShopCategoryList(ShopCategory));
+                var newItemCnt = Player.Current.NewsInList(ItemsInShopCategoryList(category));
                 countOfNew += newItemCnt;
-                var ti = tabs.getElement(catNo).GetComponent<TabItem>();
-                ti.Reset(catNo == pTabNo, newItemCnt);
+                var tab = tabs.getElement(catNo).GetComponent<TabItem>();
+                tab.Reset(catNo == pTabNo, newItemCnt);
                 catNo++;
                 yield return null;
             }
@@ -270,12 +267,12 @@ public class ShopWindow : WindowBase
         else
         {
             {
-                foreach (var ShopCategory in Categories)
+                foreach (var category in Categories)
                 {
-                    var ti = tabs.getElement(catNo, true).GetComponent<TabItem>();
-                    var newItemCnt = Player.Current.NewsInList(ItemsInShopCategoryList(ShopCategory));
+                    var tab = tabs.getElement(catNo, true).GetComponent<TabItem>();
+                    var newItemCnt = Player.Current.NewsInList(ItemsInShopCategoryList(category));
                     countOfNew += newItemCnt;
-                    ti.Init(ShopCategory.icon, newItemCnt, catNo == pTabNo, catNo, OnTabClick);
+                    tab.Init(category.icon, newItemCnt, catNo == pTabNo, catNo, OnTabClick);
                     catNo++;
                     yield return null;
                 }
@@ -297,9 +294,9 @@ public class ShopWindow : WindowBase
     {
         var levels = new SortedList<float, int>();
 
-        foreach (var entityIndex in entities)
+        foreach (var entityId in entities)
         {
-            var item = EntityDatabase.instance[entityIndex];
+            var item = EntityDatabase.instance[entityId];
             if (item.shopPacks.Length == 0)
                 continue;
 
@@ -382,24 +379,24 @@ public class ShopWindow : WindowBase
 
     private List<int> ItemsInShopCategoryList(ShopCategory shopCategory)
     {
-        List<int> ret = new List<int>();
+        List<int> ids = new List<int>();
         foreach (var subcat in shopCategory.SubCategories)
         {
             foreach (var entId in subcat.entetys)
             {
-                ret.Add(entId);
+                ids.Add(entId);
             }
         }
 
-        return ret;
+        return ids;
     }
 
     public int GetCountOfNew()
     {
         int count = 0;
-        foreach (ShopCategory ShopCategory in Categories)
+        foreach (ShopCategory category in Categories)
         {
-            var newItemCnt = Player.Current.NewsInList(ItemsInShopCategoryList(ShopCategory));
+            var newItemCnt = Player.Current.NewsInList(ItemsInShopCategoryList(category));
             count += newItemCnt;
         }
 
