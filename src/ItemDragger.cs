@@ -18,7 +18,7 @@ public class ItemDragger : MonoBehaviour
   protected void Awake()
   {
     // Parented under the goods window so it renders inside that interface.
-    this.transform.SetParent(((Component) GUIManager.Instance.GetWindow<UILoadGoods>()).transform);
+    this.transform.SetParent(GUIManager.Instance.GetWindow<UILoadGoods>().transform);
     this.myCanvas = UIMainInterface.MainInterface.myCanvas;
   }
 
@@ -30,13 +30,13 @@ public class ItemDragger : MonoBehaviour
   {
     this.gameObject.SetActive(true);
     Vector3 worldPoint;
-    RectTransformUtility.ScreenPointToWorldPointInRectangle(this.myCanvas.transform as RectTransform, (Vector2) Input.mousePosition, this.myCanvas.worldCamera, out worldPoint);
+    RectTransformUtility.ScreenPointToWorldPointInRectangle(this.myCanvas.transform as RectTransform, Input.mousePosition, this.myCanvas.worldCamera, out worldPoint);
     this.transform.position = worldPoint;
     // The dragged item is always a single unit of the given id.
     this.Item = new Item(itemId, 1);
-    Image component = this.gameObject.GetComponent<Image>();
-    component.sprite = this.Item.Data.icon;
-    component.transform.localScale = Vector3.one;
+    Image icon = this.gameObject.GetComponent<Image>();
+    icon.sprite = this.Item.Data.icon;
+    icon.transform.localScale = Vector3.one;
     this.IsDrag = true;
     this.StartCoroutine(this.OnDrag(pointerEventData));
   }

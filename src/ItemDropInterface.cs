@@ -24,14 +24,14 @@ public class ItemDropInterface : WindowBase, IPointerClickHandler {
     /// </summary>
     public void Show(int id, int count, bool isNew = true) {
         if (isNew) {
-            bool inQ = false;
+            bool queued = false;
             foreach (var item in queue) {
                 if (item.id == id) {
-                    inQ = true;
+                    queued = true;
                     break;
                 }
             }
-            if (!inQ) {
+            if (!queued) {
                 queue.Add(new Mimenia.SDK.Items.Item(id, count));
             }
         }
@@ -40,8 +40,8 @@ public class ItemDropInterface : WindowBase, IPointerClickHandler {
         drop = () => {
             if (queue.Count == 0) return;
             // Current item count is read before removal and passed to the resource particles.
-            var last = Player.Current.Items.ItemCount(queue[0].id);
-            HUD.instance.SetupResourceParticles(queue[0].id, Vector3.zero, (int)queue[0].Count, last);
+            var previousCount = Player.Current.Items.ItemCount(queue[0].id);
+            HUD.instance.SetupResourceParticles(queue[0].id, Vector3.zero, (int)queue[0].Count, previousCount);
             queue.Remove(queue[0]);
             if (queue.Count >= 1) {
                 // Passing false reshows the next item without queueing it a second time.

@@ -49,13 +49,13 @@ public class StorageProgressBar : MonoBehaviour
     public IEnumerator CalcCorotuineProgress(int current, int capacity)
     {
         count.text = current + "/" + capacity;
-        var max = Mathf.Clamp((float) current/capacity, 0, 1);
+        var target = Mathf.Clamp((float) current/capacity, 0, 1);
         // One unit of fill takes ten steps of 0.01 s. For example, capacity 50 gives step 0.002.
         // The loop stops once it passes the target, so it can end up to one step beyond it.
         var step = 1f/(10*capacity);
-        if (progress > max)
+        if (progress > target)
         {
-            while (progress > max)
+            while (progress > target)
             {
                 progress -= step;
                 yield return new WaitForSeconds(0.01f);
@@ -65,7 +65,7 @@ public class StorageProgressBar : MonoBehaviour
         }
         else
         {
-            while (progress < max)
+            while (progress < target)
             {
                 progress += step;
                 yield return new WaitForSeconds(0.01f);

@@ -64,14 +64,12 @@ public class UINewStorage : WindowBase
 
     private void FillTabs(int pTabNo = 0)
     {
-        var catCnt = Categories.Length;
         var catNo = 0;
-        foreach (var shopCategory in Categories)
+        foreach (var category in Categories)
         {
-            var ti = tabs.getElement(catNo, true).GetComponent<TabItem>();
-            ti.Init(shopCategory.icon, shopCategory.name, catNo == pTabNo, catNo, OnTabClick);
+            var tab = tabs.getElement(catNo, true).GetComponent<TabItem>();
+            tab.Init(category.icon, category.name, catNo == pTabNo, catNo, OnTabClick);
             catNo++;
-            catCnt--;
         }
     }
 
@@ -92,17 +90,17 @@ public class UINewStorage : WindowBase
         if (entities.Count > 0)
             StartCoroutine(LoadEntitiesCoroutine(entities));
 
-        System.Collections.Generic.List<Item> buttons = new System.Collections.Generic.List<Item>();
+        System.Collections.Generic.List<Item> storedItems = new System.Collections.Generic.List<Item>();
         foreach (ItemCategory category in currentCategory.ItemCategory)
         {
             System.Collections.Generic.List<Item> itemsCat = Mimenia.SDK.Player.Current.Items.GetItemTypesByCategory(category);
             if (itemsCat != null)
-                buttons.AddRange(itemsCat);
+                storedItems.AddRange(itemsCat);
         }
 
         // Item cells follow the entity cells (one per distinct entity), so neither overwrites the other.
-        if (buttons != null)
-            StartCoroutine(LoadItemCoroutine(buttons, entities.Distinct().Count()));
+        if (storedItems != null)
+            StartCoroutine(LoadItemCoroutine(storedItems, entities.Distinct().Count()));
     }
 
     public void Refresh()
@@ -118,7 +116,7 @@ public class UINewStorage : WindowBase
         while (i < itemsArray.Count)
         {
             Item item = itemsArray[i];
-            int count = ((int)item.Count);
+            int count = (int)item.Count;
             // Zero-count items are skipped but still use their index and their delay.
             if (count > 0)
             {

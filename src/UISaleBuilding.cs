@@ -28,18 +28,18 @@ public class UISaleBuilding : UIMoveBuildingsInStorage
 
     public override void Init(EntityBase entity)
     {
-        bool data = entity.EntityData.Category == EntityCategory.Factory ||
+        bool producerOrHouse = entity.EntityData.Category == EntityCategory.Factory ||
                     entity.EntityData.Category == EntityCategory.Farm ||
                     entity.EntityData.Category == EntityCategory.House ||
                     entity.EntityData.Category == EntityCategory.SpechialFactory;
         // Any road edits still pending are dropped before a factory, farm, house or special
         // factory is sold.
-        if (data) Path.Instance.CancelChanges();
-        Item item = null;
+        if (producerOrHouse) Path.Instance.CancelChanges();
+        Item fencePrice = null;
         if (entity.EntityData.Category == EntityCategory.House && HouseFenceBuilder.Instance.FenceExists(entity.ID))
         {
             HouseFenceBuilder.Instance.ReBuild(entity.ID);
-            item = HouseFenceBuilder.Instance.GetFencePrice(entity.ID);
+            fencePrice = HouseFenceBuilder.Instance.GetFencePrice(entity.ID);
         }
         Item sellPrice = EntityHelper.SellPrice(entity.EntityData);
         int coinsId = Current.Items.Coins.id;
@@ -47,7 +47,7 @@ public class UISaleBuilding : UIMoveBuildingsInStorage
         // BasicPrice 10 give (int)(40 * 0.75) = 30 coins. A coin price is simply scaled: 7 coins
         // give 5.
         priceItem = sellPrice.id != coinsId ? new Item(coinsId, (int)(sellPrice.Data.BasicPrice * (int)sellPrice.Count * 0.75f)) : new Item(coinsId, (int)((int)sellPrice.Count * 0.75f));
-        if (item != null) priceItem += item.id != coinsId ? new Item(coinsId, (int)(item.Data.BasicPrice * (int)item.Count * 0.75f)) : new Item(coinsId, (int)((int)item.Count * 0.75f));
+        if (fencePrice != null) priceItem += fencePrice.id != coinsId ? new Item(coinsId, (int)(fencePrice.Data.BasicPrice * (int)fencePrice.Count * 0.75f)) : new Item(coinsId, (int)((int)fencePrice.Count * 0.75f));
         priceIcon.sprite = priceItem.Data.icon;
         priceText.text = priceItem.Count.ToString();
         houseIcon.sprite = entity.EntityData.icon;

@@ -103,17 +103,17 @@ public class UISaleItem : WindowBase
         double forCount = 1;
         itemForLoadText.text = string.Format("{0}/{1}", forCount, count);
         Item price = EntityHelper.SellPrice(entity);
-        var coin_id = Player.Current.Items.Coins.id;
+        var coinsId = Player.Current.Items.Coins.id;
         // A sell price given in a currency other than coins is converted through that currency's
         // BasicPrice. Either way the player gets 75 percent, truncated to an int. Example: a price
         // of 4 units with BasicPrice 10 gives (int)(40 * 0.75) = 30 coins.
-        if (price.id != coin_id)
+        if (price.id != coinsId)
         {
-            priceItem = new Item(coin_id, (int)((float)price.Data.BasicPrice * ((int)price.Count) * 0.75f));
+            priceItem = new Item(coinsId, (int)((float)price.Data.BasicPrice * ((int)price.Count) * 0.75f));
         }
         else
         {
-            priceItem = new Item(coin_id, (int)(((int)price.Count) * 0.75f));
+            priceItem = new Item(coinsId, (int)(((int)price.Count) * 0.75f));
         }
         priceText.text = (forCount * (int)priceItem.Count).ToString();
         selectedItem = null;

@@ -55,7 +55,7 @@ public class UIShopInTouristZoneInterface : WindowBase {
     void ReciepeDragEnd(int receipeId) {
         // Any pointer movement between drag start and drag end counts as a drop; a tap without
         // movement does nothing.
-        if(Vector2.Distance(startPosition, (Vector2)Input.mousePosition) > 0) {
+        if(Vector2.Distance(startPosition, Input.mousePosition) > 0) {
             OnRecieptEnter();
         }
     }
@@ -85,13 +85,13 @@ public class UIShopInTouristZoneInterface : WindowBase {
     }
 
     public static void Show(EntityCustomer entity) {
-        var UIShopInTouristZoneInterface = GUIManager.Instance.GetWindow<UIShopInTouristZoneInterface>();
+        var window = GUIManager.Instance.GetWindow<UIShopInTouristZoneInterface>();
 
-        UIShopInTouristZoneInterface.Open();
+        window.Open();
 
         // Init runs only if the window really opened, since Open can be refused.
-        if(UIShopInTouristZoneInterface.IsOpened)
-            UIShopInTouristZoneInterface.Init(entity);
+        if(window.IsOpened)
+            window.Init(entity);
     }
 
     IEnumerator InitTask(IList<QuestTask> tasks) {
@@ -137,27 +137,27 @@ public class UIShopInTouristZoneInterface : WindowBase {
     }
 
     void SetMobsPrefab(GameObject prefab) {
-        GameObject gameObject = Instantiate(prefab);
+        GameObject model = Instantiate(prefab);
         // The world-facing behaviours are turned off so the copy stays fixed inside the UI.
-        gameObject.GetComponent<Billboard>().enabled = false;
-        gameObject.GetComponent<UnitAppearance>().enabled = false;
-        SpriteRenderer[] renders = gameObject.GetComponentsInChildren<SpriteRenderer>();
-        foreach(var item in renders) {
+        model.GetComponent<Billboard>().enabled = false;
+        model.GetComponent<UnitAppearance>().enabled = false;
+        SpriteRenderer[] renders = model.GetComponentsInChildren<SpriteRenderer>();
+        foreach(var render in renders) {
             // Layer 5 is Unity's built-in UI layer, so the UI camera renders these sprites.
-            item.gameObject.layer = 5;
+            render.gameObject.layer = 5;
         }
 
-        var animaror = gameObject.GetComponentInChildren<Animator>().gameObject;
-        allMobs.Add(animaror);
+        var animatorObject = model.GetComponentInChildren<Animator>().gameObject;
+        allMobs.Add(animatorObject);
 
-        gameObject.transform.SetParent(myPrefab.transform);
-        gameObject.transform.localPosition = Vector3.zero;
+        model.transform.SetParent(myPrefab.transform);
+        model.transform.localPosition = Vector3.zero;
         // Makes up for the animator's own scale. For example, an animator at 0.5 gives the root a
         // scale of 2.
-        gameObject.transform.localScale = Vector3.one * (1 / animaror.transform.localScale.x);
+        model.transform.localScale = Vector3.one * (1 / animatorObject.transform.localScale.x);
         // A quaternion of all zeros is not a normalized rotation.
-        gameObject.transform.rotation = new Quaternion(0, 0, 0, 0);
-        StartAnim(animaror.GetComponent<Animator>());
+        model.transform.rotation = new Quaternion(0, 0, 0, 0);
+        StartAnim(animatorObject.GetComponent<Animator>());
     }
 
     void StartAnim(Animator anim) {

@@ -42,12 +42,12 @@ public class UISpeedUpTrain : WindowBase
     IEnumerator UpdateTimer()
     {
         var waiter = new WaitForSeconds(1);
-        var len = ((float)owner.Cooldown);
+        var len = (float)owner.Cooldown;
         while (owner.SecondsTillArrival > 0)
         {
 
             int timer = owner.SecondsTillArrival;
-            slider.value = 1.0f - (float)timer / len;
+            slider.value = 1.0f - timer / len;
             timeText.text = timer.SecToTime();
             var price = GamePricing.SpeedUpPrice(owner.NextArriveTime);
             speedUpPriceText.text = price.ToString();
@@ -108,17 +108,17 @@ public class UISpeedUpTrain : WindowBase
 
         int i = 0;
         rewardItems.Clear();
-        List<Item> removeableItems = owner.GetRewardList();
+        List<Item> rewards = owner.GetRewardList();
 
-        foreach (Item id in removeableItems)
+        foreach (Item reward in rewards)
         {
             // Coins are left out of the reward list shown.
-            if (id.id == Player.Current.Items.Coins.id)
+            if (reward.id == Player.Current.Items.Coins.id)
             {
                 continue;
             }
-            ItemPrefab bp = (ItemPrefab)rewardItems.getElement(i++);
-            bp.Init(id.id, id.Count.ToString());
+            ItemPrefab cell = (ItemPrefab)rewardItems.getElement(i++);
+            cell.Init(reward.id, reward.Count.ToString());
         }
         base.OnOpen();
     }
