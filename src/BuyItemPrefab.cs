@@ -67,26 +67,26 @@ public class BuyItemPrefab : ItemPrefab
 	/// </summary>
 	protected virtual void CheckEnough()
 	{
-		int count = (int)myItem.Count;
-		int num = Mimenia.SDK.Player.Current.Items.ItemCount(myItem.id);
-		bool flag = count <= num;
-		countText.color = ((!flag) ? BadColor : GoodColor);
-		if (num + count > 10000)
+		int need = (int)myItem.Count;
+		int owned = Mimenia.SDK.Player.Current.Items.ItemCount(myItem.id);
+		bool enough = need <= owned;
+		countText.color = ((!enough) ? BadColor : GoodColor);
+		if (owned + need > 10000)
 		{
-			countText.text = count.ToString();
+			countText.text = need.ToString();
 		}
 		else
 		{
-			countText.text = num + "/" + count;
+			countText.text = owned + "/" + need;
 		}
-		okImage.enabled = flag;
-		buyItemButton.transform.parent.gameObject.SetActive(!flag);
-		if (!flag)
+		okImage.enabled = enough;
+		buyItemButton.transform.parent.gameObject.SetActive(!enough);
+		if (!enough)
 		{
 			// Listeners are cleared first so repeated checks do not buy more than once per click.
 			buyItemButton.onClick.RemoveAllListeners();
 			buyItemButton.onClick.AddListener(BuyItem);
-			gemPrice = Payment.GetHardPrice(new Item(myItem.id, count - num));
+			gemPrice = Payment.GetHardPrice(new Item(myItem.id, need - owned));
 			price.text = gemPrice.ToString();
 		}
 	}

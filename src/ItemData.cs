@@ -140,8 +140,8 @@ public class ItemData : DatabaseEntry
 		if (recipeComponent == null)
 			return recipe;
 
-		var crafter = recipeComponent.RecipeList.Find(t => t.Item.Data == this);
-		return crafter != null ? crafter : recipe;
+		var entityRecipe = recipeComponent.RecipeList.Find(t => t.Item.Data == this);
+		return entityRecipe != null ? entityRecipe : recipe;
 	}
 
 	public ItemCraftData GetRecipe(EntityBase _data)
@@ -193,9 +193,9 @@ public class ItemData : DatabaseEntry
 		}
 
 		var entities = player.Entities.GetEntities<EntityBase>();
-		foreach (var entity in ToolsDropper.GetDroppers(this))
+		foreach (var dropper in ToolsDropper.GetDroppers(this))
 		{
-			if (entities.Find(x => x.EntityData == entity) != null)
+			if (entities.Find(x => x.EntityData == dropper) != null)
 				return true;
 		}
 		return false;

@@ -20,7 +20,7 @@ public class ItemDatabase : Database
 	public string[] Tags = new string[1];
 	[SerializeField]
 	int eraser;
-	List<ItemData> nullResult = new List<ItemData>(0);
+	List<ItemData> emptyResult = new List<ItemData>(0);
 
 	readonly Dictionary<TagPair, List<ItemData>> tag2Items = new Dictionary<TagPair, List<ItemData>>();
 
@@ -83,7 +83,7 @@ public class ItemDatabase : Database
 		// A zero mask returns the shared empty list, so the cache never gets an entry that would
 		// match every item.
 		if (_tagMask == 0)
-			return nullResult;
+			return emptyResult;
 		// Both masks are trimmed by eraser before the cache lookup, so inputs differing only in
 		// erased bits share one entry.
 		_tagMask &= eraser;
@@ -135,10 +135,10 @@ public class ItemDatabase : Database
 	public List<ItemData> GetByTag(string _tag)
 	{
 		if (_tag == null)
-			return nullResult;
+			return emptyResult;
 		int tagIndex = instance.Tags.IndexOf(_tag);
 		if (tagIndex < 0)
-			return nullResult;
+			return emptyResult;
 		// The tag's position in Tags gives its bit. For example, index 3 gives mask 8.
 		int tagMask = 1 << tagIndex;
 		return GetByTag(tagMask);

@@ -34,8 +34,8 @@ public class StorageItem : ClickableItemPrefab
         entityData = EntityDatabase.instance[entity.id];
         image.sprite = entityData.icon;
 
-        int itemCount = Player.Current.Entities.GetEntitiesInStorage(entityData.id).Count;
-        countText.text = itemCount.ToString();
+        int storedCount = Player.Current.Entities.GetEntitiesInStorage(entityData.id).Count;
+        countText.text = storedCount.ToString();
         showHint = true;
     }
 

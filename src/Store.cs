@@ -8,7 +8,7 @@ public class Store : MonoBehaviour, IEntityView
 {
     private Player owner;
 
-    private SpriteRenderer rnd;
+    private SpriteRenderer spriteRenderer;
     [Tooltip("Изображение склада на полученном уровне")]
     [SerializeField]
     public List<StorageUpgradeSprite> StorageUpgradeSprites = new List<StorageUpgradeSprite>();
@@ -22,7 +22,7 @@ public class Store : MonoBehaviour, IEntityView
 
     void Awake()
     {
-        rnd = GetComponentInChildren<SpriteRenderer>();
+        spriteRenderer = GetComponentInChildren<SpriteRenderer>();
     }
 
     public void Init(EntityBase _base, EntityData _data)
@@ -45,16 +45,16 @@ public class Store : MonoBehaviour, IEntityView
         PlayerItems.OnStorageUpgraded -= UpdateImages;
     }
 
-    private void UpdateImages(Player _player, int _i)
+    private void UpdateImages(Player _player, int _level)
     {
         // The event is static and fires for every player; only the owner's upgrades apply.
         if (owner == _player)
-            UpdateImages(_i);
+            UpdateImages(_level);
     }
 
     public void UpdateImages(int _level)
     {
-        if (rnd == null)
+        if (spriteRenderer == null)
             return;
         // Scans from the end and uses the last entry whose Level is at or below _level, so the
         // list must be sorted ascending. With levels 1, 3, 5 and _level 4 the level-3 sprite
@@ -64,7 +64,7 @@ public class Store : MonoBehaviour, IEntityView
             StorageUpgradeSprite sprite = StorageUpgradeSprites[i];
             if (_level < sprite.Level)
                 continue;
-            rnd.sprite = sprite.StorageSprite;
+            spriteRenderer.sprite = sprite.StorageSprite;
             return;
         }
     }

@@ -23,11 +23,11 @@ public class UINeedBuyItem : UINeedItem
 		if (!IsOpened)
 			Open();
 
-		var itterator = 0;
+		var index = 0;
 		itemsList.Clear();
 		foreach(Item item in items)
 		{
-			(itemsList.getElement(itterator++) as BuyItemPrefab).Init(item, () => {
+			(itemsList.getElement(index++) as BuyItemPrefab).Init(item, () => {
 				SetItems(items, myTag, myObj);
 			}, myTag, myObj);
 		}
@@ -38,10 +38,10 @@ public class UINeedBuyItem : UINeedItem
 	protected void CheckButtonActive(IList<Item> items)
 	{
 		var normalUpgrade = true;
-		foreach(Item i in items)
+		foreach(Item item in items)
 		{
-			var count = (int)i.Count;
-			var playerItemCount = Player.Current.Items.ItemCount(i.id);
+			var count = (int)item.Count;
+			var playerItemCount = Player.Current.Items.ItemCount(item.id);
 			normalUpgrade &= count <= playerItemCount;
 		}
 	}

@@ -22,12 +22,12 @@ public class UINeedItem : WindowBase
 
 	public virtual void SetItems(IList<Item> items, StatisticTag pTag, GameObject pObj)
 	{
-		var itterator = 0;
+		var index = 0;
 
 		itemsList.Clear();
 		foreach(Item item in items)
 		{
-			(itemsList.getElement(itterator++) as ClickableItemPrefab).Init(item.id, item.Count.ToString());
+			(itemsList.getElement(index++) as ClickableItemPrefab).Init(item.id, item.Count.ToString());
 		}
 	}
 

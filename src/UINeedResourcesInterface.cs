@@ -69,10 +69,10 @@ public class UINeedResourcesInterface : UINeedItem
 		myObj = pObj;
 		myTag = pTag;
 
-		var itterator = 0;
+		var index = 0;
 
 		itemsList.Clear();
 		foreach (Item item in items)
-			(itemsList.getElement(itterator++) as ClickableItemPrefab).Init(item.id, item.Count.ToString());
+			(itemsList.getElement(index++) as ClickableItemPrefab).Init(item.id, item.Count.ToString());
 	}
 }

@@ -88,7 +88,7 @@ namespace Mimenia.SDK.IAP
             }
         }
 
-        void OnPlayerLoad(Player pPlayer, bool arg2)
+        void OnPlayerLoad(Player pPlayer, bool pIsFirstLoad)
         {
             RefreshOffers(pPlayer.IsCurrent());
         }
