@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Item tile whose icon pulses on press and that opens a hint on release.
 /// </summary>
-public class ClickableItemPrefab : ItemPrefab, IPointerDownHandler, IEventSystemHandler, IPointerUpHandler
+public class ClickableItemPrefab : ItemPrefab, IPointerDownHandler, IPointerUpHandler
 {
 	[SerializeField]
 	protected TweenScale iconScaleTweener;

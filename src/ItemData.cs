@@ -46,8 +46,7 @@ public class ItemData : DatabaseEntry
 			// otherwise it searches the list, and the result may still be null.
 			if (settings != null)
 				return settings;
-			var cat = ItemDatabase.instance.categorySettings;
-			settings = cat.Get((byte)Category, null);
+			settings = ItemDatabase.instance.categorySettings.Get((byte)Category, null);
 
 			return settings != null && settings.category == Category
 				? settings

@@ -38,8 +38,7 @@ public class LoadItemPrefab : BuyItemPrefab
         {
             countText.color = GoodColor;
             countText.text = myItem.Count + "/" + myItem.Count;
-            var _lock = myQuest.State == OtherQuestState.done;
-            LoadedItem = _lock;
+            LoadedItem = myQuest.State == OtherQuestState.done;
             return;
         }
         var need = (int)myItem.Count;

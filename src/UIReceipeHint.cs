@@ -82,7 +82,7 @@ public class UIReceipeHint : WindowBase, IPointerClickHandler
         int j = 0;
         foreach (Item component in receipe.Components)
         {
-            var item = (ItemPrefab)componentsItems.getElement(j++); item.Init(component);
+            ((ItemPrefab)componentsItems.getElement(j++)).Init(component);
         }
 
         countText.text = Player.Current.Items.ItemCount(receipe.Item.id).ToString();

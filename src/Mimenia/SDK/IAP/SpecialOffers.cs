@@ -36,7 +36,7 @@ namespace Mimenia.SDK.IAP
         /// 70. A base price of zero gives a division by zero.
         /// </summary>
         public int sale { get {
-                return Mathf.RoundToInt(100f - ((float)myGood._price / (float)baseGood._price)*100f);
+                return Mathf.RoundToInt(100f - (myGood._price / baseGood._price)*100f);
             } }
     }
 
