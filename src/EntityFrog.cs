@@ -16,7 +16,7 @@ public class EntityFrog : EntityCitizen
   {
     this.DisapplyOnStop();
     this.MoveStop();
-    if ((Object) this.ViewObject == (Object) null)
+    if (this.ViewObject == null)
       this.ViewObjectCreate();
     // The BROKEN state is entered half a second later, which triggers TakeQuest in
     // OnAfterStateChanged.
@@ -41,7 +41,7 @@ public class EntityFrog : EntityCitizen
 
   protected override IEnumerator Hello(string _animName)
   {
-    yield return (object) null;
+    yield return null;
   }
 
   protected override void StartMoving(EntityBase _target = null)

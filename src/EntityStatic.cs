@@ -22,6 +22,6 @@ public class EntityStatic : EntityBase
     Vector3? defaultPosition = EntitiesController.GetDefaultPosition(this.ID);
     // A squared distance under 0.05, about 0.22 units, counts as the default position and skips
     // saving.
-    return defaultPosition.HasValue && (double) (defaultPosition.Value - this.ViewObjectPosition).sqrMagnitude < 0.050000000745058063 ? (JsonObject) null : base.Serialize();
+    return defaultPosition.HasValue && (defaultPosition.Value - this.ViewObjectPosition).sqrMagnitude < 0.05f ? null : base.Serialize();
   }
 }

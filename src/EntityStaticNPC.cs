@@ -22,7 +22,7 @@ public class EntityStaticNPC : EntityCitizen
   {
     this.DisapplyOnStop();
     this.MoveStop();
-    if ((UnityEngine.Object) this.ViewObject == (UnityEngine.Object) null)
+    if (this.ViewObject == null)
       this.ViewObjectCreate();
   }
 
@@ -40,8 +40,8 @@ public class EntityStaticNPC : EntityCitizen
   protected override IEnumerator Joy()
   {
     this.acl.appearance.TriggerState(this.acl.appearance.OnPauseAnimation.Hash);
-    yield return (object) new WaitForSeconds(5f);
-    this.acl.appearance.TriggerState(this.acl.appearance.IdleAnimationStates.GetRandom<StringHashed>((StringHashed) null).Hash);
+    yield return new WaitForSeconds(5f);
+    this.acl.appearance.TriggerState(this.acl.appearance.IdleAnimationStates.GetRandom<StringHashed>(null).Hash);
   }
 
   protected override void StartMoving(EntityBase _target = null)

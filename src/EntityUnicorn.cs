@@ -12,7 +12,7 @@ public class EntityUnicorn : EntityBase
   protected override void Init()
   {
     ComponentMapObjectData data = this.GetData<ComponentMapObjectData>();
-    data.OnSelectFirst += new Func<bool, bool>(this.OnSelectFirst);
+    data.OnSelectFirst += this.OnSelectFirst;
     data.IsDraggable = false;
     // Base.Init is not called here.
     data.IsDynamic = true;
@@ -30,20 +30,20 @@ public class EntityUnicorn : EntityBase
     QuestData[] quests = Player.Quests.QuestsCharacter.Quests;
     // Names are compared in lower case; "prince " has a trailing space so it does not match
     // "princess".
-    EntityBase entityBase1 = Player.Entities.GetEntities<EntityBase>().Find((Predicate<EntityBase>) (x => x.name.ToLower().Contains("prince ")));
+    EntityBase entityBase1 = Player.Entities.GetEntities<EntityBase>().Find(x => x.name.ToLower().Contains("prince "));
     // Depends on the character quest list holding at least 11 entries.
-    if ((UnityEngine.Object) entityBase1 != (UnityEngine.Object) null && !Player.Quests.IsComplete(quests[10]))
+    if (entityBase1 != null && !Player.Quests.IsComplete(quests[10]))
     {
       SoaringText.instance.Init("help_prince".CapitalLocalize());
-      GameCamera.instance.Show(entityBase1.ViewObjectPosition, (GameCamera.ShowEventHandler) null);
+      GameCamera.instance.Show(entityBase1.ViewObjectPosition, null);
     }
     else
     {
-      EntityBase entityBase2 = Player.Entities.GetEntities<EntityBase>().Find((Predicate<EntityBase>) (x => x.name.ToLower().Contains("princess")));
-      if ((UnityEngine.Object) entityBase2 != (UnityEngine.Object) null)
+      EntityBase entityBase2 = Player.Entities.GetEntities<EntityBase>().Find(x => x.name.ToLower().Contains("princess"));
+      if (entityBase2 != null)
       {
         SoaringText.instance.Init("help_princess".CapitalLocalize());
-        GameCamera.instance.Show(entityBase2.ViewObjectPosition, (GameCamera.ShowEventHandler) null);
+        GameCamera.instance.Show(entityBase2.ViewObjectPosition, null);
       }
     }
     // Always reports the click as handled, even when neither character is found.

@@ -11,8 +11,8 @@ public class EntityZoneHider : EntityBase
 
   protected override void Init()
   {
-    this.GetData<ComponentMapObjectData>().IsClickableSet((object) this, false, 5);
-    if (!ComponentMapObject.GetBounds((EntityBase) this).HasValue)
+    this.GetData<ComponentMapObjectData>().IsClickableSet(this, false, 5);
+    if (!ComponentMapObject.GetBounds(this).HasValue)
       return;
   }
 
@@ -21,7 +21,7 @@ public class EntityZoneHider : EntityBase
     // Only an unlock with a true flag removes it; the handler is detached first.
     if (!_b)
       return;
-    this.Owner.OnUnlocked -= new System.Action<bool>(this.Suicide);
+    this.Owner.OnUnlocked -= this.Suicide;
     this.Destroy(false, true);
   }
 }

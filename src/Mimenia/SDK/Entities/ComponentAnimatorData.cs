@@ -24,7 +24,7 @@ public class ComponentAnimatorData : ComponentDataBase<ComponentAnimator, Compon
   public override void OnStateChanged(byte _stateIndex)
   {
     // Calls made without a view are ignored rather than reaching an unset animator.
-    if ((UnityEngine.Object) this.View == (UnityEngine.Object) null)
+    if (this.View == null)
       return;
     AnimState? nullable = this.Settings[_stateIndex];
     // States with no configured animation are left unchanged.
@@ -35,7 +35,7 @@ public class ComponentAnimatorData : ComponentDataBase<ComponentAnimator, Compon
 
   public void SwitchToState(string _animName)
   {
-    if ((UnityEngine.Object) this.View == (UnityEngine.Object) null)
+    if (this.View == null)
       return;
     // Plays the state by name at once, without a transition.
     this.animator.Play(_animName);
@@ -43,28 +43,28 @@ public class ComponentAnimatorData : ComponentDataBase<ComponentAnimator, Compon
 
   public void SetTrigger(string _trigger)
   {
-    if (!((UnityEngine.Object) this.View != (UnityEngine.Object) null))
+    if (this.View == null)
       return;
     this.animator.SetTrigger(_trigger);
   }
 
   public void SetFloat(string _name, float _value)
   {
-    if (!((UnityEngine.Object) this.View != (UnityEngine.Object) null))
+    if (this.View == null)
       return;
     this.animator.SetFloat(_name, _value);
   }
 
   public void SetInteger(string _name, int _value)
   {
-    if (!((UnityEngine.Object) this.View != (UnityEngine.Object) null))
+    if (this.View == null)
       return;
     this.animator.SetInteger(_name, _value);
   }
 
   public void SetBool(string _name, bool _value)
   {
-    if (!((UnityEngine.Object) this.View != (UnityEngine.Object) null))
+    if (this.View == null)
       return;
     this.animator.SetBool(_name, _value);
   }

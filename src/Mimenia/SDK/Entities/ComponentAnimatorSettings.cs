@@ -17,7 +17,7 @@ public class ComponentAnimatorSettings : ComponentSettingsBase
   {
     get
     {
-      int index = this.States.FindIndex((Predicate<AnimState>) (t => (int) t.Index == (int) _index));
+      int index = this.States.FindIndex(t => t.Index == _index);
       // Returns null when no state has the index; with duplicate indices the first one wins.
       return index < 0 ? new AnimState?() : new AnimState?(this.States[index]);
     }

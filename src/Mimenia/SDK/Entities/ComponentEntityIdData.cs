@@ -27,7 +27,7 @@ public class ComponentEntityIdData : ComponentDataBase<ComponentEntityId, Compon
   public override JsonObject Serialize()
   {
     JsonObject jsonObject = base.Serialize();
-    jsonObject.Add("id", (object) this.Id);
+    jsonObject.Add("id", this.Id);
     return jsonObject;
   }
 

@@ -11,8 +11,8 @@ public class ComponentEntityIdSettings : ComponentSettingsBase
   /// </summary>
   public int GetNextId()
   {
-    if (this.maxId < (int) this.START_ID)
-      this.maxId = (int) this.START_ID;
+    if (this.maxId < this.START_ID)
+      this.maxId = this.START_ID;
     else
       ++this.maxId;
     return this.maxId;

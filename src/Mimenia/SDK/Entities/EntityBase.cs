@@ -189,7 +189,7 @@ namespace Mimenia.SDK.Entities
 
         public void StateReset(iComponentData _sender)
         {
-            StateChange(_sender, (EntityState) EntityState.DEFAULT);
+            StateChange(_sender, EntityState.DEFAULT);
         }
 
         protected virtual EntityState OnStateChanged(EntityState _newState)
@@ -345,8 +345,8 @@ namespace Mimenia.SDK.Entities
             JsonObject obj = new JsonObject
             {
                 { @"eId", ID },
-                { @"x", (float) position.x },
-                { @"z", (float) position.z }
+                { @"x", position.x },
+                { @"z", position.z }
             };
             if (!IsDefault) {
                 obj[@"sId"] = EntityData.id;
