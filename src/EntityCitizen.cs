@@ -170,8 +170,8 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
                 citizen.TakeQuest();
             }
         };
-        EntityBase.OnEntityCreate += new Action<EntityBase>(EntityCitizen.OnCreated);
-        EntityBase.OnEntityDestroy += new Action<EntityBase, bool>(EntityCitizen.OnDestroyed);
+        EntityBase.OnEntityCreate += EntityCitizen.OnCreated;
+        EntityBase.OnEntityDestroy += EntityCitizen.OnDestroyed;
     }
 
     public bool TryCompleteQuest()
@@ -388,7 +388,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         {
             return;
         }
-        this.acl.OnStop -= new Action<Unit>(this.OnStop);
+        this.acl.OnStop -= this.OnStop;
         this.onStopApplied = false;
     }
 
@@ -398,7 +398,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         {
             return;
         }
-        this.acl.OnStop += new Action<Unit>(this.OnStop);
+        this.acl.OnStop += this.OnStop;
         this.onStopApplied = true;
     }
 
@@ -434,7 +434,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
                 // Falls back to any matching building when the pool is empty or only offered the
                 // current target; may still be null.
                 this.Target = Player.Current.Entities
-                    .GetEntities(new Predicate<EntityBase>(this.TargetMatch)).GetRandom<EntityBase>();
+                    .GetEntities(this.TargetMatch).GetRandom<EntityBase>();
             }
             EntityCitizen.freeTargets.Remove(this.Target);
             if (entityBase != null)
@@ -522,7 +522,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             return;
         }
         this.Target = null;
-        this.PlayHello((string)this.acl.appearance.IdleAnimationStates.GetRandom<StringHashed>());
+        this.PlayHello(this.acl.appearance.IdleAnimationStates.GetRandom<StringHashed>());
     }
 
     private IEnumerator exitBuildingTimer()
@@ -586,7 +586,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         {
             // An existing countdown is kept so repeated completions do not push the next quest
             // further away.
-            EntityCitizen.nextTimer = Clocks.time + (long)EntityCitizen.QuestWaitTime;
+            EntityCitizen.nextTimer = Clocks.time + EntityCitizen.QuestWaitTime;
         }
         if (EntityCitizen.timer == null)
         {
@@ -617,7 +617,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             {
                 // Adds to the previous deadline rather than to now, so time spent waiting still
                 // counts.
-                EntityCitizen.nextTimer += (long)EntityCitizen.QuestWaitTime;
+                EntityCitizen.nextTimer += EntityCitizen.QuestWaitTime;
             }
             else
             {
@@ -673,13 +673,13 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
     public override void Destroy(bool _isClearing = false, bool _removeViewObject = true)
     {
         base.Destroy(_isClearing, _removeViewObject);
-        Player.OnActiveChanged -= new Action<Player>(this.OnDeactivate);
+        Player.OnActiveChanged -= this.OnDeactivate;
         EntityCitizen.CurrentCustomers.Remove(this);
         if (this.Target != null)
         {
             EntityCitizen.freeTargets.Add(this.Target);
         }
-        GameCamera.instance.onDragCellProgress -= new GameCamera.BoolEventHandler(this.CancelMoving);
+        GameCamera.instance.onDragCellProgress -= this.CancelMoving;
         if (this.moveOutTimer != null)
         {
             base.Player.StopCoroutine(this.moveOutTimer);
@@ -748,7 +748,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         this.acm.IsDraggable = false;
         this.acm.IsDynamic = true;
         this.acm.IsClickableSet(this, true, 5);
-        GameCamera.instance.onDragCellProgress += new GameCamera.BoolEventHandler(this.CancelMoving);
+        GameCamera.instance.onDragCellProgress += this.CancelMoving;
         ComponentFilterSettings settings = base.GetSettings<ComponentFilterSettings>();
         FilterDatabaseLocalData value = settings.GetValue<FilterDatabaseLocalData>();
         if (value == null)
@@ -766,7 +766,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
                 this.generators[i] = (value.entries[i] as TaskData);
             }
         }
-        Player.OnActiveChanged += new Action<Player>(this.OnDeactivate);
+        Player.OnActiveChanged += this.OnDeactivate;
     }
 
     private void OnDeactivate(Player player)

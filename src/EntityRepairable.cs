@@ -47,7 +47,7 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
   protected virtual void Repaired()
   {
     Extensions.Execute(this.OnRepaired);
-    Extensions.Execute<EntityBase>(EntityRepairable.OnEntityRepaired, (EntityBase) this);
+    Extensions.Execute<EntityBase>(EntityRepairable.OnEntityRepaired, this);
   }
 
   public ItemCraftData RepairInfo { get; protected set; }
@@ -71,7 +71,7 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     {
       // When the components cannot be removed, the payment flow is offered and retries with
       // _forced so they are not taken twice.
-      Payment.Pay((IList<Item>) this.RepairInfo.Components, StatisticTag.REPAIR, (Payment.EventHandler) (() => this.TryRepair(true)), (Payment.EventHandler) null, this.ViewGameObject);
+      Payment.Pay(this.RepairInfo.Components, StatisticTag.REPAIR, () => this.TryRepair(true), null, this.ViewGameObject);
       return false;
     }
     if (this.RepairInfo.Time > 0)
@@ -79,7 +79,7 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
       // Timed repairs become a job, and the view is rebuilt so the tent prefab replaces the
       // building while it is in progress.
       this.Job.AddJob(this.RepairInfo);
-      if ((UnityEngine.Object) this.ViewObject != (UnityEngine.Object) null)
+      if (this.ViewObject != null)
       {
         this.ViewObjectDestroy();
         this.ViewObjectCreate();
@@ -102,17 +102,17 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     if (this.Job != null)
     {
       // When the job ends, the tent ribbon is shown and the building is marked repaired.
-      this.Job.OnProduceFinish += (Action<ComponentJobQueueData, EntityJob>) ((_data, _job) =>
+      this.Job.OnProduceFinish += (_data, _job) =>
       {
-        if ((UnityEngine.Object) this.ViewObject != (UnityEngine.Object) null)
+        if (this.ViewObject != null)
         {
           TentGenerator component = this.ViewObject.GetComponent<TentGenerator>();
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null)
+          if (component != null)
             component.RibbonVisible = true;
         }
         this.IsRepaired = true;
         this.Refresh();
-      });
+      };
       this.InitRepairInfo();
     }
     this.Map = this.GetData<ComponentMapObjectData>();
@@ -120,9 +120,9 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
       return;
     this.Map.IsDraggable = false;
     // A tent is used only when the settings give a tent height above about 0.01.
-    this.UseTent = (double) this.Map.Settings.TentHeight > 0.0099999997764825821;
-    this.Map.IsClickableSet((object) this, true, 2);
-    this.Map.OnSelectFirst += (System.Func<bool, bool>) (_b =>
+    this.UseTent = this.Map.Settings.TentHeight > 0.01f;
+    this.Map.IsClickableSet(this, true, 2);
+    this.Map.OnSelectFirst += _b =>
     {
       if (!_b || this.RepairInfo == null)
         return true;
@@ -132,8 +132,8 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
         {
           // Claiming the drop sets isRepaired through the field, so Repaired events are not raised
           // here; they are raised in OnProduceFinish.
-          this.Map.IsClickableSet((object) this, false, 200);
-          this.Job.ClaimDropAll(true, (System.Action<ItemClaimResult>) null, Mimenia.SDK.Items.DisplayType.Normal);
+          this.Map.IsClickableSet(this, false, 200);
+          this.Job.ClaimDropAll(true, null, Mimenia.SDK.Items.DisplayType.Normal);
           this.isRepaired = true;
           Extensions.Execute(this.OnFinalClick);
           // Without a tent, Build runs at once; with a tent, it runs when the box is opened
@@ -142,7 +142,7 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
             this.Build();
         }
         else
-          WindowBase.Open<UIProgressInterface>().Open((EntityBase) this);
+          WindowBase.Open<UIProgressInterface>().Open(this);
         return true;
       }
       if (this.isRepaired)
@@ -150,9 +150,9 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
       // The required level is the higher of the recipe level and the area level.
       int num = this.RepairInfo.Level;
       this.Area = AreaManager.FindArea(this.ViewObjectPosition);
-      if ((UnityEngine.Object) this.Area != (UnityEngine.Object) null)
+      if (this.Area != null)
       {
-        num = Mathf.Max((int) this.Area.Level, num);
+        num = Mathf.Max(this.Area.Level, num);
         // A locked area takes the click: it is activated when clickable, and the level hint is
         // shown when the player's level is short.
         if (!this.Area.Unlocked)
@@ -176,25 +176,25 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
         return false;
       // Shows the needed components; confirming repairs with _forced because that window handles
       // payment.
-      WindowBase.Open<UIDefaultNeedItem>().Set(this.RepairInfo.Components, (Payment.EventHandler) (() => this.TryRepair(true)), (Payment.EventHandler) null, "build_title", "build_text", StatisticTag.REPAIR, this.ViewGameObject);
+      WindowBase.Open<UIDefaultNeedItem>().Set(this.RepairInfo.Components, () => this.TryRepair(true), null, "build_title", "build_text", StatisticTag.REPAIR, this.ViewGameObject);
       return true;
-    });
+    };
   }
 
   protected virtual void InitRepairInfo()
   {
     // Uses the recipe for the current expId, or the first recipe in the list.
-    this.RepairInfo = this.Job.Settings.GetRecipe(ItemDatabase.instance.expId) ?? this.Job.Settings.RecipeList.First<ItemCraftData>((ItemCraftData) null);
+    this.RepairInfo = this.Job.Settings.GetRecipe(ItemDatabase.instance.expId) ?? this.Job.Settings.RecipeList.First<ItemCraftData>(null);
   }
 
   protected virtual bool CheckRequiredQuests() => true;
 
   private void Refresh()
   {
-    if ((UnityEngine.Object) this.ViewObject == (UnityEngine.Object) null)
+    if (this.ViewObject == null)
       return;
     EntityModeSwitcher component = this.ViewObject.GetComponent<EntityModeSwitcher>();
-    if (!((UnityEngine.Object) component != (UnityEngine.Object) null))
+    if (component == null)
       return;
     // Modes: 2 while repairing, 1 when repaired, 0 when broken.
     component.Mode = this.IsRepairing ? 2 : (this.isRepaired ? 1 : 0);
@@ -214,7 +214,7 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     else
     {
       TentGenerator component = this.ViewObject.GetComponent<TentGenerator>();
-      if ((UnityEngine.Object) component == (UnityEngine.Object) null)
+      if (component == null)
         return;
       component.Size = this.Map.Settings.WorldSize;
       // The ribbon shows only once the job is done and the drop is waiting.
@@ -235,12 +235,12 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     if (!this.isRepaired && !this.IsRepairing)
     {
       Vector3? defaultPosition = EntitiesController.GetDefaultPosition(this.ID);
-      if (defaultPosition.HasValue && (double) (defaultPosition.Value - this.ViewObjectPosition).sqrMagnitude < 0.050000000745058063)
-        return (JsonObject) null;
+      if (defaultPosition.HasValue && (defaultPosition.Value - this.ViewObjectPosition).sqrMagnitude < 0.05f)
+        return null;
     }
     JsonObject jsonObject = base.Serialize();
     if (this.isRepaired)
-      jsonObject["r"] = (object) true;
+      jsonObject["r"] = true;
     return jsonObject;
   }
 
@@ -253,12 +253,12 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     if (this.UseTent)
     {
       // The view reference is cleared rather than destroyed before a new view is created.
-      this.ViewObject = (EntityView) null;
+      this.ViewObject = null;
       this.ViewObjectCreate();
     }
     else
       this.Refresh();
-    this.Map.IsClickableReset((object) this);
+    this.Map.IsClickableReset(this);
     if (this.OnBoxOpen == null)
       return;
     this.OnBoxOpen();
@@ -268,8 +268,8 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
   {
     // Unlock level: the recipe level, or 1 without a recipe, raised to the area level when an area
     // is known.
-    if ((UnityEngine.Object) this.Area == (UnityEngine.Object) null)
+    if (this.Area == null)
       return this.RepairInfo == null ? 1 : this.RepairInfo.Level;
-    return this.RepairInfo == null ? this.Area.Level : Mathf.Max((int) this.Area.Level, this.RepairInfo.Level);
+    return this.RepairInfo == null ? this.Area.Level : Mathf.Max(this.Area.Level, this.RepairInfo.Level);
   }
 }

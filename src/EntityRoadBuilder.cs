@@ -36,10 +36,10 @@ public class EntityRoadBuilder : EntityBase
     List<DatabaseEntry> byBehaviour = EntityDatabase.instance.GetByBehaviour<EntityRoadBuilder>();
     if (byBehaviour == null || byBehaviour.Count == 0)
     {
-      Debug.LogError((object) "Can't find object with EntityRoadBuilder behaviour in the database!");
-      return (EntityRoadBuilder) null;
+      Debug.LogError("Can't find object with EntityRoadBuilder behaviour in the database!");
+      return null;
     }
-    DatabaseEntry databaseEntry = (DatabaseEntry) null;
+    DatabaseEntry databaseEntry = null;
     foreach (DatabaseEntry databaseEntry2 in byBehaviour)
     {
       // Matches the database entry by name; the last match wins, and with none the prefab is null.
@@ -53,7 +53,7 @@ public class EntityRoadBuilder : EntityBase
     EntityRoadBuilder entity = (EntityRoadBuilder) EntityBase.Create(_entityPrefab, _position);
     entity.ApplyEntity(_entity);
     EntityView dragObject = entity.ViewObjectCreate(_entity);
-    dragObject.GetComponent<MapObject>().StartDrag((Action) (() => entity.BuildRoad()), (Action) (() => entity.Destroy(false, true)));
+    dragObject.GetComponent<MapObject>().StartDrag(() => entity.BuildRoad(), () => entity.Destroy(false, true));
     Extensions.Execute(entity.OnPlaced);
     return entity;
   }
@@ -65,20 +65,20 @@ public class EntityRoadBuilder : EntityBase
     ComponentMapObjectData data = this.GetData<ComponentMapObjectData>();
     ComponentMapObjectSettings settings = _entity.GetSettings<ComponentMapObjectSettings>();
     // The map size uses the tent height as its y, in place of the prefab's own size.
-    data.CustomMapSize = new Vector3?(new Vector3(settings.Size.x, settings.TentHeight, settings.Size.z));
+    data.CustomMapSize = new Vector3(settings.Size.x, settings.TentHeight, settings.Size.z);
     this.ApplyLogic();
   }
 
   private void ApplyLogic()
   {
     ComponentMapObjectSettings settings = this.Entity.GetSettings<ComponentMapObjectSettings>();
-    if (!((UnityEngine.Object) settings != (UnityEngine.Object) null))
+    if (settings == null)
       return;
     Func<MapObject, EntityData, GraphNode, bool> logic = settings.GetDragLogic();
     if (logic == null)
       return;
     // The drag logic is always given this builder's Entity, whatever entity data is passed in.
-    this.GetData<ComponentMapObjectData>().IsNodeAvailable = (Func<MapObject, EntityData, GraphNode, bool>) ((_o, _data, _arg3) => logic(_o, this.Entity, _arg3));
+    this.GetData<ComponentMapObjectData>().IsNodeAvailable = (_object, _data, _node) => logic(_object, this.Entity, _node);
   }
 
   public bool TakeMoney(int tileCount, Payment.EventHandler payAccepted, Payment.EventHandler payDenied)
@@ -98,7 +98,7 @@ public class EntityRoadBuilder : EntityBase
   {
     if (this.EntityID < 0)
     {
-      UnityEngine.Debug.LogError((object) "Can't start constuction. Entity is not assigned!");
+      UnityEngine.Debug.LogError("Can't start constuction. Entity is not assigned!");
       this.Destroy(false, true);
     }
     else
