@@ -97,24 +97,24 @@ public class CarSpawner : MonoBehaviour
 
 		// Targets are rebuilt from visibility events, so they must be emptied before a load
 		// refills them.
-		Player.OnBeforeLoad += (_player, _b) => Targets.Clear();
+		Player.OnBeforeLoad += (_player, _isFirstLoad) => Targets.Clear();
 		Player.OnAfterLoaded += OnLoad;
 		Player.OnLevelUp += OnLevelUp;
 	}
 
-	private void OnLevelUp(Player obj)
+	private void OnLevelUp(Player _player)
 	{
 		// Only the list capacity follows the new cap; the cars already tracked stay in it.
 		Existing.Capacity = Math.Max(Existing.Count, CurrentCount);
 	}
 
-	private void OnVisible(EntityView _entityView, bool _b)
+	private void OnVisible(EntityView _entityView, bool _visible)
 	{
 		// Only buildings of a listed category become delivery destinations.
 		if (PossibleTargets.IndexOf(_entityView.Entity.EntityData.Category) < 0)
 			return;
 
-		if (_b)
+		if (_visible)
 			Targets.Add(_entityView);
 		else 
 			Targets.Remove(_entityView);
@@ -131,7 +131,7 @@ public class CarSpawner : MonoBehaviour
 		Existing.Clear();
 	}
 
-	private void OnLoad(Player _player, bool _b)
+	private void OnLoad(Player _player, bool _isFirstLoad)
 	{
 		Clear();
 		StartCoroutine(InitCarSpawn());

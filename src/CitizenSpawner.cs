@@ -90,7 +90,7 @@ public class CitizenSpawner : MonoBehaviour
 	private void Awake()
 	{
 		Instance = this;
-		Player.OnAfterLoaded += (_player, _b) =>
+		Player.OnAfterLoaded += (_player, _isFirstLoad) =>
 		{
 			// Capacity is one above the cap for this player.
 			existing = new List<EntityBase>(MaxMobsFinal(_player) + 1);
@@ -98,7 +98,7 @@ public class CitizenSpawner : MonoBehaviour
 		};
 		Player.OnLevelUp += DoSpawn;
 
-		Player.OnBeforeLoad += (_player, _b) =>
+		Player.OnBeforeLoad += (_player, _isFirstLoad) =>
 		{
 			CleanupMobs();
 		};

@@ -26,7 +26,7 @@ public class EntityCastle : EntityStatic
     /// Returning false after showing the unlock hints takes over the selection; true lets normal
     /// selection proceed.
     /// </summary>
-    private bool EntityCastle_OnSelectFirst(bool arg1)
+    private bool EntityCastle_OnSelectFirst(bool _isCurrent)
     {
         var castle = ViewGameObject.GetComponentInChildren<Castle>();
         if (castle != null && AreaManager.GetArea(castle.AreaIndex).Unlocked)

@@ -146,7 +146,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         };
         // Before a load the shared countdown and target pool are reset so nothing carries over
         // from the previous player.
-        Player.OnBeforeLoad += delegate(Player _player, bool _b)
+        Player.OnBeforeLoad += delegate(Player _player, bool _isFirstLoad)
         {
             EntityCitizen.nextTimer = 0L;
             if (EntityCitizen.timer != null)
@@ -156,7 +156,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             }
             EntityCitizen.freeTargets.Clear();
         };
-        Player.OnAfterLoaded += delegate(Player _player, bool _b)
+        Player.OnAfterLoaded += delegate(Player _player, bool _isFirstLoad)
         {
             if (!_player.IsCurrent())
             {
@@ -563,10 +563,10 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         }
     }
 
-    private static void OnDestroyed(EntityBase _entityBase, bool _b)
+    private static void OnDestroyed(EntityBase _entityBase, bool _isClearing)
     {
         // The flag skips removal, leaving the entity in the pool.
-        if (_b)
+        if (_isClearing)
         {
             return;
         }

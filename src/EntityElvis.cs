@@ -84,7 +84,7 @@ public class EntityElvis : EntityCitizen
         map.OnSelectFirst -= OpenSpeedUpUI;
     }
 
-    private bool OpenSpeedUpUI(bool arg1)
+    private bool OpenSpeedUpUI(bool _isCurrent)
     {
         UIMobsInterface.Show(this);
         return true;
@@ -99,9 +99,9 @@ public class EntityElvis : EntityCitizen
         Quest = tmp;
         base.Start();
 
-        OnThisEntityVisibility += (entityView, b) =>
+        OnThisEntityVisibility += (entityView, visible) =>
         {
-            if (b && Player.Current.Quests.IsFestivalActive())
+            if (visible && Player.Current.Quests.IsFestivalActive())
             {
                 ComponentMapObjectData map = GetData<ComponentMapObjectData>();
                 map.mapObject.RequestColliders();

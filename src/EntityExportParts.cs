@@ -168,7 +168,7 @@ public class EntityExportParts : EntityRepairable, Mimenia.SDK.Plugins.PushNotif
 		};
 	}
 
-	private void RemoveDriver ( EntityBase _entityBase, bool _b )
+	private void RemoveDriver ( EntityBase _entityBase, bool _isClearing )
 	{
 		if ( Driver == null || Driver != _entityBase )
 			return;

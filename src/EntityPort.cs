@@ -144,7 +144,7 @@ public class EntityPort : EntityRepairable
         return false;
     }
 
-    void RemoveMob(EntityBase _entityBase, bool _b)
+    void RemoveMob(EntityBase _entityBase, bool _isClearing)
     {
         if (Mob == null || Mob != _entityBase) return;
 

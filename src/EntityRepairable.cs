@@ -122,9 +122,9 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     // A tent is used only when the settings give a tent height above about 0.01.
     this.UseTent = this.Map.Settings.TentHeight > 0.01f;
     this.Map.IsClickableSet(this, true, 2);
-    this.Map.OnSelectFirst += _b =>
+    this.Map.OnSelectFirst += _isCurrent =>
     {
-      if (!_b || this.RepairInfo == null)
+      if (!_isCurrent || this.RepairInfo == null)
         return true;
       if (this.IsRepairing)
       {

@@ -14,11 +14,11 @@ public class EntityStaticUnblocked : EntityStatic
                 return;
 
             Map.IsClickableSet(this, true);
-            Map.OnSelectFirst += (bool _b) =>
+            Map.OnSelectFirst += (bool _isCurrent) =>
             {
                 // Selection is intercepted with a level hint when the area is locked above the
-                // player level, or on a non-first selection.
-                if ((Player.level < area.Level && !area.Unlocked) || !_b)
+                // player level, or on another player's map.
+                if ((Player.level < area.Level && !area.Unlocked) || !_isCurrent)
                 {
                     SoaringText.instance.Init((int)area.Level);
                     return true;

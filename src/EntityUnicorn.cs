@@ -25,7 +25,7 @@ public class EntityUnicorn : EntityBase
     EntityUnicorn.lockPosition = true;
   }
 
-  private bool OnSelectFirst(bool arg1)
+  private bool OnSelectFirst(bool _isCurrent)
   {
     QuestData[] quests = Player.Quests.QuestsCharacter.Quests;
     // Names are compared in lower case; "prince " has a trailing space so it does not match

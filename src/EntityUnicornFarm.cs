@@ -16,7 +16,7 @@ public class EntityUnicornFarm : EntityProducer
         OnIdle += EntityUnicornFarm_OnIdle;
     }
 
-    private void EntityUnicornFarm_OnIdle(EntityProducer obj)
+    private void EntityUnicornFarm_OnIdle(EntityProducer _producer)
     {
         ComponentAnimatorData anim = GetData<ComponentAnimatorData>();
         if (anim != null)

@@ -16,10 +16,10 @@ public class EntityZoneHider : EntityBase
       return;
   }
 
-  private void Suicide(bool _b)
+  private void Suicide(bool _unlocked)
   {
     // Only an unlock with a true flag removes it; the handler is detached first.
-    if (!_b)
+    if (!_unlocked)
       return;
     this.Owner.OnUnlocked -= this.Suicide;
     this.Destroy(false, true);
