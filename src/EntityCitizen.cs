@@ -52,13 +52,13 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
     /// </summary>
     private static long nextTimer;
 
-    protected TownUnit acl;
+    protected TownUnit townUnit;
 
     private static List<EntityCitizen> CurrentCustomers = new List<EntityCitizen>();
 
     private static Coroutine timer;
 
-    protected ComponentMapObjectData acm;
+    protected ComponentMapObjectData mapData;
 
     private Coroutine pauseRoutine;
 
@@ -227,9 +227,9 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 
     protected virtual bool CanTakeQuest()
     {
-        // Seven matches MaxCustomers; a citizen in IDLE, already questing, already counted, or
-        // owned by another player cannot take one.
-        return base.CurrentEntityState != EntityState.IDLE && (this.Quest == null && EntityCitizen.CurrentCustomers.Count < 7 && !EntityCitizen.CurrentCustomers.Contains(this) && base.Player.IsCurrent());
+        // A citizen in IDLE, already questing, already counted, or owned by another player cannot
+        // take one.
+        return base.CurrentEntityState != EntityState.IDLE && (this.Quest == null && EntityCitizen.CurrentCustomers.Count < MaxCustomers && !EntityCitizen.CurrentCustomers.Contains(this) && base.Player.IsCurrent());
     }
 
     protected void TakeQuest()
@@ -311,10 +311,10 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
     protected virtual IEnumerator Hello(string _animName)
     {
         this.MoveStop();
-        this.acl.appearance.TriggerState(_animName);
+        this.townUnit.appearance.TriggerState(_animName);
         // Movement resumes only after the animation finishes; stopping pauseRoutine earlier leaves
         // the citizen standing.
-        yield return this.acl.appearance.WaitForAnim(false);
+        yield return this.townUnit.appearance.WaitForAnim(false);
         this.pauseRoutine = null;
         this.MoveStart();
         yield break;
@@ -335,9 +335,8 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
     protected virtual IEnumerator Joy()
     {
         this.MoveStop();
-        this.acl.appearance.TriggerState(this.joyAnims.GetRandom<StringHashed>().Hash);
-        float time = 5f;
-        yield return new WaitForSeconds(time);
+        this.townUnit.appearance.TriggerState(this.joyAnims.GetRandom<StringHashed>().Hash);
+        yield return new WaitForSeconds(5f);
         this.MoveStart();
         yield break;
     }
@@ -345,7 +344,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
     public void MoveStart()
     {
         // Starting again while already moving would replace the current path, so it is skipped.
-        if (this.acl == null || this.acl.IsMoving)  
+        if (this.townUnit == null || this.townUnit.IsMoving)  
         {
             return;
         }
@@ -359,14 +358,14 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             base.ViewObject.StopCoroutine(this.pauseRoutine);
             this.pauseRoutine = null;
         }
-        if (this.acl == null || !this.acl.IsMoving)
+        if (this.townUnit == null || !this.townUnit.IsMoving)
         {
             return;
         }
         // OnStop is unhooked before Stop so a deliberate stop is not treated as arrival at the
         // target.
         this.DisapplyOnStop();
-        this.acl.Stop();
+        this.townUnit.Stop();
     }
 
     public virtual void TutorialMoveBegin()
@@ -388,7 +387,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         {
             return;
         }
-        this.acl.OnStop -= this.OnStop;
+        this.townUnit.OnStop -= this.OnStop;
         this.onStopApplied = false;
     }
 
@@ -398,7 +397,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         {
             return;
         }
-        this.acl.OnStop += this.OnStop;
+        this.townUnit.OnStop += this.OnStop;
         this.onStopApplied = true;
     }
 
@@ -418,18 +417,18 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         }
         if (_target == null)
         {
-            EntityBase entityBase = null;
+            EntityBase previous = null;
             if (this.targetPrevious != null)
             {
                 // Handed back after the pick, as the current target is, so the building just left is not drawn again.
-                entityBase = this.targetPrevious;
+                previous = this.targetPrevious;
             }
             else
             {
-                entityBase = this.Target;
+                previous = this.Target;
             }
             this.Target = EntityCitizen.freeTargets.GetRandom<EntityBase>();
-            if (this.Target == null || this.Target == entityBase)
+            if (this.Target == null || this.Target == previous)
             {
                 // Falls back to any matching building when the pool is empty or only offered the
                 // current target; may still be null.
@@ -437,9 +436,9 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
                     .GetEntities(this.TargetMatch).GetRandom<EntityBase>();
             }
             EntityCitizen.freeTargets.Remove(this.Target);
-            if (entityBase != null)
+            if (previous != null)
             {
-                EntityCitizen.freeTargets.Add(entityBase);
+                EntityCitizen.freeTargets.Add(previous);
             }
         }
         else
@@ -449,47 +448,47 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         this.ApplyOnStop();
         if (this.Target != null)
         {
-            bool flag = false;
-            ComponentMapObjectData component = this.Target.GetData<ComponentMapObjectData>();
-            ComponentMapObjectSettings settings = component.Settings;
+            bool moved = false;
+            ComponentMapObjectData targetMap = this.Target.GetData<ComponentMapObjectData>();
+            ComponentMapObjectSettings settings = targetMap.Settings;
             // Without a quest the citizen walks into the building; with one it stops outside to
             // wait for the player.
             if (this.Quest == null)
             {
                 if (settings != null && settings.SpecifyEntrance)
                 {
-                    flag = this.acl.Move(this.Target.ViewObjectPosition + settings.PreEntrancePosition, this.Target.ViewObjectPosition + settings.EntrancePosition);
+                    moved = this.townUnit.Move(this.Target.ViewObjectPosition + settings.PreEntrancePosition, this.Target.ViewObjectPosition + settings.EntrancePosition);
                 }
                 else
                 {
-                    flag = this.acl.Move(this.Target.ViewObjectPosition);
+                    moved = this.townUnit.Move(this.Target.ViewObjectPosition);
                 }
             }
             else if (settings != null && settings.SpecifyEntrance)
             {
-                flag = this.acl.Move(this.Target.ViewObjectPosition + settings.PreEntrancePosition);
+                moved = this.townUnit.Move(this.Target.ViewObjectPosition + settings.PreEntrancePosition);
             }
             else if (settings != null)
             {
                 // Picks a random point on one edge of the footprint, half a cell outside: e.g.
                 // MapSize.x 2 gives x in ±1.5.
-                Vector3 vector;
+                Vector3 offset;
                 if (UnityEngine.Random.value >= 0.5f)
                 {
-                    vector = new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f) * (component.MapSize.x + 1f), 0f, ((UnityEngine.Random.value >= 0.5f) ? -0.5f : 0.5f) * (component.MapSize.z + 1f));
+                    offset = new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f) * (targetMap.MapSize.x + 1f), 0f, ((UnityEngine.Random.value >= 0.5f) ? -0.5f : 0.5f) * (targetMap.MapSize.z + 1f));
                 }
                 else
                 {
-                    vector = new Vector3(((UnityEngine.Random.value >= 0.5f) ? -0.5f : 0.5f) * (component.MapSize.x + 1f), 0f, UnityEngine.Random.Range(-0.5f, 0.5f) * (component.MapSize.z + 1f));
+                    offset = new Vector3(((UnityEngine.Random.value >= 0.5f) ? -0.5f : 0.5f) * (targetMap.MapSize.x + 1f), 0f, UnityEngine.Random.Range(-0.5f, 0.5f) * (targetMap.MapSize.z + 1f));
                 }
-                flag = this.acl.Move(this.Target.ViewObjectPosition + vector);
+                moved = this.townUnit.Move(this.Target.ViewObjectPosition + offset);
             }
             else
             {
-                flag = this.acl.Move(this.Target.ViewObjectPosition);
+                moved = this.townUnit.Move(this.Target.ViewObjectPosition);
             }
             // An unreachable target is dropped and the citizen greets in place instead of walking.
-            if (!flag)
+            if (!moved)
             {
                 this.Target = null;
                 this.PlayHello("Hello");
@@ -498,7 +497,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         else
         {
             // No target at all: wander within a 2 by 2 area around the current position.
-            this.acl.MoveAround(this.ViewObjectPosition, Vector2.one * 2f);
+            this.townUnit.MoveAround(this.ViewObjectPosition, Vector2.one * 2f);
         }
         if (this.Quest != null && base.ViewObject != null)
         {
@@ -508,7 +507,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
 
     protected virtual void OnStop(Unit _unit)
     {
-        if (this.acl.IsMoving)
+        if (this.townUnit.IsMoving)
         {
             return;
         }
@@ -522,7 +521,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             return;
         }
         this.Target = null;
-        this.PlayHello(this.acl.appearance.IdleAnimationStates.GetRandom<StringHashed>());
+        this.PlayHello(this.townUnit.appearance.IdleAnimationStates.GetRandom<StringHashed>());
     }
 
     private IEnumerator exitBuildingTimer()
@@ -603,17 +602,17 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
             {
                 yield return oneSecond;
             }
-            List<EntityCitizen> source = Player.Active.Entities.GetEntities<EntityCitizen>();
+            List<EntityCitizen> candidates = Player.Active.Entities.GetEntities<EntityCitizen>();
             // Only eligible citizens are candidates; GetRandom may return null when none remain.
-            source.RemoveAll((EntityCitizen t) => !t.CanTakeQuest());
-            EntityCitizen next = source.GetRandom<EntityCitizen>();
+            candidates.RemoveAll((EntityCitizen t) => !t.CanTakeQuest());
+            EntityCitizen next = candidates.GetRandom<EntityCitizen>();
             if (next != null)
             {
                 next.TakeQuest();
             }
             // The loop stops once seven customers wait or no one could take a quest; the next
             // completion restarts it.
-            if (EntityCitizen.CurrentCustomers.Count < 7 && next != null)
+            if (EntityCitizen.CurrentCustomers.Count < MaxCustomers && next != null)
             {
                 // Adds to the previous deadline rather than to now, so time spent waiting still
                 // counts.
@@ -650,10 +649,10 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         // Citizen views come from a shared "Mobs" pool, so a reused instance may already carry a
         // TownUnit.
         Transform transform = prefabPool.SpawnInstance(Vector3.zero, Quaternion.identity);
-        this.acl = (transform.GetComponent<TownUnit>() ?? transform.gameObject.AddComponent<TownUnit>());
-        this.acl.InitManual();
+        this.townUnit = (transform.GetComponent<TownUnit>() ?? transform.gameObject.AddComponent<TownUnit>());
+        this.townUnit.InitManual();
         this.ApplyOnStop();
-        return this.acl.gameObject;
+        return this.townUnit.gameObject;
     }
 
     protected override void ViewObjectDestructor()
@@ -697,7 +696,7 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         base.OnViewEnable();
         this.StartMoving(null);
         // Citizens are put on the clicker layer so taps reach them.
-        this.acm.mapObject.gameObject.layer = LayersManager.clickerLayer;
+        this.mapData.mapObject.gameObject.layer = LayersManager.clickerLayer;
     }
 
     protected override void OnViewDisable()
@@ -744,10 +743,10 @@ public class EntityCitizen : EntityBase, TutorialActionMoveReactor
         // Citizens are marked temporary and not draggable; they move, so the map treats them as
         // dynamic.
         this.IsTemporary = true;
-        this.acm = base.GetData<ComponentMapObjectData>();
-        this.acm.IsDraggable = false;
-        this.acm.IsDynamic = true;
-        this.acm.IsClickableSet(this, true, 5);
+        this.mapData = base.GetData<ComponentMapObjectData>();
+        this.mapData.IsDraggable = false;
+        this.mapData.IsDynamic = true;
+        this.mapData.IsClickableSet(this, true, 5);
         GameCamera.instance.onDragCellProgress += this.CancelMoving;
         ComponentFilterSettings settings = base.GetSettings<ComponentFilterSettings>();
         FilterDatabaseLocalData value = settings.GetValue<FilterDatabaseLocalData>();

@@ -165,7 +165,7 @@ public class EntityElvis : EntityCitizen
 
     protected override void OnStop(Unit _unit)
     {
-        if (acl.IsMoving) return;
+        if (townUnit.IsMoving) return;
 
         if (Target == Cadillac)
         {

@@ -37,7 +37,7 @@ public class EntityFairyCutscene : EntityStaticNPC
         // Otherwise wait for the entity to be created and show a bubble with its icon meanwhile.
         EntityBase.OnEntityCreate += new System.Action<EntityBase>(this.EntityBuilder_OnEntityCreate);
         Bubbles.ShowCustom(this.BubbleNode, "questBubble", Bubbles.BIcon(this.settings.RequieredEntity.icon, (System.Action) null));
-        this.acm.OnSelectFirst += new System.Func<bool, bool>(this.map_OnSelectFirst);
+        this.mapData.OnSelectFirst += new System.Func<bool, bool>(this.map_OnSelectFirst);
         break;
     }
   }
@@ -76,7 +76,7 @@ public class EntityFairyCutscene : EntityStaticNPC
     if ((Object) _entityBase.EntityData != (Object) this.settings.RequieredEntity)
       return;
     this.MoveToEntrace(_entityBase);
-    this.acm.OnSelectFirst -= new System.Func<bool, bool>(this.map_OnSelectFirst);
+    this.mapData.OnSelectFirst -= new System.Func<bool, bool>(this.map_OnSelectFirst);
     EntityBase.OnEntityCreate -= new System.Action<EntityBase>(this.EntityBuilder_OnEntityCreate);
   }
 
@@ -84,7 +84,7 @@ public class EntityFairyCutscene : EntityStaticNPC
   {
     // Both handlers are removed here as well, since the character can be destroyed before the
     // entity is ever created.
-    this.acm.OnSelectFirst -= new System.Func<bool, bool>(this.map_OnSelectFirst);
+    this.mapData.OnSelectFirst -= new System.Func<bool, bool>(this.map_OnSelectFirst);
     EntityBase.OnEntityCreate -= new System.Action<EntityBase>(this.EntityBuilder_OnEntityCreate);
     base.Destroy(_isClearing, _removeViewObject);
   }

@@ -39,9 +39,9 @@ public class EntityStaticNPC : EntityCitizen
   /// </summary>
   protected override IEnumerator Joy()
   {
-    this.acl.appearance.TriggerState(this.acl.appearance.OnPauseAnimation.Hash);
+    this.townUnit.appearance.TriggerState(this.townUnit.appearance.OnPauseAnimation.Hash);
     yield return new WaitForSeconds(5f);
-    this.acl.appearance.TriggerState(this.acl.appearance.IdleAnimationStates.GetRandom<StringHashed>(null).Hash);
+    this.townUnit.appearance.TriggerState(this.townUnit.appearance.IdleAnimationStates.GetRandom<StringHashed>(null).Hash);
   }
 
   protected override void StartMoving(EntityBase _target = null)
