@@ -115,26 +115,26 @@ public class EntitiesController: PlayerStored
 
     /// <summary>
     /// Counts the entities of the same data id whose ID is at most this one's, giving a 1-based
-    /// position by ID order. zInfo is built but never returned.
+    /// position by ID order. trace is built but never returned.
     /// </summary>
     public int GetEntityNo(EntityBase pEntity) {
-      var zList = GetEntities(pEntity.EntityData.id);
-      var zNo = 0;
-      var zInfo = string.Empty;
-      for (int z = zList.Count - 1; z >= 0; z--) {
-        if (zList[z].ID < pEntity.ID) {
-          zNo++;
-          zInfo += $" {zList[z].ID} ";
+      var list = GetEntities(pEntity.EntityData.id);
+      var number = 0;
+      var trace = string.Empty;
+      for (int i = list.Count - 1; i >= 0; i--) {
+        if (list[i].ID < pEntity.ID) {
+          number++;
+          trace += $" {list[i].ID} ";
         }
-        else if (zList[z].ID == pEntity.ID) {
-          zNo++;
-          zInfo += $" [{zList[z].ID}] ";
+        else if (list[i].ID == pEntity.ID) {
+          number++;
+          trace += $" [{list[i].ID}] ";
         }
         else {
-          zInfo += $" ({zList[z].ID}) ";
+          trace += $" ({list[i].ID}) ";
         }
       }
-      return zNo;
+      return number;
     }
 
     public void RemoveEntity(EntityBase _entity, bool _isClearing = false)
@@ -197,8 +197,7 @@ public class EntitiesController: PlayerStored
     {
         // Assumes every entity in the category has ComponentJobQueueData. The match is true when
         // any recipe item shares at least one tag bit with the mask.
-        var zList = entities.FindAll((EntityBase _e) => { return _e.EntityData.Category == _category && _e.GetData<ComponentJobQueueData>().Settings.RecipeList.Find((ItemCraftData t) => { return (t.Item.Data.TagMask & _tagMask) > 0; }) != null; });
-        return zList;
+        return entities.FindAll((EntityBase _e) => { return _e.EntityData.Category == _category && _e.GetData<ComponentJobQueueData>().Settings.RecipeList.Find((ItemCraftData t) => { return (t.Item.Data.TagMask & _tagMask) > 0; }) != null; });
     }
 
     public List<EntityBase> GetEntities(DatabaseEntry _shopItem)
@@ -545,10 +544,10 @@ public class EntitiesController: PlayerStored
         if (arr != null) {
           foreach (var d in arr) {
             // Ids missing from the database are dropped without error.
-            var xID = d.Cast(-1);
-            var xData = EntityDatabase.instance[xID];
-            if (xData != null) {
-              entitiesInStorage.Add(xData);
+            var id = d.Cast(-1);
+            var data = EntityDatabase.instance[id];
+            if (data != null) {
+              entitiesInStorage.Add(data);
             }
           }
         }
@@ -695,11 +694,11 @@ public class EntitiesController: PlayerStored
         // duplicate ID throws from Add.
         if (defaultsSearch == null)
         {
-            var _defaults = Defaults;
-            defaultsSearch = new Dictionary<ushort, EntityDefault>(_defaults.Length);
-            for (int i = _defaults.Length - 1; i >= 0; i--)
+            var all = Defaults;
+            defaultsSearch = new Dictionary<ushort, EntityDefault>(all.Length);
+            for (int i = all.Length - 1; i >= 0; i--)
             {
-                defaultsSearch.Add(_defaults[i].ID, _defaults[i]);
+                defaultsSearch.Add(all[i].ID, all[i]);
             }
         }
 

@@ -17,7 +17,7 @@ namespace Mimenia.SDK.Entities
         protected EntityType entityType;
         private byte m_level;
 
-        private EntityData _mEntityData;
+        private EntityData entityData;
 
         private EntityState m_currentEntityState;
 
@@ -156,7 +156,7 @@ namespace Mimenia.SDK.Entities
 
         public virtual EntityData EntityData
         {
-            get { return _mEntityData; }
+            get { return entityData; }
         }
 
         public EntityState CurrentEntityState
@@ -225,9 +225,9 @@ namespace Mimenia.SDK.Entities
             {
                 return null;
             }
-            EntityBase obj = (EntityBase)CreateInstance(_data.GetBehaviour());
-            obj._mEntityData = _data;
-            obj.ID = _id.HasValue ? _id.Value : (ushort) 0;
+            EntityBase entity = (EntityBase)CreateInstance(_data.GetBehaviour());
+            entity.entityData = _data;
+            entity.ID = _id.HasValue ? _id.Value : (ushort) 0;
 
             if (_controller == null) {
                 // Falls back to the current player's entity controller when none is given.
@@ -235,29 +235,29 @@ namespace Mimenia.SDK.Entities
             }
 
             _position = _controller.Transform.InverseTransformPoint(_position);
-            obj.ViewObjectPosition = _position;
+            entity.ViewObjectPosition = _position;
             var comps = _data.ComponentList();
-            obj.components = comps;
-            obj.componentData = new List<iComponentData>(comps.Count);
+            entity.components = comps;
+            entity.componentData = new List<iComponentData>(comps.Count);
             foreach (iComponent component in comps)
             {
-                obj.componentData.Add(component.MakeData(obj));
+                entity.componentData.Add(component.MakeData(entity));
             }
 
-            obj.Controller = _controller;
-            _controller.AddEntity(obj);
-            string _serializedData = EntitiesController.GetSerializedJSON(obj.ID);
-            if (!string.IsNullOrEmpty(_serializedData)) {
-                obj.EditorDeserialize(_serializedData);
+            entity.Controller = _controller;
+            _controller.AddEntity(entity);
+            string serializedData = EntitiesController.GetSerializedJSON(entity.ID);
+            if (!string.IsNullOrEmpty(serializedData)) {
+                entity.EditorDeserialize(serializedData);
             }
 
-            obj.Init();
-            _controller.RegisterStart(obj);
+            entity.Init();
+            _controller.RegisterStart(entity);
             if (OnEntityCreate != null) {
-                OnEntityCreate.Invoke(obj);
+                OnEntityCreate.Invoke(entity);
             }
 
-            return obj;
+            return entity;
         }
 
         /// <summary>
@@ -280,8 +280,8 @@ namespace Mimenia.SDK.Entities
                 );
             if (savedEntity == null)
             {
-                int id2 = JSONHelper.Get(_data, @"sId", -1);
-                EntityData sourceData = EntityDatabase.instance[id2];
+                int sourceId = JSONHelper.Get(_data, @"sId", -1);
+                EntityData sourceData = EntityDatabase.instance[sourceId];
                 if (sourceData == null)
                 {
                     // An unknown source data ID makes loading skip this record by returning null.
@@ -342,17 +342,17 @@ namespace Mimenia.SDK.Entities
         public virtual JsonObject Serialize()
         {
             Vector3 position = ViewObjectPosition;
-            JsonObject obj = new JsonObject
+            JsonObject json = new JsonObject
             {
                 { @"eId", ID },
                 { @"x", position.x },
                 { @"z", position.z }
             };
             if (!IsDefault) {
-                obj[@"sId"] = EntityData.id;
+                json[@"sId"] = EntityData.id;
             }
             if (CurrentEntityState != EntityState.DEFAULT) {
-                obj[@"st"] = (byte) CurrentEntityState;
+                json[@"st"] = (byte) CurrentEntityState;
             }
 
             JsonObject components = null;
@@ -373,11 +373,11 @@ namespace Mimenia.SDK.Entities
 
             if (components != null)
             {
-                obj["cm"] = components;
+                json["cm"] = components;
             }
 
-            JSONData = obj;
-            return obj;
+            JSONData = json;
+            return json;
         }
 
         /// <summary>
@@ -438,8 +438,8 @@ namespace Mimenia.SDK.Entities
             }
 
             if (OnThisVisibilityConfirm != null) {
-                foreach (var result in OnThisVisibilityConfirm.GetInvocationList()) {
-                    if (!(bool) result.DynamicInvoke(this)) {
+                foreach (var handler in OnThisVisibilityConfirm.GetInvocationList()) {
+                    if (!(bool) handler.DynamicInvoke(this)) {
                         return null;
                     }
                 }
@@ -450,21 +450,21 @@ namespace Mimenia.SDK.Entities
                 return null;
             }
             IsInitializing = true;
-            GameObject obj = ViewObjectInstantiate(_entity);
+            GameObject instance = ViewObjectInstantiate(_entity);
             // Subclasses may return null from instantiation to skip showing the model.
-            if (obj == null)
+            if (instance == null)
             {
                 IsInitializing = false;
                 return null;
             }
 
-            obj.name = _entity.name;
-            EntityView view = obj.GetComponent<EntityView>() ?? obj.AddComponent<EntityView>();
+            instance.name = _entity.name;
+            EntityView view = instance.GetComponent<EntityView>() ?? instance.AddComponent<EntityView>();
             view.transform.localPosition = ViewObjectPosition;
             view.Entity = this;
 
             ViewObject = view;
-            obj.SetActive(true);
+            instance.SetActive(true);
             ViewObjectUpdateParent();
             foreach (var data in componentData) {
                 data.OnViewEnable(ViewObject);
@@ -505,9 +505,9 @@ namespace Mimenia.SDK.Entities
             // Cloning an inactive prefab keeps Awake and OnEnable from running on the copy until
             // the view is set up; the prefab is made active again straight after.
             _entity.prefab.SetActive(false);
-            var obj = Instantiate(_entity.prefab);
+            var instance = Instantiate(_entity.prefab);
             _entity.prefab.SetActive(true);
-            return obj;
+            return instance;
         }
 
         protected virtual void OnViewEnable()
@@ -581,9 +581,9 @@ namespace Mimenia.SDK.Entities
 
         public TSettings GetSettings<TSettings>() where TSettings : class, iComponentSettings
         {
-            iComponentData tmp = componentData.Find(t => t.GetSettings is TSettings);
+            iComponentData data = componentData.Find(t => t.GetSettings is TSettings);
 
-            return (TSettings) (tmp != null ? tmp.GetSettings : null);
+            return (TSettings) (data != null ? data.GetSettings : null);
         }
 
         public void EditorDeserialize(string _json) {
