@@ -170,7 +170,7 @@ public class CarSpawner : MonoBehaviour
 		// Guards against a second loop and against starting a coroutine on an inactive object,
 		// which Unity refuses.
 		if (routine == null && gameObject != null && gameObject.activeInHierarchy)
-			routine = StartCoroutine(Respanwer());
+			routine = StartCoroutine(Respawner());
 	}
 
 	void SpawnUnit(Vector3? _position = null)
@@ -195,13 +195,13 @@ public class CarSpawner : MonoBehaviour
 
 			// The car first drives to the road point nearest the target's grid node, then leaves
 			// through OutPoint.
-			Vector3 prev = TheRoad.GetNearestRoadPoint(graph.GetNearest(target.Transform.position).node);
+			Vector3 roadPoint = TheRoad.GetNearestRoadPoint(graph.GetNearest(target.Transform.position).node);
 
-			unit.Move(new Vector3[] { prev, OutPoint });
+			unit.Move(new Vector3[] { roadPoint, OutPoint });
 		}
 	}
 
-	IEnumerator Respanwer()
+	IEnumerator Respawner()
 	{
 		yield return new WaitForSeconds(1f);
 
@@ -248,8 +248,8 @@ public class CarSpawner : MonoBehaviour
 			pool.CreatePrefabPool(prefabPool);
 		}
 
-		Transform v = prefabPool.SpawnInstance(Vector3.zero, Quaternion.identity);
-		TownUnit unit = v.GetComponent<TownUnit>();
+		Transform instance = prefabPool.SpawnInstance(Vector3.zero, Quaternion.identity);
+		TownUnit unit = instance.GetComponent<TownUnit>();
 
 		unit.InitManual();
 		return unit;

@@ -113,15 +113,15 @@ public class CitizenSpawner : MonoBehaviour
 		}
 
 		// Per-kind counts are reset so MaxCount limits start over after a load.
-		foreach (MobKind m in forcedMobs)
+		foreach (MobKind kind in forcedMobs)
 		{
-			if (m.Existing != null)
-				m.Existing.Clear();
+			if (kind.Existing != null)
+				kind.Existing.Clear();
 		}
-		foreach (MobKind m in mobs)
+		foreach (MobKind kind in mobs)
 		{
-			if (m.Existing != null)
-				m.Existing.Clear();
+			if (kind.Existing != null)
+				kind.Existing.Clear();
 		}
 
 		if (existing != null)
@@ -172,11 +172,11 @@ public class CitizenSpawner : MonoBehaviour
 				pos = AreaManager.instance.AreasUnlocked.GetRandom().ZoneBorder.GetRandomPoint();
 		}
 
-		EntityBase v = EntityBase.Create(kind.Entity, pos, null, _player.Entities);
-		existing.Add(v);
+		EntityBase mob = EntityBase.Create(kind.Entity, pos, null, _player.Entities);
+		existing.Add(mob);
 		if (kind.Existing == null)
 			kind.Existing = new List<EntityBase>(kind.MaxCount);
-		kind.Existing.Add(v);
+		kind.Existing.Add(mob);
 
 		// A full kind is removed from the working list so later picks skip it.
 		if (kind.Existing.Count >= kind.MaxCount)
@@ -196,11 +196,11 @@ public class CitizenSpawner : MonoBehaviour
 
 	private IEnumerator MobSpawnRoutine(Player _player)
 	{
-		List<MobKind> kndForced = FilterMobs(_player, forcedMobs);
+		List<MobKind> forcedKinds = FilterMobs(_player, forcedMobs);
 
 		yield return new WaitForSeconds(1f);
 
-		List<MobKind> kndRandom = FilterMobs(_player, mobs);
+		List<MobKind> randomKinds = FilterMobs(_player, mobs);
 
 		yield return new WaitForSeconds(1f);
 
@@ -208,7 +208,7 @@ public class CitizenSpawner : MonoBehaviour
         // 1, 0 for three mobs. Forced kinds take priority while any remain.
         for (int i = MaxMobsFinal(_player) - 1 - _player.Entities.GetEntities<EntityCitizen>(EntityCategory.Customer).Count; i >= 0; i--)
         {
-            CreateMob(kndForced.Count > 0 ? kndForced : kndRandom, _player);
+            CreateMob(forcedKinds.Count > 0 ? forcedKinds : randomKinds, _player);
             yield return new WaitForSeconds(Random.Range(1f, 4f));
         }
 
@@ -251,9 +251,9 @@ public class CitizenSpawner : MonoBehaviour
 
 			bool block = false;
 
-			foreach (EntityData dat in kind.BlockEntities)
+			foreach (EntityData blocker in kind.BlockEntities)
 			{
-				if (_player.Entities.GetEntities(dat).Count != 0)
+				if (_player.Entities.GetEntities(blocker).Count != 0)
 				{
 					block = true;
 					break;

@@ -49,9 +49,9 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
     {
       objects = new List<ClickerObject>(MaxCount);
       info = new List<ParsedInfo>(Groups.Count * 4);
-      foreach (var _gr in Groups)
-        foreach (var _info in _gr.Group.Clickers)
-          info.Add(new ParsedInfo(_gr, _info));
+      foreach (var _group in Groups)
+        foreach (var _info in _group.Group.Clickers)
+          info.Add(new ParsedInfo(_group, _info));
     }
     // Groups without clicker entries have nothing to spawn.
     if (info.Count == 0)
@@ -106,11 +106,11 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
     // Spawns the entry's own prefab by name when it is a ClickerObject, otherwise the owner's
     // default prefab. The pool is looked up by prefab name, so the names must match the pooled
     // prefabs.
-    var _cldr = ((Component)PoolManager.Pools["clickers"].Spawn(_info.Info.Object is ClickerObject ? _info.Info.Object.name : Owner.DefaultObject.name)).GetComponent<ClickerObject>();
-    var _tr = _cldr.transform;
+    var _clicker = PoolManager.Pools[ClickerManager.PoolName].Spawn(_info.Info.Object is ClickerObject ? _info.Info.Object.name : Owner.DefaultObject.name).GetComponent<ClickerObject>();
+    var _transform = _clicker.transform;
     var _bounds = _info.Group.GetCollider();
 
-    _tr.SetParent(transform);
+    _transform.SetParent(transform);
 
     // Up to four extra placements are tried when the spot is within 1 unit (squared distance ≤ 1)
     // of an existing pickup. Once the tries run out, the last spot is kept even if it overlaps.
@@ -132,20 +132,20 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
         var _node = _info.Nodes.FindAll(x => x.mapObject == null && x.SafetyZones.CountSafe() == 0).GetRandom() ?? _info.Nodes.GetRandom();
         if (_node == null)
         {
-          _cldr.Remove();
+          _clicker.Remove();
           return;
         }
-        _tr.position = (Vector3)_node.position;
+        _transform.position = (Vector3)_node.position;
       }
       else
-        _tr.position = _bounds.GetRandomPoint();
+        _transform.position = _bounds.GetRandomPoint();
 
       if (_maxTries <= 0)
         break;
 
       foreach (var _other in objects)
       {
-        if ((_other.transform.position - _tr.position).sqrMagnitude > 1f)
+        if ((_other.transform.position - _transform.position).sqrMagnitude > 1f)
           continue;
 
         _repeat = true;
@@ -157,9 +157,9 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
         break;
     }
 
-    _cldr.Init(_info.Group.Group, _info.Info, this, _bounds);
+    _clicker.Init(_info.Group.Group, _info.Info, this, _bounds);
     _info.Group.Group.Usages += 1;
-    objects.Add(_cldr);
+    objects.Add(_clicker);
   }
 
   public void Deactivate(ClickerObject _obj)
@@ -257,19 +257,19 @@ public class ClickerArea : MonoBehaviour, ISerializationCallbackReceiver
       Collider = null;
     }
 
-    public ClickerGroup(ClickerArea _owner, int _index, Bounds? _cldr, bool _checkWalkable) // Чтобы не перезаписывать
+    public ClickerGroup(ClickerArea _owner, int _index, Bounds? _collider, bool _checkWalkable) // Чтобы не перезаписывать
     {
       owner = _owner;
       groupIndex = _index;
-      Collider = _cldr;
+      Collider = _collider;
       CheckWalkable = _checkWalkable;
     }
 
-    public ClickerGroup(ClickerArea _owner, ClickerManager.PrefabGroup _group, Bounds? _cldr, bool _checkWalkable)
+    public ClickerGroup(ClickerArea _owner, ClickerManager.PrefabGroup _group, Bounds? _collider, bool _checkWalkable)
     {
       owner = _owner;
       Group = _group;
-      Collider = _cldr;
+      Collider = _collider;
       CheckWalkable = _checkWalkable;
     }
 
