@@ -20,10 +20,10 @@ public class AreaSavedata : PlayerStored
 		JsonArray jsonArray = JSONHelper.Get<JsonArray>(_data, "o");
 		if (jsonArray != null)
 		{
-			for (int num = jsonArray.Count - 1; num >= 0; num--)
+			for (int i = jsonArray.Count - 1; i >= 0; i--)
 			{
-				int num2 = jsonArray[num].Cast(0);
-				AreaManager.instance[num2].Set(true, false);
+				int index = jsonArray[i].Cast(0);
+				AreaManager.instance[index].Set(true, false);
 			}
 		}
 		// Apply runs once after all flags are set, not once per area.
@@ -33,11 +33,11 @@ public class AreaSavedata : PlayerStored
 	public override JsonObject Serialize()
 	{
 		JsonArray jsonArray = new JsonArray();
-		foreach (Area areas in AreaManager.instance.Areas)
+		foreach (Area area in AreaManager.instance.Areas)
 		{
-			if (areas.Unlocked && !areas.UnlockedByDefault)
+			if (area.Unlocked && !area.UnlockedByDefault)
 			{
-				jsonArray.Add(areas.Index);
+				jsonArray.Add(area.Index);
 			}
 		}
 		// Returning null when nothing beyond the defaults is unlocked means no entry is written

@@ -21,10 +21,10 @@ public class BezierPath : MonoBehaviour {
 	public Transform[] reverseNodes {
 		get {
 			// A new reversed array on each access; nodes itself is unchanged.
-			Transform[] _nodes = new Transform[nodes.Length];
+			Transform[] reversed = new Transform[nodes.Length];
 			for(int i = 0; i < nodes.Length; i++)
-				_nodes[i] = nodes[nodes.Length - 1 - i];
-			return _nodes;
+				reversed[i] = nodes[nodes.Length - 1 - i];
+			return reversed;
 		}
 	}
 

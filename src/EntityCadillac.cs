@@ -51,12 +51,12 @@ public class EntityCadillac : EntityCitizen
 
         if (_target == null)
         {
-            List<EntityBase> bases = Player.Entities.GetEntities(TargetMatch);
+            List<EntityBase> candidates = Player.Entities.GetEntities(TargetMatch);
             // Drops the current or previous stop from the candidates so the car does not pick the
             // same building twice in a row.
-            bases.Remove(target != null ? target : targetPrevious);
-            bases.RemoveAll(unreachable.Contains);
-            Target = bases.GetRandom();
+            candidates.Remove(target != null ? target : targetPrevious);
+            candidates.RemoveAll(unreachable.Contains);
+            Target = candidates.GetRandom();
         }
         else
         {
@@ -204,16 +204,16 @@ public class EntityCadillac : EntityCitizen
 
     public override JsonObject Serialize()
     {
-        JsonObject obj = base.Serialize();
+        JsonObject json = base.Serialize();
 
         if (unit != null)
         {
             IsReversed = unit.appearance.Reverted;
         }
 
-        obj["r"] = (IsReversed) ? 1 : 0;
+        json["r"] = (IsReversed) ? 1 : 0;
 
-        return obj;
+        return json;
     }
 
     public override void Deserialize(JsonObject _data)

@@ -359,10 +359,10 @@ public class EntityCustomer : EntityBase
 	{
 		base.Deserialize(_data);
 		
-		var qsd = JSONHelper.Get< JsonObject >( _data, "qst" );
-		if ( qsd != null )
+		var questData = JSONHelper.Get< JsonObject >( _data, "qst" );
+		if ( questData != null )
 		{
-			Quest = Player.CitizenQuests.LoadQuest( qsd );
+			Quest = Player.CitizenQuests.LoadQuest( questData );
 			Debug.Log ( "Loaded quest: " + Quest );
 		}
 		

@@ -92,14 +92,12 @@ public class EntityDatabase : Database
 	{
 		// The ProducerInfo result turns into EntityData through its implicit conversion, which
 		// takes the first list element.
-		var info = producers.IsInRange(_itemId) ? producers[_itemId] : FindProducer(_itemId);
-		return info;
+		return producers.IsInRange(_itemId) ? producers[_itemId] : FindProducer(_itemId);
 	}
 	[CanBeNull]
 	public List<EntityData> GetProducers(int _itemId)
 	{
-		List<EntityData> info = producers.IsInRange(_itemId) ? producers[_itemId] : FindProducer(_itemId);
-		return info;
+		return producers.IsInRange(_itemId) ? producers[_itemId] : FindProducer(_itemId);
 	}
 
 	/// <summary>

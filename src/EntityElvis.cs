@@ -92,11 +92,11 @@ public class EntityElvis : EntityCitizen
 
     public override void Start()
     {
-        QuestInfo tmp = Quest;
+        QuestInfo quest = Quest;
         // Quest is cleared briefly because EnterCadillac refuses while a quest is held.
         Quest = null;
         EnterCadillac();
-        Quest = tmp;
+        Quest = quest;
         base.Start();
 
         OnThisEntityVisibility += (entityView, visible) =>
@@ -237,17 +237,17 @@ public class EntityElvis : EntityCitizen
 
     public override JsonObject Serialize()
     {
-        JsonObject obj = base.Serialize();
+        JsonObject json = base.Serialize();
 
-        obj["pr"] = Progress;
-        obj["rq"] = Required;
+        json["pr"] = Progress;
+        json["rq"] = Required;
 
         // The cooldown is saved only while still in the future, so a past time is never written.
         if (DateTime.Now < NextFestivalTime)
         {
-            obj["nxt"] = NextFestivalTime.ToBinary();
+            json["nxt"] = NextFestivalTime.ToBinary();
         }
 
-        return obj;
+        return json;
     }
 }

@@ -281,7 +281,7 @@ public class EntityExportParts : EntityRepairable, Mimenia.SDK.Plugins.PushNotif
 			return false;
 		}
 
-		for ( int i = 0, Count = Requests.Length; i < Count; i++ )
+		for ( int i = 0, count = Requests.Length; i < count; i++ )
 		{
 			var quest = Requests[ i ];
 			var itemRewards = new List<Item>( quest.rewards.Count + 1 );
@@ -530,8 +530,7 @@ public class EntityExportParts : EntityRepairable, Mimenia.SDK.Plugins.PushNotif
 		{
 			Driver.ViewObjectCreate( Vehicle.transform.position + new Vector3( -1, 0, 1 ) );
 
-			var d = Driver;
-			d?.PlayHello( "Hello" );
+			Driver.PlayHello( "Hello" );
 			
 			ClickerObjectBase.PlayPuff( Driver.ViewObjectWorldPosition );
 		}
@@ -603,11 +602,11 @@ public class EntityExportParts : EntityRepairable, Mimenia.SDK.Plugins.PushNotif
 
 	public Mimenia.SDK.Plugins.PushNotifications.Message[] PushMessage()
 	{
-		var t = SecondsTillArrival;
+		var seconds = SecondsTillArrival;
 		// A notice is scheduled only while the train is away; otherwise none is sent.
 		if ( SecondsTillArrival > 0 )
 		{
-			var msg = new Mimenia.SDK.Plugins.PushNotifications.Message( "port", t, "NOTIF_PORT" );
+			var msg = new Mimenia.SDK.Plugins.PushNotifications.Message( "port", seconds, "NOTIF_PORT" );
 			return new [] { msg };
 		}
 

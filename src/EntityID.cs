@@ -75,17 +75,17 @@ public struct EntityID
 
     public static string AsBinary(ushort _value)
     {
-        string temp = string.Empty;
+        string bits = string.Empty;
 
         do
         {
             // XOR with 0 does not change the bit. Digits are prepended, so the most significant
             // bit comes first, and zero gives "0".
-            temp = ((_value & 1) ^ 0) + temp;
+            bits = ((_value & 1) ^ 0) + bits;
             _value = (ushort)(_value >> 1);
         } while (_value > 0);
 
-        return temp;
+        return bits;
     }
 
     public static string AsText(ushort _value)

@@ -36,8 +36,8 @@ public class EntityPort : EntityRepairable
     {
         base.Init();
 
-        var comp = this.GetData<ComponentMapObjectData>();
-        comp.IsDraggable = false;
+        var map = this.GetData<ComponentMapObjectData>();
+        map.IsDraggable = false;
 
         mobData = EntityData.GetValue<EntityData>("sad_mob");
         FlyingShip.instance.OnShipSend += OnShipSend;
@@ -223,10 +223,10 @@ public class EntityPort : EntityRepairable
         GameCamera.instance.Follow(ViewObjectTransform);
 
         var pool = PoolManager.Pools["particles"];
-        var pref = pool.Spawn("Puff");
-        pref.transform.position = ViewObjectPosition;
+        var puff = pool.Spawn("Puff");
+        puff.transform.position = ViewObjectPosition;
 
-        var particles = pref.GetComponentsInChildren<ParticleSystem>(true);
+        var particles = puff.GetComponentsInChildren<ParticleSystem>(true);
 
         foreach (var part in particles)
         {
@@ -234,7 +234,7 @@ public class EntityPort : EntityRepairable
         }
 
         // The puff effect goes back to the pool after 4 seconds.
-        pool.Despawn(pref, 4);
+        pool.Despawn(puff, 4);
 
         mobData = EntityData.GetValue<EntityData>("happy_mob");
     }

@@ -35,9 +35,9 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
       // events.
       protected set
     {
-      bool isRepaired = this.isRepaired;
+      bool wasRepaired = this.isRepaired;
       this.isRepaired = value;
-      if (isRepaired == value)
+      if (wasRepaired == value)
         return;
       this.Refresh();
       this.Repaired();
@@ -106,9 +106,9 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
       {
         if (this.ViewObject != null)
         {
-          TentGenerator component = this.ViewObject.GetComponent<TentGenerator>();
-          if (component != null)
-            component.RibbonVisible = true;
+          TentGenerator tent = this.ViewObject.GetComponent<TentGenerator>();
+          if (tent != null)
+            tent.RibbonVisible = true;
         }
         this.IsRepaired = true;
         this.Refresh();
@@ -148,11 +148,11 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
       if (this.isRepaired)
         return false;
       // The required level is the higher of the recipe level and the area level.
-      int num = this.RepairInfo.Level;
+      int level = this.RepairInfo.Level;
       this.Area = AreaManager.FindArea(this.ViewObjectPosition);
       if (this.Area != null)
       {
-        num = Mathf.Max(this.Area.Level, num);
+        level = Mathf.Max(this.Area.Level, level);
         // A locked area takes the click: it is activated when clickable, and the level hint is
         // shown when the player's level is short.
         if (!this.Area.Unlocked)
@@ -161,15 +161,15 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
           {
             AreaManager.instance.Activate(this.Area.Index);
             GUIManager.Instance.OnAreaSelect(this.Area);
-            if (Player.level < num)
-              SoaringText.instance.Init(num, 1f);
+            if (Player.level < level)
+              SoaringText.instance.Init(level, 1f);
           }
           return true;
         }
       }
-      if (Player.level < num)
+      if (Player.level < level)
       {
-        SoaringText.instance.Init(num, 1f);
+        SoaringText.instance.Init(level, 1f);
         return true;
       }
       if (!this.CheckRequiredQuests())
@@ -193,11 +193,11 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
   {
     if (this.ViewObject == null)
       return;
-    EntityModeSwitcher component = this.ViewObject.GetComponent<EntityModeSwitcher>();
-    if (component == null)
+    EntityModeSwitcher modeSwitcher = this.ViewObject.GetComponent<EntityModeSwitcher>();
+    if (modeSwitcher == null)
       return;
     // Modes: 2 while repairing, 1 when repaired, 0 when broken.
-    component.Mode = this.IsRepairing ? 2 : (this.isRepaired ? 1 : 0);
+    modeSwitcher.Mode = this.IsRepairing ? 2 : (this.isRepaired ? 1 : 0);
   }
 
   /// <summary>
@@ -213,12 +213,12 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     }
     else
     {
-      TentGenerator component = this.ViewObject.GetComponent<TentGenerator>();
-      if (component == null)
+      TentGenerator tent = this.ViewObject.GetComponent<TentGenerator>();
+      if (tent == null)
         return;
-      component.Size = this.Map.Settings.WorldSize;
+      tent.Size = this.Map.Settings.WorldSize;
       // The ribbon shows only once the job is done and the drop is waiting.
-      component.RibbonVisible = !this.Job.GotJob();
+      tent.RibbonVisible = !this.Job.GotJob();
     }
   }
 

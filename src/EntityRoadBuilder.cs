@@ -39,18 +39,18 @@ public class EntityRoadBuilder : EntityBase
       Debug.LogError("Can't find object with EntityRoadBuilder behaviour in the database!");
       return null;
     }
-    DatabaseEntry databaseEntry = null;
-    foreach (DatabaseEntry databaseEntry2 in byBehaviour)
+    DatabaseEntry match = null;
+    foreach (DatabaseEntry entry in byBehaviour)
     {
       // Matches the database entry by name; the last match wins, and with none the prefab is null.
-      if (databaseEntry2.name == _entity.name)
-        databaseEntry = databaseEntry2;
+      if (entry.name == _entity.name)
+        match = entry;
     }
-    EntityData _entityPrefab = (EntityData) databaseEntry;
-    Vector3 vector3 = GameCamera.instance.ScreenPointToNavCoord();
+    EntityData entityPrefab = (EntityData) match;
+    Vector3 cursorPoint = GameCamera.instance.ScreenPointToNavCoord();
     // Snaps to the nav grid using the footprint size rounded up.
-    Vector3 _position = Map.SnapToNavGrid(vector3, _entityPrefab.GetSettings<ComponentMapObjectSettings>().Size.Ceil());
-    EntityRoadBuilder entity = (EntityRoadBuilder) EntityBase.Create(_entityPrefab, _position);
+    Vector3 position = Map.SnapToNavGrid(cursorPoint, entityPrefab.GetSettings<ComponentMapObjectSettings>().Size.Ceil());
+    EntityRoadBuilder entity = (EntityRoadBuilder) EntityBase.Create(entityPrefab, position);
     entity.ApplyEntity(_entity);
     EntityView dragObject = entity.ViewObjectCreate(_entity);
     dragObject.GetComponent<MapObject>().StartDrag(() => entity.BuildRoad(), () => entity.Destroy(false, true));

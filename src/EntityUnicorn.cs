@@ -30,20 +30,20 @@ public class EntityUnicorn : EntityBase
     QuestData[] quests = Player.Quests.QuestsCharacter.Quests;
     // Names are compared in lower case; "prince " has a trailing space so it does not match
     // "princess".
-    EntityBase entityBase1 = Player.Entities.GetEntities<EntityBase>().Find(x => x.name.ToLower().Contains("prince "));
+    EntityBase prince = Player.Entities.GetEntities<EntityBase>().Find(x => x.name.ToLower().Contains("prince "));
     // Depends on the character quest list holding at least 11 entries.
-    if (entityBase1 != null && !Player.Quests.IsComplete(quests[10]))
+    if (prince != null && !Player.Quests.IsComplete(quests[10]))
     {
       SoaringText.instance.Init("help_prince".CapitalLocalize());
-      GameCamera.instance.Show(entityBase1.ViewObjectPosition, null);
+      GameCamera.instance.Show(prince.ViewObjectPosition, null);
     }
     else
     {
-      EntityBase entityBase2 = Player.Entities.GetEntities<EntityBase>().Find(x => x.name.ToLower().Contains("princess"));
-      if (entityBase2 != null)
+      EntityBase princess = Player.Entities.GetEntities<EntityBase>().Find(x => x.name.ToLower().Contains("princess"));
+      if (princess != null)
       {
         SoaringText.instance.Init("help_princess".CapitalLocalize());
-        GameCamera.instance.Show(entityBase2.ViewObjectPosition, null);
+        GameCamera.instance.Show(princess.ViewObjectPosition, null);
       }
     }
     // Always reports the click as handled, even when neither character is found.

@@ -35,8 +35,7 @@ public class EntityView : MonoBehaviour, IEntityView
             {
                 var child = new GameObject("childs");
                 childNode = child.transform;
-                var parent = Transform;
-                childNode.SetParent(parent, false);
+                childNode.SetParent(Transform, false);
                 if (Transform.childCount > 0)
                 {
                     childNode.SetParent(Transform.GetChild(0), true);

@@ -102,12 +102,12 @@ public class FlyingShip : Vehicle
 	{
 		if (Player.Active.IsCurrent())
 		{
-			EntityBase shipEntity = Player.Active.Entities.GetEntity<EntityPort>();
-			if (shipEntity != null)
+			EntityBase port = Player.Active.Entities.GetEntity<EntityPort>();
+			if (port != null)
 			{
 				// Opens the orders window only when the ship itself was clicked and the port is
 				// repaired.
-				if ( !(trans != transform || !((EntityPort)shipEntity).IsRepaired) )
+				if ( !(trans != transform || !((EntityPort)port).IsRepaired) )
 					GUIManager.Instance.OpenWindow<UIOrdersInterface>();
 			}
 		}

@@ -26,11 +26,11 @@ public class ComponentAnimatorData : ComponentDataBase<ComponentAnimator, Compon
     // Calls made without a view are ignored rather than reaching an unset animator.
     if (this.View == null)
       return;
-    AnimState? nullable = this.Settings[_stateIndex];
+    AnimState? state = this.Settings[_stateIndex];
     // States with no configured animation are left unchanged.
-    if (!nullable.HasValue)
+    if (!state.HasValue)
       return;
-    this.SwitchToState(nullable.Value.Name);
+    this.SwitchToState(state.Value.Name);
   }
 
   public void SwitchToState(string _animName)
