@@ -20,7 +20,7 @@ public class EntityStaticUnblocked : EntityStatic
                 // player level, or on another player's map.
                 if ((Player.level < area.Level && !area.Unlocked) || !_isCurrent)
                 {
-                    SoaringText.instance.Init((int)area.Level);
+                    SoaringText.instance.Init(area.Level);
                     return true;
                 }
                 return false;
