@@ -97,24 +97,24 @@ public class CarSpawner : MonoBehaviour
 
 		// Targets are rebuilt from visibility events, so they must be emptied before a load
 		// refills them.
-		Player.OnBeforeLoad += (_player, _b) => Targets.Clear();
+		Player.OnBeforeLoad += (_player, _isFirstLoad) => Targets.Clear();
 		Player.OnAfterLoaded += OnLoad;
 		Player.OnLevelUp += OnLevelUp;
 	}
 
-	private void OnLevelUp(Player obj)
+	private void OnLevelUp(Player _player)
 	{
 		// Only the list capacity follows the new cap; the cars already tracked stay in it.
 		Existing.Capacity = Math.Max(Existing.Count, CurrentCount);
 	}
 
-	private void OnVisible(EntityView _entityView, bool _b)
+	private void OnVisible(EntityView _entityView, bool _visible)
 	{
 		// Only buildings of a listed category become delivery destinations.
 		if (PossibleTargets.IndexOf(_entityView.Entity.EntityData.Category) < 0)
 			return;
 
-		if (_b)
+		if (_visible)
 			Targets.Add(_entityView);
 		else 
 			Targets.Remove(_entityView);
@@ -131,7 +131,7 @@ public class CarSpawner : MonoBehaviour
 		Existing.Clear();
 	}
 
-	private void OnLoad(Player _player, bool _b)
+	private void OnLoad(Player _player, bool _isFirstLoad)
 	{
 		Clear();
 		StartCoroutine(InitCarSpawn());
@@ -170,7 +170,7 @@ public class CarSpawner : MonoBehaviour
 		// Guards against a second loop and against starting a coroutine on an inactive object,
 		// which Unity refuses.
 		if (routine == null && gameObject != null && gameObject.activeInHierarchy)
-			routine = StartCoroutine(Respanwer());
+			routine = StartCoroutine(Respawner());
 	}
 
 	void SpawnUnit(Vector3? _position = null)
@@ -195,13 +195,13 @@ public class CarSpawner : MonoBehaviour
 
 			// The car first drives to the road point nearest the target's grid node, then leaves
 			// through OutPoint.
-			Vector3 prev = TheRoad.GetNearestRoadPoint(graph.GetNearest(target.Transform.position).node);
+			Vector3 roadPoint = TheRoad.GetNearestRoadPoint(graph.GetNearest(target.Transform.position).node);
 
-			unit.Move(new Vector3[] { prev, OutPoint });
+			unit.Move(new Vector3[] { roadPoint, OutPoint });
 		}
 	}
 
-	IEnumerator Respanwer()
+	IEnumerator Respawner()
 	{
 		yield return new WaitForSeconds(1f);
 
@@ -248,8 +248,8 @@ public class CarSpawner : MonoBehaviour
 			pool.CreatePrefabPool(prefabPool);
 		}
 
-		Transform v = prefabPool.SpawnInstance(Vector3.zero, Quaternion.identity);
-		TownUnit unit = v.GetComponent<TownUnit>();
+		Transform instance = prefabPool.SpawnInstance(Vector3.zero, Quaternion.identity);
+		TownUnit unit = instance.GetComponent<TownUnit>();
 
 		unit.InitManual();
 		return unit;

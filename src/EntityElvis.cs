@@ -84,7 +84,7 @@ public class EntityElvis : EntityCitizen
         map.OnSelectFirst -= OpenSpeedUpUI;
     }
 
-    private bool OpenSpeedUpUI(bool arg1)
+    private bool OpenSpeedUpUI(bool _isCurrent)
     {
         UIMobsInterface.Show(this);
         return true;
@@ -92,16 +92,16 @@ public class EntityElvis : EntityCitizen
 
     public override void Start()
     {
-        QuestInfo tmp = Quest;
+        QuestInfo quest = Quest;
         // Quest is cleared briefly because EnterCadillac refuses while a quest is held.
         Quest = null;
         EnterCadillac();
-        Quest = tmp;
+        Quest = quest;
         base.Start();
 
-        OnThisEntityVisibility += (entityView, b) =>
+        OnThisEntityVisibility += (entityView, visible) =>
         {
-            if (b && Player.Current.Quests.IsFestivalActive())
+            if (visible && Player.Current.Quests.IsFestivalActive())
             {
                 ComponentMapObjectData map = GetData<ComponentMapObjectData>();
                 map.mapObject.RequestColliders();
@@ -165,7 +165,7 @@ public class EntityElvis : EntityCitizen
 
     protected override void OnStop(Unit _unit)
     {
-        if (acl.IsMoving) return;
+        if (townUnit.IsMoving) return;
 
         if (Target == Cadillac)
         {
@@ -237,17 +237,17 @@ public class EntityElvis : EntityCitizen
 
     public override JsonObject Serialize()
     {
-        JsonObject obj = base.Serialize();
+        JsonObject json = base.Serialize();
 
-        obj["pr"] = Progress;
-        obj["rq"] = Required;
+        json["pr"] = Progress;
+        json["rq"] = Required;
 
         // The cooldown is saved only while still in the future, so a past time is never written.
         if (DateTime.Now < NextFestivalTime)
         {
-            obj["nxt"] = NextFestivalTime.ToBinary();
+            json["nxt"] = NextFestivalTime.ToBinary();
         }
 
-        return obj;
+        return json;
     }
 }

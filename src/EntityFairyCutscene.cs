@@ -37,7 +37,7 @@ public class EntityFairyCutscene : EntityStaticNPC
         // Otherwise wait for the entity to be created and show a bubble with its icon meanwhile.
         EntityBase.OnEntityCreate += this.EntityBuilder_OnEntityCreate;
         Bubbles.ShowCustom(this.BubbleNode, "questBubble", Bubbles.BIcon(this.settings.RequieredEntity.icon, null));
-        this.acm.OnSelectFirst += this.map_OnSelectFirst;
+        this.mapData.OnSelectFirst += this.map_OnSelectFirst;
         break;
     }
   }
@@ -76,7 +76,7 @@ public class EntityFairyCutscene : EntityStaticNPC
     if (_entityBase.EntityData != this.settings.RequieredEntity)
       return;
     this.MoveToEntrace(_entityBase);
-    this.acm.OnSelectFirst -= this.map_OnSelectFirst;
+    this.mapData.OnSelectFirst -= this.map_OnSelectFirst;
     EntityBase.OnEntityCreate -= this.EntityBuilder_OnEntityCreate;
   }
 
@@ -84,7 +84,7 @@ public class EntityFairyCutscene : EntityStaticNPC
   {
     // Both handlers are removed here as well, since the character can be destroyed before the
     // entity is ever created.
-    this.acm.OnSelectFirst -= this.map_OnSelectFirst;
+    this.mapData.OnSelectFirst -= this.map_OnSelectFirst;
     EntityBase.OnEntityCreate -= this.EntityBuilder_OnEntityCreate;
     base.Destroy(_isClearing, _removeViewObject);
   }

@@ -35,9 +35,9 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
       // events.
       protected set
     {
-      bool isRepaired = this.isRepaired;
+      bool wasRepaired = this.isRepaired;
       this.isRepaired = value;
-      if (isRepaired == value)
+      if (wasRepaired == value)
         return;
       this.Refresh();
       this.Repaired();
@@ -47,7 +47,7 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
   protected virtual void Repaired()
   {
     Extensions.Execute(this.OnRepaired);
-    Extensions.Execute<EntityBase>(EntityRepairable.OnEntityRepaired, (EntityBase) this);
+    Extensions.Execute<EntityBase>(EntityRepairable.OnEntityRepaired, this);
   }
 
   public ItemCraftData RepairInfo { get; protected set; }
@@ -71,7 +71,7 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     {
       // When the components cannot be removed, the payment flow is offered and retries with
       // _forced so they are not taken twice.
-      Payment.Pay((IList<Item>) this.RepairInfo.Components, StatisticTag.REPAIR, (Payment.EventHandler) (() => this.TryRepair(true)), (Payment.EventHandler) null, this.ViewGameObject);
+      Payment.Pay(this.RepairInfo.Components, StatisticTag.REPAIR, () => this.TryRepair(true), null, this.ViewGameObject);
       return false;
     }
     if (this.RepairInfo.Time > 0)
@@ -79,7 +79,7 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
       // Timed repairs become a job, and the view is rebuilt so the tent prefab replaces the
       // building while it is in progress.
       this.Job.AddJob(this.RepairInfo);
-      if ((UnityEngine.Object) this.ViewObject != (UnityEngine.Object) null)
+      if (this.ViewObject != null)
       {
         this.ViewObjectDestroy();
         this.ViewObjectCreate();
@@ -102,17 +102,17 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     if (this.Job != null)
     {
       // When the job ends, the tent ribbon is shown and the building is marked repaired.
-      this.Job.OnProduceFinish += (Action<ComponentJobQueueData, EntityJob>) ((_data, _job) =>
+      this.Job.OnProduceFinish += (_data, _job) =>
       {
-        if ((UnityEngine.Object) this.ViewObject != (UnityEngine.Object) null)
+        if (this.ViewObject != null)
         {
-          TentGenerator component = this.ViewObject.GetComponent<TentGenerator>();
-          if ((UnityEngine.Object) component != (UnityEngine.Object) null)
-            component.RibbonVisible = true;
+          TentGenerator tent = this.ViewObject.GetComponent<TentGenerator>();
+          if (tent != null)
+            tent.RibbonVisible = true;
         }
         this.IsRepaired = true;
         this.Refresh();
-      });
+      };
       this.InitRepairInfo();
     }
     this.Map = this.GetData<ComponentMapObjectData>();
@@ -120,11 +120,11 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
       return;
     this.Map.IsDraggable = false;
     // A tent is used only when the settings give a tent height above about 0.01.
-    this.UseTent = (double) this.Map.Settings.TentHeight > 0.0099999997764825821;
-    this.Map.IsClickableSet((object) this, true, 2);
-    this.Map.OnSelectFirst += (System.Func<bool, bool>) (_b =>
+    this.UseTent = this.Map.Settings.TentHeight > 0.01f;
+    this.Map.IsClickableSet(this, true, 2);
+    this.Map.OnSelectFirst += _isCurrent =>
     {
-      if (!_b || this.RepairInfo == null)
+      if (!_isCurrent || this.RepairInfo == null)
         return true;
       if (this.IsRepairing)
       {
@@ -132,8 +132,8 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
         {
           // Claiming the drop sets isRepaired through the field, so Repaired events are not raised
           // here; they are raised in OnProduceFinish.
-          this.Map.IsClickableSet((object) this, false, 200);
-          this.Job.ClaimDropAll(true, (System.Action<ItemClaimResult>) null, Mimenia.SDK.Items.DisplayType.Normal);
+          this.Map.IsClickableSet(this, false, 200);
+          this.Job.ClaimDropAll(true, null, Mimenia.SDK.Items.DisplayType.Normal);
           this.isRepaired = true;
           Extensions.Execute(this.OnFinalClick);
           // Without a tent, Build runs at once; with a tent, it runs when the box is opened
@@ -142,17 +142,17 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
             this.Build();
         }
         else
-          WindowBase.Open<UIProgressInterface>().Open((EntityBase) this);
+          WindowBase.Open<UIProgressInterface>().Open(this);
         return true;
       }
       if (this.isRepaired)
         return false;
       // The required level is the higher of the recipe level and the area level.
-      int num = this.RepairInfo.Level;
+      int level = this.RepairInfo.Level;
       this.Area = AreaManager.FindArea(this.ViewObjectPosition);
-      if ((UnityEngine.Object) this.Area != (UnityEngine.Object) null)
+      if (this.Area != null)
       {
-        num = Mathf.Max((int) this.Area.Level, num);
+        level = Mathf.Max(this.Area.Level, level);
         // A locked area takes the click: it is activated when clickable, and the level hint is
         // shown when the player's level is short.
         if (!this.Area.Unlocked)
@@ -161,43 +161,43 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
           {
             AreaManager.instance.Activate(this.Area.Index);
             GUIManager.Instance.OnAreaSelect(this.Area);
-            if (Player.level < num)
-              SoaringText.instance.Init(num, 1f);
+            if (Player.level < level)
+              SoaringText.instance.Init(level, 1f);
           }
           return true;
         }
       }
-      if (Player.level < num)
+      if (Player.level < level)
       {
-        SoaringText.instance.Init(num, 1f);
+        SoaringText.instance.Init(level, 1f);
         return true;
       }
       if (!this.CheckRequiredQuests())
         return false;
       // Shows the needed components; confirming repairs with _forced because that window handles
       // payment.
-      WindowBase.Open<UIDefaultNeedItem>().Set(this.RepairInfo.Components, (Payment.EventHandler) (() => this.TryRepair(true)), (Payment.EventHandler) null, "build_title", "build_text", StatisticTag.REPAIR, this.ViewGameObject);
+      WindowBase.Open<UIDefaultNeedItem>().Set(this.RepairInfo.Components, () => this.TryRepair(true), null, "build_title", "build_text", StatisticTag.REPAIR, this.ViewGameObject);
       return true;
-    });
+    };
   }
 
   protected virtual void InitRepairInfo()
   {
     // Uses the recipe for the current expId, or the first recipe in the list.
-    this.RepairInfo = this.Job.Settings.GetRecipe(ItemDatabase.instance.expId) ?? this.Job.Settings.RecipeList.First<ItemCraftData>((ItemCraftData) null);
+    this.RepairInfo = this.Job.Settings.GetRecipe(ItemDatabase.instance.expId) ?? this.Job.Settings.RecipeList.First<ItemCraftData>(null);
   }
 
   protected virtual bool CheckRequiredQuests() => true;
 
   private void Refresh()
   {
-    if ((UnityEngine.Object) this.ViewObject == (UnityEngine.Object) null)
+    if (this.ViewObject == null)
       return;
-    EntityModeSwitcher component = this.ViewObject.GetComponent<EntityModeSwitcher>();
-    if (!((UnityEngine.Object) component != (UnityEngine.Object) null))
+    EntityModeSwitcher modeSwitcher = this.ViewObject.GetComponent<EntityModeSwitcher>();
+    if (modeSwitcher == null)
       return;
     // Modes: 2 while repairing, 1 when repaired, 0 when broken.
-    component.Mode = this.IsRepairing ? 2 : (this.isRepaired ? 1 : 0);
+    modeSwitcher.Mode = this.IsRepairing ? 2 : (this.isRepaired ? 1 : 0);
   }
 
   /// <summary>
@@ -213,12 +213,12 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     }
     else
     {
-      TentGenerator component = this.ViewObject.GetComponent<TentGenerator>();
-      if ((UnityEngine.Object) component == (UnityEngine.Object) null)
+      TentGenerator tent = this.ViewObject.GetComponent<TentGenerator>();
+      if (tent == null)
         return;
-      component.Size = this.Map.Settings.WorldSize;
+      tent.Size = this.Map.Settings.WorldSize;
       // The ribbon shows only once the job is done and the drop is waiting.
-      component.RibbonVisible = !this.Job.GotJob();
+      tent.RibbonVisible = !this.Job.GotJob();
     }
   }
 
@@ -235,12 +235,12 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     if (!this.isRepaired && !this.IsRepairing)
     {
       Vector3? defaultPosition = EntitiesController.GetDefaultPosition(this.ID);
-      if (defaultPosition.HasValue && (double) (defaultPosition.Value - this.ViewObjectPosition).sqrMagnitude < 0.050000000745058063)
-        return (JsonObject) null;
+      if (defaultPosition.HasValue && (defaultPosition.Value - this.ViewObjectPosition).sqrMagnitude < 0.05f)
+        return null;
     }
     JsonObject jsonObject = base.Serialize();
     if (this.isRepaired)
-      jsonObject["r"] = (object) true;
+      jsonObject["r"] = true;
     return jsonObject;
   }
 
@@ -253,12 +253,12 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
     if (this.UseTent)
     {
       // The view reference is cleared rather than destroyed before a new view is created.
-      this.ViewObject = (EntityView) null;
+      this.ViewObject = null;
       this.ViewObjectCreate();
     }
     else
       this.Refresh();
-    this.Map.IsClickableReset((object) this);
+    this.Map.IsClickableReset(this);
     if (this.OnBoxOpen == null)
       return;
     this.OnBoxOpen();
@@ -268,8 +268,8 @@ public class EntityRepairable : EntityBase, EntityDatabase.IUnlockable, TentGene
   {
     // Unlock level: the recipe level, or 1 without a recipe, raised to the area level when an area
     // is known.
-    if ((UnityEngine.Object) this.Area == (UnityEngine.Object) null)
+    if (this.Area == null)
       return this.RepairInfo == null ? 1 : this.RepairInfo.Level;
-    return this.RepairInfo == null ? this.Area.Level : Mathf.Max((int) this.Area.Level, this.RepairInfo.Level);
+    return this.RepairInfo == null ? this.Area.Level : Mathf.Max(this.Area.Level, this.RepairInfo.Level);
   }
 }

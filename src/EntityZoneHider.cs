@@ -11,17 +11,17 @@ public class EntityZoneHider : EntityBase
 
   protected override void Init()
   {
-    this.GetData<ComponentMapObjectData>().IsClickableSet((object) this, false, 5);
-    if (!ComponentMapObject.GetBounds((EntityBase) this).HasValue)
+    this.GetData<ComponentMapObjectData>().IsClickableSet(this, false, 5);
+    if (!ComponentMapObject.GetBounds(this).HasValue)
       return;
   }
 
-  private void Suicide(bool _b)
+  private void Suicide(bool _unlocked)
   {
     // Only an unlock with a true flag removes it; the handler is detached first.
-    if (!_b)
+    if (!_unlocked)
       return;
-    this.Owner.OnUnlocked -= new System.Action<bool>(this.Suicide);
+    this.Owner.OnUnlocked -= this.Suicide;
     this.Destroy(false, true);
   }
 }
