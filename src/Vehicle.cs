@@ -24,9 +24,9 @@ public class Vehicle : MonoBehaviour
 		{
 			Path = ((!_bezierPass) ? _path : iTween.PreparePath(_path));
 			Rotation = new Quaternion[Path.Length];
-			for (int num = Path.Length - 1; num >= 0; num--)
+			for (int i = Path.Length - 1; i >= 0; i--)
 			{
-				Rotation[num] = Quaternion.identity;
+				Rotation[i] = Quaternion.identity;
 			}
 			CalculateLength(_bezierPass);
 		}
@@ -35,18 +35,18 @@ public class Vehicle : MonoBehaviour
 		{
 			Path = iTween.PreparePath(_path);
 			Rotation = new Quaternion[Path.Length];
-			int num = _path.Length;
+			int nodeCount = _path.Length;
 			for (int i = 0; i < Path.Length; i++)
 			{
 				// Spreads the prepared points evenly over the original nodes: point i maps to a
-				// node segment num3 and a fraction t inside it, and the rotation is blended
+				// node segment and a fraction t inside it, and the rotation is blended
 				// between those two nodes.
-				float num2 = (float)i / (float)(Path.Length - 1);
-				// Clamped so the last prepared point (num2 = 1) still maps to the last node
+				float progress = (float)i / (Path.Length - 1);
+				// Clamped so the last prepared point (progress = 1) still maps to the last node
 				// instead of one past it.
-				int num3 = Mathf.Min(Mathf.FloorToInt(num2 * (float)num), num - 1);
-				float t = num2 * (float)num - (float)num3;
-				Rotation[i] = Vehicle.Interp(_path[num3], _path.GetClamped(num3 + 1), t);
+				int segment = Mathf.Min(Mathf.FloorToInt(progress * nodeCount), nodeCount - 1);
+				float t = progress * nodeCount - segment;
+				Rotation[i] = Vehicle.Interp(_path[segment], _path.GetClamped(segment + 1), t);
 			}
 			// Skips the first and last segments because PreparePath adds extra control points at
 			// both ends that the vehicle never travels.
@@ -55,19 +55,19 @@ public class Vehicle : MonoBehaviour
 
 		public void Rotate(float _angle)
 		{
-			for (int num = Rotation.Length - 1; num >= 0; num--)
+			for (int i = Rotation.Length - 1; i >= 0; i--)
 			{
-				Vector3 eulerAngles = Rotation[num].eulerAngles;
+				Vector3 eulerAngles = Rotation[i].eulerAngles;
 				eulerAngles.y += _angle;
-				Rotation[num] = Quaternion.Euler(eulerAngles);
+				Rotation[i] = Quaternion.Euler(eulerAngles);
 			}
 		}
 
 		private void CalculateLength(bool _skipEdges)
 		{
 			Length = 0f;
-			int num = (_skipEdges ? 1 : 0);
-			for (int i = 1 + num; i < Path.Length - num; i++)
+			int skip = (_skipEdges ? 1 : 0);
+			for (int i = 1 + skip; i < Path.Length - skip; i++)
 			{
 				Length += Vector3.Distance(Path[i], Path[i - 1]);
 			}
@@ -162,57 +162,56 @@ public class Vehicle : MonoBehaviour
 
 	protected int TimeInWay(float _length, int mult = 2)
 	{
-		float num = _length / speed;
+		float seconds = _length / speed;
 		// Adds 15 seconds of margin before applying the multiplier; with length 100 and speed 5
 		// that is 2 * (20 + 15) = 70.
-		return mult * (Mathf.RoundToInt(num) + 15);
+		return mult * (Mathf.RoundToInt(seconds) + 15);
 	}
 
 	protected int TimeInWay(Transform[] path, int mult = 2)
 	{
-		float num = 0f;
+		float length = 0f;
 		// Skips the last segment, so the estimate covers one segment fewer than the full node
 		// list.
 		for (int i = 1; i < path.Length - 1; i++)
 		{
-			num += Vector3.Distance(path[i].position, path[i - 1].position);
+			length += Vector3.Distance(path[i].position, path[i - 1].position);
 		}
-		return TimeInWay(num, mult);
+		return TimeInWay(length, mult);
 	}
 
 	public int TimeInWay()
 	{
-		Transform transform = this.path.nodes.First();
-		Transform[] nodes = this.path.nodes;
-		foreach (Transform transform2 in nodes)
+		Transform nearest = this.path.nodes.First();
+		foreach (Transform node in this.path.nodes)
 		{
-			if (Vector3.Distance(base.transform.position, transform2.position) < Vector3.Distance(base.transform.position, transform.position))
+			if (Vector3.Distance(base.transform.position, node.position) < Vector3.Distance(base.transform.position, nearest.position))
 			{
-				transform = transform2;
+				nearest = node;
 			}
 		}
 		// Starts summing at index 1 at least, since every step reads the node before it.
-		int num = ((this.path.nodes.IndexOf(transform) == 0) ? 1 : this.path.nodes.IndexOf(transform));
-		float num2 = Vector3.Distance(base.transform.position, transform.position);
+		int startIndex = ((this.path.nodes.IndexOf(nearest) == 0) ? 1 : this.path.nodes.IndexOf(nearest));
+		float length = Vector3.Distance(base.transform.position, nearest.position);
 		// Both branches sum the forward path's node distances; a reversed path is the forward one
 		// reversed (there is no dedicated reverse path then), so its bound is the forward path's too.
 		if (IsPathReversed)
 		{
-			for (int j = num; j < path.nodes.Length - 1; j++)
+			for (int j = startIndex; j < path.nodes.Length - 1; j++)
 			{
-				num2 += Vector3.Distance(path.nodes[j].position, path.nodes[j - 1].position);
+				length += Vector3.Distance(path.nodes[j].position, path.nodes[j - 1].position);
 			}
 		}
 		else
 		{
-			for (int k = num; k < path.nodes.Length - 1; k++)
+			for (int k = startIndex; k < path.nodes.Length - 1; k++)
 			{
-				num2 += Vector3.Distance(path.nodes[k].position, path.nodes[k - 1].position);
+				length += Vector3.Distance(path.nodes[k].position, path.nodes[k - 1].position);
 			}
 		}
-		float num3 = num2 / speed;
+		float seconds = length / speed;
 		// Adds a fixed 5 second margin to the rounded travel time.
-		return Mathf.RoundToInt(num3) + 5;
+		return Mathf.RoundToInt(seconds) + 5;
 	}
 
 	protected virtual bool UseOrientPath()
@@ -343,25 +342,25 @@ public class Vehicle : MonoBehaviour
 				return;
 			}
 			BezierPath bezierPath = ((!IsSpeedUp || !(pathSpeedup != null)) ? path : pathSpeedup);
-			List<Transform> list = new List<Transform>();
-			list.AddRange(bezierPath.nodes);
+			List<Transform> nodes = new List<Transform>();
+			nodes.AddRange(bezierPath.nodes);
 			// Always keeps at least two nodes so a direction and a curve can still be built.
-			int num = Mathf.Max(bezierPath.nodes.Length - skipPoints, 2);
-			while (list.Count > num)
+			int keepCount = Mathf.Max(bezierPath.nodes.Length - skipPoints, 2);
+			while (nodes.Count > keepCount)
 			{
-				list.RemoveAt(0);
+				nodes.RemoveAt(0);
 			}
 			// Only jumps ahead to the new start when the vehicle is farther from the end than that
 			// start; otherwise it keeps its current place.
-			if (Vector3.Distance(base.transform.position, bezierPath.nodes[bezierPath.nodes.Length - 1].position) > Vector3.Distance(list[0].position, bezierPath.nodes[bezierPath.nodes.Length - 1].position))
+			if (Vector3.Distance(base.transform.position, bezierPath.nodes[bezierPath.nodes.Length - 1].position) > Vector3.Distance(nodes[0].position, bezierPath.nodes[bezierPath.nodes.Length - 1].position))
 			{
-				base.transform.position = list[0].position;
+				base.transform.position = nodes[0].position;
 			}
 			if (UseOrientPath())
 			{
-				base.transform.rotation = Quaternion.LookRotation(list[1].position - list[0].position);
+				base.transform.rotation = Quaternion.LookRotation(nodes[1].position - nodes[0].position);
 			}
-			Set(new PathData(list.ToArray()));
+			Set(new PathData(nodes.ToArray()));
 		}
 	}
 
@@ -424,9 +423,9 @@ public class Vehicle : MonoBehaviour
 	protected IEnumerator StartPathRoutine(PathData _data)
 	{
 		PathBegin(_data);
-		for (int num = Reactors.Length - 1; num >= 0; num--)
+		for (int i = Reactors.Length - 1; i >= 0; i--)
 		{
-			Reactors[num].PathBegin(_data);
+			Reactors[i].PathBegin(_data);
 		}
 		yield return StartCoroutine(StartPathPrepareRoutine(_data));
 		Transform trans = base.transform;
@@ -453,9 +452,9 @@ public class Vehicle : MonoBehaviour
 		}
 		Transform parent = trans.parent;
 		Vector3[] prePath = new Vector3[_path.Length];
-		for (int num2 = prePath.Length - 1; num2 >= 0; num2--)
+		for (int i = prePath.Length - 1; i >= 0; i--)
 		{
-			prePath[num2] = parent.InverseTransformPoint(_path[num2]);
+			prePath[i] = parent.InverseTransformPoint(_path[i]);
 		}
 		while (pos < 1f)
 		{
@@ -464,16 +463,16 @@ public class Vehicle : MonoBehaviour
 			Vector3 pnt = iTween.Interp(_path, posEased);
 			// Sample index into Rotation, not into the path: e.g. posEased 0.5 over 20 points
 			// gives target 10, u 0. The Min keeps posEased 1 from indexing past the last element.
-			int target = Mathf.Min(Mathf.FloorToInt(posEased * (float)numSections), numSections - 1);
-			float u = posEased * (float)numSections - (float)target;
+			int target = Mathf.Min(Mathf.FloorToInt(posEased * numSections), numSections - 1);
+			float u = posEased * numSections - target;
 			// Moves 90% of the way to the curve point each frame rather than snapping, so the ride
 			// is slightly smoothed and trails the curve a little.
 			trans.position = Vector3.Lerp(trans.position, pnt, 0.9f);
 			Quaternion rot = Interp(_rotation[target], _rotation.GetClamped(target + 1), u);
 			OnMove(trans, prev, pnt, rot);
-			for (int num2 = Reactors.Length - 1; num2 >= 0; num2--)
+			for (int i = Reactors.Length - 1; i >= 0; i--)
 			{
-				Reactors[num2].OnMove(trans.parent, prev, pnt, rot);
+				Reactors[i].OnMove(trans.parent, prev, pnt, rot);
 			}
 			pos += Time.deltaTime * timestep;
 			yield return null;
@@ -482,9 +481,9 @@ public class Vehicle : MonoBehaviour
 		// The end point is computed in the parent's local space from prePath, captured before the
 		// loop, so reactors get a local end position next to the world-space transform.
 		PathDone(trans, trans.position, iTween.Interp(prePath, 1f), _rotation.GetClamped(numSections));
-		for (int num2 = Reactors.Length - 1; num2 >= 0; num2--)
+		for (int i = Reactors.Length - 1; i >= 0; i--)
 		{
-			Reactors[num2].PathDone(trans, trans.position, iTween.Interp(prePath, 1f), _rotation.GetClamped(numSections));
+			Reactors[i].PathDone(trans, trans.position, iTween.Interp(prePath, 1f), _rotation.GetClamped(numSections));
 		}
 		PathDone(_data);
 	}
@@ -546,9 +545,9 @@ public class Vehicle : MonoBehaviour
 		}
 		// Steps the lerp once per simulated millisecond so the spring decays at the same rate at
 		// any frame rate; frames over a second are capped at 1000 steps.
-		int num = Mathf.RoundToInt(deltaTime * 1000f);
+		int steps = Mathf.RoundToInt(deltaTime * 1000f);
 		deltaTime = 0.001f * strength;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < steps; i++)
 		{
 			from = Mathf.Lerp(from, to, deltaTime);
 		}
@@ -568,10 +567,9 @@ public class Vehicle : MonoBehaviour
 			}
 			StopCoroutine("TiltRoutine");
 			tiltRoutineDone = true;
-			Transform[] array = tiltPivots;
-			foreach (Transform transform in array)
+			foreach (Transform pivot in tiltPivots)
 			{
-				transform.localRotation = Quaternion.identity;
+				pivot.localRotation = Quaternion.identity;
 			}
 		}
 	}
@@ -584,12 +582,11 @@ public class Vehicle : MonoBehaviour
 		{
 			// Tilt grows with the yaw change since the last frame and springs back toward zero, so
 			// the vehicle leans only while turning.
-			float num = Mathf.DeltaAngle(base.transform.localRotation.eulerAngles.y, yRotation);
+			float yawDelta = Mathf.DeltaAngle(base.transform.localRotation.eulerAngles.y, yRotation);
 			yRotation = base.transform.localRotation.eulerAngles.y;
-			mAngle += num * tiltPower;
+			mAngle += yawDelta * tiltPower;
 			mAngle = SpringLerp(mAngle, 0f, 5f, Time.deltaTime);
-			Transform[] array = tiltPivots;
-			foreach (Transform pivot in array)
+			foreach (Transform pivot in tiltPivots)
 			{
 				pivot.localRotation = Quaternion.Euler(0f - mAngle, 0f, 0f);
 			}
