@@ -98,14 +98,14 @@ public class Train : Vehicle, IEventSystemHandler, IEntityView, IClickable
 			{
 				// Each carriage is pulled along toward the one ahead only when farther than the
 				// spacing, like a chain, and faces its travel direction as seen by the camera.
-				Vector3 diffs = Carriages[i - 1].transform.position - caTransform.position;
-				float diffss = diffs.magnitude;
-				if (diffss > spacingLength)
+				Vector3 toAhead = Carriages[i - 1].transform.position - caTransform.position;
+				float distance = toAhead.magnitude;
+				if (distance > spacingLength)
 				{
-					caTransform.Translate(diffs / diffss*(diffss - spacingLength), Space.World);
+					caTransform.Translate(toAhead / distance*(distance - spacingLength), Space.World);
 
 					Transform scale = carr.MyAnimatror.transform;
-					scale.localScale = scale.localScale.SetX(Mathf.Abs(scale.localScale.x) * -Mathf.Sign(Vector3.Dot(cameraRightVector, diffs)));
+					scale.localScale = scale.localScale.SetX(Mathf.Abs(scale.localScale.x) * -Mathf.Sign(Vector3.Dot(cameraRightVector, toAhead)));
 
 				}
 			}
@@ -144,8 +144,8 @@ public class Train : Vehicle, IEventSystemHandler, IEntityView, IClickable
 	void LoadCarriage(QuestInfo _request)
 	{
 		// Matched by reference to the request object.
-		Carriage temp = System.Array.Find(Carriages, _i => _i.MyTask == _request);
-		if (temp != null) temp.Load();
+		Carriage carriage = System.Array.Find(Carriages, _i => _i.MyTask == _request);
+		if (carriage != null) carriage.Load();
 	}
 
 	void TaskRewards()
@@ -305,12 +305,12 @@ public class Train : Vehicle, IEventSystemHandler, IEntityView, IClickable
 	{
 		if (!Player.Active.IsCurrent() || Owner == null || !available || !unlocked) return;
 		var mapData = Owner.GetData<ComponentMapObjectData>();
-		bool blockFocus = mapData.FocusOnTap;
+		bool focusOnTap = mapData.FocusOnTap;
 		// Focus is switched off just for this selection and then restored.
 		mapData.FocusOnTap = false;
 
 		mapData.OnObjectSelect();
 
-		mapData.FocusOnTap = blockFocus;
+		mapData.FocusOnTap = focusOnTap;
 	}
 }
