@@ -80,10 +80,10 @@ public class Population : PlayerStored
 			if (limit == null || Target == null)
 				return 0;
 
-			IntPair ctrl = _player.Population.existingEntities.GetOrDefault(Target.id);
-			if (ctrl == null)
+			IntPair counts = _player.Population.existingEntities.GetOrDefault(Target.id);
+			if (counts == null)
 				return Limit(0);
-			return Limit(ctrl.Left + ctrl.Right);
+			return Limit(counts.Left + counts.Right);
 			
 		}
 
@@ -144,14 +144,14 @@ public class Population : PlayerStored
 
 	public int ExistingComplete(EntityData _entity)
 	{
-		IntPair v = existingEntities.GetOrDefault(_entity.id);
-		return v == null ? 0 : v.Left;
+		IntPair counts = existingEntities.GetOrDefault(_entity.id);
+		return counts == null ? 0 : counts.Left;
 	}
 
 	public int ExistingIncomplete(EntityData _entity)
 	{
-		IntPair v = existingEntities.GetOrDefault(_entity.id);
-		return v == null ? 0 : v.Right;
+		IntPair counts = existingEntities.GetOrDefault(_entity.id);
+		return counts == null ? 0 : counts.Right;
 	}
 
 	public PopulationInfo IncompletePopulationInfo
@@ -166,8 +166,8 @@ public class Population : PlayerStored
 
 				incompleteInfo = new PopulationInfo();
 
-				foreach (IntPair ctrl in existingEntities.Values)
-					ctrl.Right = 0;
+				foreach (IntPair counts in existingEntities.Values)
+					counts.Right = 0;
 				List<EntityData> multi = new List<EntityData>(builders.Count);
 				foreach (EntityBuilder builder in builders)
 				{
@@ -266,7 +266,7 @@ public class Population : PlayerStored
         };
         EntityRepairable.OnEntityRepaired += _entity => OnEntityAppear(_entity, 1);
 
-		EntityData.OnCanBuy += uy;
+		EntityData.OnCanBuy += CheckPopulationLimit;
 	}
 
     private static void OnEntityAppear(EntityBase _entityBase, int _mlt)
@@ -288,14 +288,14 @@ public class Population : PlayerStored
 		if (info == emptyInfo)
 			return;
 
-	    IntPair ctrl;
-	    if (!pop.existingEntities.TryGetValue(_entityBase.EntityData.id, out ctrl))
+	    IntPair counts;
+	    if (!pop.existingEntities.TryGetValue(_entityBase.EntityData.id, out counts))
 	    {
-		    ctrl = new IntPair(0, 0);
-		    pop.existingEntities[_entityBase.EntityData.id] = ctrl;
+		    counts = new IntPair(0, 0);
+		    pop.existingEntities[_entityBase.EntityData.id] = counts;
 	    }
 
-        int objects = ctrl.Left += _mlt;
+        int objects = counts.Left += _mlt;
 	    if (objects <= 0)
 		    pop.existingEntities.Remove(_entityBase.EntityData.id);
 
@@ -365,7 +365,7 @@ public class Population : PlayerStored
     {
     }
 
-	private static void uy(EntityData _entity, ref bool _buy, ref string _msg)
+	private static void CheckPopulationLimit(EntityData _entity, ref bool _buy, ref string _msg)
 	{
 		Population pop = Player.Active.Population;
 		if (pop == null)
