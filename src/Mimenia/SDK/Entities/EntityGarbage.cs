@@ -20,7 +20,7 @@ public class EntityGarbage : EntityCollectable
   /// <summary>
   /// The idle animation state name carries the remaining lives, e.g. 2 lives plays "Idle_2".
   /// </summary>
-  protected override void OnViewEnable() => this.anims.SwitchToState("Idle_" + (object) this.Lives);
+  protected override void OnViewEnable() => this.anims.SwitchToState("Idle_" + this.Lives);
 
   public override JsonObject Serialize()
   {
@@ -29,17 +29,17 @@ public class EntityGarbage : EntityCollectable
     // Untouched default debris is not saved; only the id and remaining lives are written once it
     // has been hit.
     if (this.Lives == this.LivesMax)
-      return (JsonObject) null;
+      return null;
     JsonObject jsonObject = new JsonObject();
-    jsonObject.Add("eId", (object) this.ID);
-    jsonObject.Add("lv", (object) this.Lives);
+    jsonObject.Add("eId", this.ID);
+    jsonObject.Add("lv", this.Lives);
     return jsonObject;
   }
 
   protected override void CollectLivesChange()
   {
     // Plays the harvest animation for the lives count before the base class applies the change.
-    this.anims.SwitchToState("Harvest_" + (object) this.Lives);
+    this.anims.SwitchToState("Harvest_" + this.Lives);
     base.CollectLivesChange();
   }
 
@@ -47,7 +47,7 @@ public class EntityGarbage : EntityCollectable
   {
     // OnRemoved is not raised while the map is being cleared, only for removal during play.
     if (!_isClearing)
-      Extensions.Execute<EntityGarbage>(EntityGarbage.OnRemoved, this);
+      EntityGarbage.OnRemoved.Execute(this);
     base.Destroy(_isClearing, _removeViewObject);
   }
 }
