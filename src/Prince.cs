@@ -18,10 +18,10 @@ public class Prince : MonoBehaviour
         CBQuestManager.OnQuestComplete -= OnQuestComplete;
     }
 
-    void OnQuestComplete(QuestActionsOrder obj)
+    void OnQuestComplete(QuestActionsOrder _order)
     {
         // Matched by id, not reference; the sword is never hidden again here.
-        if (obj.OwnerQuest.id == neededQuest.id) sword.SetActive(true);
+        if (_order.OwnerQuest.id == neededQuest.id) sword.SetActive(true);
     }
 
 }

@@ -33,7 +33,7 @@ namespace Mimenia.SDK.Entities
             this.IsAvailable = true;
         }
 
-        private bool OnTap(bool _b)
+        private bool OnTap(bool _isCurrent)
 		{
             if (IsActive)
             {

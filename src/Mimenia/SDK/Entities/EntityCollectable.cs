@@ -66,8 +66,8 @@ namespace Mimenia.SDK.Entities
                 return false;
 
             // Forced collection neither checks nor consumes the required tool item.
-            bool takePod = !_forced && ItemRequired != null;
-            if (takePod && !Player.Items.CanRemoveItem(ItemRequired.id, 1))
+            bool takeRequired = !_forced && ItemRequired != null;
+            if (takeRequired && !Player.Items.CanRemoveItem(ItemRequired.id, 1))
             {
                 return false;
             }
@@ -86,7 +86,7 @@ namespace Mimenia.SDK.Entities
 
 			var stack = Player.Items.EffectDelayEnd();
 
-            if (takePod)
+            if (takeRequired)
             {
                 Player.Items.RemoveItem(ItemRequired.id, 1, ViewGameObject, StatisticTag.FERTILE_SOIL);
             }

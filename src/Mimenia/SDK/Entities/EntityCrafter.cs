@@ -20,9 +20,9 @@ namespace Mimenia.SDK.Entities
             {
                 var component = GetData<ComponentMapObjectData>();
                 if (component != null)
-                    component.OnSelectFirst += (b) =>
+                    component.OnSelectFirst += (_isCurrent) =>
                     {
-                        return OnClick(queue, b);
+                        return OnClick(queue, _isCurrent);
                     };
 
                 var anim = GetData<ComponentAnimatorData>();
@@ -45,12 +45,12 @@ namespace Mimenia.SDK.Entities
         }
 
         /// <summary>
-        /// Only a click on this object itself claims the drop; the result tells the map whether the
+        /// Only a click in the player's own city claims the drop; the result tells the map whether the
         /// click was consumed.
         /// </summary>
-        private bool OnClick ( ComponentJobQueueData _data, bool _isSelf )
+        private bool OnClick ( ComponentJobQueueData _data, bool _isCurrent )
         {
-            return _isSelf && _data.ClaimDrop(false);
+            return _isCurrent && _data.ClaimDrop(false);
         }
     }
 }
