@@ -13,7 +13,7 @@ public class SkeletonUtilityKinematicShadow : MonoBehaviour {
 	void Start () {
 		// The clone copies every component on this object, this script included, so it starts with
 		// the same joints, rigidbodies and colliders.
-		shadowRoot = (GameObject)Instantiate(gameObject);
+		shadowRoot = Instantiate(gameObject);
 
 		if (hideShadow)
 			shadowRoot.hideFlags = HideFlags.HideInHierarchy;

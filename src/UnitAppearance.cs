@@ -106,7 +106,7 @@ public abstract class UnitAppearance : MonoBehaviour
 
 	public static UnitAppearance Spawn(Transform appearanceNode, Transform appearancePrefab)
 	{
-		Transform appeareance = (Transform)Object.Instantiate(appearancePrefab);
+		Transform appeareance = Object.Instantiate(appearancePrefab);
 		appeareance.parent = appearanceNode;
 		appeareance.localPosition = Vector3.zero;
 		// Scale pops from 5% to 110% then settles at full size over 0.75 seconds.
