@@ -88,7 +88,7 @@ public class UIQuestNotification : MonoBehaviour, IPointerClickHandler
 
     private void GUIManager_OnWindowOpened(WindowBase obj = null)
     {
-        if (obj != null && !_WindowssHelper.IsNoCloseallOnOpen(obj.Settings))
+        if (obj != null && !_WindowSettingsHelper.IsNoCloseallOnOpen(obj.Settings))
         {
             Panel.gameObject.SetActive(false);
         }

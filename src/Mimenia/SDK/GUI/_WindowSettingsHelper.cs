@@ -1,6 +1,6 @@
 namespace Mimenia.SDK.GUI
 {
-    public static class _WindowssHelper
+    public static class _WindowSettingsHelper
     {
         public static bool IsNoCloseallOnOpen(WindowSettings _settings)
         {
