@@ -42,13 +42,13 @@ public static class HouseBubbleCreator
                 // component's count and icon next to the product icon.
                 if (list.Count == 1)
                 {
-                    Mimenia.SDK.Items.Item goldComponent = list[0].Components[0];
+                    Mimenia.SDK.Items.Item firstComponent = list[0].Components[0];
                     Bubbles.HideAll(item.BubbleNode, false);
                     // Stops the delayed Zzz swap so it cannot overwrite the receipt bubble.
                     if (changeBubble != null)
                         entityProducer.Controller.StopCoroutine(changeBubble);
                     Bubbles.ShowCustom(item.BubbleNode, "ind", Bubbles.BZzz());
-                    Bubbles.ShowCustom(item.BubbleNode, "reciept", Bubbles.BReceipt((int)goldComponent.Count, goldComponent.Data.icon, list[0].Item.Data.icon));
+                    Bubbles.ShowCustom(item.BubbleNode, "reciept", Bubbles.BReceipt((int)firstComponent.Count, firstComponent.Data.icon, list[0].Item.Data.icon));
                 }
             }
         }
@@ -108,15 +108,15 @@ public static class HouseBubbleCreator
 		var drop = _house.GetDrop();
 		if (drop.Length == 0)
 			return;
-        // itemCount stores item ids already shown, giving one bubble per item type. Drops A, A, B
+        // shownIds holds the item ids already shown, giving one bubble per item type. Drops A, A, B
         // give two bubbles.
         List<IconBubble> bubbles = new List<IconBubble>();
-        List<int> itemCount = new List<int>();
+        List<int> shownIds = new List<int>();
         for (int i = 0; i < drop.Length; i++)
         {
-			if (!itemCount.Contains(drop [i].AsItem.id))
+			if (!shownIds.Contains(drop [i].AsItem.id))
 			{
-				itemCount.Add(drop [i].AsItem.id);
+				shownIds.Add(drop [i].AsItem.id);
 				bubbles.Add(Bubbles.BDrop(drop [i].AsItem.icon));
 			}
         }

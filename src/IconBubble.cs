@@ -28,14 +28,14 @@ public class IconBubble : BubbleButton
 
     public override void SetRotation(float _angleDegrees)
     {
-        Transform _t = transform;
+        Transform _bubbleTransform = transform;
         // Requires one of the two icon fields to be set, otherwise this throws.
-        Transform _ti = icon != null ? icon.transform : iconGui.transform;
+        Transform _iconTransform = icon != null ? icon.transform : iconGui.transform;
         // Counter-rotates the icon so it stays upright while the bubble frame tilts along the arc.
-        if (_t != _ti)
+        if (_bubbleTransform != _iconTransform)
         {
-            _t.localRotation = Quaternion.Euler(0.0f, 0.0f, -_angleDegrees);
-            _ti.localRotation = Quaternion.Euler(0.0f, 0.0f, _angleDegrees);
+            _bubbleTransform.localRotation = Quaternion.Euler(0.0f, 0.0f, -_angleDegrees);
+            _iconTransform.localRotation = Quaternion.Euler(0.0f, 0.0f, _angleDegrees);
         }
     }
 }

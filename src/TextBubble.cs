@@ -9,8 +9,8 @@ public class TextBubble : Bubble
     public void Set( float bonus )
     {
         // 0.25 becomes "+25%"; the value is rounded to the nearest whole percent.
-        int _i = Mathf.RoundToInt(bonus * 100);
-        textMesh.text = "+" + _i + "%";
+        int percent = Mathf.RoundToInt(bonus * 100);
+        textMesh.text = "+" + percent + "%";
     }
 
     public void Set(string text)

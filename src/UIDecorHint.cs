@@ -45,16 +45,16 @@ public class UIDecorHint : WindowBase
 
     void Init(Mimenia.SDK.Entities.EntityBase _entity)
     {
-        var obj = (EntityDecoration)_entity;
+        var decoration = (EntityDecoration)_entity;
 
-        var bonus = obj.CoinBonus;
+        var bonus = decoration.CoinBonus;
         var icon = Icons.coinIcon;
         // Bonus is a fraction: 0.15 becomes 15.
-        var prodsec = Mathf.RoundToInt(bonus * 100);
+        var percent = Mathf.RoundToInt(bonus * 100);
 
         titleText.enabled = false;
         componentsItems.Clear(0);
-        var item = (ShopItemDescriptionPrefab)componentsItems.getElement(0); item.Init(icon, prodsec);
+        var item = (ShopItemDescriptionPrefab)componentsItems.getElement(0); item.Init(icon, percent);
 
     }
 
