@@ -10,34 +10,34 @@ public class ColorChanger : MonoBehaviour
     public Color[] Colors;
     public int timer;
 
-    float tm;
+    float colorTimer;
     public Image image;
     public Animation animation;
 
-    int cno;
+    int colorIndex;
 
-    float tm2;
+    float animationTimer;
 
     void Update()
     {
-        // tm starts at 0, so the first color change happens on the first frame.
-        tm -= Time.deltaTime;
-        if (tm < 0)
+        // colorTimer starts at 0, so the first color change happens on the first frame.
+        colorTimer -= Time.deltaTime;
+        if (colorTimer < 0)
         {
-            tm = timer;
-            cno++;
+            colorTimer = timer;
+            colorIndex++;
             // Wraps back to the first color; an empty Colors array would throw here.
-            if (cno >= Colors.Length)
-                cno = 0;
+            if (colorIndex >= Colors.Length)
+                colorIndex = 0;
 
-            image.color = Colors[cno];
+            image.color = Colors[colorIndex];
         }
 
-        tm2 -= Time.deltaTime;
-        if (tm2 < 0)
+        animationTimer -= Time.deltaTime;
+        if (animationTimer < 0)
         {
             // The int overload excludes the top value, so the gap is 5 to 29 whole seconds.
-            tm2 = Random.Range(5,30);
+            animationTimer = Random.Range(5,30);
             animation.Play();
         }
     }
