@@ -50,10 +50,10 @@ public class UIFriendsInterface  : WindowBase
         int index = 0;
         // Element i is filled for the friend at position i; listeners are reset inside each icon's
         // Init.
-        foreach (var fr in friends)
+        foreach (var friend in friends)
         {
             FriendsIcon prefab = (FriendsIcon) friendsList.getElement(index++);
-            prefab.Init(fr);
+            prefab.Init(friend);
         }
     }
 

@@ -99,12 +99,12 @@ public class UIGarbageInterface : UIFeedBase
 
         foreach (var item in receipts)
         {
-            var View = RecieptItems.getElement(++i, true, true).GetComponent<DragItemPrefab>();
+            var view = RecieptItems.getElement(++i, true, true).GetComponent<DragItemPrefab>();
             // If a sawing icon exists, it replaces the item icon.
             var sawingIcon = GetSawingIcon(target);
 			var itemIcon = item.Item.Data.icon;
 			int id = item.Item.id;
-            View.InitGarbage(sawingIcon ?? itemIcon, 
+            view.InitGarbage(sawingIcon ?? itemIcon, 
 			                 target.EntityData.Category, 
                              Player.Current.Items.ItemCount(id), 
                              null, 
@@ -112,7 +112,7 @@ public class UIGarbageInterface : UIFeedBase
                              id);
             if (i < itemSpacing.Length)
             {
-                View.transform.localPosition = itemSpacing[i];
+                view.transform.localPosition = itemSpacing[i];
             }
         }
 

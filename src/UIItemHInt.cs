@@ -110,11 +110,11 @@ public class UIItemHInt : UIDecorHint, IPointerClickHandler
                     {
                         // A clicker producer with no spawned object makes its clicker group appear
                         // instead.
-                        int[] producers2 = ClickerManager.Instance.GetProducer(item.id);
-                        if (producers2.Length > 0)
+                        int[] indexes = ClickerManager.Instance.GetProducer(item.id);
+                        if (indexes.Length > 0)
                         {
 
-                            ClickerManager.PrefabGroup clicker = ClickerManager.Instance.temps.Find(x => producers2.Contains(x.Index));
+                            ClickerManager.PrefabGroup clicker = ClickerManager.Instance.temps.Find(x => indexes.Contains(x.Index));
 
                             ClickerManager.Instance.StartCoroutine(ClickerManager.Instance.ShowAppearTimer(clicker));
                             return;
@@ -181,11 +181,11 @@ public class UIItemHInt : UIDecorHint, IPointerClickHandler
         {
             // With no producer on the map, tries clickers, then the shop for a producer type, then
             // unique item sources.
-            int[] producers2 = ClickerManager.Instance.GetProducer(item.id);
-            if (producers2.Length > 0)
+            int[] indexes = ClickerManager.Instance.GetProducer(item.id);
+            if (indexes.Length > 0)
             {
 
-                ClickerManager.PrefabGroup clicker = ClickerManager.Instance.temps.Find(x => producers2.Contains(x.Index));
+                ClickerManager.PrefabGroup clicker = ClickerManager.Instance.temps.Find(x => indexes.Contains(x.Index));
 
                 ClickerManager.Instance.StartCoroutine(ClickerManager.Instance.ShowAppearTimer(clicker));
                 return;

@@ -51,10 +51,10 @@ public class UILevelUpInterface : WindowBase
 
     private void AdjustFacebookButton()
     {
-        bool fb = SocialManager.facebookLoggedIn;
-        fbButton.gameObject.SetActive(!fb);
-        checkBoxButton.transform.parent.gameObject.SetActive(fb);
-        checkBoxButton.Active = fb;
+        bool loggedIn = SocialManager.facebookLoggedIn;
+        fbButton.gameObject.SetActive(!loggedIn);
+        checkBoxButton.transform.parent.gameObject.SetActive(loggedIn);
+        checkBoxButton.Active = loggedIn;
     }
 
     private void OnEnable()

@@ -135,12 +135,12 @@ public class UISettingsInterface : WindowBase
                 return;
             }
 
-            var st = facebookButton.GetComponent<SpriteToggle>();
+            var toggle = facebookButton.GetComponent<SpriteToggle>();
 
             if (SocialManager.facebookLoggedIn)
             {
                 SocialManager.FacebookLogout();
-                st.Active = false;
+                toggle.Active = false;
             }
             else
             {
@@ -148,7 +148,7 @@ public class UISettingsInterface : WindowBase
                 // after the call, so the callback may run while it is closed.
                 SocialManager.FacebookLogin(() =>
                 {
-                    st.Active = true;
+                    toggle.Active = true;
                 });
             }
             Close();
@@ -349,8 +349,8 @@ public class UISettingsInterface : WindowBase
 
     public override void OnOpen()
     {
-        SpriteToggle st = facebookButton.GetComponent<SpriteToggle>();
-        st.Active = SocialManager.facebookLoggedIn;
+        SpriteToggle toggle = facebookButton.GetComponent<SpriteToggle>();
+        toggle.Active = SocialManager.facebookLoggedIn;
 
         forumButton.onClick.AddListener(Forums);
         helpButton.onClick.AddListener(() => MakeReport());

@@ -71,8 +71,8 @@ public class UISuperFriendly : BannerRouterWindow {
                     bool loggedIn = SocialManager.facebookLoggedIn;
                     if (loggedIn) {
                         questStage = 1;
-                        UIGemsGift wndph = GUIManager.Instance.GetWindow<UIGemsGift>();
-                        wndph.Init(new Action(() => {
+                        UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
+                        giftWindow.Init(new Action(() => {
                             Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 3), null, StatisticTag.Bonus, ProcessMethod.Silently);
                         }), Player.Current.Items.Gems.id, 3, "FB_QUEST_1");
                     } else {
@@ -89,8 +89,8 @@ public class UISuperFriendly : BannerRouterWindow {
                     // was visited.
                     questStage = 2;
 
-                    UIGemsGift wndph = GUIManager.Instance.GetWindow<UIGemsGift>();
-                    wndph.Init(new Action(() => {
+                    UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
+                    giftWindow.Init(new Action(() => {
                         Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 5), null, StatisticTag.Bonus, ProcessMethod.Silently);
                         // Reopens the quest window straight away when the friend count already
                         // meets the last step.
@@ -100,12 +100,12 @@ public class UISuperFriendly : BannerRouterWindow {
                 break;
             case 3:
                 if (questStage == 2) {
-                    List<SocialManager.SocialData> fb_friends = SocialManager.friends;
-                    if (fb_friends.Count >= FriendsRequired) {
+                    List<SocialManager.SocialData> friends = SocialManager.friends;
+                    if (friends.Count >= FriendsRequired) {
                         questStage = 3;
 
-                        UIGemsGift wndph = GUIManager.Instance.GetWindow<UIGemsGift>();
-                        wndph.Init(new Action(() => {
+                        UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
+                        giftWindow.Init(new Action(() => {
                             Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 10), null, StatisticTag.Bonus, ProcessMethod.Silently);
                         }), Player.Current.Items.Gems.id, 10, "FB_QUEST_3");
                     }
@@ -128,8 +128,8 @@ public class UISuperFriendly : BannerRouterWindow {
         if (loggedIn) {
             questStage = 1;
 
-            UIGemsGift wndph = GUIManager.Instance.GetWindow<UIGemsGift>();
-            wndph.Init(new Action(() => {
+            UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
+            giftWindow.Init(new Action(() => {
                 Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 3), null, StatisticTag.Bonus, ProcessMethod.Silently);
             }), Player.Current.Items.Gems.id, 3, "FB_QUEST_1");
         }
