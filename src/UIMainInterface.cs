@@ -120,14 +120,14 @@ public class UIMainInterface : MonoBehaviour
         if (obj == null)
             return;
 
-        EntityView _ev = obj.GetComponent<EntityView>();
-        if (_ev == null)
+        EntityView _view = obj.GetComponent<EntityView>();
+        if (_view == null)
             return;
 
-        if (_ev.Entity as EntityBuilder)
+        if (_view.Entity as EntityBuilder)
             return;
 
-        if (_ev.Entity.EntityData.Category == EntityCategory.Road)
+        if (_view.Entity.EntityData.Category == EntityCategory.Road)
             return;
 
         draggedObject = obj;
@@ -142,28 +142,28 @@ public class UIMainInterface : MonoBehaviour
     {
         if (draggedObject == null)
             return;
-        EntityView _ev = draggedObject.GetComponent<EntityView>();
-        if (_ev == null)
+        EntityView _view = draggedObject.GetComponent<EntityView>();
+        if (_view == null)
             return;
 
-        if (_ev.Entity as EntityBuilder)
+        if (_view.Entity as EntityBuilder)
             return;
-        if (_ev.Entity.EntityData.Category == EntityCategory.Road)
+        if (_view.Entity.EntityData.Category == EntityCategory.Road)
             return;
-        if (Storage == null || _ev.Entity == Storage)
+        if (Storage == null || _view.Entity == Storage)
             return;
 
-        var _astar = AstarPath.active.astarData.gridGraph;
+        var _grid = AstarPath.active.astarData.gridGraph;
         var _mapObject = draggedObject.gameObject.GetComponent<MapObject>();
-        var _nodesInBox = _astar.GetNodesInArea(_mapObject.BoundingBoxCeiled);
+        var _nodesInBox = _grid.GetNodesInArea(_mapObject.BoundingBoxCeiled);
 
         var _storageNodes = Storage.GetData<ComponentMapObjectData>().mapObject.Nodes;
 
         foreach (var _node in _storageNodes)
         {
-            foreach (var _n in _nodesInBox)
+            foreach (var _boxNode in _nodesInBox)
             {
-                if (_node.NodeIndex == _n.NodeIndex)
+                if (_node.NodeIndex == _boxNode.NodeIndex)
                 {
                     UIMoveBuildingsInStorage.Show(
                         draggedObject.gameObject.GetComponent<EntityView>().Entity);
@@ -328,20 +328,20 @@ public class UIMainInterface : MonoBehaviour
     /// <summary>
     /// Only flashes the counter red; a zero change is ignored.
     /// </summary>
-    private void SetPopulation(int i)
+    private void SetPopulation(int _change)
     {
-        if (i == 0) return;
+        if (_change == 0) return;
         tweenColor.StartTween(ItemPrefab.BadColor);
     }
 
     public void Population_OnValuesGlobalChanged()
     {
         peopleCount.text = Player.Current.Population.Value.ToString();
-        int _p = Player.Current.Population.Value;
-        int _pL = Player.Current.Population.Limit;
+        int _people = Player.Current.Population.Value;
+        int _limit = Player.Current.Population.Limit;
 
         // Over the limit: warning icon, red count and the max-people sprite.
-        if (_p > _pL)
+        if (_people > _limit)
         {
             peopleAttentionImage.enabled = true;
             peopleCount.color = ItemPrefab.BadColor;
@@ -351,20 +351,20 @@ public class UIMainInterface : MonoBehaviour
         {
             peopleAttentionImage.enabled = false;
             List<EntityBuilder> houses = Player.Current.Entities.GetEntities<EntityBuilder>();
-            int _p2 = 0;
-            // Each house overwrites _p2, so only the last house in the list counts toward the
+            int _incoming = 0;
+            // Each house overwrites _incoming, so only the last house in the list counts toward the
             // forecast, not a sum.
             foreach (EntityBuilder house in houses)
             {
                 if (house.EntityData.Category == EntityCategory.House)
                 {
-                    _p2 = Population.GetPopulationInfo(house.Entity).Value;
+                    _incoming = Population.GetPopulationInfo(house.Entity).Value;
                 }
             }
             // Example: 40 people, limit 45, last house adds 8 gives 48 > 45, so the count turns
             // red without the warning icon.
-            peopleCount.color = (_p + _p2 > _pL) ? ItemPrefab.BadColor : Color.white;
-            peopleImage.sprite = (_p + _p2 > _pL)
+            peopleCount.color = (_people + _incoming > _limit) ? ItemPrefab.BadColor : Color.white;
+            peopleImage.sprite = (_people + _incoming > _limit)
                 ? ShopWindow.GetPriceSprite(SpritesEnum.MaxPeople)
                 : ShopWindow.GetPriceSprite(SpritesEnum.People);
         }
@@ -444,13 +444,13 @@ public class UIMainInterface : MonoBehaviour
     /// <summary>
     /// A missing key reads as the default of JSONHelper.Get for bool.
     /// </summary>
-    void Deserialize(Player arg1, JsonObject _jsonObject)
+    void Deserialize(Player _player, JsonObject _jsonObject)
     {
         _isVote = JSONHelper.Get<bool>(_jsonObject, "v");
         _isLevelShow = JSONHelper.Get<bool>(_jsonObject, "l");
     }
 
-    JsonObject Serialize(Player arg1)
+    JsonObject Serialize(Player _player)
     {
         JsonObject _json = new JsonObject();
         _json["v"] = _isVote;
@@ -480,8 +480,8 @@ public class UIMainInterface : MonoBehaviour
         if (Player.Current.level <= 3)
             return;
 
-        var _isCGNBlock = (GameCamera.GetRestrictions() & GameCamera.Restriction.ForciblyBlockKeys) > 0;
-        if (_isCGNBlock)
+        var _keysBlocked = (GameCamera.GetRestrictions() & GameCamera.Restriction.ForciblyBlockKeys) > 0;
+        if (_keysBlocked)
             return;
 
         // If today's bonus is already taken, the rating prompt is queued instead; otherwise the
