@@ -205,34 +205,34 @@ public class UIMobsInterface : WindowBase
     void SetMobsPrefab(GameObject prefab)
     {
         GameObject obj = Instantiate(prefab) as GameObject;
-        UnitAppearance ug = obj.GetComponent<UnitAppearance>();
-        if (ug != null)
+        UnitAppearance appearance = obj.GetComponent<UnitAppearance>();
+        if (appearance != null)
         {
-            ug.enabled = false;
+            appearance.enabled = false;
         }
 
-        Billboard bs = obj.GetComponent<Billboard>();
-        if (bs != null)
+        Billboard billboard = obj.GetComponent<Billboard>();
+        if (billboard != null)
         {
-            bs.enabled = false;
+            billboard.enabled = false;
         }
 
-        YardUnit yu = obj.GetComponent<YardUnit>();
-        if (yu != null)
+        YardUnit yardUnit = obj.GetComponent<YardUnit>();
+        if (yardUnit != null)
         {
-            yu.enabled = false;
+            yardUnit.enabled = false;
         }
 
-        BoxCollider bc = obj.GetComponent<BoxCollider>();
-        if (bc != null)
+        BoxCollider boxCollider = obj.GetComponent<BoxCollider>();
+        if (boxCollider != null)
         {
-            bc.enabled = false;
+            boxCollider.enabled = false;
         }
 
-        ClickerObject co = obj.GetComponent<ClickerObject>();
-        if (co != null)
+        ClickerObject clickerObject = obj.GetComponent<ClickerObject>();
+        if (clickerObject != null)
         {
-            co.enabled = false;
+            clickerObject.enabled = false;
         }
 
         // Layer 5 is set on the root and on every child, inactive ones included, so the whole
@@ -250,12 +250,12 @@ public class UIMobsInterface : WindowBase
             transform.gameObject.layer = 5;
         }
 
-        SkeletonHandle sh = obj.GetComponent<SkeletonHandle>();
-        if (sh != null)
+        SkeletonHandle skeletonHandle = obj.GetComponent<SkeletonHandle>();
+        if (skeletonHandle != null)
         {
             // SkeletonHandle is initialised before the object is toggled off and on, so its setup
             // is in place when the object activates again.
-            sh.Init(_entityCustomer, _entityCustomer.EntityData);
+            skeletonHandle.Init(_entityCustomer, _entityCustomer.EntityData);
         }
 
         obj.SetActive(false);
