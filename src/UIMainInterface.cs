@@ -489,7 +489,7 @@ public class UIMainInterface : MonoBehaviour
         if (UIDailyBonus.Instance.IsCollected)
         {
             GUIManager.Instance.CallInQueue(
-                (Action)ShowVote);
+                ShowVote);
         }
         else
         {

@@ -161,7 +161,7 @@ public class UIMobsInterface : WindowBase
     {
         while (true)
         {
-            spine.AnimationName = (string)idleAnimationStates[UnityEngine.Random.Range(0, idleAnimationStates.Count)];
+            spine.AnimationName = idleAnimationStates[UnityEngine.Random.Range(0, idleAnimationStates.Count)];
             yield return new WaitForSeconds(1.5f);
             spine.AnimationName = "stay_wait";
             yield return new WaitForSeconds(animDelay);
@@ -204,7 +204,7 @@ public class UIMobsInterface : WindowBase
     /// </summary>
     void SetMobsPrefab(GameObject prefab)
     {
-        GameObject obj = Instantiate(prefab) as GameObject;
+        GameObject obj = Instantiate(prefab);
         UnitAppearance appearance = obj.GetComponent<UnitAppearance>();
         if (appearance != null)
         {
