@@ -237,17 +237,17 @@ public class UIMobsInterface : WindowBase
 
         // Layer 5 is set on the root and on every child, inactive ones included, so the whole
         // model is drawn on the same layer as the window.
-        obj.gameObject.layer = 5;
+        obj.gameObject.layer = LayersManager.uiLayer;
 
         obj.name = _entityCustomer.EntityData.name;
         obj.transform.SetParent(mobParent.transform);
 
         var transforms = obj.GetComponentsInChildren<Transform>(true);
 
-        obj.layer = 5;
+        obj.layer = LayersManager.uiLayer;
         foreach (var transform in transforms)
         {
-            transform.gameObject.layer = 5;
+            transform.gameObject.layer = LayersManager.uiLayer;
         }
 
         SkeletonHandle skeletonHandle = obj.GetComponent<SkeletonHandle>();
