@@ -187,8 +187,7 @@ public class Bubbles : MonoBehaviour
     /// <returns></returns>
     public static CoinsBubble BCoin()
     {
-        var bubble = MakeBubble<CoinsBubble>( instance.CoinBubblePrefab );
-        return bubble;
+        return MakeBubble<CoinsBubble>( instance.CoinBubblePrefab );
     }
 
     /// <summary>
@@ -197,8 +196,7 @@ public class Bubbles : MonoBehaviour
     /// <returns></returns>
     public static CoinsBubble BGood()
     {
-        var bubble = MakeBubble<CoinsBubble>(instance.GoodsBubblePrefab);
-        return bubble;
+        return MakeBubble<CoinsBubble>(instance.GoodsBubblePrefab);
     }
 
     /// <summary>
@@ -207,8 +205,7 @@ public class Bubbles : MonoBehaviour
     /// <returns></returns>
     public static BubbleButton BZzz()
     {
-        var bubble = MakeBubble<BubbleButton>( instance.ZzzBubblePrefab );
-        return bubble;
+        return MakeBubble<BubbleButton>( instance.ZzzBubblePrefab );
     }
 
     //------------------------------------------------------------------------------------------

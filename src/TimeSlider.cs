@@ -9,8 +9,7 @@ public class TimeSlider : UIValueSlider
     {
         // Fills as time runs down: 30 left of 120 gives 0.75; a zero maxValue divides by zero
         // before clamping.
-        var incomeTime = Mathf.Clamp01((float) (maxValue - _value)/maxValue);
-        slider.value = incomeTime;
+        slider.value = Mathf.Clamp01((float) (maxValue - _value)/maxValue);
         countText.text = Clocks.SecToTime(_value);
     }
 }

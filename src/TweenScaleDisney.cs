@@ -44,12 +44,11 @@ public class TweenScaleDisney : UITweener
             return;
         }
         TweenScaleDisney comp = Begin<TweenScaleDisney>(go, duration);
-        Vector3 bs = baseScale;
         comp.Stages = new Vector3[scale.Length];
         comp.Stages[0] = Vector3.Scale(scale[0], baseScale);
         for (int i = scale.Length - 1; i >= 1; --i )
         {
-            comp.Stages[i] = Vector3.Scale(scale[i], bs);
+            comp.Stages[i] = Vector3.Scale(scale[i], baseScale);
         }
         // Repeats until Stop switches it to Once.
         comp.style = Style.Loop;

@@ -42,14 +42,13 @@ public class TweenScaleMulti : UITweener
             return null;
         }
         TweenScaleMulti comp = Begin<TweenScaleMulti>(go, duration);
-        Vector3 bs = baseScale;
         comp.Stages = new Vector3[scale.Length];
         // Each stage is the given scale times baseScale per axis: (1.2, 0.8, 1) on base (2, 2, 1)
         // gives (2.4, 1.6, 1).
         comp.Stages[0] = Vector3.Scale(scale[0], baseScale);
         for (int i = scale.Length - 1; i >= 1; --i)
         {
-            comp.Stages[i] = Vector3.Scale(scale[i], bs);
+            comp.Stages[i] = Vector3.Scale(scale[i], baseScale);
         }
         // Zero or negative duration jumps to the last stage and leaves the tweener disabled.
         if (duration <= 0f)

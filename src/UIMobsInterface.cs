@@ -460,8 +460,7 @@ public class UIMobsInterface : WindowBase
                     EntityUnicorn unicorn = Player.Active.Entities.GetEntity<EntityUnicorn>();
                     if (unicorn != null)
                     {
-                        var objectS = unicorn.ViewObjectCreate();
-                        GameCamera.instance.ShowObject(objectS.Transform);
+                        GameCamera.instance.ShowObject(unicorn.ViewObjectCreate().Transform);
                     }
 
                     return;

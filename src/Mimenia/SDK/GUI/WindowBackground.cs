@@ -103,8 +103,7 @@ namespace Mimenia.SDK.GUI
                 }
             }
 
-            var o = window.transform as RectTransform;
-            Instance.Show(o, true);
+            Instance.Show(window.transform as RectTransform, true);
         }
 
         public static void ShowTransparent(WindowBase window)
@@ -123,8 +122,7 @@ namespace Mimenia.SDK.GUI
                 }
             }
 
-            var o = window.transform as RectTransform;
-            Instance.Show(o, false);
+            Instance.Show(window.transform as RectTransform, false);
         }
 
         /// <summary>
@@ -151,8 +149,7 @@ namespace Mimenia.SDK.GUI
                 }
             }
 
-            var o = menu.transform as RectTransform;
-            Instance.Show(o, false);
+            Instance.Show(menu.transform as RectTransform, false);
         }
 
         public static void Close()
