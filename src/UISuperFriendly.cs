@@ -72,13 +72,13 @@ public class UISuperFriendly : BannerRouterWindow {
                     if (loggedIn) {
                         questStage = 1;
                         UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
-                        giftWindow.Init(new Action(() => {
+                        giftWindow.Init(() => {
                             Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 3), null, StatisticTag.Bonus, ProcessMethod.Silently);
-                        }), Player.Current.Items.Gems.id, 3, "FB_QUEST_1");
+                        }, Player.Current.Items.Gems.id, 3, "FB_QUEST_1");
                     } else {
                         // When not logged in, the reward comes later from CheckFBLogin after the
                         // login callback.
-                        SocialManager.FacebookLogin(new InitDelegate(CheckFBLogin));
+                        SocialManager.FacebookLogin(CheckFBLogin);
                     }
                 }
                 break;
@@ -90,12 +90,12 @@ public class UISuperFriendly : BannerRouterWindow {
                     questStage = 2;
 
                     UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
-                    giftWindow.Init(new Action(() => {
+                    giftWindow.Init(() => {
                         Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 5), null, StatisticTag.Bonus, ProcessMethod.Silently);
                         // Reopens the quest window straight away when the friend count already
                         // meets the last step.
                         if (SocialManager.friends.Count >= FriendsRequired) this.Open();
-                    }), Player.Current.Items.Gems.id, 5, "FB_QUEST_2");
+                    }, Player.Current.Items.Gems.id, 5, "FB_QUEST_2");
                 }
                 break;
             case 3:
@@ -105,9 +105,9 @@ public class UISuperFriendly : BannerRouterWindow {
                         questStage = 3;
 
                         UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
-                        giftWindow.Init(new Action(() => {
+                        giftWindow.Init(() => {
                             Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 10), null, StatisticTag.Bonus, ProcessMethod.Silently);
-                        }), Player.Current.Items.Gems.id, 10, "FB_QUEST_3");
+                        }, Player.Current.Items.Gems.id, 10, "FB_QUEST_3");
                     }
                     else {
                         // With too few friends, a friend invite is sent instead and the stage
@@ -129,9 +129,9 @@ public class UISuperFriendly : BannerRouterWindow {
             questStage = 1;
 
             UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
-            giftWindow.Init(new Action(() => {
+            giftWindow.Init(() => {
                 Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 3), null, StatisticTag.Bonus, ProcessMethod.Silently);
-            }), Player.Current.Items.Gems.id, 3, "FB_QUEST_1");
+            }, Player.Current.Items.Gems.id, 3, "FB_QUEST_1");
         }
     }
 
