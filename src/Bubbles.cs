@@ -362,9 +362,9 @@ public class Bubbles : MonoBehaviour
     /// <returns>Созданный пузырек</returns>
     public static Bubble BPrefab( GameObject _prefab )
     {
-        var _button = Instantiate( _prefab );
+        var _copy = Instantiate( _prefab );
         // Prefabs without a Bubble component get a plain one added, so the result is never null.
-        return _button.GetComponent<Bubble>() ?? _button.AddComponent<Bubble>();
+        return _copy.GetComponent<Bubble>() ?? _copy.AddComponent<Bubble>();
     }
 
     //------------------------------------------------------------------------------------------
@@ -900,9 +900,9 @@ public class Bubbles : MonoBehaviour
 
     private static T MakeBubble<T>(Transform _prefab) where T : Bubble
     {
-        Transform _button = Instantiate(_prefab);
+        Transform _copy = Instantiate(_prefab);
         // Returns null if the prefab lacks a T component; callers then fail on their Set call.
-        return _button.GetComponent<T>();
+        return _copy.GetComponent<T>();
     }
 
     public static Sprite GetSprite(Icons _icon)
