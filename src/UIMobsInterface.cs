@@ -161,7 +161,7 @@ public class UIMobsInterface : WindowBase
     {
         while (true)
         {
-            spine.AnimationName = (string)idleAnimationStates[UnityEngine.Random.Range(0, idleAnimationStates.Count)];
+            spine.AnimationName = idleAnimationStates[UnityEngine.Random.Range(0, idleAnimationStates.Count)];
             yield return new WaitForSeconds(1.5f);
             spine.AnimationName = "stay_wait";
             yield return new WaitForSeconds(animDelay);
@@ -204,58 +204,58 @@ public class UIMobsInterface : WindowBase
     /// </summary>
     void SetMobsPrefab(GameObject prefab)
     {
-        GameObject obj = Instantiate(prefab) as GameObject;
-        UnitAppearance ug = obj.GetComponent<UnitAppearance>();
-        if (ug != null)
+        GameObject obj = Instantiate(prefab);
+        UnitAppearance appearance = obj.GetComponent<UnitAppearance>();
+        if (appearance != null)
         {
-            ug.enabled = false;
+            appearance.enabled = false;
         }
 
-        Billboard bs = obj.GetComponent<Billboard>();
-        if (bs != null)
+        Billboard billboard = obj.GetComponent<Billboard>();
+        if (billboard != null)
         {
-            bs.enabled = false;
+            billboard.enabled = false;
         }
 
-        YardUnit yu = obj.GetComponent<YardUnit>();
-        if (yu != null)
+        YardUnit yardUnit = obj.GetComponent<YardUnit>();
+        if (yardUnit != null)
         {
-            yu.enabled = false;
+            yardUnit.enabled = false;
         }
 
-        BoxCollider bc = obj.GetComponent<BoxCollider>();
-        if (bc != null)
+        BoxCollider boxCollider = obj.GetComponent<BoxCollider>();
+        if (boxCollider != null)
         {
-            bc.enabled = false;
+            boxCollider.enabled = false;
         }
 
-        ClickerObject co = obj.GetComponent<ClickerObject>();
-        if (co != null)
+        ClickerObject clickerObject = obj.GetComponent<ClickerObject>();
+        if (clickerObject != null)
         {
-            co.enabled = false;
+            clickerObject.enabled = false;
         }
 
         // Layer 5 is set on the root and on every child, inactive ones included, so the whole
         // model is drawn on the same layer as the window.
-        obj.gameObject.layer = 5;
+        obj.gameObject.layer = LayersManager.uiLayer;
 
         obj.name = _entityCustomer.EntityData.name;
         obj.transform.SetParent(mobParent.transform);
 
         var transforms = obj.GetComponentsInChildren<Transform>(true);
 
-        obj.layer = 5;
+        obj.layer = LayersManager.uiLayer;
         foreach (var transform in transforms)
         {
-            transform.gameObject.layer = 5;
+            transform.gameObject.layer = LayersManager.uiLayer;
         }
 
-        SkeletonHandle sh = obj.GetComponent<SkeletonHandle>();
-        if (sh != null)
+        SkeletonHandle skeletonHandle = obj.GetComponent<SkeletonHandle>();
+        if (skeletonHandle != null)
         {
             // SkeletonHandle is initialised before the object is toggled off and on, so its setup
             // is in place when the object activates again.
-            sh.Init(_entityCustomer, _entityCustomer.EntityData);
+            skeletonHandle.Init(_entityCustomer, _entityCustomer.EntityData);
         }
 
         obj.SetActive(false);
@@ -460,8 +460,7 @@ public class UIMobsInterface : WindowBase
                     EntityUnicorn unicorn = Player.Active.Entities.GetEntity<EntityUnicorn>();
                     if (unicorn != null)
                     {
-                        var objectS = unicorn.ViewObjectCreate();
-                        GameCamera.instance.ShowObject(objectS.Transform);
+                        GameCamera.instance.ShowObject(unicorn.ViewObjectCreate().Transform);
                     }
 
                     return;

@@ -71,14 +71,14 @@ public class UISuperFriendly : BannerRouterWindow {
                     bool loggedIn = SocialManager.facebookLoggedIn;
                     if (loggedIn) {
                         questStage = 1;
-                        UIGemsGift wndph = GUIManager.Instance.GetWindow<UIGemsGift>();
-                        wndph.Init(new Action(() => {
+                        UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
+                        giftWindow.Init(() => {
                             Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 3), null, StatisticTag.Bonus, ProcessMethod.Silently);
-                        }), Player.Current.Items.Gems.id, 3, "FB_QUEST_1");
+                        }, Player.Current.Items.Gems.id, 3, "FB_QUEST_1");
                     } else {
                         // When not logged in, the reward comes later from CheckFBLogin after the
                         // login callback.
-                        SocialManager.FacebookLogin(new InitDelegate(CheckFBLogin));
+                        SocialManager.FacebookLogin(CheckFBLogin);
                     }
                 }
                 break;
@@ -89,25 +89,25 @@ public class UISuperFriendly : BannerRouterWindow {
                     // was visited.
                     questStage = 2;
 
-                    UIGemsGift wndph = GUIManager.Instance.GetWindow<UIGemsGift>();
-                    wndph.Init(new Action(() => {
+                    UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
+                    giftWindow.Init(() => {
                         Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 5), null, StatisticTag.Bonus, ProcessMethod.Silently);
                         // Reopens the quest window straight away when the friend count already
                         // meets the last step.
                         if (SocialManager.friends.Count >= FriendsRequired) this.Open();
-                    }), Player.Current.Items.Gems.id, 5, "FB_QUEST_2");
+                    }, Player.Current.Items.Gems.id, 5, "FB_QUEST_2");
                 }
                 break;
             case 3:
                 if (questStage == 2) {
-                    List<SocialManager.SocialData> fb_friends = SocialManager.friends;
-                    if (fb_friends.Count >= FriendsRequired) {
+                    List<SocialManager.SocialData> friends = SocialManager.friends;
+                    if (friends.Count >= FriendsRequired) {
                         questStage = 3;
 
-                        UIGemsGift wndph = GUIManager.Instance.GetWindow<UIGemsGift>();
-                        wndph.Init(new Action(() => {
+                        UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
+                        giftWindow.Init(() => {
                             Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 10), null, StatisticTag.Bonus, ProcessMethod.Silently);
-                        }), Player.Current.Items.Gems.id, 10, "FB_QUEST_3");
+                        }, Player.Current.Items.Gems.id, 10, "FB_QUEST_3");
                     }
                     else {
                         // With too few friends, a friend invite is sent instead and the stage
@@ -128,10 +128,10 @@ public class UISuperFriendly : BannerRouterWindow {
         if (loggedIn) {
             questStage = 1;
 
-            UIGemsGift wndph = GUIManager.Instance.GetWindow<UIGemsGift>();
-            wndph.Init(new Action(() => {
+            UIGemsGift giftWindow = GUIManager.Instance.GetWindow<UIGemsGift>();
+            giftWindow.Init(() => {
                 Player.Current.Items.AddItem(new Item(Player.Current.Items.Gems.id, 3), null, StatisticTag.Bonus, ProcessMethod.Silently);
-            }), Player.Current.Items.Gems.id, 3, "FB_QUEST_1");
+            }, Player.Current.Items.Gems.id, 3, "FB_QUEST_1");
         }
     }
 
