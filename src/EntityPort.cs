@@ -3,7 +3,6 @@ using Mimenia.SDK.Entities;
 using Mimenia.SDK.Items;
 using Mimenia.SDK.Quests;
 using UnityEngine;
-using BraraTo;
 
 /// <summary>
 /// Repairable port that spawns a sad or happy visitor, follows the flying ship, and lights up the

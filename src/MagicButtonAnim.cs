@@ -1,4 +1,3 @@
-using LandaLin;
 using Facebook;
 using Facebook.Unity;
 using Mimenia.SDK.Analytic;

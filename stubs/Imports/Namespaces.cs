@@ -5,8 +5,6 @@ namespace TouchScript.Pointers { public static class PointersImport { } }
 namespace Vectrosity { public static class VectrosityImport { } }
 namespace Ext { public static class Extensions { } }
 namespace SBG.Shared { public static class SharedImport { } }
-namespace BraraTo { public static class BraraToImport { } }
-namespace LandaLin { public static class LandaLinImport { } }
 namespace GameScripts.GUI.CloudsGallery { public static class CloudsGalleryImport { } }
 namespace GameScripts.Tools.NativeGalery { public static class NativeGaleryImport { } }
 namespace Candlelight.UI.Serialization.PropertyValues { public static class PropertyValuesImport { } }
