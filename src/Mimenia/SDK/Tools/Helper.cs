@@ -27,10 +27,10 @@ namespace Mimenia.SDK.Tools
         public static void DestroyChildsOfGameObject<T>(GameObject go) where T : MonoBehaviour
         {
             // Includes inactive children and components on go itself, so go can be destroyed too.
-            T[] ttt = go.GetComponentsInChildren<T>(true);
-            for (int i = 0; i < ttt.Length; i++)
+            T[] components = go.GetComponentsInChildren<T>(true);
+            for (int i = 0; i < components.Length; i++)
             {
-                Object.Destroy(ttt[i].gameObject);
+                Object.Destroy(components[i].gameObject);
             }
         }
     }
