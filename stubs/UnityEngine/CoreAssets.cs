@@ -92,7 +92,7 @@ namespace UnityEngine.StandIn
                 if (worldStays) { t.position = srcRoot.transform.position; t.rotation = srcRoot.transform.rotation; t.localScale = srcRoot.transform.lossyScale; }
                 t.SetParent(parent, worldStays);
             }
-            foreach (var go in map.Values.OfType<GameObject>()) go.isAsset = false;
+            foreach (var go in map.Values.OfType<GameObject>()) go.assetSelf = false;
             Runtime.ActivationChanged(root, false);
             return map[original];
         }
@@ -107,12 +107,12 @@ namespace UnityEngine.StandIn
             foreach (var c in src.components)
             {
                 if (c is Transform || c.destroyed) continue;
-                var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                n.Attach(go);
-                go.components.Add(n);
-                map[c] = n;
-                pairs.Add((c, n));
-                if (n is Behaviour b) { b.enabled = ((Behaviour)c).enabled; Runtime.Added(b); }
+                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                copy.Attach(go);
+                go.components.Add(copy);
+                map[c] = copy;
+                pairs.Add((c, copy));
+                if (copy is Behaviour b) { b.enabled = ((Behaviour)c).enabled; Runtime.Added(b); }
             }
             foreach (var child in src.transform.children)
                 CloneObject(child.gameObject, map, pairs).transform.SetParent(go.transform, false);

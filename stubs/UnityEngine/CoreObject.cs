@@ -61,7 +61,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool isAsset;
+        internal bool assetSelf;
         bool active = true;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
@@ -77,7 +77,7 @@ namespace UnityEngine
         internal GameObject(string name, bool asset)
         {
             this.name = name;
-            isAsset = asset;
+            assetSelf = asset;
             transform = new RectTransform();
             transform.Attach(this);
             components.Add(transform);
@@ -86,7 +86,7 @@ namespace UnityEngine
 
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !IsAsset && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        internal bool IsAsset => isAsset || (transform.parent != null && transform.parent.gameObject.IsAsset);
+        internal bool IsAsset => assetSelf || (transform.parent != null && transform.parent.gameObject.IsAsset);
         internal bool ActiveIgnoringAsset => active && (transform.parent == null || transform.parent.gameObject.ActiveIgnoringAsset);
 
         // As in Unity, an object still waking or sleeping from its last SetActive refuses another one.

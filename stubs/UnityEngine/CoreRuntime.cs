@@ -18,7 +18,7 @@ namespace UnityEngine.StandIn
         public static event Action Quitting;
 
         internal static void Register(GameObject go) => objects.Add(go);
-        public static IEnumerable<GameObject> Roots() => objects.Where(g => !g.destroyed && g.transform.parent == null && !g.isAsset).ToArray();
+        public static IEnumerable<GameObject> Roots() => objects.Where(g => !g.destroyed && g.transform.parent == null && !g.assetSelf).ToArray();
         internal static IEnumerable<GameObject> LiveObjects() => objects.Where(g => !g.destroyed && !g.IsAsset).ToArray();
         internal static IEnumerable<Object> FindObjects(Type type) =>
             objects.Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.GetComponents(type)).Cast<Object>().ToArray();
