@@ -243,32 +243,32 @@ namespace UnityEngine
                 return true;
             }
             if (v.ValueKind != JsonValueKind.Object) return false;
-            var rt = t;
-            if (v.TryGetProperty(TypeKey, out var tn) && tn.ValueKind == JsonValueKind.String)
+            var actualType = t;
+            if (v.TryGetProperty(TypeKey, out var typeName) && typeName.ValueKind == JsonValueKind.String)
             {
-                var found = FindType(tn.GetString());
-                if (found != null && t.IsAssignableFrom(found) && !found.IsAbstract && !found.IsInterface) rt = found;
+                var found = FindType(typeName.GetString());
+                if (found != null && t.IsAssignableFrom(found) && !found.IsAbstract && !found.IsInterface) actualType = found;
             }
-            else if (current != null && !(current is UnityEngine.Object)) rt = current.GetType();
-            if (IsBlankAsset(rt))
+            else if (current != null && !(current is UnityEngine.Object)) actualType = current.GetType();
+            if (IsBlankAsset(actualType))
             {
                 // Missing art: a JSON object stands for a blank asset (sprite, texture...), named by its "name".
-                var asset = (UnityEngine.Object)Activator.CreateInstance(rt);
-                if (v.TryGetProperty("name", out var n) && n.ValueKind == JsonValueKind.String) asset.name = n.GetString();
+                var asset = (UnityEngine.Object)Activator.CreateInstance(actualType);
+                if (v.TryGetProperty("name", out var assetName) && assetName.ValueKind == JsonValueKind.String) asset.name = assetName.GetString();
                 result = asset;
                 return true;
             }
-            if (IsUnityObject(rt))
+            if (IsUnityObject(actualType))
             {
-                if (!typeof(ScriptableObject).IsAssignableFrom(rt) || rt.IsAbstract) return false;
-                result = ScriptableObject.CreateInstance(rt);
+                if (!typeof(ScriptableObject).IsAssignableFrom(actualType) || actualType.IsAbstract) return false;
+                result = ScriptableObject.CreateInstance(actualType);
                 if (result == null) return false;
                 // An asset's name, as Unity writes it (m_Name).
-                if (v.TryGetProperty("m_Name", out var mn) && mn.ValueKind == JsonValueKind.String) ((UnityEngine.Object)result).name = mn.GetString();
+                if (v.TryGetProperty("m_Name", out var assetName) && assetName.ValueKind == JsonValueKind.String) ((UnityEngine.Object)result).name = assetName.GetString();
             }
-            else if (current != null && current.GetType() == rt) result = current;
-            else if (rt.IsAbstract || rt.IsInterface) return false;
-            else result = NewInstance(rt);
+            else if (current != null && current.GetType() == actualType) result = current;
+            else if (actualType.IsAbstract || actualType.IsInterface) return false;
+            else result = NewInstance(actualType);
             FillObject(v, result, depth);
             return true;
         }
