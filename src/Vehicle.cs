@@ -193,21 +193,11 @@ public class Vehicle : MonoBehaviour
 		// Starts summing at index 1 at least, since every step reads the node before it.
 		int startIndex = ((this.path.nodes.IndexOf(nearest) == 0) ? 1 : this.path.nodes.IndexOf(nearest));
 		float length = Vector3.Distance(base.transform.position, nearest.position);
-		// Both branches sum the forward path's node distances; a reversed path is the forward one
-		// reversed (there is no dedicated reverse path then), so its bound is the forward path's too.
-		if (IsPathReversed)
+		// Sums the forward path's node distances, on a reversed path too: that is the forward one
+		// reversed (there is no dedicated reverse path then), so it has the same nodes.
+		for (int i = startIndex; i < path.nodes.Length - 1; i++)
 		{
-			for (int j = startIndex; j < path.nodes.Length - 1; j++)
-			{
-				length += Vector3.Distance(path.nodes[j].position, path.nodes[j - 1].position);
-			}
-		}
-		else
-		{
-			for (int k = startIndex; k < path.nodes.Length - 1; k++)
-			{
-				length += Vector3.Distance(path.nodes[k].position, path.nodes[k - 1].position);
-			}
+			length += Vector3.Distance(path.nodes[i].position, path.nodes[i - 1].position);
 		}
 		float seconds = length / speed;
 		// Adds a fixed 5 second margin to the rounded travel time.
